@@ -1,0 +1,262 @@
+using System.Collections.Generic;
+using SdlUtils;
+using Infrastructure.Common.Structs;
+
+namespace StandalonePOS.Controllers
+{
+    public class RemotePOSTerminals
+    {
+        /// <summary>
+        /// The terminal array is static, so every instance shares one cache; it is loaded once by
+        /// the first constructor and replaced only by an explicit LoadAll call.
+        /// </summary>
+        private static SdlPosTerminal[] mPosTerminals;
+
+        private int mCount;
+
+        /// <summary>
+        /// Count is per instance and set only by LoadAll, so an instance created after the cache
+        /// was filled reports zero even though PosTerminals holds rows.
+        /// </summary>
+        public int Count => mCount;
+
+        public SdlPosTerminal[] PosTerminals => mPosTerminals;
+
+        /// <summary>
+        /// Only the first construction hits the database; later instances reuse the shared array as
+        /// it stands.
+        /// </summary>
+        public RemotePOSTerminals()
+        {
+            if (mPosTerminals == null)
+            {
+                LoadAll();
+            }
+        }
+
+        /// <summary>
+        /// Terminal settings as loaded from the database; TermName and TermNo getters call Trim, so
+        /// they throw if read before a value or Initialise has set them.
+        /// </summary>
+        public struct SdlPosTerminal
+        {
+            private int mPosTerminalID;
+
+            private int mVenueID;
+
+            private string mTermName;
+
+            private string mTermNo;
+
+            private int mRevGroup;
+
+            private List<int> mSalesDepartments;
+
+            private List<int> mProductTypes;
+
+            private bool mIsActive;
+
+            private string mPrinter;
+
+            public int PosTerminalID
+            {
+                get
+                {
+                    return mPosTerminalID;
+                }
+                set
+                {
+                    mPosTerminalID = value;
+                }
+            }
+
+            public int VenueID
+            {
+                get
+                {
+                    return mVenueID;
+                }
+                set
+                {
+                    mVenueID = value;
+                }
+            }
+
+            public string TermName
+            {
+                get
+                {
+                    return mTermName.Trim();
+                }
+                set
+                {
+                    mTermName = value;
+                }
+            }
+
+            public string TermNo
+            {
+                get
+                {
+                    return mTermNo.Trim();
+                }
+                set
+                {
+                    mTermNo = value;
+                }
+            }
+
+            public int RevGroup
+            {
+                get
+                {
+                    return mRevGroup;
+                }
+                set
+                {
+                    mRevGroup = value;
+                }
+            }
+
+            public List<int> ProductTypes
+            {
+                get
+                {
+                    return mProductTypes;
+                }
+                set
+                {
+                    mProductTypes = value;
+                }
+            }
+
+            public List<int> SalesDepartments
+            {
+                get
+                {
+                    return mSalesDepartments;
+                }
+                set
+                {
+                    mSalesDepartments = value;
+                }
+            }
+
+            public bool IsActive
+            {
+                get
+                {
+                    return mIsActive;
+                }
+                set
+                {
+                    mIsActive = value;
+                }
+            }
+
+            public string Printer
+            {
+                get
+                {
+                    return mPrinter;
+                }
+                set
+                {
+                    mPrinter = value;
+                }
+            }
+
+            /// <summary>
+            /// Gives a terminal usable defaults: -1 ids mean not yet assigned, revenue group 1,
+            /// active, empty strings so the trimming getters do not throw. ProductTypes is left as
+            /// it was.
+            /// </summary>
+            public void Initialise()
+            {
+                mPosTerminalID = -1;
+                mVenueID = -1;
+                mTermName = "";
+                mTermNo = "";
+                mRevGroup = 1;
+                mSalesDepartments = new List<int>();
+                mIsActive = true;
+                mPrinter = "";
+            }
+        }
+
+        /// <summary>
+        /// Rebuilds the shared terminal cache from the database and always returns true; with no
+        /// rows the array stays null and Count is zero.
+        /// </summary>
+        public bool LoadAll()
+        {
+            List<POSTerminalsData> pOSTerminalsData = SdhPosTerminals.GetPOSTerminalsData();
+            int num = 0;
+            int num2 = 0;
+            // Cleared first so a reload that finds no terminals leaves no stale entries behind.
+            mPosTerminals = null;
+            if (pOSTerminalsData.Count > 0)
+            {
+                num2 = pOSTerminalsData.Count;
+            }
+            mCount = num2;
+            if (num2 > 0)
+            {
+                mPosTerminals = new SdlPosTerminal[num2];
+                foreach (POSTerminalsData item in pOSTerminalsData)
+                {
+                    // Guards against writing past the array if the source list grows while it is
+                    // enumerated.
+                    if (num >= num2)
+                    {
+                        break;
+                    }
+                    // Array elements are structs, so fields are assigned through the indexer;
+                    // copying the element into a local and setting that would leave the array
+                    // unchanged.
+                    mPosTerminals[num].PosTerminalID = item.PosTerminalID;
+                    mPosTerminals[num].VenueID = item.VenueID;
+                    mPosTerminals[num].TermName = item.TerminalName;
+                    mPosTerminals[num].TermNo = item.TerminalNo;
+                    mPosTerminals[num].RevGroup = item.RevGroup;
+                    // Sales departments arrive as a comma separated id list such as "3,7," which
+                    // yields [3, 7]; empty pieces from trailing or doubled commas are skipped, and
+                    // a non-numeric piece makes Convert.ToInt32 throw out of LoadAll.
+                    string[] array = item.SalesDepartments.Split(',');
+                    mPosTerminals[num].SalesDepartments = new List<int>();
+                    string[] array2 = array;
+                    foreach (string text in array2)
+                    {
+                        if (!string.IsNullOrEmpty(text))
+                        {
+                            mPosTerminals[num].SalesDepartments.Add(System.Convert.ToInt32(text));
+                        }
+                    }
+                    if (mPosTerminals[num].SalesDepartments == null)
+                    {
+                        mPosTerminals[num].SalesDepartments = new List<int>();
+                    }
+                    mPosTerminals[num].IsActive = item.IsActive;
+                    // Product types use the same comma separated format and parsing rules as the
+                    // sales departments.
+                    array = item.ProductTypes.Split(',');
+                    mPosTerminals[num].ProductTypes = new List<int>();
+                    array2 = array;
+                    foreach (string text2 in array2)
+                    {
+                        if (!string.IsNullOrEmpty(text2))
+                        {
+                            mPosTerminals[num].ProductTypes.Add(System.Convert.ToInt32(text2));
+                        }
+                    }
+                    if (mPosTerminals[num].ProductTypes == null)
+                    {
+                        mPosTerminals[num].ProductTypes = new List<int>();
+                    }
+                    num++;
+                }
+            }
+            return true;
+        }
+    }
+}
