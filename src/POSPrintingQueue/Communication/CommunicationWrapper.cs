@@ -192,12 +192,7 @@ namespace POSPrintingQueue.Communication
         /// </summary>
         private Parameter CreateParameter<T>(T paramObject)
         {
-            Parameter param = new Parameter
-            {
-                Name = "application/json",
-                Type = ParameterType.RequestBody,
-                Value = JsonConvert.SerializeObject(paramObject)
-            };
+            Parameter param = new Parameter("application/json", JsonConvert.SerializeObject(paramObject), ParameterType.RequestBody);
             return param;
         }
 

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+
+namespace Infrastructure.Common.Models
+{
+    /// <summary>
+    /// One row of SdPosTabs: a POS table or tab, open or closed.
+    /// </summary>
+    public class SdhPosTabModel
+    {
+        public int AccountID { get; set; }
+        public string BuyerAddress { get; set; }
+        public string BuyerLPONumber { get; set; }
+        public string BuyerRegName { get; set; }
+        public string BuyerTaxAccName { get; set; }
+        public string BuyerTPIN { get; set; }
+        public bool Closed { get; set; }
+        public DateTime Closed_Date { get; set; }
+        public int Closed_UserID { get; set; }
+        public int ContactID { get; set; }
+        public int Covers { get; set; }
+        public DateTime DateCreated { get; set; }
+        public int ExternalAccountID { get; set; }
+        public int ExternalReservationID { get; set; }
+        public int ExternalResContactID { get; set; }
+        public int ExternalResAccountID { get; set; }
+        public int HeldByUserID { get; set; }
+        public bool IsDeleted { get; set; }
+        public string Name { get; set; }
+        public int OnlineOrderID { get; set; }
+        public string OpenTerminalID { get; set; }
+        public DateTime PosSyncedDate { get; set; }
+        public int PosTabID { get; set; }
+        public List<int> Rooms { get; set; }
+        public bool Saved { get; set; }
+        public List<int> SeparatorIndexes { get; set; }
+        public int StandalonePosTabID { get; set; }
+        public int UserID { get; set; }
+    }
+}
