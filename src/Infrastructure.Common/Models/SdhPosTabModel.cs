@@ -36,5 +36,28 @@ namespace Infrastructure.Common.Models
         public List<int> SeparatorIndexes { get; set; }
         public int StandalonePosTabID { get; set; }
         public int UserID { get; set; }
+
+        // Read only by the NightsBridge post log.
+        public int VenueID { get; set; }
+        public string ExternalConfirmationNumber { get; set; }
+        public int EmployeeID { get; set; }
+        public int EmployeeID1 { get; set; }
+        public int LocationID { get; set; }
+        public int ReServationsID { get; set; }
+        public string SaleType { get; set; }
+        public string RoomNo { get; set; }
+        public string GuestName { get; set; }
+        public decimal Discount { get; set; }
+        public DateTime InvcDate { get; set; }
+        public string Status { get; set; }
+        public string TableStatus { get; set; }
+        public string Notes { get; set; }
+        public int ActiveUserID { get; set; }
+        public bool Orphaned { get; set; }
+        public bool IsCorpAccount { get; set; }
+        public bool IsPROaccount { get; set; }
+        public bool IsGetSepReport { get; set; }
+        public bool IsGetSepReport2 { get; set; }
+        public string Reason { get; set; }
     }
 }

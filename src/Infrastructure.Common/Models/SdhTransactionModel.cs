@@ -10,6 +10,23 @@ namespace Infrastructure.Common.Models
     /// </summary>
     public class SdhTransactionModel
     {
+        public SdhTransactionModel()
+        {
+        }
+
+        public SdhTransactionModel(int pVenueID, TransactionTypes pTransactionType)
+        {
+            VenueID = pVenueID;
+            TransactionType = pTransactionType;
+        }
+
+        /// <summary>A shallow copy.</summary>
+        public SdhTransactionModel Clone()
+        {
+            return (SdhTransactionModel)MemberwiseClone();
+        }
+
+        public int VenueID { get; set; }
         public int AccountID { get; set; }
         public decimal Amount { get; set; }
         public decimal AmountInclLevies { get; set; }

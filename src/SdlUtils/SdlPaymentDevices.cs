@@ -1,0 +1,13 @@
+using System;
+
+namespace SdlUtils
+{
+    /// <summary>
+    /// Payment devices (PaymentDevices).
+    /// </summary>
+    public static partial class SdlPaymentDevices
+    {
+        /// <summary>1 PayWay, 2 XPIM, 3 PayWay Net, 0 no device.</summary>
+        public static int GetPaymentDeviceProvider(int pPaymentDeviceID) => throw new NotImplementedException("TODO");
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace SdlUtils
+{
+    /// <summary>
+    /// Payment types (SdlPaymentTypes).
+    /// </summary>
+    public static partial class SdlPaymentType
+    {
+        /// <summary>Payment type IDs the code books itself.</summary>
+        public enum PaymentTypeID
+        {
+            EFTDeviceRefund = 21
+        }
+
+        /// <summary>A payment type's description.</summary>
+        public static string GetPaymentTypeDescription(int pPaymentTypeID) => throw new NotImplementedException("TODO");
+
+        /// <summary>A payment type's name.</summary>
+        public static string GetPaymentTypeName(int pPaymentTypeID) => throw new NotImplementedException("TODO");
+    }
+}
