@@ -1,18 +1,62 @@
+using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
+using Infrastructure.Common.Enums;
+using Infrastructure.Common.Utilities;
+using Logging;
 using System;
+using System.Collections.Generic;
 using System.Data.Common;
 
 namespace SdlUtils
 {
     /// <summary>
-    /// Named ID sequences.
+    /// Named ID sequences: a sequence is named after its table, and its next value is one more
+    /// than the highest key in that table and than any value handed out before. Callers draw
+    /// values outside the transaction that inserts the rows, so the values handed out are kept
+    /// here too, and rows not yet committed still get distinct keys.
     /// </summary>
     public static partial class SdlSequence
     {
+        private static readonly object mLock = new object();
+        private static readonly Dictionary<string, int> mLastValues = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The key column of each sequence's table; the others are keyed by LinkID.</summary>
+        private static readonly Dictionary<string, string> mKeyColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "SdActivities", "ActivityID" }
+        };
+
         /// <summary>The next value of a sequence.</summary>
-        public static int GetNextValue(string pSequenceName) => throw new NotImplementedException("TODO");
+        public static int GetNextValue(string pSequenceName)
+        {
+            using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                return GetNextValue(pSequenceName, lDB, null);
+        }
 
         /// <summary>The next value of a sequence, drawn through an open transaction.</summary>
-        public static int GetNextValue(string pSequenceName, IDatabase pDB, DbTransaction pDBTran) => throw new NotImplementedException("TODO");
+        public static int GetNextValue(string pSequenceName, IDatabase pDB, DbTransaction pDBTran)
+        {
+            try
+            {
+                if (!mKeyColumns.TryGetValue(pSequenceName, out string lKey))
+                    lKey = "LinkID";
+                lock (mLock)
+                {
+                    pDB.CreateCommand("SELECT MAX(" + lKey + ") FROM " + pSequenceName, pDBTran);
+                    int lNext;
+                    using (DbDataReader lReader = pDB.ExecuteReader())
+                        lNext = Math.Max(lReader.Read() ? pDB.SQLGetId(lReader, 0) : 0, 0) + 1;
+                    if (mLastValues.TryGetValue(pSequenceName, out int lLast) && lLast >= lNext)
+                        lNext = lLast + 1;
+                    mLastValues[pSequenceName] = lNext;
+                    return lNext;
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(Settings.Current.VenueID, LordaliaLogType.Exception, "Could not get the next value of " + pSequenceName, ex);
+                throw;
+            }
+        }
     }
 }

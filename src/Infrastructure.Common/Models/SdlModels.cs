@@ -61,6 +61,8 @@ namespace Infrastructure.Common.Models
         public int InterfaceUserID { get; set; }
         /// <summary>The remote POS host this venue posts tables to.</summary>
         public POSRemoteRes POSRemoteRes { get; set; }
+        /// <summary>True once the database is marked as a hybrid POS database.</summary>
+        public bool IsHybridDB { get; set; }
     }
 
     /// <summary>

@@ -1,6 +1,12 @@
+using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
+using Infrastructure.Common.Utilities;
+using Logging;
 using System;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
 
 namespace LordaliaLibrary.Base
 {
@@ -10,26 +16,87 @@ namespace LordaliaLibrary.Base
     /// </summary>
     public class Utils
     {
-        /// <summary>The number of rows of a table that match pWhere (which starts with WHERE).</summary>
-        public static int CountRows(string pTable, string pWhere, IDatabase pDB = null) => throw new NotImplementedException("TODO");
+        /// <summary>The number of rows of a table that match pWhere (which starts with WHERE); runs on pDB when given.</summary>
+        public static int CountRows(string pTable, string pWhere, IDatabase pDB = null)
+        {
+            return countRows(pTable, pWhere, pDB, null, DateTime.MinValue);
+        }
 
         /// <summary>CountRows with a date bound as the parameter pParamName of pWhere.</summary>
-        public static int CountRows(string pTable, DateTime pParamValue, string pWhere, string pParamName) => throw new NotImplementedException("TODO");
+        public static int CountRows(string pTable, DateTime pParamValue, string pWhere, string pParamName)
+        {
+            return countRows(pTable, pWhere, null, pParamName, pParamValue);
+        }
+
+        private static int countRows(string pTable, string pWhere, IDatabase pDB, string pParamName, DateTime pParamValue)
+        {
+            IDatabase lDB = pDB ?? DatabaseHandler.GetDatabaseHandler();
+            try
+            {
+                lDB.CreateCommand("SELECT COUNT(*) FROM " + pTable + " " + pWhere);
+                if (pParamName != null)
+                    lDB.AddParameter(pParamName, DbType.DateTime, pParamValue, ParameterDirection.Input);
+                using (DbDataReader lReader = lDB.ExecuteReader())
+                    return lReader.Read() ? lDB.SQLGetId(lReader, 0) : 0;
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(Settings.Current.VenueID, LordaliaLogType.Exception, "Could not count the rows of " + pTable, ex);
+                throw;
+            }
+            finally
+            {
+                if (pDB == null)
+                    lDB.Dispose();
+            }
+        }
 
         /// <summary>True when a row of a table matches pWhere.</summary>
-        public static bool RowsExist(string pTable, string pColumn, string pWhere) => throw new NotImplementedException("TODO");
+        public static bool RowsExist(string pTable, string pColumn, string pWhere)
+        {
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand("SELECT " + pColumn + " FROM " + pTable + " " + pWhere);
+                    using (DbDataReader lReader = lDB.ExecuteReader())
+                        return lReader.Read();
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(Settings.Current.VenueID, LordaliaLogType.Exception, "Could not read the rows of " + pTable, ex);
+                throw;
+            }
+        }
 
         /// <summary>An ID as SQL text; 0 or less gives NULL.</summary>
-        public static string SQLSetIdStr(int pID) => throw new NotImplementedException("TODO");
+        public static string SQLSetIdStr(int pID)
+        {
+            return pID > 0 ? pID.ToString(CultureInfo.InvariantCulture) : "NULL";
+        }
 
         /// <summary>An ID as SQL text inside a condition.</summary>
-        public static string SQLSetIdParm(int pID) => throw new NotImplementedException("TODO");
+        public static string SQLSetIdParm(int pID)
+        {
+            return pID.ToString(CultureInfo.InvariantCulture);
+        }
 
         /// <summary>A text as a quoted SQL literal; pNullIfEmpty gives NULL for an empty text.</summary>
-        public static string SQLString(string pValue, bool pNullIfEmpty) => throw new NotImplementedException("TODO");
+        public static string SQLString(string pValue, bool pNullIfEmpty)
+        {
+            if (pValue == null || (pNullIfEmpty && pValue.Length == 0))
+                return "NULL";
+            return "'" + pValue.Replace("'", "''") + "'";
+        }
 
         /// <summary>A text as a parameter value; pNullIfEmpty gives DBNull for an empty text.</summary>
-        public static object SQLStringPar(string pValue, bool pNullIfEmpty) => throw new NotImplementedException("TODO");
+        public static object SQLStringPar(string pValue, bool pNullIfEmpty)
+        {
+            if (pValue == null || (pNullIfEmpty && pValue.Length == 0))
+                return DBNull.Value;
+            return pValue;
+        }
 
         /// <summary>Backs up the database; fills the message and errors.</summary>
         public static bool DataBaseBackup(int pVenueID, bool pFlag, ref string pMessage, ref string pErrors) => throw new NotImplementedException("TODO");
@@ -41,7 +108,10 @@ namespace LordaliaLibrary.Base
         public static string GetSuperPassword(int pVenueID) => throw new NotImplementedException("TODO");
 
         /// <summary>Writes a log entry.</summary>
-        public static void WriteLog(string pMessage, LordaliaLogType pLogType) => throw new NotImplementedException("TODO");
+        public static void WriteLog(string pMessage, LordaliaLogType pLogType)
+        {
+            CustomLogger.CreateLog(Settings.Current.VenueID, pLogType, pMessage);
+        }
     }
 
     /// <summary>
@@ -49,8 +119,11 @@ namespace LordaliaLibrary.Base
     /// </summary>
     public class Tables
     {
-        /// <summary>A text as a quoted SQL literal, cut to the size of the column.</summary>
-        public static string SQLString(string pTable, string pColumn, string pValue, bool pNullIfEmpty = true) => throw new NotImplementedException("TODO");
+        /// <summary>A text for a column of a table as a quoted SQL literal; pNullIfEmpty gives NULL for an empty text.</summary>
+        public static string SQLString(string pTable, string pColumn, string pValue, bool pNullIfEmpty = true)
+        {
+            return Utils.SQLString(pValue, pNullIfEmpty);
+        }
     }
 }
 
