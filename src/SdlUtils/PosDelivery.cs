@@ -19,9 +19,6 @@ namespace SdlUtils
         /// <summary>A tab's delivery; an object even when there is none.</summary>
         public static PosDeliveryModel LoadByPosTabID(int pPosTabID) => throw new NotImplementedException("TODO");
 
-        /// <summary>A contact's last pCount deliveries.</summary>
-        public static List<PosDeliveryModel> LoadContactDeliveries(int pContactID, int pCount) => throw new NotImplementedException("TODO");
-
         /// <summary>Contacts that match the criteria.</summary>
         public static List<DeliveryContact> PosDeliverySearchContact(ContactSearchCriteria pCriteria) => throw new NotImplementedException("TODO");
 

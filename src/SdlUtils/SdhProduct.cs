@@ -1,6 +1,9 @@
+using DatabaseHandlers;
+using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SdlUtils
 {
@@ -9,20 +12,62 @@ namespace SdlUtils
     /// </summary>
     public static partial class SdhProduct
     {
+        /// <summary>The SdlProducts columns that readProduct reads, in its order.</summary>
+        private const string cProductColumns = "P.ProductID, P.ProductTypeID, P.SubCategoryID, P.SubCategoryID2, P.SubCategoryID3, P.SubCategoryID4, P.SubCategoryID5, " +
+            "P.CategoryID2, P.CategoryID3, P.CategoryID4, P.CategoryID5, P.MasterProductID, P.PortionedProductID, P.SmallUnitProductID, P.MeasurementTypeID, " +
+            "P.Scale_ProductID, P.Name, P.Description, P.BarCode, P.IsActive, P.StockItem, P.NeverSold, P.IsSmallProduct, P.IsRecipe, P.OnlySoldSmallerUnits, " +
+            "P.SoldViaScale, P.IsBulkProduct, P.CanBeSoldAsDouble, P.QuickCharge, P.SalesQuantity, P.RRP, P.SellingOptions";
+
         /// <summary>The product, or null when it does not exist.</summary>
-        public static SdhProductModel GetProduct(int pProductID) => throw new NotImplementedException("TODO");
+        public static SdhProductModel GetProduct(int pProductID)
+        {
+            return loadProducts(" WHERE P.ProductID=@ID", pProductID).FirstOrDefault();
+        }
 
         /// <summary>Adds pQty (negative deducts) to the stock on hand of a product in a storage area and records the movement.</summary>
         public static void UpdateStockOnHand(int pProductID, int pStorageAreaID, decimal pQty, decimal pQty2, bool pFlag, int pUserID, decimal pCostPrice = 0, string pText = "", string pText2 = "", int pTranID = -1) => throw new NotImplementedException("TODO");
 
-        /// <summary>The products the POS sells.</summary>
-        public static IEnumerable<SdhProductModel> GetPOSSalesProducts(int pTerminalID, int pCategoryID, bool pActiveOnly) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// The products the POS sells: one per link of SxSalesCategoryProducts, with the link's
+        /// name, description, sales category (as ProductTypeID) and sales sub-category (as
+        /// SubCategoryID), ordered by name. A category or sub-category of -1 selects every one;
+        /// without pIncludeSubCategories only products outside any sub-category are given.
+        /// </summary>
+        public static IEnumerable<SdhProductModel> GetPOSSalesProducts(int pCategoryID, int pSubCategoryID, bool pIncludeSubCategories)
+        {
+            return SdlCache.LoadList("SELECT " + cProductColumns + ", S.Name, S.Description, S.SalesProductTypeID, S.SalesSubCategoryID FROM SxSalesCategoryProducts S " +
+                "INNER JOIN SdlProducts P ON P.ProductID=S.ProductID WHERE (@CategoryID<=0 OR S.SalesProductTypeID=@CategoryID) " +
+                "AND (@SubCategoryID<=0 OR S.SalesSubCategoryID=@SubCategoryID)" +
+                (pIncludeSubCategories ? "" : " AND (S.SalesSubCategoryID IS NULL OR S.SalesSubCategoryID<=0)") + " ORDER BY S.Name", (db, r) =>
+                {
+                    SdhProductModel lProduct = readProduct(db, r);
+                    lProduct.Name = db.SQLGetString(r, 32);
+                    lProduct.Description = db.SQLGetString(r, 33);
+                    lProduct.ProductTypeID = db.SQLGetId(r, 34);
+                    lProduct.SubCategoryID = db.SQLGetId(r, 35);
+                    return lProduct;
+                }, ("@CategoryID", pCategoryID), ("@SubCategoryID", pSubCategoryID));
+        }
 
         /// <summary>Every product (active only unless pIncludeInactive).</summary>
-        public static List<SdhProductModel> LoadAll(bool pIncludeInactive) => throw new NotImplementedException("TODO");
+        public static List<SdhProductModel> LoadAll(bool pIncludeInactive)
+        {
+            return loadProducts(pIncludeInactive ? "" : " WHERE P.IsActive=" + DatabaseHandler.SQLBoolean(true), -1);
+        }
 
-        /// <summary>The product with a barcode; pEANCode is the venue's scale EAN code.</summary>
-        public static SdhProductModel GetProductFromBarCode(string pBarCode, int pEANCode) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// The active product with a barcode, or null. A scale barcode (starting with the
+        /// venue's scale EAN code pEANCode) names its product by the five digits after that code.
+        /// </summary>
+        public static SdhProductModel GetProductFromBarCode(string pBarCode, int pEANCode)
+        {
+            string lActive = " AND P.IsActive=" + DatabaseHandler.SQLBoolean(true);
+            SdhProductModel lProduct = loadProducts(" WHERE P.BarCode=@ID" + lActive, pBarCode).FirstOrDefault();
+            string lEAN = pEANCode.ToString();
+            if (lProduct == null && pEANCode > 0 && pBarCode != null && pBarCode.StartsWith(lEAN) && pBarCode.Length >= lEAN.Length + 5)
+                lProduct = loadProducts(" WHERE P.BarCode=@ID AND P.SoldViaScale=" + DatabaseHandler.SQLBoolean(true) + lActive, pBarCode.Substring(lEAN.Length, 5)).FirstOrDefault();
+            return lProduct;
+        }
 
         /// <summary>Stock on hand of a product in a storage area.</summary>
         public static decimal GetCurrentBalanceInStorageArea(int pProductID, int pStorageAreaID) => throw new NotImplementedException("TODO");
@@ -30,25 +75,98 @@ namespace SdlUtils
         /// <summary>Stock on hand of a product's smaller units in a storage area.</summary>
         public static decimal GetCurrentBalanceInStorageAreaForSmaillerUnit(int pProductID, int pStorageAreaID) => throw new NotImplementedException("TODO");
 
-        /// <summary>The last cost price of a product.</summary>
-        public static decimal GetProductLastPrice(int pProductID) => throw new NotImplementedException("TODO");
+        /// <summary>The last cost price of a product: that of its newest transaction with one; 0 when none.</summary>
+        public static decimal GetProductLastPrice(int pProductID)
+        {
+            return SdlCache.LoadList("SELECT TOP 1 CostPrice FROM SdTransactions WHERE ProductID=@ID AND CostPrice IS NOT NULL ORDER BY TransactionID DESC",
+                (db, r) => db.SQLGetDecimal(r, 0), ("@ID", pProductID)).FirstOrDefault();
+        }
 
-        /// <summary>A product's name.</summary>
-        public static string GetProductName(int pProductID) => throw new NotImplementedException("TODO");
+        /// <summary>A product's name; "" for an unknown product.</summary>
+        public static string GetProductName(int pProductID)
+        {
+            return GetProduct(pProductID)?.Name ?? "";
+        }
 
-        /// <summary>The description of the product with this (room) name.</summary>
-        public static string GetProductDescriptionByName(string pName) => throw new NotImplementedException("TODO");
+        /// <summary>The description of the product with this (room) name; "" when none has it.</summary>
+        public static string GetProductDescriptionByName(string pName)
+        {
+            return loadProducts(" WHERE P.Name=@ID", pName ?? "").FirstOrDefault()?.Description ?? "";
+        }
 
-        /// <summary>A product's product type (category).</summary>
-        public static int GetProductTypeID(int pProductID) => throw new NotImplementedException("TODO");
+        /// <summary>A product's product type (category); -1 for an unknown product.</summary>
+        public static int GetProductTypeID(int pProductID)
+        {
+            return GetProduct(pProductID)?.ProductTypeID ?? -1;
+        }
 
-        /// <summary>The product a remote POS names.</summary>
-        public static int GetSocketPOSProductID(string pName) => throw new NotImplementedException("TODO");
+        /// <summary>The active product a remote POS names (by name, case ignored); -1 when none.</summary>
+        public static int GetSocketPOSProductID(string pName)
+        {
+            return loadProducts(" WHERE P.Name=@ID AND P.IsActive=" + DatabaseHandler.SQLBoolean(true), (pName ?? "").Trim()).FirstOrDefault()?.ProductID ?? -1;
+        }
 
-        /// <summary>True when the product is not accommodation.</summary>
-        public static bool IsNonAccommodation(int pProductID) => throw new NotImplementedException("TODO");
+        /// <summary>True when the product's product type is not accommodation.</summary>
+        public static bool IsNonAccommodation(int pProductID)
+        {
+            return SdhProductType.GetProductType(GetProductTypeID(pProductID))?.ProductTypeType != ProductTypeTypes.Accommodation;
+        }
 
-        /// <summary>The sales category set up for a scanned barcode's product on a terminal.</summary>
-        public static int GetBarcodeSalesCategory(int pProductID, int pPosTerminalID) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// The sales category of a product that the terminal has a category printer for (the
+        /// first such link); -1 when none.
+        /// </summary>
+        public static int GetBarcodeSalesCategory(int pProductID, int pPosTerminalID)
+        {
+            return SdlCache.LoadList("SELECT S.SalesProductTypeID FROM SxSalesCategoryProducts S INNER JOIN SxCategoryStorageArea C " +
+                "ON C.CategoryID=S.SalesProductTypeID WHERE S.ProductID=@ProductID AND C.TerminalID=@TerminalID ORDER BY S.LinkID",
+                (db, r) => db.SQLGetId(r, 0), ("@ProductID", pProductID), ("@TerminalID", pPosTerminalID)).DefaultIfEmpty(-1).First();
+        }
+
+        private static List<SdhProductModel> loadProducts(string pWhere, object pID)
+        {
+            return SdlCache.LoadList("SELECT " + cProductColumns + " FROM SdlProducts P" + pWhere + " ORDER BY P.Name", readProduct, ("@ID", pID));
+        }
+
+        /// <summary>A product from the columns of cProductColumns; a product with a portioned product is itself portioned.</summary>
+        private static SdhProductModel readProduct(DatabaseHandlers.DatabaseInterface.IDatabase db, System.Data.Common.DbDataReader r)
+        {
+            return new SdhProductModel
+            {
+                ProductID = db.SQLGetId(r, 0),
+                ProductTypeID = db.SQLGetId(r, 1),
+                SubCategoryID = db.SQLGetId(r, 2),
+                SubCategoryID2 = db.SQLGetId(r, 3),
+                SubCategoryID3 = db.SQLGetId(r, 4),
+                SubCategoryID4 = db.SQLGetId(r, 5),
+                SubCategoryID5 = db.SQLGetId(r, 6),
+                CategoryID2 = db.SQLGetId(r, 7),
+                CategoryID3 = db.SQLGetId(r, 8),
+                CategoryID4 = db.SQLGetId(r, 9),
+                CategoryID5 = db.SQLGetId(r, 10),
+                MasterProductID = db.SQLGetId(r, 11),
+                PortionedProductID = db.SQLGetId(r, 12),
+                IsPortioned = db.SQLGetId(r, 12) > 0,
+                SmallUnitsProductID = db.SQLGetId(r, 13),
+                MeasurementTypeID = db.SQLGetId(r, 14),
+                ScaleProductID = db.SQLGetId(r, 15),
+                Name = db.SQLGetString(r, 16),
+                Description = db.SQLGetString(r, 17),
+                BarCode = db.SQLGetString(r, 18),
+                IsActive = db.SQLGetBoolean(r, 19),
+                IsStockItem = db.SQLGetBoolean(r, 20),
+                NeverSold = db.SQLGetBoolean(r, 21),
+                IsSmallProduct = db.SQLGetBoolean(r, 22),
+                IsRecipe = db.SQLGetBoolean(r, 23),
+                OnlySoldSmallerUnits = db.SQLGetBoolean(r, 24),
+                SoldViaScale = db.SQLGetBoolean(r, 25),
+                IsBulkProduct = db.SQLGetBoolean(r, 26),
+                CanBeSoldAsDouble = db.SQLGetBoolean(r, 27),
+                QuickCharge = db.SQLGetBoolean(r, 28),
+                SalesQuantity = db.SQLGetDecimal(r, 29),
+                RRP = db.SQLGetDecimal(r, 30),
+                SellingOptions = SdlCache.ToIDList(db.SQLGetString(r, 31))
+            };
+        }
     }
 }

@@ -9,9 +9,15 @@ namespace SdlUtils
     public static partial class SdhProductType
     {
         /// <summary>A product type.</summary>
-        public static SdhProductTypeModel GetProductType(int pProductTypeID) => throw new NotImplementedException("TODO");
+        public static SdhProductTypeModel GetProductType(int pProductTypeID)
+        {
+            return SdlCache.ProductTypes.Find(t => t.ProductTypeID == pProductTypeID);
+        }
 
         /// <summary>A sales product type (sales category).</summary>
-        public static SalesProductTypeModel GetSalesProductType(int pProductTypeID) => throw new NotImplementedException("TODO");
+        public static SalesProductTypeModel GetSalesProductType(int pProductTypeID)
+        {
+            return SalesProductType.GetSalesProductType(pProductTypeID);
+        }
     }
 }

@@ -23,11 +23,5 @@ namespace SdlUtils
 
         /// <summary>The taxes of an expense type.</summary>
         public static List<TaxInfo> GetExpenseTaxInfos(int pExpenseTypeID) => throw new NotImplementedException("TODO");
-
-        /// <summary>SxLevyTax rows.</summary>
-        public static List<TaxLevyInfo> GetTaxLevies() => throw new NotImplementedException("TODO");
-
-        /// <summary>SxProductTypeTax rows.</summary>
-        public static List<ProductTypeTaxInfo> GetProductTypeTaxes() => throw new NotImplementedException("TODO");
     }
 }

@@ -90,8 +90,5 @@ namespace SdlUtils
 
         /// <summary>The meal category (time of day) a line made now falls in.</summary>
         public static int GetMealCategoryEnum() => throw new NotImplementedException("TODO");
-
-        /// <summary>The revenue centres, inactive ones included.</summary>
-        public static IEnumerable<PosRevenueStruct> GetRevenueCenters() => throw new NotImplementedException("TODO");
     }
 }

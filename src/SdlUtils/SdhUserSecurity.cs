@@ -1,5 +1,5 @@
 using Infrastructure.Common.Structs;
-using System;
+using SBase;
 using System.Collections.Generic;
 
 namespace SdlUtils
@@ -10,9 +10,20 @@ namespace SdlUtils
     public static partial class SdhUserSecurity
     {
         /// <summary>True when the user holds the right.</summary>
-        public static bool UserMayExecute(int pUserID, int pSecurityID) => throw new NotImplementedException("TODO");
+        public static bool UserMayExecute(int pUserID, int pSecurityID)
+        {
+            return Utils.CountRows("SxUserAppSecurity", "WHERE UserID=" + pUserID + " AND AppSecuretyID=" + pSecurityID) > 0;
+        }
 
         /// <summary>Every SxUserAppSecurity row.</summary>
-        public static IEnumerable<UserAppSecurityInfo> GetAllUsersSecurityValues() => throw new NotImplementedException("TODO");
+        public static IEnumerable<UserAppSecurityInfo> GetAllUsersSecurityValues()
+        {
+            return SdlCache.LoadList("SELECT LinkID, UserID, AppSecuretyID FROM SxUserAppSecurity", (db, r) => new UserAppSecurityInfo
+            {
+                LinkID = db.SQLGetId(r, 0),
+                UserID = db.SQLGetId(r, 1),
+                AppSecurityID = db.SQLGetId(r, 2)
+            });
+        }
     }
 }

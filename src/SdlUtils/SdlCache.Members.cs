@@ -56,68 +56,342 @@ namespace SdlUtils
             set => mActiveVenue = value;
         }
 
-        /// <summary>SdUsers.</summary>
-        public static List<SdlUserModel> Users { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        private static List<SdlUserModel> mUsers;
+        private static List<SdhProductModel> mProducts;
+        private static List<SdlExpenseTypeModel> mExpenseTypes;
+        private static List<SdlPaymentTypeModel> mPaymentTypes;
+        private static List<SdhTerminalModel> mTerminals;
+        private static List<SdhRateNameModel> mRateNames;
+        private static List<PredefinedTableModel> mPredefinedTables;
+        private static List<SdlPaymentDevicesModel> mPaymentDevices;
+        private static SdlInterfacesModel mInterfaces;
+        private static List<SellingOptionsModel> mSellingOptions;
+        private static List<SalesSubCategoryModel> mSalesSubCategories;
+        private static List<SalesSubCategoryModel> mSubCategories;
+        private static List<LevyInfo> mLevies;
+        private static List<TaxInfo> mTaxes;
+        private static List<SalesProductTypeModel> mSalesProductTypes;
+        private static List<SdhProductTypeModel> mProductTypes;
+        private static List<StorageAreaModel> mStorageAreas;
+        private static List<SdlCountryModel> mCountries;
+        private static List<AccountsStruct> mAccounts;
+        private static SdlLookup mLuLookupTitles;
 
-        /// <summary>SdlProducts.</summary>
-        public static List<SdhProductModel> Products { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        /// <summary>SdUsers, with each password decrypted by the user's login name (the pass phrase SyncDown writes it with).</summary>
+        public static List<SdlUserModel> Users
+        {
+            get => mUsers ??= LoadList("SELECT UserID, Firstname, Lastname, IsActive, IsSuperUser, FloatControl, FloatAmount, Username, " +
+                "CONVERT(nvarchar, DecryptByPassPhrase(Username, Password)), AuthApps FROM SdUsers", (db, r) => new SdlUserModel
+                {
+                    UserID = db.SQLGetId(r, 0),
+                    Firstname = db.SQLGetString(r, 1),
+                    Lastname = db.SQLGetString(r, 2),
+                    IsActive = db.SQLGetBoolean(r, 3),
+                    IsSuperUser = db.SQLGetBoolean(r, 4),
+                    FloatControl = db.SQLGetBoolean(r, 5),
+                    FloatAmount = db.SQLGetDecimal(r, 6),
+                    LoginName = db.SQLGetString(r, 7),
+                    LoginPassword = db.SQLGetString(r, 8),
+                    AuthApps = (ShAppTypes)db.SQLGetId(r, 9)
+                });
+            set => mUsers = value;
+        }
 
-        /// <summary>SdlExpenseTypes.</summary>
-        public static List<SdlExpenseTypeModel> ExpenseTypes { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        /// <summary>The active products of SdlProducts.</summary>
+        public static List<SdhProductModel> Products { get => mProducts ??= SdhProduct.LoadAll(false); set => mProducts = value; }
+
+        /// <summary>The active expense types of SdlExpenseTypes.</summary>
+        public static List<SdlExpenseTypeModel> ExpenseTypes { get => mExpenseTypes ??= SdlExpenseType.LoadAll(false); set => mExpenseTypes = value; }
 
         /// <summary>SdlPaymentTypes.</summary>
-        public static List<SdlPaymentTypeModel> PaymentTypes { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<SdlPaymentTypeModel> PaymentTypes
+        {
+            get => mPaymentTypes ??= LoadList("SELECT PaymentTypeID, Name, Description, DispSelection, PosSelectable, ShowRefund, IsActive FROM SdlPaymentTypes",
+                (db, r) => new SdlPaymentTypeModel
+                {
+                    PaymentTypeID = db.SQLGetId(r, 0),
+                    Name = db.SQLGetString(r, 1),
+                    Description = db.SQLGetString(r, 2),
+                    DispSelection = db.SQLGetBoolean(r, 3),
+                    PosSelectable = db.SQLGetBoolean(r, 4),
+                    ShowAsRefund = db.SQLGetBoolean(r, 5),
+                    IsActive = db.SQLGetBoolean(r, 6)
+                });
+            set => mPaymentTypes = value;
+        }
 
         /// <summary>SdPosTerminals with their category printers.</summary>
-        public static List<SdhTerminalModel> Terminals { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<SdhTerminalModel> Terminals { get => mTerminals ??= SdhTerminal.LoadAll(); set => mTerminals = value; }
 
         /// <summary>SdlRateNames.</summary>
-        public static List<SdhRateNameModel> RateNames { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<SdhRateNameModel> RateNames
+        {
+            get => mRateNames ??= LoadList("SELECT RateNameID, VenueID, IsActive, IsPackage, IsInternet, HasChanged, IsMonthRate, Name, Description, " +
+                "WebGUIDno, ConfOnlyRate, PackageDetails, LinkedRateID, LinkedWithRuleID, IsChargeMonthlyRate, ProductIDs, ProductTypeIDs FROM SdlRateNames",
+                (db, r) => new SdhRateNameModel
+                {
+                    RateNameID = db.SQLGetId(r, 0),
+                    VenueID = db.SQLGetId(r, 1),
+                    IsActive = db.SQLGetBoolean(r, 2),
+                    IsPackage = db.SQLGetBoolean(r, 3),
+                    IsInternet = db.SQLGetBoolean(r, 4),
+                    HasChanged = db.SQLGetBoolean(r, 5),
+                    IsMonthRate = db.SQLGetBoolean(r, 6),
+                    Name = db.SQLGetString(r, 7),
+                    Description = db.SQLGetString(r, 8),
+                    WebGUID = Guid.TryParse(db.SQLGetString(r, 9), out Guid lGuid) ? lGuid : Guid.Empty,
+                    ConfOnlyRate = db.SQLGetBoolean(r, 10),
+                    PackageDetails = db.SQLGetString(r, 11),
+                    LinkedRateID = db.SQLGetId(r, 12),
+                    LinkedWithRuleID = db.SQLGetId(r, 13),
+                    IsChargeMonthlyRate = db.SQLGetBoolean(r, 14),
+                    ProductIDs = ToIDList(db.SQLGetString(r, 15)),
+                    ProductTypeIDs = ToIDList(db.SQLGetString(r, 16))
+                });
+            set => mRateNames = value;
+        }
 
         /// <summary>[Pre-Defined Tables].</summary>
-        public static List<PredefinedTableModel> PredefinedTables { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<PredefinedTableModel> PredefinedTables { get => mPredefinedTables ??= PredefinedTable.LoadAll(); set => mPredefinedTables = value; }
 
         /// <summary>PaymentDevices.</summary>
-        public static List<SdlPaymentDevicesModel> PaymentDevices { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<SdlPaymentDevicesModel> PaymentDevices
+        {
+            get => mPaymentDevices ??= LoadList("SELECT PaymentDeviceID, ModelID, Name, PortNumber, IsActive FROM PaymentDevices", (db, r) => new SdlPaymentDevicesModel
+            {
+                PaymentDeviceID = db.SQLGetId(r, 0),
+                ModelID = db.SQLGetId(r, 1),
+                Name = db.SQLGetString(r, 2),
+                PortNumber = db.SQLGetId(r, 3),
+                IsActive = db.SQLGetBoolean(r, 4)
+            });
+            set => mPaymentDevices = value;
+        }
 
-        /// <summary>The venue's SdlInterfaces row.</summary>
-        public static SdlInterfacesModel Interfaces { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        /// <summary>The venue's SdlInterfaces row; null when it has none.</summary>
+        public static SdlInterfacesModel Interfaces
+        {
+            get => mInterfaces ??= LoadList("SELECT VenueID, EstID, CRSSync, CRSAddress, CRSTimerSpeed, ESDActive, ESDDeviceID, ESDHostName, ESDPort, " +
+                "ESDPosSerialNumber, ESDPosVendor, ESDStartDate, ESDTerminalID, ESDPortName, ThirdPartyServer, ESDCurrency FROM SdlInterfaces WHERE VenueID=@VenueID",
+                (db, r) => new SdlInterfacesModel
+                {
+                    VenueID = db.SQLGetId(r, 0),
+                    EstID = db.SQLGetId(r, 1),
+                    CRSSync = db.SQLGetBoolean(r, 2),
+                    CRSAddress = db.SQLGetString(r, 3),
+                    CRSTimerSpeed = db.SQLGetId(r, 4),
+                    ESDActive = db.SQLGetBoolean(r, 5),
+                    ESDDeviceID = db.SQLGetId(r, 6),
+                    ESDHostName = db.SQLGetString(r, 7),
+                    ESDPort = db.SQLGetId(r, 8),
+                    ESDPosSerialNumber = db.SQLGetString(r, 9),
+                    ESDPosVendor = db.SQLGetString(r, 10),
+                    ESDStartDate = db.SQLGetDateTime(r, 11),
+                    ESDTerminalID = db.SQLGetString(r, 12),
+                    ESDPortName = db.SQLGetString(r, 13),
+                    ThirdPartyServer = db.SQLGetString(r, 14),
+                    ESDCurrency = db.SQLGetString(r, 15)
+                }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault();
+            set => mInterfaces = value;
+        }
 
         /// <summary>SdlPOSComments (selling options).</summary>
-        public static List<SellingOptionsModel> SellingOptions { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<SellingOptionsModel> SellingOptions
+        {
+            get => mSellingOptions ??= LoadList("SELECT POSCommentID, POSComment, Price, Quantity, GroupID, ProductID, OnlineModifierDescription, IsActive FROM SdlPOSComments",
+                (db, r) => new SellingOptionsModel
+                {
+                    CommentID = db.SQLGetId(r, 0),
+                    Comment = db.SQLGetString(r, 1),
+                    Price = db.SQLGetDecimal(r, 2),
+                    Quantity = db.SQLGetDecimal(r, 3),
+                    GroupID = db.SQLGetId(r, 4),
+                    ProductID = db.SQLGetId(r, 5),
+                    OnlineModifierDescription = db.SQLGetString(r, 6),
+                    IsActive = db.SQLGetBoolean(r, 7)
+                });
+            set => mSellingOptions = value;
+        }
 
         /// <summary>SdlSalesSubCategories.</summary>
-        public static List<SalesSubCategoryModel> SalesSubCategories { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<SalesSubCategoryModel> SalesSubCategories
+        {
+            get => mSalesSubCategories ??= LoadList("SELECT SalesSubCategoryID, Name, Description, SalesProductTypeID, OnlineOrderingDisplayIndex, IsActive FROM SdlSalesSubCategories",
+                (db, r) => new SalesSubCategoryModel
+                {
+                    SalesSubCategoryID = db.SQLGetId(r, 0),
+                    Name = db.SQLGetString(r, 1),
+                    Description = db.SQLGetString(r, 2),
+                    SalesProductTypeID = db.SQLGetId(r, 3),
+                    OnlineOrderingDisplayIndex = db.SQLGetId(r, 4),
+                    IsActive = db.SQLGetBoolean(r, 5)
+                });
+            set => mSalesSubCategories = value;
+        }
 
-        /// <summary>The sub-categories (only their count is read).</summary>
-        public static List<SalesSubCategoryModel> SubCategories { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        /// <summary>The sub-categories (only their count is read): those of SdlSalesSubCategories.</summary>
+        public static List<SalesSubCategoryModel> SubCategories { get => mSubCategories ??= SalesSubCategories; set => mSubCategories = value; }
 
-        /// <summary>SdlLevies.</summary>
-        public static List<LevyInfo> Levies { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        /// <summary>SdlLevies; mTransExist tells whether a transaction carries the levy.</summary>
+        public static List<LevyInfo> Levies
+        {
+            get => mLevies ??= LoadList("SELECT L.LevyID, L.VenueID, L.Name, L.Description, L.Amount, L.AmountType, L.AccomOnly, L.IsActive, L.ESDTaxCategoryCode, " +
+                "(SELECT COUNT(*) FROM SdTransactions T WHERE T.LevyID=L.LevyID) FROM SdlLevies L", (db, r) => new LevyInfo
+                {
+                    mLevyID = db.SQLGetId(r, 0),
+                    mVenueID = db.SQLGetId(r, 1),
+                    mName = db.SQLGetString(r, 2),
+                    mDescription = db.SQLGetString(r, 3),
+                    mAmount = (double)db.SQLGetDecimal(r, 4),
+                    mAmountType = (LevyAmountTypes)db.SQLGetId(r, 5),
+                    mAccomOnly = db.SQLGetBoolean(r, 6),
+                    mIsActive = db.SQLGetBoolean(r, 7),
+                    mESDTaxCategoryCode = db.SQLGetString(r, 8),
+                    mTransExist = db.SQLGetId(r, 9) > 0
+                });
+            set => mLevies = value;
+        }
 
         /// <summary>SdlTaxes.</summary>
-        public static List<TaxInfo> Taxes { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<TaxInfo> Taxes
+        {
+            get => mTaxes ??= LoadList("SELECT TaxID, Name, Percentage, RuleDays, RulePercentage, RuleActive, RuleInclPackages, IsActive FROM SdlTaxes",
+                (db, r) => new TaxInfo
+                {
+                    mTaxID = db.SQLGetId(r, 0),
+                    mName = db.SQLGetString(r, 1),
+                    mPercentage = (double)db.SQLGetDecimal(r, 2),
+                    mRuleDays = db.SQLGetId(r, 3),
+                    mRulePercentage = (double)db.SQLGetDecimal(r, 4),
+                    mRuleActive = db.SQLGetBoolean(r, 5),
+                    mRuleInclPackages = db.SQLGetBoolean(r, 6),
+                    mIsActive = db.SQLGetBoolean(r, 7)
+                });
+            set => mTaxes = value;
+        }
 
         /// <summary>SdlSalesProductTypes.</summary>
-        public static List<SalesProductTypeModel> SalesProductTypes { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<SalesProductTypeModel> SalesProductTypes
+        {
+            get => mSalesProductTypes ??= LoadList("SELECT SalesProductTypeID, Name, Description, IsActive, BlockPOS, VenueID, IsReturnedCategory FROM SdlSalesProductTypes",
+                (db, r) => new SalesProductTypeModel
+                {
+                    SalesProductTypeID = db.SQLGetId(r, 0),
+                    Name = db.SQLGetString(r, 1),
+                    Description = db.SQLGetString(r, 2),
+                    IsActive = db.SQLGetBoolean(r, 3),
+                    BlockPOS = db.SQLGetBoolean(r, 4),
+                    VenueID = db.SQLGetId(r, 5),
+                    IsReturnedCategory = db.SQLGetBoolean(r, 6)
+                });
+            set => mSalesProductTypes = value;
+        }
 
         /// <summary>SdlProductTypes.</summary>
-        public static List<SdhProductTypeModel> ProductTypes { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<SdhProductTypeModel> ProductTypes
+        {
+            get => mProductTypes ??= LoadList("SELECT ProductTypeID, ProductTypeType, VenueID, IsActive, Printer, Name, Description, BlockPOS, DateCreated, " +
+                "SalesDepartments, StorageAreas, IsMiniBar, IsReturnedCategory FROM SdlProductTypes", (db, r) => new SdhProductTypeModel
+                {
+                    ProductTypeID = db.SQLGetId(r, 0),
+                    ProductTypeType = (ProductTypeTypes)db.SQLGetId(r, 1),
+                    VenueID = db.SQLGetId(r, 2),
+                    IsActive = db.SQLGetBoolean(r, 3),
+                    Printer = db.SQLGetString(r, 4),
+                    Name = db.SQLGetString(r, 5),
+                    Description = db.SQLGetString(r, 6),
+                    BlockPOS = db.SQLGetBoolean(r, 7),
+                    DateCreated = db.SQLGetDateTime(r, 8),
+                    SalesDepartments = ToIDList(db.SQLGetString(r, 9)),
+                    StorageAreas = ToIDList(db.SQLGetString(r, 10)),
+                    IsMiniBar = db.SQLGetBoolean(r, 11),
+                    IsReturnedCategory = db.SQLGetBoolean(r, 12)
+                });
+            set => mProductTypes = value;
+        }
 
         /// <summary>SdlStorageAreas.</summary>
-        public static List<StorageAreaModel> StorageAreas { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        public static List<StorageAreaModel> StorageAreas
+        {
+            get => mStorageAreas ??= LoadList("SELECT AreaID, Name, IsActive FROM SdlStorageAreas", (db, r) => new StorageAreaModel
+            {
+                AreaID = db.SQLGetId(r, 0),
+                Name = db.SQLGetString(r, 1),
+                IsActive = db.SQLGetBoolean(r, 2)
+            });
+            set => mStorageAreas = value;
+        }
 
-        /// <summary>SlCountries with SdlProvinces and SdlCities.</summary>
-        public static List<SdlCountryModel> Countries { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        /// <summary>SlCountries, each with its SdlProvinces (as divisions, with their cities) and its SdlCities.</summary>
+        public static List<SdlCountryModel> Countries
+        {
+            get
+            {
+                if (mCountries == null)
+                {
+                    var lCities = LoadList("SELECT CityID, ProvinceID, CountryID, Name FROM SdlCities ORDER BY Name", (db, r) => new SdlCityModel
+                    {
+                        ID = db.SQLGetId(r, 0),
+                        ProvinceID = db.SQLGetId(r, 1),
+                        CountryID = db.SQLGetId(r, 2),
+                        Name = db.SQLGetString(r, 3)
+                    });
+                    var lDivisions = LoadList("SELECT ProvinceID, CountryID, Name FROM SdlProvinces ORDER BY Name", (db, r) => new SdlDivisionModel
+                    {
+                        ID = db.SQLGetId(r, 0),
+                        CountryID = db.SQLGetId(r, 1),
+                        Name = db.SQLGetString(r, 2)
+                    });
+                    lDivisions.ForEach(d => d.Cities = lCities.Where(c => c.ProvinceID == d.ID).ToList());
+                    mCountries = LoadList("SELECT CountryID, Name, CountryCode, ProvinceDisplayName, HasDivisions FROM SlCountries ORDER BY Name", (db, r) => new SdlCountryModel
+                    {
+                        ID = db.SQLGetId(r, 0),
+                        Name = db.SQLGetString(r, 1),
+                        Code = db.SQLGetId(r, 2),
+                        ProvStateStr = db.SQLGetString(r, 3),
+                        HasDivisions = db.SQLGetBoolean(r, 4)
+                    });
+                    mCountries.ForEach(c =>
+                    {
+                        c.Divisions = lDivisions.Where(d => d.CountryID == c.ID).ToList();
+                        c.Cities = lCities.Where(t => t.CountryID == c.ID).ToList();
+                    });
+                }
+                return mCountries;
+            }
+            set => mCountries = value;
+        }
 
-        /// <summary>SdAccounts.</summary>
-        public static List<AccountsStruct> Accounts { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        /// <summary>SdAccounts (of the shared database).</summary>
+        public static List<AccountsStruct> Accounts
+        {
+            get => mAccounts ??= LoadList("SELECT AccountID, Name, AccountTypeID, IsActive FROM " + GetSharedTableName("SdAccounts"), (db, r) => new AccountsStruct
+            {
+                mAccountID = db.SQLGetId(r, 0),
+                mName = db.SQLGetString(r, 1),
+                mAccountTypeID = db.SQLGetId(r, 2),
+                mIsActive = db.SQLGetBoolean(r, 3)
+            });
+            set => mAccounts = value;
+        }
 
-        /// <summary>SdlTitles.</summary>
-        public static SdlLookup LuLookupTitles { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        /// <summary>SdlTitles (of the shared database).</summary>
+        public static SdlLookup LuLookupTitles
+        {
+            get => mLuLookupTitles ??= new SdlLookup
+            {
+                List = LoadList("SELECT TitleID, Name, IsActive FROM " + GetSharedTableName("SdlTitles") + " ORDER BY Name", (db, r) => new SdlLookupElement
+                {
+                    ID = db.SQLGetId(r, 0),
+                    name = db.SQLGetString(r, 1),
+                    IsActive = db.SQLGetBoolean(r, 2)
+                })
+            };
+            set => mLuLookupTitles = value;
+        }
 
-        /// <summary>The product a scale's barcode charges.</summary>
-        public static int DefaultScaleProductID { get => throw new NotImplementedException("TODO"); set => throw new NotImplementedException("TODO"); }
+        /// <summary>The product a scale's barcode charges; no table holds it, so it is 0 until set.</summary>
+        public static int DefaultScaleProductID { get; set; }
 
         /// <summary>How a table of the shared database (SdContacts, SdAccounts, SdlTitles) is named in SQL.</summary>
         /// <summary>The plain name when Settings.SharedDatabase is empty, else the name qualified by that database.</summary>
@@ -149,18 +423,54 @@ namespace SdlUtils
         }
 
         /// <summary>True when an amount is zero to the cent.</summary>
-        public static bool IsZero(decimal pValue) => throw new NotImplementedException("TODO");
+        public static bool IsZero(decimal pValue)
+        {
+            return Math.Round(pValue, 2) == 0;
+        }
 
         /// <summary>True when the list is null or empty.</summary>
-        public static bool ListIsNullOrEmpty<T>(List<T> pList) => throw new NotImplementedException("TODO");
+        public static bool ListIsNullOrEmpty<T>(List<T> pList)
+        {
+            return pList == null || pList.Count == 0;
+        }
 
-        /// <summary>The LevyID of a levy name.</summary>
-        public static int GetLevyIDFromName(string pLevyName) => throw new NotImplementedException("TODO");
+        /// <summary>The LevyID of a levy name (case ignored); -1 when no levy has it.</summary>
+        public static int GetLevyIDFromName(string pLevyName)
+        {
+            int i = Levies.FindIndex(l => string.Equals(l.mName, pLevyName?.Trim(), StringComparison.OrdinalIgnoreCase));
+            return i >= 0 ? Levies[i].mLevyID : -1;
+        }
 
         /// <summary>Clears every cached list, so each is reloaded on its next read.</summary>
         public static void ResetAll()
         {
             mActiveVenue = null;
+            mUsers = null;
+            mProducts = null;
+            mExpenseTypes = null;
+            mPaymentTypes = null;
+            mTerminals = null;
+            mRateNames = null;
+            mPredefinedTables = null;
+            mPaymentDevices = null;
+            mInterfaces = null;
+            mSellingOptions = null;
+            mSalesSubCategories = null;
+            mSubCategories = null;
+            mLevies = null;
+            mTaxes = null;
+            mSalesProductTypes = null;
+            mProductTypes = null;
+            mStorageAreas = null;
+            mCountries = null;
+            mAccounts = null;
+            mLuLookupTitles = null;
+        }
+
+        /// <summary>The IDs of a comma-separated list such as "3, 7,"; empty for an empty text.</summary>
+        internal static List<int> ToIDList(string pList)
+        {
+            return (pList ?? "").Split(',').Select(s => int.TryParse(s.Trim(), out int lID) ? lID : 0).Where(i => i != 0).ToList();
         }
 
         /// <summary>

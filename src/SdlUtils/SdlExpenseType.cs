@@ -1,6 +1,11 @@
+using DatabaseHandlers;
+using DatabaseHandlers.DatabaseInterface;
+using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
+using Logging;
 using System;
 using System.Collections.Generic;
+using System.Data;
 
 namespace SdlUtils
 {
@@ -9,16 +14,68 @@ namespace SdlUtils
     /// </summary>
     public static partial class SdlExpenseType
     {
-        /// <summary>An expense type's description.</summary>
-        public static string GetExpenseTypeDescription(int pExpenseTypeID) => throw new NotImplementedException("TODO");
+        /// <summary>An expense type's description; "" for an unknown one.</summary>
+        public static string GetExpenseTypeDescription(int pExpenseTypeID)
+        {
+            return SdlCache.ExpenseTypes.Find(e => e.ExpenseTypeID == pExpenseTypeID)?.Description ?? "";
+        }
 
-        /// <summary>An expense type's name.</summary>
-        public static string GetExpenseTypeName(int pExpenseTypeID) => throw new NotImplementedException("TODO");
+        /// <summary>An expense type's name; "" for an unknown one.</summary>
+        public static string GetExpenseTypeName(int pExpenseTypeID)
+        {
+            return SdlCache.ExpenseTypes.Find(e => e.ExpenseTypeID == pExpenseTypeID)?.Name ?? "";
+        }
 
-        /// <summary>Every expense type.</summary>
-        public static List<SdlExpenseTypeModel> LoadAll(bool pIncludeInactive) => throw new NotImplementedException("TODO");
+        /// <summary>Every expense type (active only unless pIncludeInactive).</summary>
+        public static List<SdlExpenseTypeModel> LoadAll(bool pIncludeInactive)
+        {
+            return SdlCache.LoadList("SELECT ExpenseTypeID, Name, Description, IsTaxable, ShowRefund, IsCredit, IsActive, TaxID, ESDGoodsCode, ESDISService, " +
+                "ESDMeasureUnit, ESDName FROM SdlExpenseTypes" + (pIncludeInactive ? "" : " WHERE IsActive=" + DatabaseHandler.SQLBoolean(true)),
+                (db, r) => new SdlExpenseTypeModel
+                {
+                    ExpenseTypeID = db.SQLGetId(r, 0),
+                    Name = db.SQLGetString(r, 1),
+                    Description = db.SQLGetString(r, 2),
+                    IsTaxable = db.SQLGetBoolean(r, 3),
+                    ShowAsRefund = db.SQLGetBoolean(r, 4),
+                    IsCredit = db.SQLGetBoolean(r, 5),
+                    IsActive = db.SQLGetBoolean(r, 6),
+                    TaxID = db.SQLGetId(r, 7),
+                    ESDGoodsCode = db.SQLGetString(r, 8),
+                    ESDIsService = db.SQLGetBoolean(r, 9),
+                    ESDMeasureUnit = db.SQLGetString(r, 10),
+                    ESDName = db.SQLGetString(r, 11)
+                });
+        }
 
-        /// <summary>Saves (creates) an expense type and returns it with its ID.</summary>
-        public static SdlExpenseTypeModel Save(SdlExpenseTypeModel pExpenseType) => throw new NotImplementedException("TODO");
+        /// <summary>Creates an active expense type and returns it with its new ID (-1 when it could not be saved).</summary>
+        public static SdlExpenseTypeModel Save(SdlExpenseTypeModel pExpenseType)
+        {
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    pExpenseType.ExpenseTypeID = SdlSequence.GetNextValue("SdlExpenseTypes", lDB, null);
+                    pExpenseType.IsActive = true;
+                    lDB.CreateCommand("INSERT INTO SdlExpenseTypes (ExpenseTypeID, Name, Description, IsTaxable, ShowRefund, IsCredit, IsActive, TaxID) " +
+                                      "VALUES (@ExpenseTypeID, @Name, @Description, @IsTaxable, @ShowRefund, @IsCredit, @IsActive, @TaxID)");
+                    lDB.AddParameter("@ExpenseTypeID", DbType.Int32, pExpenseType.ExpenseTypeID, ParameterDirection.Input);
+                    lDB.AddParameter("@Name", DbType.String, pExpenseType.Name, ParameterDirection.Input);
+                    lDB.AddParameter("@Description", DbType.String, pExpenseType.Description ?? pExpenseType.Name, ParameterDirection.Input);
+                    lDB.AddParameter("@IsTaxable", DbType.Boolean, pExpenseType.IsTaxable, ParameterDirection.Input);
+                    lDB.AddParameter("@ShowRefund", DbType.Boolean, pExpenseType.ShowAsRefund, ParameterDirection.Input);
+                    lDB.AddParameter("@IsCredit", DbType.Boolean, pExpenseType.IsCredit, ParameterDirection.Input);
+                    lDB.AddParameter("@IsActive", DbType.Boolean, true, ParameterDirection.Input);
+                    lDB.AddParameter("@TaxID", DbType.Int32, pExpenseType.TaxID > 0 ? pExpenseType.TaxID : (object)null, ParameterDirection.Input);
+                    lDB.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not save the expense type " + pExpenseType.Name, ex);
+                pExpenseType.ExpenseTypeID = -1;
+            }
+            return pExpenseType;
+        }
     }
 }

@@ -8,6 +8,9 @@ namespace SdlUtils
     public static partial class SdlPaymentDevices
     {
         /// <summary>1 PayWay, 2 XPIM, 3 PayWay Net, 0 no device.</summary>
-        public static int GetPaymentDeviceProvider(int pPaymentDeviceID) => throw new NotImplementedException("TODO");
+        public static int GetPaymentDeviceProvider(int pPaymentDeviceID)
+        {
+            return SdlCache.PaymentDevices.Find(d => d.PaymentDeviceID == pPaymentDeviceID)?.ModelID ?? 0;
+        }
     }
 }

@@ -14,9 +14,15 @@ namespace SdlUtils
         }
 
         /// <summary>A payment type's description.</summary>
-        public static string GetPaymentTypeDescription(int pPaymentTypeID) => throw new NotImplementedException("TODO");
+        public static string GetPaymentTypeDescription(int pPaymentTypeID)
+        {
+            return SdlCache.PaymentTypes.Find(p => p.PaymentTypeID == pPaymentTypeID)?.Description ?? "";
+        }
 
         /// <summary>A payment type's name.</summary>
-        public static string GetPaymentTypeName(int pPaymentTypeID) => throw new NotImplementedException("TODO");
+        public static string GetPaymentTypeName(int pPaymentTypeID)
+        {
+            return SdlCache.PaymentTypes.Find(p => p.PaymentTypeID == pPaymentTypeID)?.Name ?? "";
+        }
     }
 }

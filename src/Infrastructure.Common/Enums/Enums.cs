@@ -129,6 +129,8 @@ namespace Infrastructure.Common.Enums
     /// </summary>
     public enum ProductTypeTypes
     {
+        /// <summary>Rooms: priced per product type in the month rates (value to be confirmed).</summary>
+        Accommodation = 1
     }
 
     /// <summary>
