@@ -69,8 +69,6 @@ CREATE TABLE SlipQueue (
 CREATE TABLE SdPosDeliveries (
     DeliveryID int PRIMARY KEY, PosTabID int, ContactID int, DateCreated datetime, SpecialRequirements nvarchar(max)
 );
--- Next value of each SdlSequence.GetNextValue sequence, by name
-CREATE TABLE SdlSequences (SequenceName nvarchar(100) PRIMARY KEY, NextValue int NOT NULL);
 
 -- Shared tables (SdlCache.GetSharedTableName) and reservations
 CREATE TABLE SdAccounts (
@@ -105,7 +103,8 @@ CREATE TABLE SdVenues (
 );
 CREATE TABLE SdUsers (
     UserID int PRIMARY KEY, Firstname nvarchar(100), Lastname nvarchar(100), Password varbinary(max),
-    IsSuperUser bit, FloatControl bit, FloatAmount money, Username nvarchar(100), AuthApps int
+    IsSuperUser bit, FloatControl bit, FloatAmount money, Username nvarchar(100), AuthApps int,
+    IsActive bit NOT NULL DEFAULT 1
 );
 CREATE TABLE SxUserAppSecurity (LinkID int PRIMARY KEY, UserID int, AppSecuretyID int);
 CREATE TABLE SdPosTerminals (
@@ -113,20 +112,23 @@ CREATE TABLE SdPosTerminals (
     SalesDepartments nvarchar(max), Printer nvarchar(255), ChequeReplacementID int, FooterProForma nvarchar(max),
     FooterInvoice nvarchar(max), TableTypeSelectionIDs nvarchar(max),
     ExcludeResSystem bit, IgnorePrintWarnings bit, TableQuickClose bit, ShowGratuityInvoice bit,
-    ShowSignatureInvoice bit, ShowGratuityProForma bit, ShowSignatureProForma bit, PrintRaw bit
+    ShowSignatureInvoice bit, ShowGratuityProForma bit, ShowSignatureProForma bit, PrintRaw bit,
+    IsActive bit NOT NULL DEFAULT 1
 );
 CREATE TABLE SxCategoryStorageArea (
     LinkID int PRIMARY KEY, TerminalID int, CategoryID int, StorageAreaID int, Printer nvarchar(255),
     Printer2 nvarchar(255), CombinedPrint bit, UseRecipeStorageArea bit
 );
-CREATE TABLE PaymentDevices (PaymentDeviceID int PRIMARY KEY, Name nvarchar(100), PortNumber int, ModelID int);
+CREATE TABLE PaymentDevices (
+    PaymentDeviceID int PRIMARY KEY, Name nvarchar(100), PortNumber int, ModelID int, IsActive bit NOT NULL DEFAULT 1
+);
 CREATE TABLE SdlInterfaces (
     VenueID int, EstID int, CRSTimerSpeed int, ESDDeviceID int, ESDPort int, CRSSync bit, ESDActive bit,
     CRSAddress nvarchar(255), ESDHostName nvarchar(255), ESDPosSerialNumber nvarchar(100), ESDPosVendor nvarchar(100),
     ESDTerminalID nvarchar(100), ESDPortName nvarchar(50), ThirdPartyServer nvarchar(255), ESDCurrency nvarchar(10),
     ESDStartDate datetime
 );
-CREATE TABLE [Pre-Defined Tables] (TableID int PRIMARY KEY, Name nvarchar(100));
+CREATE TABLE [Pre-Defined Tables] (TableID int PRIMARY KEY, Name nvarchar(100), IsActive bit NOT NULL DEFAULT 1);
 CREATE TABLE SdlCashDenominations (CashDenominationID int PRIMARY KEY, Value money, CashDenominationType int, IsActive bit);
 CREATE TABLE SdlPaymentTypes (
     PaymentTypeID int PRIMARY KEY, Name nvarchar(100), Description nvarchar(255), DispSelection bit,
@@ -190,11 +192,12 @@ CREATE TABLE SdlProductTypes (
     IsActive bit, BlockPOS bit, IsMiniBar bit, IsReturnedCategory bit, PlateControl bit, DateCreated datetime
 );
 CREATE TABLE SdlSalesProductTypes (
-    SalesProductTypeID int PRIMARY KEY, Name nvarchar(100), Description nvarchar(255), BlockPOS bit, VenueID int
+    SalesProductTypeID int PRIMARY KEY, Name nvarchar(100), Description nvarchar(255), BlockPOS bit, VenueID int,
+    IsActive bit NOT NULL DEFAULT 1, IsReturnedCategory bit
 );
 CREATE TABLE SdlSalesSubCategories (
     SalesSubCategoryID int PRIMARY KEY, Name nvarchar(100), Description nvarchar(255), SalesProductTypeID int,
-    OnlineOrderingDisplayIndex int
+    OnlineOrderingDisplayIndex int, IsActive bit NOT NULL DEFAULT 1
 );
 CREATE TABLE SdlProducts (
     ProductID int PRIMARY KEY, ProductTypeID int, SubCategoryID int, SubCategoryID2 int, SubCategoryID3 int,

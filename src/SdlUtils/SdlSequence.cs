@@ -13,7 +13,7 @@ namespace SdlUtils
     /// Named ID sequences: a sequence is named after its table, and its next value is one more
     /// than the highest key in that table and than any value handed out before. Callers draw
     /// values outside the transaction that inserts the rows, so the values handed out are kept
-    /// here too, and rows not yet committed still get distinct keys.
+    /// here too (per database), and rows not yet committed still get distinct keys.
     /// </summary>
     public static partial class SdlSequence
     {
@@ -41,15 +41,16 @@ namespace SdlUtils
             {
                 if (!mKeyColumns.TryGetValue(pSequenceName, out string lKey))
                     lKey = "LinkID";
+                string lMemoryKey = SdlCache.mStrDBConnectionString + "|" + pSequenceName;
                 lock (mLock)
                 {
                     pDB.CreateCommand("SELECT MAX(" + lKey + ") FROM " + pSequenceName, pDBTran);
                     int lNext;
                     using (DbDataReader lReader = pDB.ExecuteReader())
                         lNext = Math.Max(lReader.Read() ? pDB.SQLGetId(lReader, 0) : 0, 0) + 1;
-                    if (mLastValues.TryGetValue(pSequenceName, out int lLast) && lLast >= lNext)
+                    if (mLastValues.TryGetValue(lMemoryKey, out int lLast) && lLast >= lNext)
                         lNext = lLast + 1;
-                    mLastValues[pSequenceName] = lNext;
+                    mLastValues[lMemoryKey] = lNext;
                     return lNext;
                 }
             }

@@ -23,6 +23,8 @@ namespace Infrastructure.Common.Utilities
         public string LogFile { get; set; } = "StandalonePOS.log";
         /// <summary>Database holding the shared tables (SdAccounts, SdContacts, SdlTitles); empty for this database.</summary>
         public string SharedDatabase { get; set; } = "";
+        /// <summary>Folder the database is backed up to (on the database server); empty for the server's backup folder.</summary>
+        public string BackupFolder { get; set; } = "";
 
         public static Settings Current => mCurrent.Value;
 

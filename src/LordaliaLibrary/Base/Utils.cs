@@ -7,14 +7,16 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Globalization;
+using System.IO;
 
 namespace LordaliaLibrary.Base
 {
     /// <summary>
     /// SQL and database helpers. Not static, so that SBase.Utils and StandalonePOS.SBase.Utils can
     /// derive from it and expose its static members under the names the callers use.
+    /// GetSuperPassword, the vendor's sign-in service, is stood in by stubs/Devices/SuperPassword.cs.
     /// </summary>
-    public class Utils
+    public partial class Utils
     {
         /// <summary>The number of rows of a table that match pWhere (which starts with WHERE); runs on pDB when given.</summary>
         public static int CountRows(string pTable, string pWhere, IDatabase pDB = null)
@@ -98,14 +100,81 @@ namespace LordaliaLibrary.Base
             return pValue;
         }
 
-        /// <summary>Backs up the database; fills the message and errors.</summary>
-        public static bool DataBaseBackup(int pVenueID, bool pFlag, ref string pMessage, ref string pErrors) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// Backs up the library's database with BACKUP DATABASE to a file named after the
+        /// database and the time, in Settings.BackupFolder (empty: the server's backup folder).
+        /// pMessage names the file; pErrors holds the error of a failed backup.
+        /// </summary>
+        public static bool DataBaseBackup(int pVenueID, bool pFlag, ref string pMessage, ref string pErrors)
+        {
+            string lName = databaseName(out _);
+            string lFile = Path.Combine(Settings.Current.BackupFolder, lName + "_" + Methods.GetCurrentDate().ToString("yyyyMMddHHmmss") + ".bak");
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand("BACKUP DATABASE [" + lName + "] TO DISK = " + SQLString(lFile, false));
+                    lDB.SetCommandTimeout(0);
+                    lDB.ExecuteNonQuery();
+                }
+                pMessage = "Database backed up to " + lFile;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(pVenueID, LordaliaLogType.Exception, "Could not back up the database to " + lFile, ex);
+                pMessage = "Could not back up the database to " + lFile;
+                pErrors = ex.Message;
+                return false;
+            }
+        }
 
-        /// <summary>Restores the database from a backup file; returns the message and whether it was a venue database.</summary>
-        public static string DataBaseRestore(string pFile, ref bool pIsSdlDB) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// Restores the library's database from a backup file with RESTORE DATABASE (through the
+        /// server's master database where the connection names one) and clears the cache.
+        /// pIsSdlDB tells whether the file held this database; a failed restore leaves the
+        /// database as it was. Returns the message.
+        /// </summary>
+        public static string DataBaseRestore(string pFile, ref bool pIsSdlDB)
+        {
+            pIsSdlDB = false;
+            string lName = databaseName(out DbConnectionStringBuilder lMaster);
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler(lMaster.ConnectionString))
+                {
+                    lDB.CreateCommand("RESTORE DATABASE [" + lName + "] FROM DISK = " + SQLString(pFile, false));
+                    lDB.SetCommandTimeout(0);
+                    lDB.ExecuteNonQuery();
+                }
+                SdlUtils.SdlCache.ResetAll();
+                pIsSdlDB = true;
+                return "Database restored from " + pFile;
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(Settings.Current.VenueID, LordaliaLogType.Exception, "Could not restore the database from " + pFile, ex);
+                return "Could not restore the database from " + pFile + ": " + ex.Message;
+            }
+        }
 
-        /// <summary>The vendor's support password for a venue; empty when there is none.</summary>
-        public static string GetSuperPassword(int pVenueID) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// The name of the library's database: the connection's Initial Catalog or Database, else
+        /// its data source file's name. pMaster is the connection string with master as its database.
+        /// </summary>
+        private static string databaseName(out DbConnectionStringBuilder pMaster)
+        {
+            pMaster = new DbConnectionStringBuilder { ConnectionString = SdlUtils.SdlCache.mStrDBConnectionString };
+            foreach (string lKey in new[] { "Initial Catalog", "Database" })
+            {
+                if (pMaster.TryGetValue(lKey, out object lName))
+                {
+                    pMaster[lKey] = "master";
+                    return lName.ToString();
+                }
+            }
+            return Path.GetFileNameWithoutExtension(pMaster.TryGetValue("Data Source", out object lFile) ? lFile.ToString() : "");
+        }
 
         /// <summary>Writes a log entry.</summary>
         public static void WriteLog(string pMessage, LordaliaLogType pLogType)
