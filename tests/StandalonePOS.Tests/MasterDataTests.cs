@@ -45,6 +45,9 @@ namespace StandalonePOS.Tests
             Assert.Equal("1,4", ids(UsersController.LoadAll(true), u => u.UserID));
             Assert.Equal(("Cy", "7777"), (UsersController.GetUser(3).Firstname, UsersController.GetUser(3).Password));
             Assert.Null(UsersController.GetUser(99));
+            // A float update clears the users cache, so the next read shows it.
+            Assert.True(UsersController.UpdateUserFloat(50, 1));
+            Assert.Equal(50, UsersController.GetUser(1).FloatAmount);
         }
 
         [Fact]
@@ -140,6 +143,69 @@ namespace StandalonePOS.Tests
             Assert.Single(PaymentTypesController.GetPOSPaymentTypes());
             SdlCache.ResetAll();
             Assert.Equal(2, PaymentTypesController.GetPOSPaymentTypes().Count);
+        }
+
+        [Fact]
+        public void Menu_FollowsTheTerminalsDisplayOrder_WithTodaysPrices()
+        {
+            // Product 1002's price on day d of this month is d.
+            string lMonth = DateTime.Today.Month + ", " + DateTime.Today.Year + ", 1, 1, '";
+            TestDatabase.Exec(
+                "INSERT INTO SdlSalesProductTypes (SalesProductTypeID, Name, BlockPOS) VALUES (10, 'Food', 0), (11, 'Drinks', 0), (12, 'Blocked', 1), (13, 'Unmapped', 0)",
+                "INSERT INTO SxCategoryStorageArea (LinkID, TerminalID, CategoryID, StorageAreaID) VALUES (1, 3, 10, 1), (2, 3, 11, 2), (3, 3, 12, 1)",
+                "INSERT INTO SdlDisplaySequenceCategory VALUES (1, 11, 3, 1), (2, 10, 3, 2)",
+                "INSERT INTO SdlSalesSubCategories (SalesSubCategoryID, Name, SalesProductTypeID) VALUES (20, 'A', 10), (21, 'B', 10)",
+                "INSERT INTO SdlDisplaySequenceSubCategory VALUES (1, 10, 3, 21, 1)",
+                "INSERT INTO SdPosTerminals (PosTerminalID, TerminalName) VALUES (3, 'Bar')",
+                "INSERT INTO SdlProducts (ProductID, Name, IsActive, PortionedProductID, BarCode, SoldViaScale) VALUES (1001, 'Coke', 1, NULL, '600123', 0), " +
+                "(1002, 'Burger', 1, NULL, NULL, 0), (1003, 'Beef', 1, 1001, NULL, 0), (1004, 'Old', 0, NULL, NULL, 0), (1005, 'Cheese', 1, NULL, '12345', 1)",
+                "INSERT INTO SxSalesCategoryProducts (LinkID, ProductID, Name, SalesProductTypeID) VALUES (1, 1001, 'Coke', 10), (2, 1002, 'Burger', 10), (3, 1003, 'Beef', 10), (4, 1004, 'Old', 10)",
+                "INSERT INTO SdlDisplaySequenceProduct VALUES (1, 3, 10, -1, 1002, 1), (2, 3, 10, -1, 1001, 2)",
+                "INSERT INTO SdlRateNames (RateNameID, Name) VALUES (1, 'Std')",
+                "INSERT INTO SdMonthRates (MonthRateID, ProductID, RateNameID, MonthVal, YearVal, RateType, IsActive, Unit) VALUES (1, 1001, 1, " + lMonth + "10'), " +
+                "(2, 1002, 1, " + lMonth + string.Join(",", Enumerable.Range(1, 31)) + "')");
+
+            // Categories in display order, one per category printer; none when blocked or unmapped.
+            Assert.Equal("11:2,10:1", ids(CategoriesController.GetCategories(3), c => c.ProductTypeID + ":" + c.StorageAreaID));
+            Assert.Equal("21,20", ids(SubCategoriesController.GetSubCategories(3, 10), c => c.SubCategoryID));
+            // Portioned and inactive products are left out.
+            Assert.Equal("Burger:" + DateTime.Today.Day + ",Coke:10", ids(ProductsController.GetProducts(3, -1, true), p => p.Name + ":" + p.Price));
+            Assert.Equal((10m, 7m, "Std"), (RatesController.GetPerUnitPrice(1, 1001, DateTime.Today, -1), RatesController.GetPerUnitPrice(1, 1001, DateTime.Today, 7), RatesController.GetPOSRateName(1)));
+            Assert.Equal(RateTypeConsts.Unit, ProductsController.GetPOSProduct(1001).RateType);
+            // A scale barcode (EAN code 21) names its product by the five digits after the code.
+            Assert.Equal((1001, 1005), (ProductsController.GetProductFromBarCode("600123", 21).ProductID, ProductsController.GetProductFromBarCode("2112345015007", 21).ProductID));
+        }
+
+        [Fact]
+        public void Rules_ApplyOnTheirDaysTimesAndTerminals_AndRule1IsNeverOffered()
+        {
+            string lAll = "1,1,1,1,1,1,1", lNotToday = string.Join(",", Enumerable.Range(0, 7).Select(d => d == (int)DateTime.Today.DayOfWeek ? 0 : 1));
+            TestDatabase.Exec($"INSERT INTO SxModifierRules (ModifierRuleID, ProductID, WeekDays, IsActive) VALUES (1, 1001, '{lAll}', 1), (2, 1001, '{lNotToday}', 1), (3, 1002, '{lAll}', 1)",
+                $"INSERT INTO SxPOSRateRules (POSRateRuleID, WeekDays, TerminalNo, IsActive) VALUES (1, '{lAll}', '', 1), (2, '{lAll}', 'T1, T2', 1), (3, '{lAll}', 'T3', 1), (4, '{lNotToday}', '', 1), (5, '{lAll}', '', 0)",
+                "INSERT INTO PaymentDevices (PaymentDeviceID, Name, IsActive) VALUES (1, 'Card', 1), (2, 'Old', 0)");
+
+            Assert.Equal("1", ids(ModifiersRulesController.GetValidModifierRules(1001), r => r.ModifierRuleID));
+            Assert.Equal("1,2,4", ids(RateRulesController.LoadAllPOSRateRules(false, "T2"), r => r.POSRateRuleID));
+            var lRules = new PosRateRulesStruct { PosRateRules = SdlPOSRateRules.LoadAll(-1, true, true, ""), POSTerminalID = "T2", DateEffective = DateTime.Now };
+            Assert.Equal("2", ids(RateRulesController.GetValidPOSRateRules(lRules), r => r.POSRateRuleID));
+            var lLunch = new Infrastructure.Common.Models.SdlPOSRateRulesModel { IsActive = true, WeekDays = lAll, ValueFrom = "12:00", ValueTo = "14:00" };
+            Assert.True(RateRulesController.PosRateRuleValid(lLunch, "T1", DateTime.Today.AddHours(14), 1, 1));
+            Assert.False(RateRulesController.PosRateRuleValid(lLunch, "T1", DateTime.Today.AddHours(14.1), 1, 1));
+            Assert.Equal("1", ids(PaymentDevicesController.GetActivePaymentDevices(), d => d.PaymentDeviceID));
+        }
+
+        [Fact]
+        public void SaveTerminalInfo_ChangesTheRowAndTheReloadedTerminal()
+        {
+            TestDatabase.Exec("INSERT INTO SdPosTerminals (PosTerminalID, VenueID, TerminalName) VALUES (3, 1, 'Bar')");
+            Assert.Empty(SdlCache.Terminals.Single().TableTypeSelectionIDs);
+            var lTerminal = new POSTerminalModel { PosTerminalID = 3, VenueID = 1, FooterInvoice = "Thank's", TableQuickClose = true, TableTypeSelectionIDs = new List<int> { 2, 5 } };
+
+            Assert.True(TerminalsController.SaveTerminalInfo(lTerminal));
+            var lSaved = SdlCache.Terminals.Single();
+            Assert.Equal(("Thank's", true, "2,5", ""), (lSaved.FooterInvoice, lSaved.TableQuickClose, string.Join(",", lSaved.TableTypeSelectionIDs), lSaved.FooterProForma));
+            lTerminal.PosTerminalID = 99;
+            Assert.False(TerminalsController.SaveTerminalInfo(lTerminal));
         }
     }
 }
