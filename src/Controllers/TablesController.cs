@@ -452,7 +452,7 @@ namespace StandalonePOS.Controllers
                                 TransactionsController.SaveNewTransaction(ref lNewTran, -1, -1, lNewTran.ProductID, -1, true, pSplitStruct.ActiveUserID);
                             }
                         }
-                        if (tTrans.TransactionID > 0)
+                        else if (tTrans.TransactionID > 0)
                         {
                             lTransferTranIds.Add(Convert.ToInt32(tTrans.TransactionID));
                         }

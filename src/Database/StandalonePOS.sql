@@ -69,6 +69,15 @@ CREATE TABLE SlipQueue (
 CREATE TABLE SdPosDeliveries (
     DeliveryID int PRIMARY KEY, PosTabID int, ContactID int, DateCreated datetime, SpecialRequirements nvarchar(max)
 );
+-- Stock on hand per product and storage area, stock losses, and recipe ingredients
+CREATE TABLE SdStockOnHand (ProductID int, StorageAreaID int, Quantity decimal(18,4), PRIMARY KEY (ProductID, StorageAreaID));
+CREATE TABLE SdStockLosses (
+    StockLossID int IDENTITY(1,1) PRIMARY KEY, TransactionID int, ProductID int, StorageAreaID int, SalesDepartmentID int,
+    PosTabID int, Quantity decimal(18,4), Reason nvarchar(255), DateCreated datetime
+);
+CREATE TABLE SdRecipeProducts (
+    RecipeID int, ProductID int, Quantity decimal(18,4), CostPrice money, StartDate datetime, EndDate datetime
+);
 
 -- Shared tables (SdlCache.GetSharedTableName) and reservations
 CREATE TABLE SdAccounts (

@@ -1,24 +1,70 @@
+using DatabaseHandlers;
+using DatabaseHandlers.DatabaseInterface;
+using Infrastructure.Common.Enums;
+using Infrastructure.Common.Models;
 using Infrastructure.Common.Structs;
+using Logging;
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
 
 namespace SdlUtils
 {
     /// <summary>
-    /// Recipes and their ingredients.
+    /// Recipes and their ingredients (SdRecipeProducts): a recipe is a product whose rows give each
+    /// ingredient product with its quantity per recipe and its cost, valid from StartDate to
+    /// EndDate (NULL: open).
     /// </summary>
     public static partial class Recipes
     {
         /// <summary>The ingredient products of a recipe on a date.</summary>
-        public static List<int> GetRecipeProductIDs(int pRecipeProductID, DateTime pDate) => throw new NotImplementedException("TODO");
+        public static List<int> GetRecipeProductIDs(int pRecipeProductID, DateTime pDate)
+        {
+            return Load(pRecipeProductID, pDate).Products.Select(p => p.ProductId).ToList();
+        }
 
-        /// <summary>How much of an ingredient a recipe uses on a date.</summary>
-        public static decimal GetRecipeProductQty(int pRecipeID, int pProductID, DateTime pDate) => throw new NotImplementedException("TODO");
+        /// <summary>How much of an ingredient a recipe uses on a date; 0 when it is not in it.</summary>
+        public static decimal GetRecipeProductQty(int pRecipeID, int pProductID, DateTime pDate)
+        {
+            return Load(pRecipeID, pDate).Products.FirstOrDefault(p => p.ProductId == pProductID).Units;
+        }
 
-        /// <summary>The cost price an ingredient was charged at on a recipe line.</summary>
-        public static decimal GetChargedRecipeProductTransactionCostPrice(int pRecipeTranID, int pProductID) => throw new NotImplementedException("TODO");
+        /// <summary>The cost of an ingredient in the recipe a line charged, on the line's date; 0 when none.</summary>
+        public static decimal GetChargedRecipeProductTransactionCostPrice(int pRecipeTranID, int pProductID)
+        {
+            SdhTransactionModel lTran = SdhTransaction.Load(pRecipeTranID);
+            return lTran == null ? 0 : Load(lTran.ProductID, lTran.DateCreated).Products.FirstOrDefault(p => p.ProductId == pProductID).CostPrice;
+        }
 
-        /// <summary>A recipe on a date.</summary>
-        public static RecipeStruct Load(int pRecipeID, DateTime pDate) => throw new NotImplementedException("TODO");
+        /// <summary>A recipe's ingredients on a date.</summary>
+        public static RecipeStruct Load(int pRecipeID, DateTime pDate)
+        {
+            var lRecipe = new RecipeStruct { Products = new List<RecipeProductDetails>() };
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand("SELECT ProductID, CostPrice, Quantity FROM SdRecipeProducts WHERE RecipeID=@RecipeID " +
+                                      "AND (StartDate IS NULL OR StartDate<=@Date) AND (EndDate IS NULL OR EndDate>=@Date) ORDER BY ProductID");
+                    lDB.AddParameter("@RecipeID", DbType.Int32, pRecipeID, ParameterDirection.Input);
+                    lDB.AddParameter("@Date", DbType.DateTime, pDate, ParameterDirection.Input);
+                    using (DbDataReader lReader = lDB.ExecuteReader())
+                    {
+                        while (lReader.Read())
+                        {
+                            lRecipe.Products.Add(new RecipeProductDetails { ProductId = lDB.SQLGetId(lReader, 0), CostPrice = lDB.SQLGetDecimal(lReader, 1), Units = lDB.SQLGetDecimal(lReader, 2) });
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not load recipe " + pRecipeID, ex);
+                throw;
+            }
+            return lRecipe;
+        }
     }
 }

@@ -1,8 +1,15 @@
+using DatabaseHandlers;
+using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Infrastructure.Common.Structs;
+using Infrastructure.Common.Utilities;
+using Logging;
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
 
 namespace SdlUtils
 {
@@ -12,14 +19,97 @@ namespace SdlUtils
     /// </summary>
     public partial class SdhPosTab
     {
-        /// <summary>Loads a tab by its ID.</summary>
-        public static SdhPosTabModel Load(int pPosTabID) => throw new NotImplementedException("TODO");
+        /// <summary>The SdPosTabs columns a tab is read with, in the order readPosTab reads them.</summary>
+        private const string cColumns = "PosTabID, StandalonePosTabID, UserID, Closed_UserID, HeldByUserID, AccountID, ContactID, ExternalReservationID, " +
+            "ExternalResContactID, ExternalResAccountID, ExternalAccountID, OnlineOrderID, Covers, Name, SeparatorIndexes, OpenTerminalID, " +
+            "BuyerAddress, BuyerLPONumber, BuyerRegName, BuyerTaxAccName, BuyerTPIN, Closed, IsDeleted, Closed_Date, DateCreated, PosSyncedDate";
 
-        /// <summary>Inserts the tab when PosTabID is not set, else updates it; returns the tab to use afterwards, with Saved set.</summary>
-        public static SdhPosTabModel Save(SdhPosTabModel pPosTab) => throw new NotImplementedException("TODO");
+        /// <summary>Loads a tab by its ID; null when it does not exist.</summary>
+        public static SdhPosTabModel Load(int pPosTabID)
+        {
+            return SdlCache.LoadList("SELECT " + cColumns + " FROM SdPosTabs WHERE PosTabID=@ID", readPosTab, ("@ID", pPosTabID)).FirstOrDefault();
+        }
 
-        /// <summary>Open (or closed) tabs in a date range; pUserID -1 means every user's.</summary>
-        public static List<SdhPosTabModel> LoadPosTabs(bool pClosed, bool pIgnoreStartEnd, DateTime pStartDate, DateTime pEndDate, int pUserID, int pActiveUserID, PosTableType pType) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// Inserts the tab, with the next SdPosTabs ID, when PosTabID is not set, else updates it;
+        /// returns the tab to use afterwards, with Saved set. IDs of 0 or less are saved as NULL.
+        /// </summary>
+        public static SdhPosTabModel Save(SdhPosTabModel pPosTab)
+        {
+            try
+            {
+                bool lNew = pPosTab.PosTabID <= 0;
+                if (lNew)
+                {
+                    pPosTab.PosTabID = SdlSequence.GetNextValue("SdPosTabs");
+                    if (pPosTab.DateCreated == DateTime.MinValue)
+                    {
+                        pPosTab.DateCreated = Methods.GetCurrentDate();
+                    }
+                }
+                string[] lColumns = cColumns.Split(", ");
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand(lNew ? "INSERT INTO SdPosTabs (" + cColumns + ") VALUES (" + string.Join(", ", lColumns.Select(c => "@" + c)) + ")"
+                        : "UPDATE SdPosTabs SET " + string.Join(", ", lColumns.Skip(1).Select(c => c + "=@" + c)) + " WHERE PosTabID=@PosTabID");
+                    object id(int pID) => pID > 0 ? pID : (object)null;
+                    object date(DateTime pDate) => pDate == DateTime.MinValue ? (object)null : pDate;
+                    object[] lValues = { pPosTab.PosTabID, id(pPosTab.StandalonePosTabID), id(pPosTab.UserID), id(pPosTab.Closed_UserID), id(pPosTab.HeldByUserID),
+                        id(pPosTab.AccountID), id(pPosTab.ContactID), id(pPosTab.ExternalReservationID), id(pPosTab.ExternalResContactID),
+                        id(pPosTab.ExternalResAccountID), id(pPosTab.ExternalAccountID), id(pPosTab.OnlineOrderID), pPosTab.Covers, pPosTab.Name,
+                        pPosTab.SeparatorIndexes == null ? "" : string.Join(",", pPosTab.SeparatorIndexes), pPosTab.OpenTerminalID,
+                        pPosTab.BuyerAddress, pPosTab.BuyerLPONumber, pPosTab.BuyerRegName, pPosTab.BuyerTaxAccName, pPosTab.BuyerTPIN,
+                        pPosTab.Closed, pPosTab.IsDeleted, date(pPosTab.Closed_Date), date(pPosTab.DateCreated), date(pPosTab.PosSyncedDate) };
+                    for (int i = 0; i < lColumns.Length; i++)
+                    {
+                        lDB.AddParameter("@" + lColumns[i], i >= 23 ? DbType.DateTime : i >= 21 ? DbType.Boolean : i >= 13 ? DbType.String : DbType.Int32, lValues[i], ParameterDirection.Input);
+                    }
+                    pPosTab.Saved = lDB.ExecuteNonQuery() > 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not save POS tab " + pPosTab.Name, ex);
+                pPosTab.Saved = false;
+            }
+            return pPosTab;
+        }
+
+        /// <summary>
+        /// Open (or closed) tabs, by name; pUserID -1 means every user's. Unless pIgnoreStartEnd,
+        /// only tabs created (closed tabs: closed) from pStartDate up to pEndDate are given.
+        /// pActiveUserID and pType (tables are the only type) do not narrow the list.
+        /// </summary>
+        public static List<SdhPosTabModel> LoadPosTabs(bool pClosed, bool pIgnoreStartEnd, DateTime pStartDate, DateTime pEndDate, int pUserID, int pActiveUserID, PosTableType pType)
+        {
+            var lTabs = new List<SdhPosTabModel>();
+            string lDateColumn = pClosed ? "Closed_Date" : "DateCreated";
+            string lSql = "SELECT " + cColumns + " FROM SdPosTabs WHERE Closed=" + DatabaseHandler.SQLBoolean(pClosed) + (pUserID > 0 ? " AND UserID=@UserID" : "") +
+                (pIgnoreStartEnd ? "" : " AND " + lDateColumn + ">=@StartDate AND " + lDateColumn + "<@EndDate") + " ORDER BY Name";
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand(lSql);
+                    lDB.AddParameter("@UserID", DbType.Int32, pUserID, ParameterDirection.Input);
+                    lDB.AddParameter("@StartDate", DbType.DateTime, pStartDate, ParameterDirection.Input);
+                    lDB.AddParameter("@EndDate", DbType.DateTime, pEndDate, ParameterDirection.Input);
+                    using (DbDataReader lReader = lDB.ExecuteReader())
+                    {
+                        while (lReader.Read())
+                        {
+                            lTabs.Add(readPosTab(lDB, lReader));
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not load POS tabs: " + lSql, ex);
+                throw;
+            }
+            return lTabs;
+        }
 
         /// <summary>The in-house reservations and conferences a tab can be charged to.</summary>
         public static List<ReserTagInfo> LoadInHouseReservations() => throw new NotImplementedException("TODO");
@@ -27,14 +117,54 @@ namespace SdlUtils
         /// <summary>Products of a reservation, account or contact that the POS has not processed.</summary>
         public static List<ReservationProductDetails> GetResUnProcessedProducts(int pResID, int pAccountID, int pContactID) => throw new NotImplementedException("TODO");
 
-        /// <summary>A tab's name.</summary>
-        public static string GetName(int pPosTabID) => throw new NotImplementedException("TODO");
+        /// <summary>A tab's name; "" for an unknown tab.</summary>
+        public static string GetName(int pPosTabID)
+        {
+            return Load(pPosTabID)?.Name ?? "";
+        }
 
-        /// <summary>The user holding a tab.</summary>
-        public static int GetHeldByUserID(int pPosTabID) => throw new NotImplementedException("TODO");
+        /// <summary>The user holding a tab; -1 when none does.</summary>
+        public static int GetHeldByUserID(int pPosTabID)
+        {
+            return Load(pPosTabID)?.HeldByUserID ?? -1;
+        }
 
-        /// <summary>Takes or releases the hold of a user on a tab.</summary>
-        public static void UpdateHeldByUserID(int pPosTabID, bool pTakeHold, int pUserID) => throw new NotImplementedException("TODO");
+        /// <summary>Takes the hold of a user on a tab, or releases it when that user holds it.</summary>
+        public static void UpdateHeldByUserID(int pPosTabID, bool pTakeHold, int pUserID)
+        {
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand(pTakeHold ? "UPDATE SdPosTabs SET HeldByUserID=@UserID WHERE PosTabID=@PosTabID"
+                        : "UPDATE SdPosTabs SET HeldByUserID=NULL WHERE PosTabID=@PosTabID AND HeldByUserID=@UserID");
+                    lDB.AddParameter("@UserID", DbType.Int32, pUserID, ParameterDirection.Input);
+                    lDB.AddParameter("@PosTabID", DbType.Int32, pPosTabID, ParameterDirection.Input);
+                    lDB.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not update the hold on POS tab " + pPosTabID, ex);
+            }
+        }
+
+        /// <summary>A tab from the columns of cColumns.</summary>
+        private static SdhPosTabModel readPosTab(IDatabase db, DbDataReader r)
+        {
+            return new SdhPosTabModel
+            {
+                PosTabID = db.SQLGetId(r, 0), StandalonePosTabID = db.SQLGetId(r, 1), UserID = db.SQLGetId(r, 2), Closed_UserID = db.SQLGetId(r, 3),
+                HeldByUserID = db.SQLGetId(r, 4), AccountID = db.SQLGetId(r, 5), ContactID = db.SQLGetId(r, 6), ExternalReservationID = db.SQLGetId(r, 7),
+                ExternalResContactID = db.SQLGetId(r, 8), ExternalResAccountID = db.SQLGetId(r, 9), ExternalAccountID = db.SQLGetId(r, 10),
+                OnlineOrderID = db.SQLGetId(r, 11), Covers = Math.Max(db.SQLGetId(r, 12), 0), Name = db.SQLGetString(r, 13),
+                SeparatorIndexes = SdlCache.ToIDList(db.SQLGetString(r, 14)), OpenTerminalID = db.SQLGetString(r, 15), BuyerAddress = db.SQLGetString(r, 16),
+                BuyerLPONumber = db.SQLGetString(r, 17), BuyerRegName = db.SQLGetString(r, 18), BuyerTaxAccName = db.SQLGetString(r, 19),
+                BuyerTPIN = db.SQLGetString(r, 20), Closed = db.SQLGetBoolean(r, 21), IsDeleted = db.SQLGetBoolean(r, 22),
+                Closed_Date = db.SQLGetDateTime(r, 23), DateCreated = db.SQLGetDateTime(r, 24), PosSyncedDate = db.SQLGetDateTime(r, 25),
+                Rooms = new List<int>()
+            };
+        }
 
         /// <summary>
         /// INSERT INTO SdPosTabs for a synced tab; the caller binds @Closed_Date, @DateCreated and

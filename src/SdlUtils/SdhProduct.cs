@@ -24,9 +24,6 @@ namespace SdlUtils
             return loadProducts(" WHERE P.ProductID=@ID", pProductID).FirstOrDefault();
         }
 
-        /// <summary>Adds pQty (negative deducts) to the stock on hand of a product in a storage area and records the movement.</summary>
-        public static void UpdateStockOnHand(int pProductID, int pStorageAreaID, decimal pQty, decimal pQty2, bool pFlag, int pUserID, decimal pCostPrice = 0, string pText = "", string pText2 = "", int pTranID = -1) => throw new NotImplementedException("TODO");
-
         /// <summary>
         /// The products the POS sells: one per link of SxSalesCategoryProducts, with the link's
         /// name, description, sales category (as ProductTypeID) and sales sub-category (as
@@ -68,12 +65,6 @@ namespace SdlUtils
                 lProduct = loadProducts(" WHERE P.BarCode=@ID AND P.SoldViaScale=" + DatabaseHandler.SQLBoolean(true) + lActive, pBarCode.Substring(lEAN.Length, 5)).FirstOrDefault();
             return lProduct;
         }
-
-        /// <summary>Stock on hand of a product in a storage area.</summary>
-        public static decimal GetCurrentBalanceInStorageArea(int pProductID, int pStorageAreaID) => throw new NotImplementedException("TODO");
-
-        /// <summary>Stock on hand of a product's smaller units in a storage area.</summary>
-        public static decimal GetCurrentBalanceInStorageAreaForSmaillerUnit(int pProductID, int pStorageAreaID) => throw new NotImplementedException("TODO");
 
         /// <summary>The last cost price of a product: that of its newest transaction with one; 0 when none.</summary>
         public static decimal GetProductLastPrice(int pProductID)

@@ -24,7 +24,8 @@ namespace SdlUtils
         private static readonly Dictionary<string, string> mKeyColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "SdActivities", "ActivityID" },
-            { "SdlExpenseTypes", "ExpenseTypeID" }
+            { "SdlExpenseTypes", "ExpenseTypeID" },
+            { "SdPosTabs", "PosTabID" }
         };
 
         /// <summary>The next value of a sequence.</summary>
