@@ -36,6 +36,17 @@ namespace SqlServerStandIn
             new SqlServerCommand { Connection = this, CommandTimeout = DefaultTimeout, Transaction = Transaction };
 
         /// <summary>
+        /// Opens the database in WAL mode, so that, as on SQL Server, a connection may write while
+        /// another still reads rows it selected.
+        /// </summary>
+        public override void Open()
+        {
+            base.Open();
+            using (var lCommand = new SqliteCommand("PRAGMA journal_mode=WAL", this))
+                lCommand.ExecuteNonQuery();
+        }
+
+        /// <summary>
         /// BACKUP DATABASE copies this database to pFile; RESTORE DATABASE copies pFile over it
         /// once pFile is known to be a SQLite database with the same tables, else throws and
         /// leaves this database as it was.
