@@ -76,6 +76,31 @@ namespace StandalonePOS.Tests
             Assert.Equal((2, 40m, 20m, 5.22m, 1, false, true, 1, "T1"), ((int)lLine.Quantity, lLine.Amount, lLine.UnitPrice, lLine.Tax1, lLine.Tax1ID, lLine.IsPOSPrinted, lLine.StockExcluded, lLine.RateNameID, lLine.POSTerminalID));
             Assert.Equal(lCoke + ":Coke:2:20.00:40.00|-2:No ice:0:0.00:0.00|" + lBurger + ":Burger:1:50.00:50.00", rows(lTab));
             Assert.Equal(90m, TablesController.GetTabBalanceFromDatabase(lTab));
+
+            // A double doubles quantity and price; the modifier expense lines given are saved linked to the line.
+            var lDouble = TransactionsController.ChargePOSTransactionProduct(new POSProductChargeStruct
+            {
+                ProductID = 1001, Product = new SdhProductModel { ProductID = 1001, Description = "Coke" }, CategoryID = 5, PosTabID = lTab, Qty = 0, Price = 20,
+                ChargeAsDouble = true, TranComment = "", Terminal = new POSChargeTerminal { TerminalNo = "T1" }, ActiveUserID = 1,
+                Trans = new List<SdhTransactionModel> { new SdhTransactionModel(1, TransactionTypes.Expense) { PosTabID = lTab, ExpenseTypeID = 5, Comments = "Discount on modifiers", Amount = -2, Quantity = 1 } }
+            });
+            Assert.Equal("Coke:2:40.00|Discount on modifiers:1:-2.00", string.Join("|", lDouble.Transactions.Select(t => t.Description + ":" + t.Quantity + ":" + t.Total.ToString("0.00"))));
+            Assert.True(TransactionsController.IsPOSDouble(lDouble.TransID));
+            Assert.Equal(lDouble.TransID, TransactionsController.LoadPOSTransaction1(lDouble.Transactions[1].TransactionID).ModifierExpenseTranID);
+            Assert.Equal((1001, false, false), (TransactionsController.GetProductIDFromPOSTransaction(lCoke), TransactionsController.IsPOSDouble(lCoke), TransactionsController.TransactionRateRuleApplied(lTab, new List<int> { lCoke })));
+            Assert.Equal(4, TransactionsController.GetPosUnprocessedTransactions(true, lTab).Count);
+            Assert.Empty(TransactionsController.GetPosUnprocessedTransactions(true, 0));
+            Assert.Equal(lCoke + "," + lBurger, string.Join(",", TransactionsController.GetPOSTransactions(new List<int> { lBurger, lCoke }).Select(t => t.TransactionID)));
+
+            // A line on an account is shown as allocated to it; a missing comment still saves the line, then throws.
+            TestDatabase.Exec("INSERT INTO SdAccounts (AccountID, Name) VALUES (7, 'Acme')");
+            line(lTab, 30, 7);
+            Assert.EndsWith("|-1:Allocated To : Acme:1:0.00:-30.00", rows(lTab));
+            Assert.Throws<Exception>(() => TransactionsController.ChargePOSTransactionProduct(new POSProductChargeStruct
+            {
+                ProductID = 1002, Product = new SdhProductModel { Description = "Burger" }, CategoryID = 5, PosTabID = lTab, Qty = 1, Price = 50, Terminal = new POSChargeTerminal(), ActiveUserID = 1
+            }));
+            Assert.Equal(90m + 40 - 2 + 50, TablesController.GetTabBalanceFromDatabase(lTab));
         }
 
         private static string stock(int pProductID) => TestDatabase.Scalar("SELECT Quantity FROM SdStockOnHand WHERE ProductID=" + pProductID + " AND StorageAreaID=1");
@@ -168,6 +193,174 @@ namespace StandalonePOS.Tests
             Assert.Equal(lBurger + "|1|Dropped", TestDatabase.Scalar("SELECT CONVERT(nvarchar, TransactionID) + '|' + CONVERT(nvarchar, Quantity) + '|' + Reason FROM SdStockLosses"));
             Assert.Equal("", rows(lTab));
             Assert.False(TablesController.HasTransactions(lTab));
+        }
+
+        /// <summary>Saves a line as the payment and other jobs do: pAmount on the tab, with an account or reservation when given.</summary>
+        private static int line(int pPosTabID, decimal pAmount, int pAccountID = -1, int pResID = -1)
+        {
+            var lTran = new SdhTransactionModel(1, TransactionTypes.Income) { PosTabID = pPosTabID, Amount = pAmount, Comments = "Cash", IsPOSPrinted = true };
+            Assert.True(TransactionsController.SaveNewTransaction(ref lTran, pAccountID, pResID, -1, 1, true, 1));
+            return lTran.TransactionID;
+        }
+
+        private static string names(List<SdhPosTabModel> pTabs) => string.Join(",", pTabs.Select(t => t.Name));
+
+        [Fact]
+        public void LoadAll_ShowsAdminsEveryonesOpenTabs_OthersTheirOwn_AndTheFindersAnswer()
+        {
+            int lT1 = open("T1");
+            int lT2 = open("T2", 2);
+            Assert.Equal("T1,T2", names(TablesController.LoadAll(1, PosTableType.Table)));
+            Assert.Equal("T2", names(TablesController.LoadAll(2, PosTableType.Table)));
+            Assert.Equal("T1,T2", names(TablesController.LoadOpenTablesForAllUsers()));
+
+            Assert.True(TablesController.CloseTable(TablesController.Load(lT1), 1, " - Closed", "").Result.Saved);
+            var lToday = new ClosedSearchStruct { ByClosed = true, StartDate = DateTime.Today, EndDate = DateTime.Today };
+            Assert.Equal("T1", names(TablesController.LoadAllClosed(1, lToday)));
+            Assert.Equal("", names(TablesController.LoadAllClosed(1, new ClosedSearchStruct { ByClosed = true, StartDate = DateTime.Today.AddDays(-2), EndDate = DateTime.Today.AddDays(-1) })));
+            Assert.Equal("T1", names(TablesController.LoadAllClosed(1, new ClosedSearchStruct { StartDate = DateTime.Today.AddDays(-2), EndDate = DateTime.Today.AddDays(-1) })));
+            Assert.Equal("", names(TablesController.LoadAllClosed(2, lToday)));
+
+            Assert.Equal(("Table : T2   Covers : 2", "T2", ""), (TablesController.GetTableName(true, true, lT2), TablesController.GetTableName(false, false, lT2), TablesController.GetTableName(false, false, -1)));
+            Assert.Equal((true, false, true), (TablesController.IsTableClosed(lT1), TablesController.IsTableClosed(lT2), TablesController.IsTableClosed(999999)));
+            Assert.Equal((true, false, false), (TablesController.UserOpenTableExists(2), TablesController.UserOpenTableExists(1), TablesController.UserOpenTableExists(0)));
+
+            // The balance counts live lines that are not on a reservation or an account.
+            Assert.False(TablesController.HasTransactions(lT2));
+            charge(lT2, 1001, 2, 40);
+            line(lT2, 30, 7);
+            line(lT2, 20, -1, 8);
+            Assert.True(TablesController.HasTransactions(lT2));
+            Assert.Equal(40m, TablesController.GetTabBalanceFromDatabase(lT2));
+        }
+
+        [Fact]
+        public void HeaderEdits_RenameCoversStaffSeparatorsAndHold()
+        {
+            int lTab = open("T5");
+            int lCoke = charge(lTab, 1001, 2, 40);
+            int lBurger = charge(lTab, 1002, 1, 50);
+            Assert.True(TablesController.UpdateTableName("T9", lTab, 1));
+            Assert.True(TablesController.ChangeCovers(lTab, 4, 1));
+            Assert.False(TablesController.ChangeCovers(999, 4, 1));
+            Assert.Equal("Table : T9   Covers : 4", TablesController.GetTableName(true, true, lTab));
+
+            // The new waiter takes the tab and its live lines.
+            TransactionsController.VoidPOSUnprocessed(new List<SdhTransactionModel> { TransactionsController.LoadPOSTransaction1(lBurger) }, lTab, 1, 0);
+            var lPosTab = TablesController.Load(lTab);
+            lPosTab.UserID = 2;
+            Assert.True(TablesController.ChangeStaff(lPosTab, " - Changed Staff", 1));
+            Assert.False(TablesController.ChangeStaff(null, "", 1));
+            Assert.Equal((2, 2, 1), (TablesController.Load(lTab).UserID, TransactionsController.LoadPOSTransaction1(lCoke).UserID, TransactionsController.LoadPOSTransaction1(lBurger).UserID));
+
+            // A separator follows the row that brings the bill to its index.
+            int lCola = charge(lTab, 1001, 1, 20);
+            lPosTab.SeparatorIndexes = new List<int> { 1 };
+            Assert.True(TablesController.UpdatePosSeperatorIndexes(lPosTab));
+            Assert.Equal(lCoke + ",-2," + lCola, string.Join(",", TransactionsController.GetTransactions(lTab, false, "----").Select(t => t.TransactionID)));
+
+            Assert.True(TablesController.ChangeHeldByUserID(lTab, true, 2));
+            for (int i = 0; i < 50 && TablesController.Load(lTab).HeldByUserID != 2; i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Equal(("Bob Ray", ""), (TablesController.CheckHeldByUserID(lTab, 1, "T1"), TablesController.CheckHeldByUserID(lTab, 2, "T1")));
+            Assert.False(TablesController.ChangeHeldByUserID(0, true, 2));
+        }
+
+        [Fact]
+        public void CloseTable_OnlyAtZeroBalanceWithoutReservation_SavesAnInvoiceOfTheLiveLines()
+        {
+            int lTab = open("T5");
+            int lCoke = charge(lTab, 1001, 2, 40);
+            Assert.False(TablesController.MayCloseTable(lTab));
+            Assert.False(TablesController.MayCloseTable(0));
+            int lPayment = line(lTab, -40);
+            Assert.True(TablesController.MayCloseTable(lTab));
+
+            var lResult = TablesController.CloseTable(TablesController.Load(lTab), 1, " - Closed", "", true).Result;
+            Assert.Equal((true, 1), (lResult.Saved, lResult.InvoiceID));
+            var lTab2 = TablesController.Load(lTab);
+            Assert.Equal((true, 1, -1, DateTime.Today), (lTab2.Closed, lTab2.Closed_UserID, lTab2.HeldByUserID, lTab2.Closed_Date.Date));
+            Assert.Equal("Sale : Table : T5   Covers : 2|0", TestDatabase.Scalar("SELECT Comments + '|' + CONVERT(nvarchar, IsCancelled) FROM SdInvoices"));
+            Assert.Equal(lCoke + "," + lPayment, string.Join(",", SdhInvoice.Load(1).TransIDs));
+            // Lines already on an invoice are not invoiced again.
+            Assert.Equal(2, InvoicesController.CreateInvoice(lTab2, 1));
+            Assert.Empty(SdhInvoice.Load(2).TransIDs);
+
+            // A line on a reservation keeps a tab open whatever its balance.
+            int lTab3 = open("T6");
+            line(lTab3, 20, -1, 8);
+            Assert.Equal(0m, TablesController.GetTabBalanceFromDatabase(lTab3));
+            Assert.False(TablesController.MayCloseTable(lTab3));
+        }
+
+        [Fact]
+        public void ReinstateClosedTable_VoidsTheInvoice_ReopensTheTab_AndMakesAccountLinesCashSales()
+        {
+            int lTab = open("T5");
+            int lCoke = charge(lTab, 1001, 2, 40);
+            int lAccount = line(lTab, -40, 7);
+            TablesController.CloseTable(TablesController.Load(lTab), 1, " - Closed", "", true).Wait();
+
+            Assert.True(TablesController.MayReinstateTable(lTab));
+            var lResponse = TablesController.ReinstateClosedTable(lTab, 1);
+            Assert.Equal((true, "POS table re-instated"), (lResponse.Result, lResponse.ResponseMessage));
+            Assert.False(TablesController.IsTableClosed(lTab));
+            Assert.Equal("1|1", TestDatabase.Scalar("SELECT CONVERT(nvarchar, I.IsCancelled) + '|' + CONVERT(nvarchar, MIN(X.IsCancelled)) FROM SdInvoices I INNER JOIN SxInvoiceTransaction X ON X.InvoiceID=I.InvoiceID"));
+            var lLine = TransactionsController.LoadPOSTransaction1(lAccount);
+            Assert.Equal((-1, true), (lLine.AccountID, lLine.IsCashSale));
+            Assert.EndsWith("Table : T5 - re-instated", activities(lTab));
+
+            // A name an open tab of the user has, ESD, and month-ended lines refuse it.
+            TablesController.CloseTable(TablesController.Load(lTab), 1, " - Closed", "").Wait();
+            int lOther = open("T5");
+            lResponse = TablesController.ReinstateClosedTable(lTab, 1);
+            Assert.Equal((false, "Tab/Table already exists !"), (lResponse.Result, lResponse.ResponseMessage));
+            Assert.True(TablesController.IsTableClosed(lTab));
+            TestDatabase.Exec("UPDATE SdTransactions SET MonthEndID=3 WHERE TransactionID=" + lCoke);
+            Assert.False(TablesController.MayReinstateTable(lTab));
+            TestDatabase.Exec("UPDATE SdlInterfaces SET ESDActive=1");
+            SdlCache.Interfaces = null;
+            Assert.False(TablesController.MayReinstateTable(lOther));
+        }
+
+        [Fact]
+        public void SplitAndCombine_MoveQuantitiesAndLinesWithTheirModifiers()
+        {
+            int lTab = open("T5");
+            int lCoke = charge(lTab, 1001, 2, 40);
+            int lBurger = charge(lTab, 1002, 1, 50);
+            int lCheese = TransactionsController.ChargePOSTransactionProduct(new POSProductChargeStruct
+            {
+                Product = new SdhProductModel { Description = "Cheese" }, CategoryID = 5, PosTabID = lTab, Qty = 1, Price = 5, ModifierTranID = lBurger, TranComment = "",
+                Terminal = new POSChargeTerminal { TerminalNo = "T1" }, ActiveUserID = 1
+            }).TransID;
+            var lSplit = new SplitTableStruct
+            {
+                NewName = "T5b", NewCovers = 1, ActiveUserID = 1, TransList = TransactionsController.GetPosUnprocessedTransactions(false, lTab),
+                FromTrans = new List<SplitTableTranStruct> { new SplitTableTranStruct { TransactionID = lCoke, Quantity = 1 } },
+                ToTrans = new List<SplitTableTranStruct> { new SplitTableTranStruct { TransactionID = lCoke, SplitQty = 1 }, new SplitTableTranStruct { TransactionID = lBurger },
+                    new SplitTableTranStruct { TransactionID = lCheese, ModifierTransactionID = lBurger } }
+            };
+            Assert.False(TablesController.SplitPosTable(new SplitTableStruct { NewName = "", NewCovers = 1 }));
+            Assert.True(TablesController.SplitPosTable(lSplit));
+
+            int lNewTab = TablesController.LoadAll(1, PosTableType.Table).Single(t => t.Name == "T5b").PosTabID;
+            Assert.Equal(lCoke + ":Coke:1:20.00:20.00", rows(lTab));
+            var lMoved = TransactionsController.GetTransactions(lNewTab, false, "");
+            Assert.Equal("Coke:1:20.00|Burger:1:50.00|Cheese:1:5.00", string.Join("|", lMoved.Select(t => t.Description + ":" + t.Quantity + ":" + t.Total.ToString("0.00"))));
+            Assert.Equal(lMoved[1].TransactionID, lMoved[2].Modifier_TransactionID);
+            Assert.Equal((20m, 75m), (TablesController.GetTabBalanceFromDatabase(lTab), TablesController.GetTabBalanceFromDatabase(lNewTab)));
+
+            // Combining moves the other tab's lines over and closes it as deleted.
+            Assert.Equal("T5b (Ann Lee)", Assert.Single(TablesController.GetCombineTableList(lTab, 0)).Name);
+            Assert.Empty(TablesController.GetCombineTableList(lTab, 2));
+            Assert.False(TablesController.CombineTables(999, lTab, "T?", 1));
+            Assert.True(TablesController.CombineTables(lNewTab, lTab, "T5b", 1));
+            Assert.Equal("Coke:20.00|Coke:20.00|Burger:50.00|Cheese:5.00", string.Join("|", TransactionsController.GetTransactions(lTab, false, "").Select(t => t.Description + ":" + t.Total.ToString("0.00"))));
+            Assert.Equal((95m, 0m), (TablesController.GetTabBalanceFromDatabase(lTab), TablesController.GetTabBalanceFromDatabase(lNewTab)));
+            var lOld = TablesController.Load(lNewTab);
+            Assert.Equal((true, true), (lOld.Closed, lOld.IsDeleted));
+            Assert.EndsWith("Table : T5 Combined Table with - Table : T5b", activities(lTab));
         }
     }
 }
