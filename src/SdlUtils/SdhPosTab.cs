@@ -31,14 +31,15 @@ namespace SdlUtils
         }
 
         /// <summary>
-        /// Inserts the tab, with the next SdPosTabs ID, when PosTabID is not set, else updates it;
-        /// returns the tab to use afterwards, with Saved set. IDs of 0 or less are saved as NULL.
+        /// Inserts the tab, with the next SdPosTabs ID, when PosTabID is not set, else updates it
+        /// (all but DateCreated); returns the tab to use afterwards, with Saved set (a new tab that
+        /// could not be saved keeps PosTabID -1). IDs of 0 or less are saved as NULL.
         /// </summary>
         public static SdhPosTabModel Save(SdhPosTabModel pPosTab)
         {
+            bool lNew = pPosTab.PosTabID <= 0;
             try
             {
-                bool lNew = pPosTab.PosTabID <= 0;
                 if (lNew)
                 {
                     pPosTab.PosTabID = SdlSequence.GetNextValue("SdPosTabs");
@@ -51,7 +52,7 @@ namespace SdlUtils
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
                 {
                     lDB.CreateCommand(lNew ? "INSERT INTO SdPosTabs (" + cColumns + ") VALUES (" + string.Join(", ", lColumns.Select(c => "@" + c)) + ")"
-                        : "UPDATE SdPosTabs SET " + string.Join(", ", lColumns.Skip(1).Select(c => c + "=@" + c)) + " WHERE PosTabID=@PosTabID");
+                        : "UPDATE SdPosTabs SET " + string.Join(", ", lColumns.Skip(1).Where(c => c != "DateCreated").Select(c => c + "=@" + c)) + " WHERE PosTabID=@PosTabID");
                     object id(int pID) => pID > 0 ? pID : (object)null;
                     object date(DateTime pDate) => pDate == DateTime.MinValue ? (object)null : pDate;
                     object[] lValues = { pPosTab.PosTabID, id(pPosTab.StandalonePosTabID), id(pPosTab.UserID), id(pPosTab.Closed_UserID), id(pPosTab.HeldByUserID),
@@ -71,6 +72,10 @@ namespace SdlUtils
             {
                 CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not save POS tab " + pPosTab.Name, ex);
                 pPosTab.Saved = false;
+                if (lNew)
+                {
+                    pPosTab.PosTabID = -1;
+                }
             }
             return pPosTab;
         }
