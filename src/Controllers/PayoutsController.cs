@@ -44,17 +44,15 @@ namespace StandalonePOS.Controllers
                 ",(SELECT TOP 1 Closed FROM SdPosTabs WHERE PosTabID=SdTransactions.PosTabID) " +
                 " FROM SdTransactions " +
                 " WHERE (PaymentTypeID=20) AND Cancel_TransactionID IS NULL AND InvoiceID IS NULL AND CashUpNumber IS NULL AND MonthEndID IS NULL AND SalesReconID IS NULL AND InDayEnd IS NULL" +
-                " AND Pastel_ExportID IS NULL AND (DateCreated >= @StartDate AND DateCreated <= @EndDate)";
+                " AND Pastel_ExportID IS NULL AND (DateCreated >= @StartDate AND DateCreated < @EndDate)";
 
                 //open a new Db Connection
                 using (IDatabase oIDB = DatabaseHandler.GetDatabaseHandler())
                 {
                     oIDB.CreateCommand(sqlSELECT);
-                    // Both bounds are cut to midnight, and DateCreated must be <= the end date. A
-                    // payout made after 00:00 on the end date is therefore excluded. For example,
-                    // with an end date of 5 March, a payout at 09:00 on 5 March is left out.
+                    // Both bounds are cut to midnight; the end date's whole day is included.
                     oIDB.AddParameter("@StartDate", DbType.DateTime, pStartDate.Date, ParameterDirection.Input);
-                    oIDB.AddParameter("@EndDate", DbType.DateTime, pEndDate.Date, ParameterDirection.Input);
+                    oIDB.AddParameter("@EndDate", DbType.DateTime, pEndDate.Date.AddDays(1), ParameterDirection.Input);
                     // A timeout of 0 lets the query run without limit.
                     oIDB.SetCommandTimeout(0);
                     using (DbDataReader vDataReader = oIDB.ExecuteReader())

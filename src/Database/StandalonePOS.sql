@@ -158,7 +158,7 @@ CREATE TABLE SdlPOSRevenueCentres (
     POSRevenueID int PRIMARY KEY, Name nvarchar(100), IsActive bit, Accomodation bit, Conference bit, POS bit
 );
 CREATE TABLE SxPOSRateRules (
-    POSRateRuleID int PRIMARY KEY, LinkID int, RateID int, ProductID int, ProductTypeID int, SubCategoryID int,
+    POSRateRuleID int, LinkID int PRIMARY KEY, RateID int, ProductID int, ProductTypeID int, SubCategoryID int,
     ValueFrom nvarchar(50), ValueTo nvarchar(50), ReplaceValue1 nvarchar(50), ReplaceValue2 nvarchar(50),
     ReplaceValue3 decimal(18,4), ReplaceValue4 decimal(18,4), WeekDays nvarchar(50), TerminalNo nvarchar(max),
     IsActive bit

@@ -7,5 +7,8 @@ namespace SdlUtils
     {
         /// <summary>May close another user's tab.</summary>
         public const int CloseOtherTab = 1001;
+
+        /// <summary>May charge to an employee (staff) account.</summary>
+        public const int EmployeeAccount = 1002;
     }
 }

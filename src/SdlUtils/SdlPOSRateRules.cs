@@ -1,9 +1,13 @@
 using DatabaseHandlers;
+using DatabaseHandlers.DatabaseInterface;
+using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Infrastructure.Common.Structs;
 using Infrastructure.Common.Utilities;
+using Logging;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 
 namespace SdlUtils
@@ -74,10 +78,108 @@ namespace SdlUtils
                 || pRule.TerminalNo.Split(',').Any(t => string.Equals(t.Trim(), pTerminalNo?.Trim(), StringComparison.OrdinalIgnoreCase));
         }
 
-        /// <summary>Charges the valid rules to the tab.</summary>
-        public static bool ChargePosRateRule(PosRateRulesStruct pRules) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// Charges the specials of pRules that are valid now (rule type 1 never is) to the tab: for
+        /// every ReplaceValue1 units bought of the rule's product (else category, else
+        /// sub-category) on live lines no special has used yet, oldest first, a 0.00 line of
+        /// ReplaceValue2 (at least 1) units of the rule's product (else the last line's) is added,
+        /// with the value given away as its PromotionalValue. The lines used and the free line are
+        /// marked PosRateRuleApplied and point at the free line through POSRateRuleTransactionID.
+        /// True when a free line was added.
+        /// </summary>
+        public static bool ChargePosRateRule(PosRateRulesStruct pRules)
+        {
+            bool lCharged = false;
+            if (pRules.PosRateRules == null)
+                return false;
+            try
+            {
+                foreach (SdlPOSRateRulesModel lRule in pRules.PosRateRules.Where(r => r.POSRateRuleID != 1 && PosRateRuleValid(r, pRules)))
+                {
+                    if (!int.TryParse(lRule.ReplaceValue1, out int lBuy) || lBuy <= 0)
+                        continue;
+                    short lFree = short.TryParse(lRule.ReplaceValue2, out short lValue) && lValue > 0 ? lValue : (short)1;
+                    string lScope = lRule.ProductID > 0 ? "ProductID" : lRule.ProductTypeID > 0 ? "CategoryID" : "SubCategoryID";
+                    List<SdhTransactionModel> lLines = SdlCache.LoadList("SELECT TransactionID FROM SdTransactions WHERE PosTabID=@TabID AND Cancel_TransactionID IS NULL " +
+                        "AND POSRateRuleID IS NULL AND (PosRateRuleApplied IS NULL OR PosRateRuleApplied=" + DatabaseHandler.SQLBoolean(false) + ") AND Amount > 0 AND " + lScope +
+                        "=@ScopeID ORDER BY DateCreated, TransactionID", (db, r) => db.SQLGetId(r, 0), ("@TabID", pRules.PosTabID),
+                        ("@ScopeID", lRule.ProductID > 0 ? lRule.ProductID : lRule.ProductTypeID > 0 ? lRule.ProductTypeID : lRule.SubCategoryID))
+                        .Select(id => SdhTransaction.Load(id)).ToList();
+                    while (lLines.Sum(t => t.Quantity) >= lBuy)
+                    {
+                        var lUsed = new List<int>();
+                        SdhTransactionModel lLast = null;
+                        for (int lQty = 0; lQty < lBuy; lQty += lLast.Quantity)
+                        {
+                            lLast = lLines[0];
+                            lLines.RemoveAt(0);
+                            lUsed.Add(lLast.TransactionID);
+                        }
+                        int lProductID = lRule.ProductID > 0 ? lRule.ProductID : lLast.ProductID;
+                        var lTran = new SdhTransactionModel(SdlCache.ActiveVenue.VenueID, TransactionTypes.Income)
+                        {
+                            PosTabID = pRules.PosTabID,
+                            CategoryID = lLast.CategoryID,
+                            SubCategoryID = lLast.SubCategoryID,
+                            StorageAreaID = lLast.StorageAreaID,
+                            SalesDepartmentID = lLast.SalesDepartmentID,
+                            RateNameID = lLast.RateNameID,
+                            PackageID = lLast.PackageID,
+                            Quantity = lFree,
+                            Comments = SdhProduct.GetProductName(lProductID) + " (Special)",
+                            PromotionalValue = lLast.UnitPrice * lFree,
+                            POSRateRuleID = lRule.POSRateRuleID,
+                            POSRateRuleLinkID = lRule.ActiveRuleID,
+                            POSTerminalID = pRules.POSTerminalID,
+                            DateEffective = Methods.GetCurrentDate(),
+                            StockExcluded = true
+                        };
+                        lTran = SdhTransaction.SaveNew(lTran, -1, -1, lProductID, -1, true, pRules.ActiveUserID);
+                        if (!lTran.Saved)
+                            break;
+                        lUsed.Add(lTran.TransactionID);
+                        using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                        {
+                            lDB.CreateCommand("UPDATE SdTransactions SET PosRateRuleApplied=" + DatabaseHandler.SQLBoolean(true) + ", POSRateRuleTransactionID=@RuleTranID " +
+                                              "WHERE TransactionID IN (" + string.Join(",", lUsed.Select((id, i) => "@ID" + i)) + ")");
+                            lDB.AddParameter("@RuleTranID", DbType.Int32, lTran.TransactionID, ParameterDirection.Input);
+                            for (int i = 0; i < lUsed.Count; i++)
+                                lDB.AddParameter("@ID" + i, DbType.Int32, lUsed[i], ParameterDirection.Input);
+                            lDB.ExecuteNonQuery();
+                        }
+                        lCharged = true;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.POSApp, "Could not charge the rate rules of tab " + pRules.PosTabID, ex);
+                throw;
+            }
+            return lCharged;
+        }
 
-        /// <summary>Resets the products a rule line charged.</summary>
-        public static void ResetChargedRateRuleProducts(int pPosRateRuleTransactionID) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// Frees the lines a special's free line (pPosRateRuleTransactionID) used, so they count
+        /// towards a special again; the free line itself is left to the caller to cancel.
+        /// </summary>
+        public static void ResetChargedRateRuleProducts(int pPosRateRuleTransactionID)
+        {
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand("UPDATE SdTransactions SET PosRateRuleApplied=" + DatabaseHandler.SQLBoolean(false) + ", POSRateRuleTransactionID=NULL " +
+                                      "WHERE POSRateRuleTransactionID=@ID AND TransactionID<>@ID");
+                    lDB.AddParameter("@ID", DbType.Int32, pPosRateRuleTransactionID, ParameterDirection.Input);
+                    lDB.ExecuteNonQuery();
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.POSApp, "Could not reset the products of rate rule line " + pPosRateRuleTransactionID, ex);
+                throw;
+            }
+        }
     }
 }

@@ -70,6 +70,7 @@ namespace Infrastructure.Common.Models
     /// </summary>
     public class SdlAccountModel
     {
+        public int AccountID { get; set; }
         public int AccountTypeID { get; set; }
         /// <summary>The POS settings of a staff account.</summary>
         public sPosAccount StaffPosAccount { get; set; }

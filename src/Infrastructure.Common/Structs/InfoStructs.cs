@@ -16,17 +16,27 @@ namespace Infrastructure.Common.Structs
     }
 
     /// <summary>
-    /// Cash on hand counted at a cashup.
+    /// Cash on hand counted at a cashup: the Quantity of one denomination.
     /// </summary>
     public class CashOnHandModel
     {
+        public int CashDenominationID { get; set; }
+        public decimal Value { get; set; }
+        public int Quantity { get; set; }
     }
 
     /// <summary>
-    /// A user's turnover for a cashup.
+    /// A user's turnover for a cashup: the takings per payment type (a payout counts against
+    /// its type), their Total, the sales closed to accounts and to reservations, and the float.
     /// </summary>
     public class CashUpTurnoverModel
     {
+        public int UserID { get; set; }
+        public List<UserCashupPayments> Payments { get; set; }
+        public decimal Total { get; set; }
+        public decimal ClosedToAccAmount { get; set; }
+        public decimal ClosedToResAmount { get; set; }
+        public decimal FloatAmount { get; set; }
     }
 
     /// <summary>
@@ -34,6 +44,8 @@ namespace Infrastructure.Common.Structs
     /// </summary>
     public class UsersModel
     {
+        public int UserID { get; set; }
+        public string Name { get; set; }
     }
 
     /// <summary>
@@ -206,6 +218,9 @@ namespace Infrastructure.Common.Structs
     /// </summary>
     public struct sPosAccount
     {
+        public bool IsActive { get; set; }
         public int RateNameID { get; set; }
+        public bool UseCostPrice { get; set; }
+        public decimal PercIncrement { get; set; }
     }
 }

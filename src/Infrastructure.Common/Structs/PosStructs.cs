@@ -26,10 +26,14 @@ namespace Infrastructure.Common.Structs
     }
 
     /// <summary>
-    /// What the search for delivery contacts is given.
+    /// What the search for delivery contacts is given: the start of the first name, last name
+    /// or cell number; an empty one matches every contact.
     /// </summary>
     public class ContactSearchCriteria
     {
+        public string Firstname { get; set; }
+        public string Lastname { get; set; }
+        public string CellNo { get; set; }
     }
 
     /// <summary>
