@@ -1,3 +1,4 @@
+using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Infrastructure.Common.Structs;
 using SdlUtils;
@@ -21,8 +22,18 @@ namespace StandalonePOS.Tests
             TestDatabase.Exec("INSERT INTO SdUsers (UserID, Firstname, Lastname, Username, FloatControl, FloatAmount, IsActive) VALUES " +
                 "(1, 'Ann', 'Lee', 'ann', 1, 100, 1), (2, 'Bob', 'Ray', 'bob', 0, 0, 1)",
                 // Tab 42 was closed today; tab 43 is open.
-                $"INSERT INTO SdPosTabs (PosTabID, Name, UserID, Closed, Closed_Date, DateCreated) VALUES (42, 'T5', 1, 1, '{mNow}', '{mNow}'), (43, 'T6', 1, 0, NULL, '{mNow}')");
+                $"INSERT INTO SdPosTabs (PosTabID, Name, UserID, Closed, Closed_Date, DateCreated) VALUES (42, 'T5', 1, 1, '{mNow}', '{mNow}'), (43, 'T6', 1, 0, NULL, '{mNow}')",
+                "INSERT INTO SdlProducts (ProductID, ProductTypeID, Name, IsRecipe, IsActive) VALUES (1001, 5, 'Coke', 0, 1), (1500, 5, 'Burger', 1, 1), (2001, 5, 'Onion', 0, 1), (2002, 5, 'Bun', 0, 1)",
+                "INSERT INTO SdlTaxes (TaxID, Name, Percentage, IsActive) VALUES (1, 'VAT', 15, 1)",
+                "INSERT INTO SdlExpenseTypes (ExpenseTypeID, Name, Description, IsTaxable, TaxID, IsActive) VALUES (5, 'Discount', 'Discount', 1, 1, 1), (26, 'Gratuity', 'Gratuity', 0, NULL, 1)",
+                "INSERT INTO SdlPaymentTypes (PaymentTypeID, Name, Description, IsActive) VALUES (20, 'Payout', 'Payout', 1)");
         }
+
+        /// <summary>A line of tab 43 as the POS charges it: product, category 5, storage area 1.</summary>
+        private static int sale(int pProductID, decimal pAmount, int pQty = 1, string pComments = "Coke") =>
+            line("PosTabID, UserID, ProductID, CategoryID, StorageAreaID, Amount, UnitPrice, Quantity, CostPrice, Comments, IsPrePaid", $"43, 1, {pProductID}, 5, 1, {pAmount}, {pAmount / pQty}, {pQty}, 4, '{pComments}', 0");
+
+        private static string column(string pColumn, int pTranID) => TestDatabase.Scalar($"SELECT {pColumn} FROM SdTransactions WHERE TransactionID={pTranID}");
 
         /// <summary>Inserts a line; returns its TransactionID.</summary>
         private static int line(string pColumns, string pValues)
@@ -61,7 +72,6 @@ namespace StandalonePOS.Tests
         {
             TestDatabase.Exec("INSERT INTO SdAccounts (AccountID, AccountTypeID, Name, PosAccIsActive, PosAccUseCostPrice, PosAccPercIncrement, PosAccRateNameID) VALUES " +
                 "(78, 1, 'Sam', 1, 1, 10, NULL), (79, 1, 'Sue', 1, 0, 0, 5), (80, 1, 'Old', 0, 1, 0, NULL), (77, 3, 'Debtor', 1, 1, 0, NULL)",
-                "INSERT INTO SdlProducts (ProductID, Name, IsActive) VALUES (1001, 'Coke', 1)",
                 $"INSERT INTO SdMonthRates (MonthRateID, ProductID, RateNameID, MonthVal, YearVal, RateType, IsActive, Unit) VALUES (1, 1001, 5, {DateTime.Now.Month}, {DateTime.Now.Year}, 1, 1, '" +
                 string.Join(",", Enumerable.Repeat("7", 31)) + "')",
                 "INSERT INTO SxUserAppSecurity (LinkID, UserID, AppSecuretyID) VALUES (1, 2, " + SdhSecurity.EmployeeAccount + ")",
@@ -142,6 +152,159 @@ namespace StandalonePOS.Tests
             Assert.Equal(75m, SdlUser.Load(1).FloatAmount);
             Assert.False(UsersController.UpdateUserFloat(10, 0));
             Assert.False(UsersController.UpdateUserFloat(0, 1));
+        }
+
+        [Fact]
+        public void StaffTable_AllocatedToAStaffAccount_IsRepricedAtStaffRates_AndADebtorInvoiceTakesItsLines()
+        {
+            TestDatabase.Exec("INSERT INTO SdAccounts (AccountID, AccountTypeID, Name, PosAccIsActive, PosAccUseCostPrice, PosAccPercIncrement) VALUES (78, 1, 'Sam', 1, 1, 0), (77, 3, 'Debtor', 1, 0, 0)");
+            int lCoke = sale(1001, 40, 2);
+            Assert.False(EmployeeAccountsController.ApplyStaffAmountToTable(43, 1));
+            Assert.True(EmployeeAccountsController.AllocateTableToAccount(43, 78, "Sam", 1));
+            Assert.Equal("78|", TestDatabase.Scalar("SELECT AccountID || '|' || ISNULL(ContactID, '') FROM SdPosTabs WHERE PosTabID=43"));
+            // At cost: 2 x 4.
+            Assert.True(EmployeeAccountsController.ApplyStaffAmountToTable(43, 1));
+            Assert.Equal((8m, 4m), (SdhTransaction.Load(lCoke).Amount, SdhTransaction.Load(lCoke).UnitPrice));
+            Assert.Equal("User chose to apply the staff rate to existing table transactions.", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=43 ORDER BY ActivityID DESC"));
+            int lInvoice = InvoicesController.CreateDebtorInvoice(43, 1, 77);
+            Assert.True(lInvoice > 0);
+            Assert.Equal(lCoke.ToString(), TestDatabase.Scalar($"SELECT TransactionID FROM SxInvoiceTransaction WHERE InvoiceID={lInvoice}"));
+            Assert.ThrowsAny<Exception>(() => InvoicesController.CreateDebtorInvoice(99, 1, 77));
+        }
+
+        [Fact]
+        public void TakeoutContact_IsSavedAndLinkedToTheTab_ButNeverOverAnOnlineOrder()
+        {
+            Assert.True(TakeoutContactController.SaveTakeOutContact(43, 1, new POSTakeoutContactModel { ContactID = -1, FirstName = "Ann", CellNo = "0821234567", PersonalAuth = true }));
+            int lContact = SdhPosTab.Load(43).ContactID;
+            Assert.Equal(("Ann", "0821234567", true), (TakeoutContactController.GetTakeOutContact(lContact, 0).FirstName, TakeoutContactController.GetTakeOutContact(lContact, 0).CellNo, SdlContact.Load(lContact).GuestConsent));
+            // Saving again updates the same contact.
+            Assert.True(TakeoutContactController.SaveTakeOutContact(43, 1, new POSTakeoutContactModel { ContactID = lContact, FirstName = "Anna" }));
+            Assert.Equal(("Anna", "1"), (SdlContact.GetNameSurname(lContact), TestDatabase.Scalar("SELECT COUNT(*) FROM SdContacts")));
+            Assert.Equal(0, TakeoutContactController.GetTakeOutContact(99, 0).ContactID);
+
+            TestDatabase.Exec("UPDATE SdPosTabs SET OnlineOrderID=900 WHERE PosTabID=42");
+            Assert.False(TakeoutContactController.SaveTakeOutContact(42, 1, new POSTakeoutContactModel { ContactID = -1, FirstName = "Bob" }));
+            Assert.Equal("1", TestDatabase.Scalar("SELECT COUNT(*) FROM SdContacts"));
+        }
+
+        [Fact]
+        public void Payouts_AreListedForTheDayTheyWereMade_UntilReversed()
+        {
+            int lPayout = PayoutsController.SavePayout(new CreatePayoutModel { Amount = 50, Reason = " Ice ", TerminalNo = "T1", PosTabID = 0, ActiveUserID = 1 });
+            Assert.True(lPayout > 0);
+            var lPayouts = PayoutsController.GetPayouts(DateTime.Today, DateTime.Today);
+            Assert.Equal((lPayout, 50m, "Ice", "ann", ""), (lPayouts.Single().TransactionID, lPayouts[0].Amount, lPayouts[0].PayoutReason, lPayouts[0].UserName, lPayouts[0].TableName));
+            Assert.Empty(PayoutsController.GetPayouts(DateTime.Today.AddDays(-2), DateTime.Today.AddDays(-1)));
+
+            Assert.Equal(-1, PayoutsController.SavePayout(new CreatePayoutModel { Amount = 0, Reason = "Ice", ActiveUserID = 1 }));
+            Assert.Equal(-1, PayoutsController.SavePayout(new CreatePayoutModel { Amount = 10, Reason = "", ActiveUserID = 1 }));
+
+            Assert.True(PayoutsController.ReversePayouts(new List<int> { 0, lPayout }, 1));
+            Assert.Empty(PayoutsController.GetPayouts(DateTime.Today, DateTime.Today));
+            Assert.Equal("User Reversed Payout Payment in POS", TestDatabase.Scalar($"SELECT Description FROM SdActivities WHERE Tag={lPayout}"));
+        }
+
+        [Fact]
+        public void RateRules_ChargeAFreeLineForEverySetBought_AndAVoidFreesThePartnerLines()
+        {
+            int[] lCokes = Enumerable.Range(0, 4).Select(i => sale(1001, 20)).ToArray();
+            var lRule = new SdlPOSRateRulesModel { POSRateRuleID = 3, ActiveRuleID = 7, ProductID = 1001, ReplaceValue1 = "2", ReplaceValue2 = "1", WeekDays = "1,1,1,1,1,1,1", IsActive = true };
+            // Rule type 1 is never charged.
+            var lType1 = new SdlPOSRateRulesModel { POSRateRuleID = 1, ActiveRuleID = 8, ProductID = 1001, ReplaceValue1 = "1", WeekDays = "1,1,1,1,1,1,1", IsActive = true };
+            var lRules = new PosRateRulesStruct { PosRateRules = new List<SdlPOSRateRulesModel> { lType1, lRule }, POSTerminalID = "T1", PosTabID = 43, ActiveUserID = 1 };
+
+            Assert.True(RateRulesController.ChargePosRateRules(lRules));
+            var lFree = SdhTransaction.LoadTransactions(" WHERE POSRateRuleID IS NOT NULL ORDER BY TransactionID");
+            Assert.Equal(2, lFree.Count);
+            Assert.Equal((0m, 1, 7, 20m, lFree[0].TransactionID, "Coke (Special)"), (lFree[0].Amount, (int)lFree[0].Quantity, lFree[0].POSRateRuleLinkID, lFree[0].PromotionalValue, lFree[0].POSRateRuleTransactionID, lFree[0].Comments));
+            Assert.Equal(lFree[1].TransactionID.ToString(), column("POSRateRuleTransactionID", lCokes[3]));
+            Assert.True(TransactionsController.TransactionRateRuleApplied(43, new List<int> { lCokes[0] }));
+            // Every line has been used.
+            Assert.False(RateRulesController.ChargePosRateRules(lRules));
+
+            // Voiding a line that earned a free line cancels the free line and frees its partner.
+            TransactionsController.VoidPOSUnprocessed(new List<SdhTransactionModel> { SdhTransaction.Load(lCokes[0]) }, 43, 1, 0);
+            Assert.NotEqual("", column("Cancel_TransactionID", lFree[0].TransactionID));
+            Assert.Equal("0|", column("PosRateRuleApplied || '|' || ISNULL(POSRateRuleTransactionID, '')", lCokes[1]));
+            sale(1001, 20);
+            Assert.True(RateRulesController.ChargePosRateRules(lRules));
+
+            // Withdrawing: 2 free lines left and 1 still due, so the newest is cancelled and its stock returned; then the other goes as a loss.
+            var lVoid = new VoidRateRuleStruct { PosRateRule = lRule, Details = new VoidRateRuleDetails { DiscountsApplied = new List<SdhTransactionModel> { null, null } } };
+            Assert.True(RateRulesController.VoidRateRulesSpecial(lVoid, 1, true, 43, 0, 1, 3));
+            Assert.Equal("1", TestDatabase.Scalar("SELECT COUNT(*) FROM SdTransactions WHERE POSRateRuleID=3 AND Amount=0 AND Cancel_TransactionID IS NULL"));
+            Assert.Equal(1m, SdhProduct.GetCurrentBalanceInStorageArea(1001, 1));
+            Assert.True(RateRulesController.VoidRateRulesSpecial(lVoid, 0, false, 43, 0, 1, 3));
+            Assert.Equal("Special no longer applies|1", TestDatabase.Scalar("SELECT Reason || '|' || COUNT(*) FROM SdStockLosses GROUP BY Reason"));
+            // Nothing left to withdraw.
+            Assert.True(RateRulesController.VoidRateRulesSpecial(lVoid, 0, false, 43, 0, 1, 3));
+        }
+
+        [Fact]
+        public void Returns_MarkLinesReturned_ThenRestockThemOrBookALoss()
+        {
+            int lCoke = sale(1001, 40, 2);
+            int lCoke2 = sale(1001, 20);
+            int lBurger = sale(1500, 50, 1, "Burger");
+            line("ProductID, CostPrice, Amount, Quantity", "1001, 6, 20, 1");
+            line("LevySource_TransactionID, LevyID, Amount, Quantity", $"{lCoke}, 1, 2, 1");
+
+            Assert.False(TransactionsController.MarkTransactionsAsReturns(new List<int>(), 1));
+            Assert.True(TransactionsController.MarkTransactionsAsReturns(new List<int> { lCoke, lBurger }, 1));
+            var lLine = SdhTransaction.Load(lCoke);
+            // The levy of 2 is absorbed and the last cost price taken.
+            Assert.Equal((ReturnedTypes.Returned, "Coke (R)", 42m, 6m, false), (lLine.ReturnedType, lLine.Comments, lLine.Amount, lLine.CostPrice, lLine.IsPOSPrinted));
+            Assert.Equal(ReturnedTypes.None, SdhTransaction.Load(lBurger).ReturnedType);
+
+            Assert.False(TransactionsController.DoPOSReturns(new List<POSReturnStock>(), 1, 3));
+            Assert.False(TransactionsController.DoPOSReturns(new List<POSReturnStock> { new POSReturnStock { TransID = lCoke, BringBack = true, ReturnReason = "Faulty" },
+                new POSReturnStock { TransID = lCoke2, BringBack = false } }, 1, 3));
+            Assert.Equal(2m, SdhProduct.GetCurrentBalanceInStorageArea(1001, 1));
+            Assert.Equal("Faulty|1|1", column("ReturnedReason || '|' || StockUpdated || '|' || IsStockProcessed", lCoke));
+            Assert.Equal($"{lCoke2}|Returned|1|1", TestDatabase.Scalar("SELECT S.TransactionID || '|' || S.Reason || '|' || CAST(S.Quantity AS int) || '|' || T.IsStockProcessed FROM SdStockLosses S JOIN SdTransactions T ON T.TransactionID=S.TransactionID"));
+        }
+
+        [Fact]
+        public void RecipeExclusions_AreSavedOnTheLine_WithACreditLineForTheCreditedParts()
+        {
+            TestDatabase.Exec("INSERT INTO SdRecipeProducts (RecipeID, ProductID, Quantity, CostPrice) VALUES (1500, 2001, 2, 1.255), (1500, 2002, 1, 0.5)");
+            int lBurger = sale(1500, 50, 1, "Burger");
+
+            Assert.Equal("2001,2002", string.Join(",", ProductsController.GetPOSRecipeProductIDs(1500, DateTime.Now)));
+            var lParts = ProductsController.LoadRecipeExclusionsList(1500);
+            Assert.Equal("Onion:2.510,Bun:0.5", string.Join(",", lParts.Select(p => p.Product + ":" + p.UnitPrice)));
+
+            lParts[0].Exclude = lParts[0].Credit = true;
+            Assert.True(ProductsController.CreateRecipeExclusions(lParts, 1500, lBurger, 1, "T1"));
+            var lLine = SdhTransaction.Load(lBurger);
+            var lCredit = SdhTransaction.Load(lLine.RecipeCredit_TransactionID);
+            Assert.Equal(("2001", "(CR) Burger", -2.51m, 43, true), (string.Join(",", lLine.RecipeExclusions), lCredit.Comments, lCredit.Amount, lCredit.PosTabID, lCredit.StockExcluded));
+
+            Assert.False(ProductsController.CreateRecipeExclusions(lParts, 1500, 9999, 1, "T1"));
+            Assert.False(ProductsController.CreateRecipeExclusions(ProductsController.LoadRecipeExclusionsList(1500), 1500, lBurger, 1, "T1"));
+        }
+
+        [Fact]
+        public void DiscountAndGratuity_TakeAPercentageOfTheTabBalance_DiscountStoredNegativeAndTaxed()
+        {
+            int lCoke = sale(1001, 200);
+            Assert.True(TransactionsController.AddPOSDiscount(new POSTenderedStruct { Amount = 0, Percentage = 10 }, 43, "T1", 1, "Loyalty", 0));
+            var lDiscount = SdhTransaction.LoadTransactions(" WHERE ExpenseTypeID=5").Single();
+            // VAT of 15 % within -20.
+            Assert.Equal((-20m, -2.61m, "Loyalty", TransactionTypes.Expense), (lDiscount.Amount, lDiscount.Tax1, lDiscount.Comments, lDiscount.TransactionType));
+            Assert.True(SdhTransaction.Load(lCoke).IsPOSPrinted);
+            Assert.Equal("Table : T6 Discount added by Ann Lee", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=43"));
+            Assert.Equal(180m, TablesController.GetTabBalanceFromDatabase(43));
+
+            // 10 % of 180 to the tab's owner, signed in as user 2; a fixed 5 to a chosen tip user.
+            Assert.True(TransactionsController.AddPOSGratuity(new POSTenderedStruct { Percentage = 10 }, 43, "T1", 2));
+            Assert.True(TransactionsController.AddPOSGratuity(new POSTenderedStruct { Amount = 5, TipUserID = 2 }, 43, "T1", 1));
+            Assert.Equal("18|1|2|0,5|2||0", string.Join(",", SdhTransaction.LoadTransactions(" WHERE ExpenseTypeID=26 ORDER BY TransactionID")
+                .Select(t => t.Amount.ToString("0") + "|" + t.Tip_UserID + "|" + (t.ChargedByUserID > 0 ? t.ChargedByUserID.ToString() : "") + "|" + t.Tax1.ToString("0"))));
+            // A 0 amount at 0 % still saves a 0.00 discount.
+            Assert.True(TransactionsController.AddPOSDiscount(new POSTenderedStruct(), 43, "T1", 1, "", 0));
+            Assert.Equal("Discount", SdhTransaction.LoadTransactions(" WHERE ExpenseTypeID=5 AND Amount=0").Single().Comments);
         }
     }
 }
