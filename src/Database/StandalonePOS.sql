@@ -90,7 +90,8 @@ CREATE TABLE SdReservations (
     ReservationID int PRIMARY KEY, ProductID int, ContactID int, Account_ContactID int, Other_AccountID int,
     Agent_AccountID int, Agent2_AccountID int, ReservationStatusID int,
     IsConference bit, IsConfRoom bit, POSBlock bit, IsTentative bit, IsActive bit,
-    DateArrival datetime, DateDepart datetime, GroupName nvarchar(255)
+    DateArrival datetime, DateDepart datetime, GroupName nvarchar(255),
+    Balance money
 );
 CREATE TABLE SxReservationContacts (ReservationID int, ContactID int, HaveAccount bit);
 CREATE TABLE SxReservationBillAccounts (ReservationID int, ContactID int, AccountID int);

@@ -35,11 +35,5 @@ namespace SdlUtils
 
         /// <summary>Takes or releases the hold of a user on a tab.</summary>
         public static void UpdateHeldByUserID(int pPosTabID, bool pTakeHold, int pUserID) => throw new NotImplementedException("TODO");
-
-        /// <summary>
-        /// INSERT INTO SdPosTabs for a synced tab; the caller binds @Closed_Date, @DateCreated and
-        /// @PosSyncedDate. pSavePosTabID true writes the tab's own PosTabID.
-        /// </summary>
-        public static string GetSavePosTabString(SdhPosTabModel pPosTab, bool pSavePosTabID) => throw new NotImplementedException("TODO");
     }
 }

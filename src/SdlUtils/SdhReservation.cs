@@ -11,9 +11,6 @@ namespace SdlUtils
         /// <summary>The guest name of a reservation.</summary>
         public static string GetGuestName(int pResID) => throw new NotImplementedException("TODO");
 
-        /// <summary>True when the reservation is a conference.</summary>
-        public static bool IsConferenceReservation(int pResID) => throw new NotImplementedException("TODO");
-
         /// <summary>A reservation by folio; ReservationID above 0 means found.</summary>
         public static SdhReservationModel Load(int pFolio) => throw new NotImplementedException("TODO");
     }

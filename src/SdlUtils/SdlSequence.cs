@@ -23,7 +23,8 @@ namespace SdlUtils
         /// <summary>The key column of each sequence's table; the others are keyed by LinkID.</summary>
         private static readonly Dictionary<string, string> mKeyColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
-            { "SdActivities", "ActivityID" }
+            { "SdActivities", "ActivityID" },
+            { "SdPosTabs", "PosTabID" }
         };
 
         /// <summary>The next value of a sequence.</summary>

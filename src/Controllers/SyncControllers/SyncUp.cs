@@ -656,7 +656,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                     // The count check keeps a bill with no transactions from
                                     // failing. Without it, an update touching 0 rows would set
                                     // update to false and roll back the bill's own mark.
-                                    if (Utils.CountRows("SdTransactions", " WHERE PosTabID=" + T.PosTab.StandalonePosTabID.ToString()) > 0)
+                                    if (Utils.CountRows("SdTransactions", " WHERE PosTabID=" + T.PosTab.PosTabID.ToString()) > 0)
                                     {
                                         DB.CreateCommand(postTransSql, DBTran);
                                         DB.AddParameter("@PosSyncDate", DbType.DateTime, T.PosTab.PosSyncedDate, ParameterDirection.Input);
@@ -666,7 +666,7 @@ namespace StandalonePOS.Controllers.SyncControllers
 
                                 if (update)
                                 {
-                                    if (Utils.CountRows("SdActivities", " WHERE Tag=" + T.PosTab.StandalonePosTabID.ToString()) > 0)
+                                    if (Utils.CountRows("SdActivities", " WHERE Tag=" + T.PosTab.PosTabID.ToString()) > 0)
                                     {
                                         DB.CreateCommand(postActivitySql, DBTran);
                                         DB.AddParameter("@PosSyncDate", DbType.DateTime, T.PosTab.PosSyncedDate, ParameterDirection.Input);
@@ -1530,8 +1530,8 @@ namespace StandalonePOS.Controllers.SyncControllers
             {
                 // Same-type maps. They let the server copy incoming models before changing ids and
                 // dates on the copy.
-                this.CreateMap<SdhPosTab, SdhPosTab>();
-                this.CreateMap<SdhTransaction, SdhTransaction>();
+                this.CreateMap<SdhPosTabModel, SdhPosTabModel>();
+                this.CreateMap<SdhTransactionModel, SdhTransactionModel>();
             }
         }
     }
