@@ -89,7 +89,8 @@ CREATE TABLE SdReservations (
     Agent_AccountID int, Agent2_AccountID int, ReservationStatusID int,
     IsConference bit, IsConfRoom bit, POSBlock bit, IsTentative bit, IsActive bit,
     DateArrival datetime, DateDepart datetime, GroupName nvarchar(255),
-    Balance money
+    Balance money,
+    ConfResID int, GroupReservationFolio int
 );
 CREATE TABLE SxReservationContacts (ReservationID int, ContactID int, HaveAccount bit);
 CREATE TABLE SxReservationBillAccounts (ReservationID int, ContactID int, AccountID int);

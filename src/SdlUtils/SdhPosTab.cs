@@ -21,12 +21,6 @@ namespace SdlUtils
         /// <summary>Open (or closed) tabs in a date range; pUserID -1 means every user's.</summary>
         public static List<SdhPosTabModel> LoadPosTabs(bool pClosed, bool pIgnoreStartEnd, DateTime pStartDate, DateTime pEndDate, int pUserID, int pActiveUserID, PosTableType pType) => throw new NotImplementedException("TODO");
 
-        /// <summary>The in-house reservations and conferences a tab can be charged to.</summary>
-        public static List<ReserTagInfo> LoadInHouseReservations() => throw new NotImplementedException("TODO");
-
-        /// <summary>Products of a reservation, account or contact that the POS has not processed.</summary>
-        public static List<ReservationProductDetails> GetResUnProcessedProducts(int pResID, int pAccountID, int pContactID) => throw new NotImplementedException("TODO");
-
         /// <summary>A tab's name.</summary>
         public static string GetName(int pPosTabID) => throw new NotImplementedException("TODO");
 

@@ -1,6 +1,14 @@
+using DatabaseHandlers;
+using DatabaseHandlers.DatabaseInterface;
+using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
+using Infrastructure.Common.Utilities;
+using Logging;
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using System.Linq;
 
 namespace SdlUtils
 {
@@ -9,14 +17,88 @@ namespace SdlUtils
         /// <summary>Moves lines to another tab.</summary>
         public static void TransferPOSTrans(List<int> pTranIDs, int pNewPosTabID, int pUserID, int pSupervisorUserID) => throw new NotImplementedException("TODO");
 
-        /// <summary>Moves lines (pTranIDs, or pTrans when given) to a reservation of a contact or an account; pResType is "Acc" or "Conf".</summary>
-        public static void TransferPOSTrans(List<int> pTranIDs, int pContactID, int pAccountID, int pResID, int pUserID, bool pFlag, int pSupervisorUserID, string pResType, List<SdhTransactionModel> pTrans) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// Moves lines (pTranIDs, and pTrans when given) to reservation pResID, billed to the contact
+        /// or the account given; pResType ("Acc" or "Conf") becomes their terminal.
+        /// </summary>
+        public static void TransferPOSTrans(List<int> pTranIDs, int pContactID, int pAccountID, int pResID, int pUserID, bool pFlag, int pSupervisorUserID, string pResType, List<SdhTransactionModel> pTrans)
+        {
+            transfer(pTranIDs, pTrans, pContactID, pAccountID, pResID, pResType);
+        }
 
-        /// <summary>Moves lines to a debtor account.</summary>
-        public static void TransferToAccount(List<int> pTranIDs, int pAccountID, int pUserID, bool pFlag, bool pFlag2, int pSupervisorUserID, string pResType, List<SdhTransactionModel> pTrans) => throw new NotImplementedException("TODO");
+        /// <summary>Moves lines (pTranIDs, and pTrans when given) to a debtor account, off any reservation.</summary>
+        public static void TransferToAccount(List<int> pTranIDs, int pAccountID, int pUserID, bool pFlag, bool pFlag2, int pSupervisorUserID, string pResType, List<SdhTransactionModel> pTrans)
+        {
+            transfer(pTranIDs, pTrans, -1, pAccountID, -1, pResType);
+        }
 
-        /// <summary>Moves one line to a reservation.</summary>
-        public static void TransferToReservation(int pTranID, int pResID, int pUserID, int pSupervisorUserID) => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// Moves one line to a reservation, billed to the reservation's contact, on the "Conf"
+        /// terminal for a conference and "Acc" otherwise.
+        /// </summary>
+        public static void TransferToReservation(int pTranID, int pResID, int pUserID, int pSupervisorUserID)
+        {
+            int lContactID = -1;
+            using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+            {
+                lDB.CreateCommand("SELECT ContactID FROM SdReservations WHERE ReservationID=@ReservationID");
+                lDB.AddParameter("@ReservationID", DbType.Int32, pResID, ParameterDirection.Input);
+                using (DbDataReader lReader = lDB.ExecuteReader())
+                {
+                    if (lReader.Read())
+                    {
+                        lContactID = lDB.SQLGetId(lReader, 0);
+                    }
+                }
+            }
+            transfer(new List<int> { pTranID }, null, lContactID, -1, pResID, SdhReservation.IsConferenceReservation(pResID) ? "Conf" : "Acc");
+        }
+
+        /// <summary>
+        /// Charges the lines to the reservation, contact and account given (IDs of 0 or less clear
+        /// them) as account sales on terminal pResType; a "Conf" line also gets the reservation as
+        /// its conference. The reservation's balance is worked out again in the same transaction.
+        /// </summary>
+        private static void transfer(List<int> pTranIDs, List<SdhTransactionModel> pTrans, int pContactID, int pAccountID, int pResID, string pResType)
+        {
+            List<int> lIDs = (pTranIDs ?? new List<int>()).Concat((pTrans ?? new List<SdhTransactionModel>()).Select(t => t.TransactionID)).Distinct().ToList();
+            if (lIDs.Count == 0)
+            {
+                return;
+            }
+            object id(int pID) => pID > 0 ? pID : (object)null;
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    DbTransaction lDBTran = lDB.BeginTransaction();
+                    lDB.CreateCommand("UPDATE SdTransactions SET ReservationID=@ReservationID, ConfResID=@ConfResID, ContactID=@ContactID, AccountID=@AccountID, " +
+                                      "IsCashSale=" + DatabaseHandler.SQLBoolean(false) + ", TerminalID=@TerminalID, DateChanged=@DateChanged WHERE TransactionID IN (" +
+                                      string.Join(",", lIDs.Select((t, i) => "@T" + i)) + ")", lDBTran);
+                    lDB.AddParameter("@ReservationID", DbType.Int32, id(pResID), ParameterDirection.Input);
+                    lDB.AddParameter("@ConfResID", DbType.Int32, pResType == "Conf" ? id(pResID) : null, ParameterDirection.Input);
+                    lDB.AddParameter("@ContactID", DbType.Int32, id(pContactID), ParameterDirection.Input);
+                    lDB.AddParameter("@AccountID", DbType.Int32, id(pAccountID), ParameterDirection.Input);
+                    lDB.AddParameter("@TerminalID", DbType.String, pResType, ParameterDirection.Input);
+                    lDB.AddParameter("@DateChanged", DbType.DateTime, Methods.GetCurrentDate(), ParameterDirection.Input);
+                    for (int i = 0; i < lIDs.Count; i++)
+                    {
+                        lDB.AddParameter("@T" + i, DbType.Int32, lIDs[i], ParameterDirection.Input);
+                    }
+                    lDB.ExecuteNonQuery();
+                    if (pResID > 0)
+                    {
+                        UpdateBalances(pResID, lDB, lDBTran);
+                    }
+                    lDBTran.Commit();
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not transfer transactions " + string.Join(",", lIDs) + " to reservation " + pResID + ", account " + pAccountID, ex);
+                throw;
+            }
+        }
 
         /// <summary>Moves every line of one tab to another.</summary>
         public static bool CombinePOSTables(int pOldPosTabID, int pNewPosTabID, int pUserID) => throw new NotImplementedException("TODO");

@@ -163,10 +163,12 @@ namespace Infrastructure.Common.Structs
     }
 
     /// <summary>
-    /// A product on a reservation that the POS has not processed yet.
+    /// A product on a reservation that the POS has not processed yet; TransactionID is the charge a
+    /// POS line is swopped for.
     /// </summary>
     public class ReservationProductDetails
     {
+        public int TransactionID { get; set; }
         public int ReservationID { get; set; }
         public int ProductID { get; set; }
         public bool IsPOSPrinted { get; set; }
