@@ -338,7 +338,7 @@ namespace SdlUtils
             IDatabase lDB = pDB ?? DatabaseHandler.GetDatabaseHandler();
             try
             {
-                lDB.CreateCommand("SELECT TransactionID, " + string.Join(", ", columnValues(new SdhTransactionModel()).Select(c => c.Column)) + " FROM SdTransactions" + pSqlTail, pDBTran);
+                lDB.CreateCommand("SELECT TransactionID, " + string.Join(", ", columnValues(new SdhTransactionModel()).Select(c => c.Column)) + " FROM SdTransactions " + pSqlTail, pDBTran);
                 foreach (var lParam in pParams)
                 {
                     lDB.AddParameter(lParam.Name, DbType.Int32, lParam.Value, ParameterDirection.Input);

@@ -29,8 +29,8 @@ namespace StandalonePOS.Tests
                 "INSERT INTO SxReservationContacts (ReservationID, ContactID, HaveAccount) VALUES (1234, 55, 1), (1235, 56, 1), (1236, 57, 1), (1237, 57, 1)",
                 "INSERT INTO SdPosTabs (PosTabID, Name, UserID, Closed, IsDeleted) VALUES (42, 'T5', 1, 0, 0), (43, 'T6', 1, 0, 0)",
                 // Line 3 is prepaid.
-                "INSERT INTO SdTransactions (TransactionID, PosTabID, ProductID, Quantity, UnitPrice, Amount, IsPrePaid, IsCashSale, IsTransferred, ConsumedIndicator) VALUES " +
-                "(1, 42, 2001, 1, 20, 20, 0, 1, 0, 0), (2, 42, 2001, 2, 15, 30, 0, 1, 0, 0), (3, 42, 2001, 1, 5, 5, 1, 1, 0, 0), (4, 43, 2001, 1, 8, 8, 0, 1, 0, 0)");
+                "INSERT INTO SdTransactions (TransactionID, PosTabID, ProductID, Quantity, UnitPrice, Amount, IsPrePaid, IsCashSale, IsTransferred, ConsumedIndicator, ReturnedType) VALUES " +
+                "(1, 42, 2001, 1, 20, 20, 0, 1, 0, 0, 0), (2, 42, 2001, 2, 15, 30, 0, 1, 0, 0, 0), (3, 42, 2001, 1, 5, 5, 1, 1, 0, 0, 0), (4, 43, 2001, 1, 8, 8, 0, 1, 0, 0, 0)");
         }
 
         /// <summary>Every row pSql selects: columns joined by '|', rows by ';'.</summary>
@@ -59,7 +59,7 @@ namespace StandalonePOS.Tests
             Assert.Equal("1|1234|55|||0|Acc;2|1234|55|||0|Acc;3|||||1|", lines("WHERE PosTabID=42"));
             Assert.Equal("1|1234|1", rows("SELECT Closed, ExternalReservationID, Closed_UserID FROM SdPosTabs WHERE PosTabID=42"));
             Assert.Equal("50", TestDatabase.Scalar("SELECT Balance FROM SdReservations WHERE ReservationID=1234"));
-            Assert.Equal("T5Closed to reservation : folio# 1234", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=42"));
+            Assert.Equal("Table : T5 Closed to reservation : folio# 1234", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=42"));
         }
 
         [Fact]
@@ -67,7 +67,7 @@ namespace StandalonePOS.Tests
         {
             Assert.True(await TransactionsController.TransferPOSTransToRoom(42, 1, "", new ReserTagInfo { ResID = 0, ContactID = -1, AccountID = 70, Name = "Acme " }));
             Assert.Equal("1|||70||0|Acc;2|||70||0|Acc", lines("WHERE PosTabID=42 AND IsPrePaid=0"));
-            Assert.Equal("T5Closed to account : Acme", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=42"));
+            Assert.Equal("Table : T5 Closed to account : Acme", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=42"));
 
             // A conference charge is made on the "Conf" terminal and names the conference.
             Assert.True(await TransactionsController.TransferPOSTransToRoom(43, 1, "", new ReserTagInfo { ResID = 1235, IsConference = true, ContactID = 56, AccountID = 70 }));
@@ -86,7 +86,7 @@ namespace StandalonePOS.Tests
             Assert.True(await TransactionsController.TransferPOSTransDirectlyToRoom(42, 1, ""));
             // The prepaid line stays allocated but is not charged.
             Assert.Equal("1|1234|55|||0|Acc;2|1235|56|||0|Acc;3|||||1|", lines("WHERE PosTabID=42"));
-            Assert.Equal("T5Closed to multiple reservations", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=42"));
+            Assert.Equal("Table : T5 Closed to multiple reservations", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=42"));
             Assert.Equal("Allocated To : Ann Lee", TransactionsController.GetTransactions(42, true, "").Select(t => t.Description).FirstOrDefault(d => d != null && d.Contains("Ann")));
 
             // A closed table gives false, though its allocated lines still move.
@@ -104,7 +104,7 @@ namespace StandalonePOS.Tests
             // cancelled and 5558 is a POS line already on the folio: only the first two are unprocessed.
             TestDatabase.Exec("INSERT INTO SdTransactions (TransactionID, PosTabID, ReservationID, ContactID, AccountID, ProductID, PackageID, Quantity, UnitPrice, Amount, IsPOSPrinted, ConsumedIndicator, Cancel_TransactionID, DateEffective) VALUES " +
                 "(5555, NULL, 1234, 55, NULL, 2001, 7, 1, 18, 18, 0, 0, NULL, '2026-01-05 00:00:00.000'), (5556, NULL, 1234, NULL, 70, 2001, 7, 1, 18, 18, 0, 0, NULL, NULL), " +
-                "(5557, NULL, 1234, 55, NULL, 2001, 7, 1, 18, 18, 0, 0, 5559, NULL), (5558, 43, 1234, 55, NULL, 2001, NULL, 1, 8, 8, 0, 0, NULL, NULL)");
+                "(5557, NULL, 1234, 55, NULL, 2001, 7, 1, 18, 18, 0, 0, 9999, NULL), (5558, 43, 1234, 55, NULL, 2001, NULL, 1, 8, 8, 0, 0, NULL, NULL)");
             string ids(List<ReservationProductDetails> pList) => string.Join(",", pList.Select(p => p.TransactionID));
             Assert.Equal("5555,5556", ids(ProductsController.GetReservationsUnProcessedProducts(1234, -1, -1)));
             Assert.Equal("5556", ids(ProductsController.GetReservationsUnProcessedProducts(1234, 70, 55)));
@@ -114,7 +114,7 @@ namespace StandalonePOS.Tests
             var lSwop = ProductsController.LoadPosSwopProducts(SdhTransaction.GetTransactions(new List<int> { 1, 2 }));
             Assert.Equal("1:1:20,2:2:30", string.Join(",", lSwop.Select(s => s.TransactionID + ":" + s.Qty + ":" + s.Amount)));
             Assert.True(ProductsController.SwopPosProducts(lSwop.Take(1).ToList(), 5555, true, 1));
-            Assert.Equal("1234|7|55|18|18|1|Acc|0|2026-01-05 00:00:00", rows("SELECT ReservationID, PackageID, ContactID, Amount, UnitPrice, ConsumedIndicator, TerminalID, IsCashSale, DateEffective FROM SdTransactions WHERE TransactionID=1"));
+            Assert.Equal("1234|7|55|18|18|1|Acc|0|2026-01-05 00:00:00.000", rows("SELECT ReservationID, PackageID, ContactID, Amount, UnitPrice, ConsumedIndicator, TerminalID, IsCashSale, DateEffective FROM SdTransactions WHERE TransactionID=1"));
             Assert.NotEqual("", TestDatabase.Scalar("SELECT Cancel_TransactionID FROM SdTransactions WHERE TransactionID=5555"));
             Assert.Equal("5556", ids(ProductsController.GetReservationsUnProcessedProducts(1234, -1, -1)));
 
