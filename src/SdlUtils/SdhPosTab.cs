@@ -111,12 +111,6 @@ namespace SdlUtils
             return lTabs;
         }
 
-        /// <summary>The in-house reservations and conferences a tab can be charged to.</summary>
-        public static List<ReserTagInfo> LoadInHouseReservations() => throw new NotImplementedException("TODO");
-
-        /// <summary>Products of a reservation, account or contact that the POS has not processed.</summary>
-        public static List<ReservationProductDetails> GetResUnProcessedProducts(int pResID, int pAccountID, int pContactID) => throw new NotImplementedException("TODO");
-
         /// <summary>A tab's name; "" for an unknown tab.</summary>
         public static string GetName(int pPosTabID)
         {
@@ -165,11 +159,5 @@ namespace SdlUtils
                 Rooms = new List<int>()
             };
         }
-
-        /// <summary>
-        /// INSERT INTO SdPosTabs for a synced tab; the caller binds @Closed_Date, @DateCreated and
-        /// @PosSyncedDate. pSavePosTabID true writes the tab's own PosTabID.
-        /// </summary>
-        public static string GetSavePosTabString(SdhPosTabModel pPosTab, bool pSavePosTabID) => throw new NotImplementedException("TODO");
     }
 }
