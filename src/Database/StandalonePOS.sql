@@ -97,7 +97,9 @@ CREATE TABLE SdReservations (
     ReservationID int PRIMARY KEY, ProductID int, ContactID int, Account_ContactID int, Other_AccountID int,
     Agent_AccountID int, Agent2_AccountID int, ReservationStatusID int,
     IsConference bit, IsConfRoom bit, POSBlock bit, IsTentative bit, IsActive bit,
-    DateArrival datetime, DateDepart datetime, GroupName nvarchar(255)
+    DateArrival datetime, DateDepart datetime, GroupName nvarchar(255),
+    Balance money,
+    ConfResID int, GroupReservationFolio int
 );
 CREATE TABLE SxReservationContacts (ReservationID int, ContactID int, HaveAccount bit);
 CREATE TABLE SxReservationBillAccounts (ReservationID int, ContactID int, AccountID int);
@@ -167,7 +169,7 @@ CREATE TABLE SdlPOSRevenueCentres (
     POSRevenueID int PRIMARY KEY, Name nvarchar(100), IsActive bit, Accomodation bit, Conference bit, POS bit
 );
 CREATE TABLE SxPOSRateRules (
-    POSRateRuleID int PRIMARY KEY, LinkID int, RateID int, ProductID int, ProductTypeID int, SubCategoryID int,
+    POSRateRuleID int, LinkID int PRIMARY KEY, RateID int, ProductID int, ProductTypeID int, SubCategoryID int,
     ValueFrom nvarchar(50), ValueTo nvarchar(50), ReplaceValue1 nvarchar(50), ReplaceValue2 nvarchar(50),
     ReplaceValue3 decimal(18,4), ReplaceValue4 decimal(18,4), WeekDays nvarchar(50), TerminalNo nvarchar(max),
     IsActive bit
