@@ -36,6 +36,7 @@ CREATE TABLE SdPosTabs (
     StandalonePosTabID int, UserID int, Closed_UserID int, HeldByUserID int, AccountID int, ContactID int,
     ExternalReservationID int, ExternalResContactID int, ExternalResAccountID int, ExternalAccountID int,
     CNOrigPosTabID int, OnlineOrderID int, Covers int,
+    DocketPrintCount int,
     Name nvarchar(100), SeparatorIndexes nvarchar(max), OpenTerminalID nvarchar(50),
     BuyerAddress nvarchar(255), BuyerLPONumber nvarchar(100), BuyerRegName nvarchar(255),
     BuyerTaxAccName nvarchar(255), BuyerTPIN nvarchar(100),

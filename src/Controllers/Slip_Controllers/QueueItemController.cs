@@ -1,8 +1,15 @@
+using DatabaseHandlers;
+using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Structs;
+using Logging;
+using Newtonsoft.Json;
+using SdlUtils;
 using StandalonePOS.Controllers.Slip_Controllers.Interfaces;
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 
 namespace StandalonePOS.Controllers.Slip_Controllers
 {
@@ -11,14 +18,69 @@ namespace StandalonePOS.Controllers.Slip_Controllers
     /// </summary>
     public partial class QueueItemController : IOrder, ICashup, IDocket, IPayout, ICashupSummary
     {
+        // The columns of SlipQueue apart from QueueID, in the order Save binds and the constructor reads them.
+        private const string mColumns = "PosTabID,UserID,POSTerminalID,SlipType,DateQueued,TransactionIDs,CashupID,ReservationID," +
+                                        "AccountName,RoomName,PrintRaw,UserFirstName,UserLastName,SupervisorID,ShowDeletedTables,InvoiceID," +
+                                        "FailureReason,ProductsPerPrinterList,OrderItems,IsVoid,IsCashDrawer,CMIsSummaryCashup,CMUserID," +
+                                        "CMStartDate,CMEndDate,CMSummaryUserIDs,CMCashupDate,IsStandalone";
+
         public QueueItemController()
         {
         }
 
-        /// <summary>Loads the job with this QueueID.</summary>
+        /// <summary>Loads the job with this QueueID; an unknown id leaves QueueID -1 and no slip type.</summary>
         public QueueItemController(int pQueueID)
         {
-            throw new NotImplementedException("TODO");
+            QueueID = -1;
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand("SELECT QueueID," + mColumns + " FROM SlipQueue WHERE QueueID=@QueueID");
+                    lDB.AddParameter("@QueueID", DbType.Int32, pQueueID, ParameterDirection.Input);
+                    using (var lReader = lDB.ExecuteReader())
+                    {
+                        if (!lReader.Read())
+                            return;
+
+                        int i = 0;
+                        QueueID = lDB.SQLGetId(lReader, i++);
+                        PosTabID = lDB.SQLGetId(lReader, i++);
+                        UserID = lDB.SQLGetId(lReader, i++);
+                        POSTerminalID = lDB.SQLGetId(lReader, i++);
+                        SlipType = (SlipTypes)lDB.SQLGetId(lReader, i++);
+                        DateQueued = lDB.SQLGetDateTime(lReader, i++);
+                        TransactionIDs = idList(lDB.SQLGetString(lReader, i++));
+                        CashupID = lDB.SQLGetId(lReader, i++);
+                        ReservationID = lDB.SQLGetId(lReader, i++);
+                        AccountName = lDB.SQLGetString(lReader, i++);
+                        RoomName = lDB.SQLGetString(lReader, i++);
+                        PrintRaw = lDB.SQLGetBoolean(lReader, i++);
+                        UserFirstName = lDB.SQLGetString(lReader, i++);
+                        UserLastName = lDB.SQLGetString(lReader, i++);
+                        SupervisorID = lDB.SQLGetId(lReader, i++);
+                        ShowDeletedTables = lDB.SQLGetBoolean(lReader, i++);
+                        InvoiceID = lDB.SQLGetId(lReader, i++);
+                        FailureReason = lDB.SQLGetString(lReader, i++);
+                        ProductsPerPrinterList = GetObjectFromJson<List<POSProductsPerPrinter>>(lDB.SQLGetString(lReader, i++));
+                        OrderItems = GetObjectFromJson<List<PosTransactionListViewDetails>>(lDB.SQLGetString(lReader, i++));
+                        IsVoid = lDB.SQLGetBoolean(lReader, i++);
+                        IsCashDrawer = lDB.SQLGetBoolean(lReader, i++);
+                        CMIsSummaryCashup = lDB.SQLGetBoolean(lReader, i++);
+                        CMUserID = lDB.SQLGetId(lReader, i++);
+                        CMStartDate = lDB.SQLGetDateTime(lReader, i++);
+                        CMEndDate = lDB.SQLGetDateTime(lReader, i++);
+                        CMSummaryUserIDs = idList(lDB.SQLGetString(lReader, i++));
+                        CMCashupDate = lDB.SQLGetDateTime(lReader, i++);
+                        IsStandalone = lDB.SQLGetBoolean(lReader, i);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.LordaliaGeneralError, "Could not load print queue item " + pQueueID, ex);
+                throw;
+            }
         }
 
         public int QueueID { get; set; }
@@ -57,15 +119,98 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         public bool IsStandalone { get; set; }
 
         /// <summary>Inserts the job (QueueID -1) or updates it.</summary>
-        public bool Save() => throw new NotImplementedException("TODO");
+        public bool Save()
+        {
+            try
+            {
+                string lSql = QueueID == -1
+                    ? "INSERT INTO SlipQueue (" + mColumns + ") VALUES (@" + mColumns.Replace(",", ",@") + ")"
+                    : "UPDATE SlipQueue SET " + string.Join(",", mColumns.Split(',').Select(C => C + "=@" + C)) + " WHERE QueueID=@QueueID";
 
-        /// <summary>Deletes a job.</summary>
-        public static bool Delete(int pQueueID) => throw new NotImplementedException("TODO");
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand(lSql);
+                    lDB.AddParameter("@QueueID", DbType.Int32, QueueID, ParameterDirection.Input);
+                    lDB.AddParameter("@PosTabID", DbType.Int32, PosTabID, ParameterDirection.Input);
+                    lDB.AddParameter("@UserID", DbType.Int32, UserID, ParameterDirection.Input);
+                    lDB.AddParameter("@POSTerminalID", DbType.Int32, POSTerminalID, ParameterDirection.Input);
+                    lDB.AddParameter("@SlipType", DbType.Int32, (int)SlipType, ParameterDirection.Input);
+                    lDB.AddParameter("@DateQueued", DbType.DateTime, date(DateQueued), ParameterDirection.Input);
+                    lDB.AddParameter("@TransactionIDs", DbType.String, idText(TransactionIDs), ParameterDirection.Input);
+                    lDB.AddParameter("@CashupID", DbType.Int32, CashupID, ParameterDirection.Input);
+                    lDB.AddParameter("@ReservationID", DbType.Int32, ReservationID, ParameterDirection.Input);
+                    lDB.AddParameter("@AccountName", DbType.String, AccountName, ParameterDirection.Input);
+                    lDB.AddParameter("@RoomName", DbType.String, RoomName, ParameterDirection.Input);
+                    lDB.AddParameter("@PrintRaw", DbType.Boolean, PrintRaw, ParameterDirection.Input);
+                    lDB.AddParameter("@UserFirstName", DbType.String, UserFirstName, ParameterDirection.Input);
+                    lDB.AddParameter("@UserLastName", DbType.String, UserLastName, ParameterDirection.Input);
+                    lDB.AddParameter("@SupervisorID", DbType.Int32, SupervisorID, ParameterDirection.Input);
+                    lDB.AddParameter("@ShowDeletedTables", DbType.Boolean, ShowDeletedTables, ParameterDirection.Input);
+                    lDB.AddParameter("@InvoiceID", DbType.Int32, InvoiceID, ParameterDirection.Input);
+                    lDB.AddParameter("@FailureReason", DbType.String, FailureReason, ParameterDirection.Input);
+                    lDB.AddParameter("@ProductsPerPrinterList", DbType.String, ProductsPerPrinterList == null ? null : JsonConvert.SerializeObject(ProductsPerPrinterList), ParameterDirection.Input);
+                    lDB.AddParameter("@OrderItems", DbType.String, OrderItems == null ? null : JsonConvert.SerializeObject(OrderItems), ParameterDirection.Input);
+                    lDB.AddParameter("@IsVoid", DbType.Boolean, IsVoid, ParameterDirection.Input);
+                    lDB.AddParameter("@IsCashDrawer", DbType.Boolean, IsCashDrawer, ParameterDirection.Input);
+                    lDB.AddParameter("@CMIsSummaryCashup", DbType.Boolean, CMIsSummaryCashup, ParameterDirection.Input);
+                    lDB.AddParameter("@CMUserID", DbType.Int32, CMUserID, ParameterDirection.Input);
+                    lDB.AddParameter("@CMStartDate", DbType.DateTime, date(CMStartDate), ParameterDirection.Input);
+                    lDB.AddParameter("@CMEndDate", DbType.DateTime, date(CMEndDate), ParameterDirection.Input);
+                    lDB.AddParameter("@CMSummaryUserIDs", DbType.String, idText(CMSummaryUserIDs), ParameterDirection.Input);
+                    lDB.AddParameter("@CMCashupDate", DbType.DateTime, date(CMCashupDate), ParameterDirection.Input);
+                    lDB.AddParameter("@IsStandalone", DbType.Boolean, IsStandalone, ParameterDirection.Input);
+                    return lDB.ExecuteNonQuery() > 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.LordaliaGeneralError, "Could not save print queue item " + QueueID, ex);
+                return false;
+            }
+        }
+
+        /// <summary>Deletes a job; false when no row was deleted.</summary>
+        public static bool Delete(int pQueueID)
+        {
+            return execute("DELETE FROM SlipQueue WHERE QueueID=@QueueID", pQueueID, null);
+        }
 
         /// <summary>Keeps a job and flags it with the reason it failed to print.</summary>
-        public static void PrintFailure(int pQueueID, string pReason) => throw new NotImplementedException("TODO");
+        public static void PrintFailure(int pQueueID, string pReason)
+        {
+            execute("UPDATE SlipQueue SET FailureReason=@Reason WHERE QueueID=@QueueID", pQueueID, pReason);
+        }
 
         /// <summary>Reads a JSON column; null or empty gives the default.</summary>
-        public static T GetObjectFromJson<T>(string pJson) => throw new NotImplementedException("TODO");
+        public static T GetObjectFromJson<T>(string pJson)
+        {
+            return string.IsNullOrEmpty(pJson) ? default(T) : JsonConvert.DeserializeObject<T>(pJson);
+        }
+
+        private static bool execute(string pSql, int pQueueID, string pReason)
+        {
+            try
+            {
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+                {
+                    lDB.CreateCommand(pSql);
+                    lDB.AddParameter("@QueueID", DbType.Int32, pQueueID, ParameterDirection.Input);
+                    lDB.AddParameter("@Reason", DbType.String, pReason, ParameterDirection.Input);
+                    return lDB.ExecuteNonQuery() > 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.LordaliaGeneralError, "Could not update print queue item " + pQueueID, ex);
+                return false;
+            }
+        }
+
+        // An unset date (DateTime.MinValue) is stored as NULL, which SQL Server's datetime cannot hold otherwise.
+        private static object date(DateTime pDate) => pDate == DateTime.MinValue ? null : (object)pDate;
+
+        private static string idText(List<int> pIDs) => pIDs == null ? null : string.Join(",", pIDs);
+
+        private static List<int> idList(string pText) => pText.Split(',').Where(S => S.Length > 0).Select(int.Parse).ToList();
     }
 }

@@ -1,7 +1,9 @@
+using Infrastructure.Common.Enums;
+using Infrastructure.Common.Utilities;
 using POSSlipBuilder.Models;
 using StandalonePOS.Controllers.Slip_Controllers.Interfaces;
 using StandalonePOS.Controllers.Slip_Controllers.Models;
-using System;
+using System.Linq;
 
 namespace StandalonePOS.Controllers.Slip_Controllers
 {
@@ -11,9 +13,60 @@ namespace StandalonePOS.Controllers.Slip_Controllers
     public partial class SlipDocketController
     {
         /// <summary>Queues a docket job with every field of pData.</summary>
-        public static bool Process(DocketModel pData, bool pIsStandalone = false) => throw new NotImplementedException("TODO");
+        public static bool Process(DocketModel pData, bool pIsStandalone = false)
+        {
+            var queueItem = new QueueItemController
+            {
+                QueueID = -1,
+                SlipType = SlipTypes.Docket,
+                DateQueued = Methods.GetCurrentDate(),
+                ReservationID = pData.ReservationID,
+                AccountName = pData.AccountName,
+                RoomName = pData.RoomName,
+                POSTerminalID = pData.POSTerminalID,
+                PrintRaw = pData.PrintRaw,
+                UserID = pData.UserID,
+                UserFirstName = pData.UserFirstName,
+                UserLastName = pData.UserLastName,
+                SupervisorID = pData.SupervisorID,
+                ShowDeletedTables = pData.ShowDeletedTables,
+                PosTabID = pData.PosTabID,
+                InvoiceID = pData.InvoiceID,
+                IsStandalone = pIsStandalone
+            };
 
-        /// <summary>What the docket of a queued job prints; null for an invalid docket.</summary>
-        public static DocketConstructionData GetFormattedSlipData(IDocket pItem) => throw new NotImplementedException("TODO");
+            return queueItem.Save();
+        }
+
+        /// <summary>
+        /// What the docket of a queued job prints; null for an invalid docket: no tab or invoice with
+        /// lines, or a deleted tab when deleted tables are not shown.
+        /// </summary>
+        public static DocketConstructionData GetFormattedSlipData(IDocket pItem)
+        {
+            if (pItem.PosTabID <= 0 && pItem.InvoiceID <= 0)
+                return null;
+
+            // An invoice's docket lists the invoice's lines and is logged against their tab.
+            var lines = POSSlipBuilder.Unformatted.DocketSlip.LoadLines(pItem.PosTabID, pItem.InvoiceID);
+            int posTabID = pItem.InvoiceID > 0 ? (lines.Count > 0 ? lines[0].PosTabID : -1) : pItem.PosTabID;
+            var posTab = posTabID > 0 ? TablesController.Load(posTabID) : null;
+            if (posTab == null || (posTab.IsDeleted && !pItem.ShowDeletedTables))
+                return null;
+
+            var terminal = SdlUtils.SdhTerminal.Load(pItem.POSTerminalID);
+
+            return new DocketConstructionData
+            {
+                PosTab = posTab,
+                TableName = posTab.Name,
+                BalanceDue = pItem.InvoiceID > 0 ? lines.Sum(L => L.Amount) : TablesController.GetTabBalanceFromDatabase(posTabID),
+                ActiveUserID = pItem.UserID,
+                SupervisorID = pItem.SupervisorID,
+                PrinterName = terminal != null ? terminal.Printer : "",
+                UserName = (pItem.UserFirstName + " " + pItem.UserLastName).Trim(),
+                Lines = lines
+            };
+        }
     }
 }

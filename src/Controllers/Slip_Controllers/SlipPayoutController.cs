@@ -1,7 +1,9 @@
+using Infrastructure.Common.Enums;
+using Infrastructure.Common.Utilities;
 using POSSlipBuilder.Models;
+using POSSlipBuilder.Unformatted;
 using StandalonePOS.Controllers.Slip_Controllers.Interfaces;
 using StandalonePOS.Controllers.Slip_Controllers.Models;
-using System;
 using System.Collections.Generic;
 
 namespace StandalonePOS.Controllers.Slip_Controllers
@@ -12,9 +14,33 @@ namespace StandalonePOS.Controllers.Slip_Controllers
     public partial class SlipPayoutController
     {
         /// <summary>Queues a payout job for the payout lines of pData.</summary>
-        public static bool Process(PayoutPrintModel pData, bool pIsStandalone = false) => throw new NotImplementedException("TODO");
+        public static bool Process(PayoutPrintModel pData, bool pIsStandalone = false)
+        {
+            var queueItem = new QueueItemController
+            {
+                QueueID = -1,
+                SlipType = SlipTypes.Payout,
+                DateQueued = Methods.GetCurrentDate(),
+                PrintRaw = true,
+                UserID = pData.UserID,
+                POSTerminalID = pData.POSTerminalID,
+                TransactionIDs = pData.TransactionsIDs,
+                IsStandalone = pIsStandalone
+            };
+
+            return queueItem.Save();
+        }
 
         /// <summary>The payout slips of a queued job (at least one), typed Payout.</summary>
-        public static List<SlipData> GetSlips(IPayout pItem) => throw new NotImplementedException("TODO");
+        public static List<SlipData> GetSlips(IPayout pItem)
+        {
+            var posTerminalInformation = SdlUtils.SdhTerminal.Load(pItem.POSTerminalID);
+
+            var payoutSlip = PayoutSlip.GetPayoutSlip(pItem.TransactionIDs, pItem.UserID, posTerminalInformation);
+            payoutSlip.PrintRaw = pItem.PrintRaw;
+            payoutSlip.SlipType = SlipTypes.Payout;
+
+            return new List<SlipData> { payoutSlip };
+        }
     }
 }

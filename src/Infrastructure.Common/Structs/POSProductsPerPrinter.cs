@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Infrastructure.Common.Structs
 {
     /// <summary>
@@ -5,6 +7,11 @@ namespace Infrastructure.Common.Structs
     /// </summary>
     public class POSProductsPerPrinter
     {
+        /// <summary>The printer the slip goes to.</summary>
+        public string mPrinter;
+        /// <summary>The products of the order printed on it.</summary>
+        public List<int> mProductIDs;
+        /// <summary>A message printed at the foot of the slip.</summary>
         public string mComment;
     }
 }

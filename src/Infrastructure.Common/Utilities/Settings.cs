@@ -23,6 +23,8 @@ namespace Infrastructure.Common.Utilities
         public string LogFile { get; set; } = "StandalonePOS.log";
         /// <summary>Database holding the shared tables (SdAccounts, SdContacts, SdlTitles); empty for this database.</summary>
         public string SharedDatabase { get; set; } = "";
+        /// <summary>Folder where the cash-drawer stand-in records each opening, one file per printer.</summary>
+        public string CashDrawerFolder { get; set; } = "CashDrawer";
 
         public static Settings Current => mCurrent.Value;
 

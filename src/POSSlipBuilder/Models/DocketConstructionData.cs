@@ -1,4 +1,5 @@
 using Infrastructure.Common.Models;
+using System.Collections.Generic;
 
 namespace POSSlipBuilder.Models
 {
@@ -13,5 +14,11 @@ namespace POSSlipBuilder.Models
         public decimal BalanceDue { get; set; }
         public int ActiveUserID { get; set; }
         public int SupervisorID { get; set; }
+        /// <summary>The terminal's printer the docket prints on.</summary>
+        public string PrinterName { get; set; }
+        /// <summary>The waiter named on the docket.</summary>
+        public string UserName { get; set; }
+        /// <summary>The docket's lines (Quantity, Comments, Amount).</summary>
+        public List<SdhTransactionModel> Lines { get; set; }
     }
 }

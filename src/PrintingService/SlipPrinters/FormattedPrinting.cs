@@ -1,5 +1,8 @@
 using Infrastructure.Common.Enums;
+using Logging;
+using SdlUtils;
 using System;
+using System.Drawing;
 using System.Drawing.Printing;
 
 namespace PrintingService.SlipPrinters
@@ -10,9 +13,42 @@ namespace PrintingService.SlipPrinters
     public partial class FormattedPrinting
     {
         /// <summary>Prints a document; returns the error text, empty on success.</summary>
-        public string Print(PrintDocument pDocument) => throw new NotImplementedException("TODO");
+        public string Print(PrintDocument pDocument)
+        {
+            try
+            {
+                pDocument.PrintController = new StandardPrintController();
+                pDocument.Print();
+                return "";
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not print " + pDocument.DocumentName + " on " + pDocument.PrinterSettings.PrinterName, ex);
+                return (ex.InnerException ?? ex).Message;
+            }
+        }
 
-        /// <summary>Prints a slip's text on a printer; returns the error text, empty on success.</summary>
-        public string Print(SlipTypes pSlipType, string pPrinterName, string pSlipText) => throw new NotImplementedException("TODO");
+        /// <summary>Prints a slip's text on a printer, in a fixed-width font; returns the error text, empty on success.</summary>
+        public string Print(SlipTypes pSlipType, string pPrinterName, string pSlipText)
+        {
+            var lines = (pSlipText ?? "").TrimEnd().Replace("\r", "").Split('\n');
+            int next = 0;
+
+            var document = new PrintDocument { DocumentName = pSlipType.ToString() };
+            document.PrinterSettings.PrinterName = pPrinterName ?? "";
+            document.PrintPage += (sender, e) =>
+            {
+                using (var font = new Font(FontFamily.GenericMonospace, 9))
+                {
+                    float y = e.MarginBounds.Top;
+                    float height = font.GetHeight(e.Graphics);
+                    for (; next < lines.Length && y + height <= e.MarginBounds.Bottom; next++, y += height)
+                        e.Graphics.DrawString(lines[next], font, Brushes.Black, e.MarginBounds.Left, y);
+                }
+                e.HasMorePages = next < lines.Length;
+            };
+
+            return Print(document);
+        }
     }
 }
