@@ -40,10 +40,12 @@ namespace PrintingService.SlipPrinters
             {
                 using (var font = new Font(FontFamily.GenericMonospace, 9))
                 {
-                    float y = e.MarginBounds.Top;
+                    // Laid out in points: the margins are in hundredths of an inch.
+                    e.Graphics.PageUnit = GraphicsUnit.Point;
+                    float y = e.MarginBounds.Top * 0.72f;
                     float height = font.GetHeight(e.Graphics);
-                    for (; next < lines.Length && y + height <= e.MarginBounds.Bottom; next++, y += height)
-                        e.Graphics.DrawString(lines[next], font, Brushes.Black, e.MarginBounds.Left, y);
+                    for (; next < lines.Length && y + height <= e.MarginBounds.Bottom * 0.72f; next++, y += height)
+                        e.Graphics.DrawString(lines[next], font, Brushes.Black, e.MarginBounds.Left * 0.72f, y);
                 }
                 e.HasMorePages = next < lines.Length;
             };
