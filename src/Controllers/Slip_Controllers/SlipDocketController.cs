@@ -51,7 +51,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
             var lines = POSSlipBuilder.Unformatted.DocketSlip.LoadLines(pItem.PosTabID, pItem.InvoiceID);
             int posTabID = pItem.InvoiceID > 0 ? (lines.Count > 0 ? lines[0].PosTabID : -1) : pItem.PosTabID;
             var posTab = posTabID > 0 ? TablesController.Load(posTabID) : null;
-            if (posTab == null || (posTab.IsDeleted && !pItem.ShowDeletedTables))
+            if (posTab == null || posTab.PosTabID <= 0 || (posTab.IsDeleted && !pItem.ShowDeletedTables))
                 return null;
 
             var terminal = SdlUtils.SdhTerminal.Load(pItem.POSTerminalID);
