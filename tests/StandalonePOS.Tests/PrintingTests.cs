@@ -79,6 +79,43 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
+        public void StandaloneOrder_PrintsOneSlipOnEachPrinter_AndClearsTheQueue()
+        {
+            clearPdfs("POSKitchen", "POSBar");
+            var lOrder = order((101, "POSKitchen"), (201, "POSBar"));
+            lOrder.PosProductsPerPrinterList[0].mComment = "Allergy: nuts";
+
+            Assert.True(StandalonePrintingController.ProcessStandaloneSlips(lOrder));
+
+            string lKitchen = printedText("POSKitchen"), lBar = printedText("POSBar");
+            Assert.Contains("Table: Table 7", lKitchen);
+            Assert.Contains("2 x Burger", lKitchen);
+            Assert.Contains("Allergy: nuts", lKitchen);
+            Assert.DoesNotContain("Beer", lKitchen);
+            Assert.Contains("Table: Table 7", lBar);
+            Assert.Contains("1 x Beer", lBar);
+            Assert.DoesNotContain("Burger", lBar);
+            Assert.Equal(0, queueCount());
+        }
+
+        [Fact]
+        public void StandaloneDocket_PrintsTheTablesLinesAndBalance()
+        {
+            clearPdfs("POSKitchen");
+            TestDatabase.Exec("INSERT INTO SdTransactions (PosTabID, PaymentTypeID, Quantity, Comments, Amount) VALUES (42, 1, 1, 'Cash', -10)");
+
+            Assert.True(StandalonePrintingController.ProcessStandaloneDockets(new DocketModel { PosTabID = 42, POSTerminalID = 3, UserID = 1, UserFirstName = "Anna", UserLastName = "Smith" }));
+
+            string lText = printedText("POSKitchen");
+            Assert.Contains("Table: Table 7", lText);
+            Assert.Contains("Served by: Anna Smith", lText);
+            Assert.Matches(@"2 x Burger\s+30\.00", lText);
+            Assert.Matches(@"1 x Beer\s+5\.00", lText);
+            Assert.Matches(@"Balance Due\s+25\.00", lText);
+            Assert.Equal(0, queueCount());
+        }
+
+        [Fact]
         public void StandaloneCashup_PrintsItsTotals_FromTheCashupRows()
         {
             clearPdfs("POSKitchen");
@@ -106,6 +143,22 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
+        public void SlipForAPrinterNotInstalled_StaysQueuedWithItsFailureReason()
+        {
+            Assert.False(StandalonePrintingController.ProcessStandaloneSlips(order((101, "POSNowhere"))));
+
+            Assert.Equal(1, queueCount());
+            Assert.Contains("POSNowhere", TestDatabase.Scalar("SELECT FailureReason FROM SlipQueue"));
+
+            // A reprint rebuilds the job from its row and fails the same way.
+            int lQueueID = int.Parse(TestDatabase.Scalar("SELECT QueueID FROM SlipQueue"));
+            TestDatabase.Exec("UPDATE SlipQueue SET FailureReason=NULL");
+            Assert.False(StandalonePrintingController.ReprintSlipFromQueue(lQueueID));
+            Assert.Contains("POSNowhere", TestDatabase.Scalar("SELECT FailureReason FROM SlipQueue"));
+            Assert.False(StandalonePrintingController.ReprintSlipFromQueue(0));
+        }
+
+        [Fact]
         public void UpdatePOSPrinterQueue_DeletesPrintedJobs_AndFlagsFailedOnes()
         {
             for (int i = 0; i < 3; i++)
@@ -125,6 +178,33 @@ namespace StandalonePOS.Tests
             Assert.Equal("Table : Table 7 - Docket Printed. Balance Due: 35.00 (Supervisor: Ben Cole)", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=42"));
             // The last delete decides the result: a job already gone gives false.
             Assert.False(SlipQueueController.UpdatePOSPrinterQueue(new List<UpdateQueueModel> { new UpdateQueueModel { QueueID = lIDs[2], Printed = true } }));
+        }
+
+        [Fact]
+        public void Queue_LoadsOnlyTheLastHour_AndEachPollKeepsStandaloneJobsApart()
+        {
+            Assert.True(SlipPayoutController.Process(new PayoutPrintModel { UserID = 1, POSTerminalID = 3, TransactionsIDs = new List<int> { 1 } }, true));
+            Assert.True(CashDrawerController.Process(1, 4, false));
+            Assert.True(SlipDocketController.Process(new DocketModel { PosTabID = 42, POSTerminalID = 3, UserID = 1 }, true));
+            TestDatabase.Exec("INSERT INTO SlipQueue (SlipType, DateQueued, IsStandalone, IsCashDrawer, PrintRaw) VALUES " +
+                              "(4, '" + DateTime.Now.AddMinutes(-61).ToString("yyyy-MM-dd HH:mm:ss.fff") + "', 1, 0, 1), " +
+                              "(6, '" + DateTime.Now.AddMinutes(-61).ToString("yyyy-MM-dd HH:mm:ss.fff") + "', 0, 1, 0)");
+
+            Assert.Equal(3, SlipQueueController.LoadAll().Count);
+            Assert.Equal(SlipTypes.Payout, Assert.Single(SlipQueueController.GetSlipsToPrint(new List<string> { "POSKitchen" }, true)).SlipType);
+            Assert.Empty(SlipQueueController.GetSlipsToPrint(new List<string> { "POSKitchen" }, false));
+            Assert.Equal("POSNowhere", Assert.Single(SlipQueueController.GetCashDrawerItemsToOpen(false)).PrinterName);
+            Assert.Empty(SlipQueueController.GetCashDrawerItemsToOpen(true));
+            var lDocket = Assert.Single(SlipQueueController.GetFormattedDocketSlipsToPrint(true));
+            Assert.Equal(("Table 7", 35m, "POSKitchen", 2), (lDocket.TableName, lDocket.BalanceDue, lDocket.PrinterName, lDocket.Lines.Count));
+
+            // An invoice's docket lists the invoice's lines; a docket of no tab or invoice is dropped.
+            TestDatabase.Exec("INSERT INTO SxInvoiceTransaction (InvoiceID, TransactionID) VALUES (5, 2)");
+            Assert.True(SlipDocketController.Process(new DocketModel { InvoiceID = 5, POSTerminalID = 3 }));
+            Assert.True(SlipDocketController.Process(new DocketModel { POSTerminalID = 3 }));
+            lDocket = Assert.Single(SlipQueueController.GetFormattedDocketSlipsToPrint(false));
+            Assert.Equal(("Table 7", 5m, "Beer"), (lDocket.TableName, lDocket.BalanceDue, Assert.Single(lDocket.Lines).Comments));
+            Assert.Equal(6, queueCount());
         }
 
         [Fact]
@@ -170,6 +250,18 @@ namespace StandalonePOS.Tests
             Assert.True(CashDrawerController.Process(1, 4, true));
             Assert.False(StandalonePrintingController.ProcessStandaloneCashDrawers(1, 4));
             Assert.Contains("POSNowhere", TestDatabase.Scalar("SELECT FailureReason FROM SlipQueue WHERE IsStandalone=1"));
+        }
+
+        [Fact]
+        public void QueueDisplay_NamesEachJobsTableAndUser()
+        {
+            Assert.True(SlipDocketController.Process(new DocketModel { PosTabID = 42, POSTerminalID = 3, UserID = 1 }));
+            Assert.True(SlipDocketController.Process(new DocketModel { PosTabID = 42, POSTerminalID = 3, UserID = 9 }));
+
+            var lDisplay = SlipQueueDisplayController.GetPrintingQueueDisplay();
+
+            Assert.Equal(("Table 7", "Anna Smith", SlipTypes.Docket), (lDisplay[0].TableName, lDisplay[0].UserName, lDisplay[0].SlipType));
+            Assert.Equal("", lDisplay[1].UserName);
         }
     }
 }
