@@ -208,10 +208,10 @@ namespace SdlUtils
         /// <summary>Inserts a line received from an interface (the remote POS).</summary>
         public static SdhTransactionModel saveInterface(SdhTransactionModel pTran, int pResID, int pPackageID, int pProductID, int pExpenseTypeID, int pPaymentTypeID, int pLevyTypeID, bool pIsCashSale, int pEmployeeID) => throw new NotImplementedException("TODO");
 
-        /// <summary>Marks every live line of a tab as printed (or not).</summary>
-        public static void UpdatePOSPrinted(int pPosTabID, bool pPrinted = true)
+        /// <summary>Marks the live lines of a tab as printed; with pNonProductOnly only the lines without a product (payments, discounts, gratuities).</summary>
+        public static void UpdatePOSPrinted(int pPosTabID, bool pNonProductOnly = false)
         {
-            execute("UPDATE SdTransactions SET IsPOSPrinted=@Value WHERE PosTabID=@ID AND Cancel_TransactionID IS NULL", pPosTabID, DbType.Boolean, pPrinted);
+            execute("UPDATE SdTransactions SET IsPOSPrinted=@Value WHERE PosTabID=@ID AND Cancel_TransactionID IS NULL" + (pNonProductOnly ? " AND ProductID IS NULL" : ""), pPosTabID, DbType.Boolean, true);
         }
 
         /// <summary>Sets one ID column of a line; pOriginalReservationID is not used.</summary>

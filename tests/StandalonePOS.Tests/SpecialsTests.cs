@@ -293,7 +293,8 @@ namespace StandalonePOS.Tests
             var lDiscount = SdhTransaction.LoadTransactions(" WHERE ExpenseTypeID=5").Single();
             // VAT of 15 % within -20.
             Assert.Equal((-20m, -2.61m, "Loyalty", TransactionTypes.Expense), (lDiscount.Amount, lDiscount.Tax1, lDiscount.Comments, lDiscount.TransactionType));
-            Assert.True(SdhTransaction.Load(lCoke).IsPOSPrinted);
+            // Only the lines without a product are marked printed; the Coke still goes to the kitchen.
+            Assert.False(SdhTransaction.Load(lCoke).IsPOSPrinted);
             Assert.Equal("Table : T6 Discount added by Ann Lee", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=43"));
             Assert.Equal(180m, TablesController.GetTabBalanceFromDatabase(43));
 
