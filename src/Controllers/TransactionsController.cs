@@ -481,13 +481,13 @@ namespace StandalonePOS.Controllers
 
                 if (!string.IsNullOrEmpty(sTransactionId))
                 {
-                    if (lPaymentAmount < paymentTrans.Amount)
+                    if ((lPaymentAmount*-1) < paymentTrans.Amount)
                     {
-                        change = ((lPaymentAmount - paymentTrans.Amount)*-1);
+                        change = (((lPaymentAmount*-1) - paymentTrans.Amount)*-1);
                     }
                     else
                     {
-                        paymentTrans.Amount = lPaymentAmount;
+                        paymentTrans.Amount = (lPaymentAmount*-1);
                     }
 
                     paymentTrans.CreditCardReference = sTransactionId;

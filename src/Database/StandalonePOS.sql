@@ -120,7 +120,8 @@ CREATE TABLE SxCategoryStorageArea (
     Printer2 nvarchar(255), CombinedPrint bit, UseRecipeStorageArea bit
 );
 CREATE TABLE PaymentDevices (
-    PaymentDeviceID int PRIMARY KEY, Name nvarchar(100), PortNumber int, ModelID int, IsActive bit NOT NULL DEFAULT 1
+    PaymentDeviceID int PRIMARY KEY, Name nvarchar(100), PortNumber int, ModelID int, IsActive bit NOT NULL DEFAULT 1,
+    DeviceType int
 );
 CREATE TABLE SdlInterfaces (
     VenueID int, EstID int, CRSTimerSpeed int, ESDDeviceID int, ESDPort int, CRSSync bit, ESDActive bit,

@@ -1,5 +1,6 @@
 using Infrastructure.Common.Enums;
 using System;
+using System.Linq;
 
 namespace SdlUtils
 {
@@ -8,10 +9,17 @@ namespace SdlUtils
     /// </summary>
     public static partial class PayBayInterface
     {
-        /// <summary>The device type; 2 means the charge runs here.</summary>
-        public static int GetPaymentDeviceType(int pDeviceID) => throw new NotImplementedException("TODO");
+        /// <summary>The device type (PaymentDevices.DeviceType); 2 means the charge runs here, 0 for no such device.</summary>
+        public static int GetPaymentDeviceType(int pDeviceID)
+        {
+            return SdlCache.LoadList("SELECT DeviceType FROM PaymentDevices WHERE PaymentDeviceID = @ID", (db, r) => db.SQLGetId(r, 0),
+                ("@ID", pDeviceID)).FirstOrDefault();
+        }
 
-        /// <summary>Starts a transaction on the device; returns its ID, empty on failure.</summary>
-        public static string StartTransaction(int pDeviceID, PayBayTransactionType pType, decimal pAmount, int pUserID) => throw new NotImplementedException("TODO");
+        /// <summary>Starts a transaction on the device through the PayBay gateway; returns its ID, empty on failure.</summary>
+        public static string StartTransaction(int pDeviceID, PayBayTransactionType pType, decimal pAmount, int pUserID)
+        {
+            return PayBayGateway.StartTransaction(pDeviceID, pType, pAmount, pUserID);
+        }
     }
 }

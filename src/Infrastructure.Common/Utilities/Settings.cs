@@ -25,6 +25,8 @@ namespace Infrastructure.Common.Utilities
         public string SharedDatabase { get; set; } = "";
         /// <summary>Folder the database is backed up to (on the database server); empty for the server's backup folder.</summary>
         public string BackupFolder { get; set; } = "";
+        /// <summary>Makes the card terminal and card gateway stand-ins decline every transaction (to try the error path).</summary>
+        public bool CardTerminalDeclines { get; set; }
 
         public static Settings Current => mCurrent.Value;
 
