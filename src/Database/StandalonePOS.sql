@@ -69,6 +69,15 @@ CREATE TABLE SlipQueue (
 CREATE TABLE SdPosDeliveries (
     DeliveryID int PRIMARY KEY, PosTabID int, ContactID int, DateCreated datetime, SpecialRequirements nvarchar(max)
 );
+-- Stock on hand per product and storage area, stock losses, and recipe ingredients
+CREATE TABLE SdStockOnHand (ProductID int, StorageAreaID int, Quantity decimal(18,4), PRIMARY KEY (ProductID, StorageAreaID));
+CREATE TABLE SdStockLosses (
+    StockLossID int IDENTITY(1,1) PRIMARY KEY, TransactionID int, ProductID int, StorageAreaID int, SalesDepartmentID int,
+    PosTabID int, Quantity decimal(18,4), Reason nvarchar(255), DateCreated datetime
+);
+CREATE TABLE SdRecipeProducts (
+    RecipeID int, ProductID int, Quantity decimal(18,4), CostPrice money, StartDate datetime, EndDate datetime
+);
 
 -- Shared tables (SdlCache.GetSharedTableName) and reservations
 CREATE TABLE SdAccounts (
@@ -88,7 +97,9 @@ CREATE TABLE SdReservations (
     ReservationID int PRIMARY KEY, ProductID int, ContactID int, Account_ContactID int, Other_AccountID int,
     Agent_AccountID int, Agent2_AccountID int, ReservationStatusID int,
     IsConference bit, IsConfRoom bit, POSBlock bit, IsTentative bit, IsActive bit,
-    DateArrival datetime, DateDepart datetime, GroupName nvarchar(255)
+    DateArrival datetime, DateDepart datetime, GroupName nvarchar(255),
+    Balance money,
+    ConfResID int, GroupReservationFolio int
 );
 CREATE TABLE SxReservationContacts (ReservationID int, ContactID int, HaveAccount bit);
 CREATE TABLE SxReservationBillAccounts (ReservationID int, ContactID int, AccountID int);
@@ -159,7 +170,7 @@ CREATE TABLE SdlPOSRevenueCentres (
     POSRevenueID int PRIMARY KEY, Name nvarchar(100), IsActive bit, Accomodation bit, Conference bit, POS bit
 );
 CREATE TABLE SxPOSRateRules (
-    POSRateRuleID int PRIMARY KEY, LinkID int, RateID int, ProductID int, ProductTypeID int, SubCategoryID int,
+    POSRateRuleID int, LinkID int PRIMARY KEY, RateID int, ProductID int, ProductTypeID int, SubCategoryID int,
     ValueFrom nvarchar(50), ValueTo nvarchar(50), ReplaceValue1 nvarchar(50), ReplaceValue2 nvarchar(50),
     ReplaceValue3 decimal(18,4), ReplaceValue4 decimal(18,4), WeekDays nvarchar(50), TerminalNo nvarchar(max),
     IsActive bit
