@@ -136,8 +136,8 @@ CREATE TABLE SdlPaymentTypes (
     PosSelectable bit, ShowRefund bit, IsActive bit
 );
 CREATE TABLE SdlPayoutReasons (PayoutID int PRIMARY KEY, Reason nvarchar(255), IsActive bit);
-CREATE TABLE SdlPOSVoidReasons (POSVoidReasonID int PRIMARY KEY, POSVoidReason nvarchar(255), IsActive bit);
-CREATE TABLE SdlDiscountReasons (DiscountReasonID int PRIMARY KEY, DiscountReason nvarchar(255), IsActive bit);
+CREATE TABLE SdlPOSVoidReasons (POSVoidReasonID int PRIMARY KEY, POSVoidReason nvarchar(255), IsActive bit NOT NULL DEFAULT 1);
+CREATE TABLE SdlDiscountReasons (DiscountReasonID int PRIMARY KEY, DiscountReason nvarchar(255), IsActive bit NOT NULL DEFAULT 1);
 CREATE TABLE SdlStorageAreas (AreaID int PRIMARY KEY, Name nvarchar(100), IsActive bit);
 CREATE TABLE SdlTaxes (
     TaxID int PRIMARY KEY, Name nvarchar(100), Percentage float, RuleDays int, RulePercentage float,

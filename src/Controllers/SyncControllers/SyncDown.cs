@@ -792,9 +792,8 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             database.AddParameter("@FloatControl", DbType.Boolean, userObj.FloatControl, ParameterDirection.Input);
                                             database.AddParameter("@FloatAmount", DbType.Decimal, userObj.FloatAmount, ParameterDirection.Input);
                                             database.AddParameter("@Username", DbType.Decimal, userObj.LoginName, ParameterDirection.Input);
-                                            // AuthApps is an enum. It is cast to its integer value
-                                            // and passed through Utils.SQLSetIdStr before binding.
-                                            database.AddParameter("@AuthApps", DbType.Int32, Utils.SQLSetIdStr((int)userObj.AuthApps), ParameterDirection.Input);
+                                            // AuthApps is an enum. It is bound as its integer value.
+                                            database.AddParameter("@AuthApps", DbType.Int32, (int)userObj.AuthApps, ParameterDirection.Input);
 
                                             //execute insert command
                                             result = database.ExecuteNonQuery() > 0;
@@ -2685,10 +2684,9 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             database.AddParameter("@Name", DbType.String, levyObj.Name, ParameterDirection.Input);
                                             database.AddParameter("@Description", DbType.String, levyObj.Description, ParameterDirection.Input);
                                             database.AddParameter("@Amount", DbType.Double, levyObj.Amount, ParameterDirection.Input);
-                                            // AmountType is an enum. It is cast to its integer
-                                            // value and passed through Utils.SQLSetIdStr before
-                                            // binding.
-                                            database.AddParameter("@AmountType", DbType.Int32, Utils.SQLSetIdStr((int)levyObj.AmountType), ParameterDirection.Input);
+                                            // AmountType is an enum. It is bound as its integer
+                                            // value.
+                                            database.AddParameter("@AmountType", DbType.Int32, (int)levyObj.AmountType, ParameterDirection.Input);
                                             database.AddParameter("@AccomOnly", DbType.Boolean, levyObj.AccomOnly, ParameterDirection.Input);
                                             database.AddParameter("@IsActive", DbType.Boolean, levyObj.IsActive, ParameterDirection.Input);
                                             database.AddParameter("@ESDTaxCategoryCode", DbType.String, levyObj.ESDTaxCategoryCode, ParameterDirection.Input);
@@ -2909,10 +2907,9 @@ namespace StandalonePOS.Controllers.SyncControllers
 
                                             //Setup parameters
                                             database.AddParameter("@ProductTypeID", DbType.Int32, prodTypeObj.ProductTypeID, ParameterDirection.Input);
-                                            // ProductTypeType is an enum. It is cast to its
-                                            // integer value and passed through Utils.SQLSetIdStr
-                                            // before binding.
-                                            database.AddParameter("@ProductTypeType", DbType.Int32, Utils.SQLSetIdStr((int)prodTypeObj.ProductTypeType), ParameterDirection.Input);
+                                            // ProductTypeType is an enum. It is bound as its
+                                            // integer value.
+                                            database.AddParameter("@ProductTypeType", DbType.Int32, (int)prodTypeObj.ProductTypeType, ParameterDirection.Input);
                                             database.AddParameter("@VenueID", DbType.Int32, prodTypeObj.VenueID, ParameterDirection.Input);
                                             database.AddParameter("@IsActive", DbType.Boolean, prodTypeObj.IsActive, ParameterDirection.Input);
                                             database.AddParameter("@Printer", DbType.String, prodTypeObj.Printer, ParameterDirection.Input);

@@ -1,0 +1,95 @@
+using SdlUtils;
+using StandalonePOS.Controllers.SyncControllers;
+using Newtonsoft.Json;
+using System;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace StandalonePOS.Tests
+{
+    public class SyncTests
+    {
+        private static readonly string mNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
+
+        /// <summary>Points the library at a database made before.</summary>
+        private static void use(string pFile)
+        {
+            SdlCache.mStrDBConnectionString = "Data Source=" + pFile;
+            SdlCache.ResetAll();
+        }
+
+        /// <summary>What the hosted side sends down from the library's database: every master-data call's answer.</summary>
+        private static async Task<string> masterData() => JsonConvert.SerializeObject(await SyncDown.SyncDownHosted.FetchStandaloneData());
+
+        [Fact]
+        public async Task SyncData_FillsAnEmptyTerminalWithTheHostedMasterData()
+        {
+            string lHosted = TestDatabase.Create();
+            TestDatabase.Exec(
+                "INSERT INTO SdUsers (UserID, Firstname, Lastname, Username, Password, AuthApps, IsSuperUser, IsActive) VALUES " +
+                "(1, 'Ann', 'Lee', 'ann', EncryptByPassPhrase('ann', CONVERT(nvarchar, '1234')), 2048, 1, 1)",
+                "INSERT INTO SxUserAppSecurity (LinkID, UserID, AppSecuretyID) VALUES (1, 1, 1000)",
+                "INSERT INTO SdlPaymentTypes (PaymentTypeID, Name, IsActive) VALUES (1, 'Cash', 1)",
+                "INSERT INTO SdlExpenseTypes (ExpenseTypeID, Name, IsActive) VALUES (1, 'Tip', 1)",
+                "INSERT INTO SdlPayoutReasons (PayoutID, Reason, IsActive) VALUES (2, 'Ice', 1)",
+                "INSERT INTO SdlCashDenominations (CashDenominationID, Value, IsActive) VALUES (1, 10, 1)",
+                "INSERT INTO SdlStorageAreas (AreaID, Name, IsActive) VALUES (1, 'Bar', 1)",
+                "INSERT INTO SdlTaxes (TaxID, Name, Percentage, IsActive) VALUES (1, 'VAT', 15, 1)",
+                "INSERT INTO SdlLevies (LevyID, Name, Amount, IsActive) VALUES (1, 'Tourism', 1.5, 1)",
+                "INSERT INTO SdlTitles (TitleID, Name, IsActive) VALUES (1, 'Mr', 1)",
+                "INSERT INTO SdlPOSVoidReasons VALUES (1, 'Spilt', 1)", "INSERT INTO SdlDiscountReasons VALUES (1, 'Staff', 1)",
+                "INSERT INTO [Pre-Defined Tables] (TableID, Name, IsActive) VALUES (1, 'Patio', 1)",
+                "INSERT INTO PaymentDevices (PaymentDeviceID, Name, ModelID, IsActive) VALUES (1, 'Card', 2, 1)",
+                "INSERT INTO SdlSalesProductTypes (SalesProductTypeID, Name, IsActive) VALUES (10, 'Food', 1)",
+                "INSERT INTO SdlSalesSubCategories (SalesSubCategoryID, Name, SalesProductTypeID, IsActive) VALUES (20, 'Mains', 10, 1)",
+                "INSERT INTO SdlProductTypes (ProductTypeID, Name, IsActive, SalesDepartments) VALUES (1, 'Rooms', 1, '3, 7')",
+                "INSERT INTO SlCountries (CountryID, Name) VALUES (1, 'SA')",
+                "INSERT INTO SdlProvinces (ProvinceID, Name, CountryID) VALUES (1, 'GP', 1)",
+                "INSERT INTO SdlCities (CityID, ProvinceID, CountryID, Name) VALUES (1, 1, 1, 'Pta')",
+                "INSERT INTO SdPosTerminals (PosTerminalID, TerminalName, IsActive) VALUES (5, 'Bar', 1)",
+                "INSERT INTO SxCategoryStorageArea (LinkID, TerminalID, CategoryID, StorageAreaID, Printer) VALUES (1, 5, 10, 1, 'P1')",
+                "INSERT INTO SdAccounts (AccountID, AccountTypeID, Name, Taxed, IsActive, ExcludeGratuities, BlockPos, IsDebtor) VALUES (3, 5, 'Acme', 1, 1, 0, 0, 1)",
+                "INSERT INTO SdlInterfaces (VenueID, EstID, ESDPort) VALUES (1, 9, 5)",
+                "INSERT INTO SdlRateNames (RateNameID, Name, IsActive) VALUES (1, 'Std', 1)",
+                "INSERT INTO SdMonthRates (MonthRateID, ProductID, RateNameID, MonthVal, YearVal, RateType, IsActive) VALUES (1, 1001, 1, 1, 2026, 1, 1)",
+                "INSERT INTO SxPOSRateRules (POSRateRuleID, IsActive) VALUES (1, 1)",
+                "INSERT INTO SxModifierRules (ModifierRuleID, IsActive) VALUES (1, 1)",
+                "INSERT INTO SdlPOSComments (POSCommentID, POSComment, IsActive) VALUES (1, 'No ice', 1)",
+                "INSERT INTO SxLevyTax VALUES (1, 1, 1)", "INSERT INTO SxProductTypeTax VALUES (1, 1, 1, 1)", "INSERT INTO SxRateNameLevy VALUES (1, 1, 1, 0)",
+                "INSERT INTO SdlPOSRevenueCentres (POSRevenueID, Name, IsActive) VALUES (1, 'Bar', 1)",
+                "INSERT INTO SdPosDeliveries (DeliveryID, PosTabID, ContactID, DateCreated) VALUES (1, 5, 3, '" + mNow + "')",
+                "INSERT INTO SdlDisplaySequenceCategory VALUES (1, 10, 5, 1)", "INSERT INTO SdlDisplaySequenceSubCategory VALUES (1, 10, 5, 20, 1)",
+                "INSERT INTO SdlDisplaySequenceProduct VALUES (1, 5, 10, 20, 1001, 1)",
+                "INSERT INTO SdlProducts (ProductID, Name, IsActive, ProductTypeID) VALUES (1001, 'Coke', 1, 1)",
+                "INSERT INTO SxSalesCategoryProducts (LinkID, ProductID, Name, SalesProductTypeID) VALUES (1, 1001, 'Coke', 10)");
+            string lExpected = await masterData();
+
+            TestDatabase.Create();
+            using (var lServer = new HostedServerProcess(lHosted))
+                Assert.True(await SyncDown.SyncDownLocal.SyncData(lServer.Url));
+
+            // Every master-data call on the terminal now answers as it does on the hosted side.
+            Assert.Equal(lExpected, await masterData());
+            Assert.Contains("\"Password\":\"1234\"", lExpected);
+            Assert.Contains("\"Printer\":\"P1\"", lExpected);
+        }
+
+        [Fact]
+        public async Task Sync_GivesFalse_ForAnEmptyUrlOrAHostedSideThatSendsNothing()
+        {
+            Assert.False(await SyncDown.SyncDownLocal.SyncData(""));
+            Assert.False(await SyncUp.SyncUpLocal.SyncTableData(""));
+            Assert.False(await SyncUp.SyncUpLocal.SyncTimerData(null));
+
+            // The hosted venue's default rate (1) is missing, so its fetch fails and it answers
+            // null; the terminal keeps what it has.
+            string lHosted = TestDatabase.Create();
+            TestDatabase.Exec("INSERT INTO SdlRateNames (RateNameID, Name, IsActive) VALUES (2, 'Bar', 1)");
+            TestDatabase.Create();
+            TestDatabase.Exec("INSERT INTO SdlPaymentTypes (PaymentTypeID, Name, IsActive) VALUES (1, 'Cash', 1)");
+            using (var lServer = new HostedServerProcess(lHosted))
+                Assert.False(await SyncDown.SyncDownLocal.SyncData(lServer.Url));
+            Assert.Equal("Cash", TestDatabase.Scalar("SELECT Name FROM SdlPaymentTypes"));
+        }
+    }
+}
