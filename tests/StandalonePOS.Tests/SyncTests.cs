@@ -1,7 +1,11 @@
+using Infrastructure.Common.Models;
 using SdlUtils;
+using StandalonePOS.Controllers.Sync_Controllers.Sync_Models;
 using StandalonePOS.Controllers.SyncControllers;
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -90,6 +94,88 @@ namespace StandalonePOS.Tests
             using (var lServer = new HostedServerProcess(lHosted))
                 Assert.False(await SyncDown.SyncDownLocal.SyncData(lServer.Url));
             Assert.Equal("Cash", TestDatabase.Scalar("SELECT Name FROM SdlPaymentTypes"));
+        }
+
+        /// <summary>A closed tab 42 of user 1 with a sale and its payment, and an activity tagged to it.</summary>
+        private static void closedTab42(string pLineColumns = "", string pLineValues = "")
+        {
+            TestDatabase.Exec(
+                "INSERT INTO SdPosTabs (PosTabID, Name, UserID, Closed, Closed_Date, DateCreated) VALUES (42, 'T1', 1, 1, '" + mNow + "', '" + mNow + "')",
+                "INSERT INTO SdTransactions (PosTabID, UserID, ProductID, PaymentTypeID, Quantity, ReturnedType, Amount, DateCreated" + pLineColumns + ") VALUES " +
+                "(42, 1, 1001, NULL, 1, 0, 30, '" + mNow + "'" + pLineValues + "), (42, 1, NULL, 1, 1, 0, -30, '" + mNow + "'" + pLineValues + ")",
+                "INSERT INTO SdActivities (ActivityID, UserID, Description, ActionDate, Category, Tag) VALUES (1, 1, 'Table : T1 - Closed', '" + mNow + "', 1, 42)");
+        }
+
+        [Fact]
+        public async Task SyncTableData_StoresAClosedTableOnceUnderANewId_AndStampsIt()
+        {
+            string lHosted = TestDatabase.Create();
+            TestDatabase.Exec("INSERT INTO SdPosTabs (PosTabID, Name) VALUES (42, 'Another terminal''s')");
+            TestDatabase.Create();
+            closedTab42();
+
+            using (var lServer = new HostedServerProcess(lHosted))
+            {
+                Assert.True(await SyncUp.SyncUpLocal.SyncTableData(lServer.Url, 42));
+                string lSynced = TestDatabase.Scalar("SELECT PosSyncedDate FROM SdPosTabs");
+                Assert.NotEqual("", lSynced);
+                Assert.Equal("0", TestDatabase.Scalar("SELECT COUNT(*) FROM SdTransactions WHERE PosSyncedDate IS NULL"));
+                Assert.Equal(lSynced, TestDatabase.Scalar("SELECT PosSyncedDate FROM SdActivities"));
+
+                // Sent again, as when the answer was lost: the hosted side keeps its one copy and
+                // answers with its first date.
+                TestDatabase.Exec("UPDATE SdPosTabs SET PosSyncedDate=NULL", "UPDATE SdTransactions SET PosSyncedDate=NULL", "UPDATE SdActivities SET PosSyncedDate=NULL");
+                Assert.True(await SyncUp.SyncUpLocal.SyncTimerData(lServer.Url));
+                Assert.Equal(lSynced + "," + lSynced, TestDatabase.Scalar("SELECT PosSyncedDate FROM SdPosTabs") + "," + TestDatabase.Scalar("SELECT MIN(PosSyncedDate) FROM SdTransactions"));
+            }
+
+            use(lHosted);
+            string lNewID = TestDatabase.Scalar("SELECT PosTabID FROM SdPosTabs WHERE StandalonePosTabID=42");
+            Assert.Equal(("1", "43"), (TestDatabase.Scalar("SELECT COUNT(*) FROM SdPosTabs WHERE StandalonePosTabID=42"), lNewID));
+            Assert.Equal("2", TestDatabase.Scalar("SELECT COUNT(*) FROM SdTransactions WHERE StandalonePosTabID=42 AND PosTabID=" + lNewID));
+            Assert.Equal("Table : T1 - Closed", TestDatabase.Scalar("SELECT Description FROM SdActivities"));
+            Assert.Equal("2", TestDatabase.Scalar("SELECT COUNT(*) FROM SxInvoiceTransaction"));
+        }
+
+        [Fact]
+        public async Task SyncCashupsTimerData_NumbersTheCashupOnTheHostedSide_AndDeletesItOnTheTerminal()
+        {
+            string lHosted = TestDatabase.Create();
+            // The tab is already up (as SyncTableData left it), and cash-up 7 is the hosted's last.
+            TestDatabase.Exec("INSERT INTO SdPosTabs (PosTabID, StandalonePosTabID, Name) VALUES (50, 42, 'T1')",
+                "INSERT INTO SdTransactions (PosTabID, StandalonePosTabID, Amount) VALUES (50, 42, 30), (9, 9, 5)",
+                "UPDATE SdTransactions SET CashUpNumber=7 WHERE PosTabID=9");
+            TestDatabase.Create();
+            closedTab42(", CashUpNumber, DateCashedUp", ", 3, '" + mNow + "'");
+            TestDatabase.Exec("INSERT INTO SdCashupPayments VALUES (1, 3, 1, 30)", "INSERT INTO SXCashUps VALUES (1, 3, 100, 130, 100, 0, 0, 30)");
+
+            using (var lServer = new HostedServerProcess(lHosted))
+                await SyncUp.SyncUpLocal.SyncCashupsTimerData(lServer.Url);
+
+            Assert.Equal("0,0,0,0", string.Join(",", new[] { "SdPosTabs", "SdTransactions", "SdCashupPayments", "SXCashUps" }
+                .Select(t => TestDatabase.Scalar("SELECT COUNT(*) FROM " + t))));
+            use(lHosted);
+            Assert.Equal(("8", "8:30", "8:130"), (TestDatabase.Scalar("SELECT CashUpNumber FROM SdTransactions WHERE PosTabID=50"),
+                TestDatabase.Scalar("SELECT CashUpID || ':' || Amount FROM SdCashupPayments"), TestDatabase.Scalar("SELECT CashUpNumber || ':' || Total FROM SXCashUps")));
+        }
+
+        [Fact]
+        public void PostSyncUpData_StoresCopies_AndEchoesTheTerminalsOwnTableAndLines()
+        {
+            TestDatabase.Create();
+            TestDatabase.Exec("INSERT INTO SdReservations (ReservationID, IsConference) VALUES (7, 1)");
+            var lLine = new SdhTransactionModel { TransactionID = 5, PosTabID = 42, ReservationID = 7, Quantity = 1, Amount = 12.345m, RecipeExclusions = new List<int>() };
+            var lTable = new TablesSyncUpModel { PosTab = new SdhPosTabModel { PosTabID = 42, Name = "T1", Closed = true, DateCreated = DateTime.Now }, TableTransactions = new List<SdhTransactionModel> { lLine } };
+
+            var lResponse = SyncUp.SyncUpHosted.PostSyncUpData(new SyncUpModel { Tables = new List<TablesSyncUpModel> { lTable }, Activities = new List<ActivitySyncUpModel>() });
+
+            Assert.True(lResponse.TablesSucceeded);
+            Assert.Equal((42, 42, 5, true), (lResponse.SyncData.Tables[0].PosTab.PosTabID, lLine.PosTabID, lLine.TransactionID, lLine.Saved));
+            // The copy: a conference line under the new tab, its amount rounded into the reservation's balance.
+            string lNewID = TestDatabase.Scalar("SELECT PosTabID FROM SdPosTabs WHERE StandalonePosTabID=42");
+            Assert.Equal("7:12.35", TestDatabase.Scalar("SELECT ConfResID || ':' || Amount FROM SdTransactions WHERE PosTabID=" + lNewID));
+            Assert.Equal("12.35", TestDatabase.Scalar("SELECT Balance FROM SdReservations"));
+            Assert.False(SyncUp.SyncUpHosted.PostSyncUpData(null).TablesSucceeded);
         }
     }
 }
