@@ -36,6 +36,7 @@ CREATE TABLE SdPosTabs (
     StandalonePosTabID int, UserID int, Closed_UserID int, HeldByUserID int, AccountID int, ContactID int,
     ExternalReservationID int, ExternalResContactID int, ExternalResAccountID int, ExternalAccountID int,
     CNOrigPosTabID int, OnlineOrderID int, Covers int,
+    DocketPrintCount int,
     Name nvarchar(100), SeparatorIndexes nvarchar(max), OpenTerminalID nvarchar(50),
     BuyerAddress nvarchar(255), BuyerLPONumber nvarchar(100), BuyerRegName nvarchar(255),
     BuyerTaxAccName nvarchar(255), BuyerTPIN nvarchar(100),
@@ -98,7 +99,8 @@ CREATE TABLE SdReservations (
     Agent_AccountID int, Agent2_AccountID int, ReservationStatusID int,
     IsConference bit, IsConfRoom bit, POSBlock bit, IsTentative bit, IsActive bit,
     DateArrival datetime, DateDepart datetime, GroupName nvarchar(255),
-    Balance money
+    Balance money,
+    ConfResID int, GroupReservationFolio int
 );
 CREATE TABLE SxReservationContacts (ReservationID int, ContactID int, HaveAccount bit);
 CREATE TABLE SxReservationBillAccounts (ReservationID int, ContactID int, AccountID int);
@@ -168,7 +170,7 @@ CREATE TABLE SdlPOSRevenueCentres (
     POSRevenueID int PRIMARY KEY, Name nvarchar(100), IsActive bit, Accomodation bit, Conference bit, POS bit
 );
 CREATE TABLE SxPOSRateRules (
-    POSRateRuleID int PRIMARY KEY, LinkID int, RateID int, ProductID int, ProductTypeID int, SubCategoryID int,
+    POSRateRuleID int, LinkID int PRIMARY KEY, RateID int, ProductID int, ProductTypeID int, SubCategoryID int,
     ValueFrom nvarchar(50), ValueTo nvarchar(50), ReplaceValue1 nvarchar(50), ReplaceValue2 nvarchar(50),
     ReplaceValue3 decimal(18,4), ReplaceValue4 decimal(18,4), WeekDays nvarchar(50), TerminalNo nvarchar(max),
     IsActive bit

@@ -25,6 +25,8 @@ namespace Infrastructure.Common.Utilities
         public string SharedDatabase { get; set; } = "";
         /// <summary>Folder the database is backed up to (on the database server); empty for the server's backup folder.</summary>
         public string BackupFolder { get; set; } = "";
+        /// <summary>Folder where the cash-drawer stand-in records each opening, one file per printer.</summary>
+        public string CashDrawerFolder { get; set; } = "CashDrawer";
 
         public static Settings Current => mCurrent.Value;
 
