@@ -2,7 +2,8 @@
 // pLordaliaAPI address). It cannot be had here, so this console program listens on 127.0.0.1 at
 // the port given as its first argument and answers each endpoint by handing on to the library's
 // own hosted side, on the database its settings name (StandalonePOS.json beside it, or the file
-// at STANDALONEPOS_SETTINGS). A database file that does not exist yet is created with the schema.
+// at STANDALONEPOS_SETTINGS). A database file that does not exist yet is created with the schema
+// and one venue's master data (SeedVenue.sql).
 using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Utilities;
@@ -58,8 +59,11 @@ namespace HostedServer
                 return;
             using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
             {
-                lDB.CreateCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "StandalonePOS.sql")));
-                lDB.ExecuteNonQuery();
+                foreach (string lScript in new[] { "StandalonePOS.sql", "SeedVenue.sql" })
+                {
+                    lDB.CreateCommand(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, lScript)));
+                    lDB.ExecuteNonQuery();
+                }
             }
         }
 
