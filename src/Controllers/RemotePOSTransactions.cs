@@ -42,6 +42,8 @@ namespace StandalonePOS.Controllers
             mPosTerminals = new RemotePOSTerminals();
             mPosInfo = POSInterfaceInfo.LoadAll();
             mPosTerminals.LoadAll();
+            mReceiptChecked = false;
+            mReceiptExist = false;
 
 
 

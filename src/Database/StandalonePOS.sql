@@ -124,6 +124,7 @@ CREATE TABLE SdPosTerminals (
     FooterInvoice nvarchar(max), TableTypeSelectionIDs nvarchar(max),
     ExcludeResSystem bit, IgnorePrintWarnings bit, TableQuickClose bit, ShowGratuityInvoice bit,
     ShowSignatureInvoice bit, ShowGratuityProForma bit, ShowSignatureProForma bit, PrintRaw bit,
+    ProductTypes nvarchar(max),
     IsActive bit NOT NULL DEFAULT 1
 );
 CREATE TABLE SxCategoryStorageArea (

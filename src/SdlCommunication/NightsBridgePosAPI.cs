@@ -1,5 +1,12 @@
+using Infrastructure.Common.Enums;
+using Infrastructure.Common.Structs;
+using Infrastructure.Common.Utilities;
+using Logging;
+using POSPrintingQueue.Communication;
+using SdlUtils;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SdlCommunication.NightsBridge.Models
 {
@@ -9,20 +16,95 @@ namespace SdlCommunication.NightsBridge.Models
     public class NightsBridgeReservation
     {
         public int BookingID { get; set; }
+        public string GuestName { get; set; }
+        public string Room { get; set; }
     }
 
     /// <summary>
-    /// Client of the NightsBridge booking system, at the base URL of the settings.
+    /// One line of a tab posted to a booking.
+    /// </summary>
+    public class NightsBridgeCharge
+    {
+        public string Description { get; set; }
+        public int Quantity { get; set; }
+        public decimal Amount { get; set; }
+    }
+
+    /// <summary>
+    /// A tab posted to a booking: its receipt ({tab}-{name}-{venue}) and its live lines.
+    /// </summary>
+    public class NightsBridgePosting
+    {
+        public int BookingID { get; set; }
+        public string Receipt { get; set; }
+        public List<NightsBridgeCharge> Charges { get; set; }
+    }
+
+    /// <summary>
+    /// Client of the NightsBridge booking system, at the base URL of the settings
+    /// (Settings.NightsBridgeURL). Every call names the venue by its NightsBridge id (BBID).
     /// </summary>
     public partial class NightsBridgePosAPI
     {
-        /// <summary>True when the NightsBridge server answers.</summary>
-        public bool IsOnline() => throw new NotImplementedException("TODO");
+        private readonly string mURL = Settings.Current.NightsBridgeURL;
 
-        /// <summary>The bookings in house now.</summary>
-        public List<NightsBridgeReservation> GetInHouseReservations() => throw new NotImplementedException("TODO");
+        private string bbid => Uri.EscapeDataString(SdlCache.ActiveVenue.NightsBridgeBBID ?? "");
 
-        /// <summary>Posts a tab to a booking; pErrMessage may be filled on failure.</summary>
-        public bool PostTable(int pPosTabID, NightsBridgeReservation pReservation, ref string pErrMessage) => throw new NotImplementedException("TODO");
+        /// <summary>True when the NightsBridge server answers; false with no URL set or no answer.</summary>
+        public bool IsOnline()
+        {
+            if (string.IsNullOrEmpty(mURL))
+            {
+                return false;
+            }
+            try
+            {
+                return new CommunicationWrapper(mURL).Get<bool>("/online?pBBID=" + bbid);
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.POSSynchronisationException, "NightsBridge is not reachable", ex);
+                return false;
+            }
+        }
+
+        /// <summary>The venue's bookings in house now.</summary>
+        public List<NightsBridgeReservation> GetInHouseReservations()
+        {
+            return new CommunicationWrapper(mURL).Get<List<NightsBridgeReservation>>("/reservations/inhouse?pBBID=" + bbid)
+                   ?? new List<NightsBridgeReservation>();
+        }
+
+        /// <summary>
+        /// Posts a tab's live lines to a booking. False, with pErrMessage filled, when the server
+        /// refuses or cannot be reached.
+        /// </summary>
+        public bool PostTable(int pPosTabID, NightsBridgeReservation pReservation, ref string pErrMessage)
+        {
+            try
+            {
+                var lTab = SdhPosTab.Load(pPosTabID);
+                var lPosting = new NightsBridgePosting
+                {
+                    BookingID = pReservation.BookingID,
+                    Receipt = pPosTabID + "-" + lTab.Name + "-" + SdlCache.ActiveVenue.VenueID,
+                    Charges = SdhTransaction.LoadPosTableTransactions(pPosTabID)
+                        .Select(t => new NightsBridgeCharge { Description = t.Comments, Quantity = t.Quantity, Amount = t.Amount }).ToList()
+                };
+                var lResponse = new CommunicationWrapper(mURL).Post<PostedTableResponse>("/reservations/posttable?pBBID=" + bbid, lPosting);
+                if (lResponse == null || !lResponse.Saved)
+                {
+                    pErrMessage = lResponse?.ErrorMessage;
+                    return false;
+                }
+                return true;
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.POSSynchronisationException, "Could not post table " + pPosTabID + " to NightsBridge", ex);
+                pErrMessage = "Could not post the table to NightsBridge";
+                return false;
+            }
+        }
     }
 }

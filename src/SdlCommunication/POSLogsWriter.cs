@@ -1,4 +1,7 @@
-using System;
+using Infrastructure.Common.Enums;
+using Logging;
+using Newtonsoft.Json;
+using SdlUtils;
 
 namespace SdlCommunication.NightsBridge.Models
 {
@@ -7,7 +10,10 @@ namespace SdlCommunication.NightsBridge.Models
     /// </summary>
     public static partial class POSLogsWriter
     {
-        /// <summary>Logs a titled payload (serialised).</summary>
-        public static void SendPOSLogs(string pTitle, object pPayload) => throw new NotImplementedException("TODO");
+        /// <summary>Logs a titled payload, serialised as JSON, to the venue's log.</summary>
+        public static void SendPOSLogs(string pTitle, object pPayload)
+        {
+            CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.POS, pTitle + ": " + JsonConvert.SerializeObject(pPayload));
+        }
     }
 }

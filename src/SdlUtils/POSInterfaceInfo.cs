@@ -1,5 +1,4 @@
 using Infrastructure.Common.Models;
-using System;
 
 namespace SdlUtils
 {
@@ -8,7 +7,13 @@ namespace SdlUtils
     /// </summary>
     public static partial class POSInterfaceInfo
     {
-        /// <summary>Loads it.</summary>
-        public static POSInteraceInfoModel LoadAll() => throw new NotImplementedException("TODO");
+        /// <summary>
+        /// Loads it. The receiver of posted batches (its only caller) reads none of it, so the
+        /// model carries no values.
+        /// </summary>
+        public static POSInteraceInfoModel LoadAll()
+        {
+            return new POSInteraceInfoModel();
+        }
     }
 }

@@ -205,9 +205,6 @@ namespace SdlUtils
             return SaveNew(pTran, pAccountID, pResID, pProductID, pPaymentTypeID, pIsCashSale, pUserID);
         }
 
-        /// <summary>Inserts a line received from an interface (the remote POS).</summary>
-        public static SdhTransactionModel saveInterface(SdhTransactionModel pTran, int pResID, int pPackageID, int pProductID, int pExpenseTypeID, int pPaymentTypeID, int pLevyTypeID, bool pIsCashSale, int pEmployeeID) => throw new NotImplementedException("TODO");
-
         /// <summary>Marks every live line of a tab as printed (or not).</summary>
         public static void UpdatePOSPrinted(int pPosTabID, bool pPrinted = true)
         {
@@ -226,9 +223,6 @@ namespace SdlUtils
             return SdlCache.LoadList("SELECT COUNT(*) FROM SxInvoiceTransaction WHERE TransactionID=@ID AND IsCancelled=" + DatabaseHandler.SQLBoolean(false),
                 (db, r) => db.SQLGetId(r, 0), ("@ID", pTranID)).FirstOrDefault() > 0;
         }
-
-        /// <summary>True when a line with this POS receipt exists.</summary>
-        public static bool CheckReceiptExists(string pReceipt) => throw new NotImplementedException("TODO");
 
         /// <summary>The amount of the live refund lines (RefundID) against a line.</summary>
         public static decimal GetAmountRefunded(int pTranID)

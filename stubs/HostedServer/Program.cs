@@ -40,6 +40,8 @@ namespace HostedServer
             _ = Settings.Current;
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             createDatabase();
+            foreach (var lRoute in RemoteEndpoints.Routes)
+                mRoutes.Add(lRoute.Key, lRoute.Value);
 
             var lListener = new HttpListener();
             lListener.Prefixes.Add("http://127.0.0.1:" + int.Parse(pArgs[0]) + "/");

@@ -15,7 +15,7 @@ namespace StandalonePOS.Controllers.Remote_Reservation_Controllers
 {
     public class NightsBridgeRemoteReservationsController : IRemoteReservations
     {
-        public RemoteResTypeEnum SystemType => RemoteResTypeEnum.Lordalia;
+        public RemoteResTypeEnum SystemType => RemoteResTypeEnum.NightsBridge;
 
         /// <summary>
         /// Checks if the active venue has a nightsbridge id, returns true if it does, false otherwise.

@@ -1,6 +1,8 @@
 using Infrastructure.Common.Structs;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 
 namespace Infrastructure.Common.Models
 {
@@ -50,10 +52,25 @@ namespace Infrastructure.Common.Models
     /// </summary>
     public class PosSocketAPIModel
     {
-        /// <summary>Joins the tagged lines into the one string posted as RemotePostedData.StringData.</summary>
+        /// <summary>
+        /// Joins the tagged lines into the one string posted as RemotePostedData.StringData:
+        /// &lt;BATCH&gt; then each line as it is, with nothing between, then &lt;BATCHEOF&gt;.
+        /// </summary>
         public static string Batch(List<string> pLines)
         {
-            throw new NotImplementedException("TODO");
+            return "<BATCH>" + string.Concat(pLines ?? new List<string>()) + "<BATCHEOF>";
+        }
+
+        /// <summary>
+        /// One tagged line: &lt;TAG&gt;fields joined by ';'&lt;TAGEOF&gt;. The receiver splits the
+        /// fields on ';' and ',', so neither may stand inside a text field (each becomes a space),
+        /// and numbers are written with a '.' whatever the culture.
+        /// </summary>
+        private static string line(string pTag, params object[] pFields)
+        {
+            return "<" + pTag + ">" +
+                   string.Join(";", pFields.Select(f => Convert.ToString(f, CultureInfo.InvariantCulture).Replace(';', ' ').Replace(',', ' '))) +
+                   "<" + pTag + "EOF>";
         }
 
         /// <summary>
@@ -75,10 +92,15 @@ namespace Infrastructure.Common.Models
             public int ResContactID { get; set; }
             public int ResAccountID { get; set; }
 
-            /// <summary>One tagged line (tag is e.g. GSTPAY) of a batch.</summary>
+            /// <summary>
+            /// One tagged line (tag is e.g. GSTPAY) of a batch; its fields, as the receiver reads
+            /// them: payment type;date;time;receipt;terminal;amount;waiter;reference;qty;
+            /// reservation contact;reservation account.
+            /// </summary>
             public static string ToString(string pTag, SocketPayTranDetails pDetails)
             {
-                throw new NotImplementedException("TODO");
+                return line(pTag, pDetails.PaymentTypeID, pDetails.Date, pDetails.Time, pDetails.Receipt, pDetails.TermNo,
+                    pDetails.Ammount, pDetails.WaiterName, pDetails.Reference, pDetails.Qty, pDetails.ResContactID, pDetails.ResAccountID);
             }
         }
 
@@ -106,10 +128,17 @@ namespace Infrastructure.Common.Models
             public int ResContactID { get; set; }
             public int ResAccountID { get; set; }
 
-            /// <summary>One tagged line (tag is e.g. GSTSALE) of a batch.</summary>
+            /// <summary>
+            /// One tagged line (tag is e.g. GSTSALE) of a batch; its fields, as the receiver reads
+            /// them: reference;date;time;receipt;amount excl. VAT;VAT;terminal;split;waiter;
+            /// (empty);product, expense or "levy | comment";swopped transaction;qty;transaction;
+            /// levy source transaction;reservation contact;reservation account.
+            /// </summary>
             public static string ToString(string pTag, SocketTranDetails pDetails)
             {
-                throw new NotImplementedException("TODO");
+                return line(pTag, pDetails.Reference, pDetails.Date, pDetails.Time, pDetails.Receipt, pDetails.ExclAmt, pDetails.VATAmt,
+                    pDetails.TermNo, pDetails.Split, pDetails.WaiterName, "", pDetails.Category, pDetails.SwoppedTransactionID, pDetails.Qty,
+                    pDetails.TransactionID, pDetails.LevySource_TransactionID, pDetails.ResContactID, pDetails.ResAccountID);
             }
         }
     }

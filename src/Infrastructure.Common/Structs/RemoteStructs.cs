@@ -14,10 +14,17 @@ namespace Infrastructure.Common.Structs
     }
 
     /// <summary>
-    /// An in-house guest or account of the remote host, as its GET returns it.
+    /// An in-house guest or account of the remote host, as its GET returns it: one charge target
+    /// of a reservation (the host's ReserTagInfo), whose ResID, ContactID and AccountID a posting
+    /// takes as ReservationID, ExternalResContID and ExternalResAccID.
     /// </summary>
     public class POSRemoteResInHouseGuests
     {
+        public int ResID { get; set; }
+        public string Room { get; set; }
+        public string Name { get; set; }
+        public int ContactID { get; set; }
+        public int AccountID { get; set; }
     }
 
     /// <summary>

@@ -25,6 +25,8 @@ namespace Infrastructure.Common.Utilities
         public string SharedDatabase { get; set; } = "";
         /// <summary>Folder the database is backed up to (on the database server); empty for the server's backup folder.</summary>
         public string BackupFolder { get; set; } = "";
+        /// <summary>Base URL of the NightsBridge booking system's API; empty when the venue has none.</summary>
+        public string NightsBridgeURL { get; set; } = "";
 
         public static Settings Current => mCurrent.Value;
 
