@@ -27,6 +27,10 @@ namespace Infrastructure.Common.Utilities
         public string BackupFolder { get; set; } = "";
         /// <summary>Base URL of the NightsBridge booking system's API; empty when the venue has none.</summary>
         public string NightsBridgeURL { get; set; } = "";
+        /// <summary>Folder where the cash-drawer stand-in records each opening, one file per printer.</summary>
+        public string CashDrawerFolder { get; set; } = "CashDrawer";
+        /// <summary>Makes the card terminal and card gateway stand-ins decline every transaction (to try the error path).</summary>
+        public bool CardTerminalDeclines { get; set; }
 
         public static Settings Current => mCurrent.Value;
 
