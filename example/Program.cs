@@ -48,8 +48,6 @@ namespace StandalonePOS.Example
             show(true, "1. New terminal database " + Path.GetFullPath(lFile) + " from the schema: " + UsersController.LoadAll(true).Count + " users, " +
                 SdlCache.Products.Count + " products");
 
-            // 2. Until its venue comes down, the terminal knows only the venue's ID from its settings.
-            SdlCache.ActiveVenue = new SdlVenueInfoModel { VenueID = Settings.Current.VenueID };
             bool lSynced = await SyncDown.SyncDownLocal.SyncData(lHostedURL);
             show(lSynced, "2. Sync down from " + lHostedURL + ": " + lSynced + "; venue '" + SdlCache.ActiveVenue?.Name + "', " +
                 UsersController.LoadAll(true).Count + " users, " + TerminalsController.GetTerminals().Count + " terminals, " +

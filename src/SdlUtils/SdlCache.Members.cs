@@ -21,7 +21,7 @@ namespace SdlUtils
     {
         private static SdlVenueInfoModel mActiveVenue;
 
-        /// <summary>The active venue (SdVenues, the VenueID of the settings); null when it has no row.</summary>
+        /// <summary>The active venue (SdVenues, the VenueID of the settings); only that ID while the venue has no row.</summary>
         public static SdlVenueInfoModel ActiveVenue
         {
             get => mActiveVenue ??= LoadList("SELECT VenueID, Name, PromptReason, AllocateSupervisorPaymentsToWaiter, CurrencySymbol, RateNameID, " +
@@ -52,7 +52,9 @@ namespace SdlUtils
                         PostCasualSales = db.SQLGetBoolean(r, 18)
                     },
                     IsHybridDB = db.SQLGetBoolean(r, 19)
-                }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault();
+                }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault()
+                // A new terminal knows only the venue's ID from its settings until its first sync down.
+                ?? new SdlVenueInfoModel { VenueID = Settings.Current.VenueID, POSRemoteRes = new POSRemoteRes() };
             set => mActiveVenue = value;
         }
 
