@@ -234,20 +234,17 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
-        public void CashDrawer_OpensTheFirstStandaloneJobsPrinter_AndRecordsIt()
+        public void CashDrawer_OpensTheTerminalsPrinter_AndRecordsIt()
         {
             string lLog = Path.Combine(Settings.Current.CashDrawerFolder, "POSKitchen.log");
             if (File.Exists(lLog))
                 File.Delete(lLog);
-            Assert.True(CashDrawerController.Process(1, 3, true));
 
-            // The new job is queued for the service (not standalone); the standalone one opens.
             Assert.True(StandalonePrintingController.ProcessStandaloneCashDrawers(1, 3));
             Assert.Single(File.ReadAllLines(lLog));
-            Assert.Equal(1, queueCount());
+            Assert.Equal(0, queueCount());
 
             // A drawer on a printer that is not installed fails and keeps its job.
-            Assert.True(CashDrawerController.Process(1, 4, true));
             Assert.False(StandalonePrintingController.ProcessStandaloneCashDrawers(1, 4));
             Assert.Contains("POSNowhere", TestDatabase.Scalar("SELECT FailureReason FROM SlipQueue WHERE IsStandalone=1"));
         }

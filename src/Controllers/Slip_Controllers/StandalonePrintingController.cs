@@ -185,9 +185,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         public static bool ProcessStandaloneCashDrawers(int pUserID, int pPosTerminalID)
         {
             var allFine = true;
-            // The cash drawer is queued without the standalone flag, yet it is read back with the
-            // standalone filter set to true.
-            if (CashDrawerController.Process(pUserID, pPosTerminalID, false))
+            if (CashDrawerController.Process(pUserID, pPosTerminalID, true))
             {
                 var cashdrawerToPrint = new List<CashDrawerConstructionData>();
 
