@@ -10,7 +10,7 @@
 CREATE TABLE SdTransactions (
     TransactionID int IDENTITY(1,1) PRIMARY KEY,
     TransactionType int, PosTabID int, StandalonePosTabID int, UserID int, Originator_UserID int, ChargedByUserID int,
-    AccountID int, ReservationID int, ContactID int, Room_ProductID int, Conf_ReservationID int, ConfResID int,
+    AccountID int, ReservationID int, ContactID int, Room_ProductID int, Conf_ReservationID int,
     OriginalReservationID int, ProductID int, CategoryID int, SubCategoryID int, PackageID int, RateNameID int,
     Cancel_TransactionID int, Modifier_TransactionID int, ModifierExpenseTranID int, ModifierRuleID int,
     LevySource_TransactionID int, RecipeCredit_TransactionID int, LevyID int,

@@ -30,7 +30,7 @@ namespace SdlUtils
 
             return "INSERT INTO SdTransactions (" + (pSaveTranID ? "TransactionID, " : "") +
                    "TransactionType, PosTabID, StandalonePosTabID, UserID, ChargedByUserID, AccountID, ReservationID, ContactID, " +
-                   "Room_ProductID, ConfResID, OriginalReservationID, ProductID, CategoryID, SubCategoryID, PackageID, RateNameID, " +
+                   "Room_ProductID, Conf_ReservationID, OriginalReservationID, ProductID, CategoryID, SubCategoryID, PackageID, RateNameID, " +
                    "Cancel_TransactionID, Modifier_TransactionID, ModifierExpenseTranID, ModifierRuleID, LevySource_TransactionID, " +
                    "RecipeCredit_TransactionID, LevyID, POSRateRuleID, POSRateRuleLinkID, POSRateRuleTransactionID, PaymentTypeID, " +
                    "PaymentDeviceID, ExpenseTypeID, InvoiceID, MonthEndID, SalesReconID, Pastel_ExportID, POSRevenueID, " +

@@ -110,7 +110,7 @@ namespace SdlUtils
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
                 {
                     DbTransaction lDBTran = lDB.BeginTransaction();
-                    lDB.CreateCommand("UPDATE SdTransactions SET ReservationID=@ReservationID, ConfResID=@ConfResID, ContactID=@ContactID, AccountID=@AccountID, " +
+                    lDB.CreateCommand("UPDATE SdTransactions SET ReservationID=@ReservationID, Conf_ReservationID=@ConfResID, ContactID=@ContactID, AccountID=@AccountID, " +
                                       "IsCashSale=" + DatabaseHandler.SQLBoolean(false) + ", TerminalID=@TerminalID, DateChanged=@DateChanged WHERE TransactionID IN (" +
                                       string.Join(",", lIDs.Select((t, i) => "@T" + i)) + ")", lDBTran);
                     lDB.AddParameter("@ReservationID", DbType.Int32, id(pResID), ParameterDirection.Input);

@@ -372,7 +372,7 @@ namespace SdlUtils
             {
                 ("TransactionType", (DbType.Int32, (int)t.TransactionType)), ("PosTabID", id(t.PosTabID)), ("StandalonePosTabID", id(t.StandalonePosTabID)),
                 ("UserID", id(t.UserID)), ("ChargedByUserID", id(t.ChargedByUserID)), ("AccountID", id(t.AccountID)), ("ReservationID", id(t.ReservationID)),
-                ("ContactID", id(t.ContactID)), ("Room_ProductID", id(t.Room_ProductID)), ("ConfResID", id(t.ConfResID)),
+                ("ContactID", id(t.ContactID)), ("Room_ProductID", id(t.Room_ProductID)), ("Conf_ReservationID", id(t.ConfResID)),
                 ("OriginalReservationID", id(t.OriginalReservationID)), ("ProductID", id(t.ProductID)), ("CategoryID", id(t.CategoryID)),
                 ("SubCategoryID", id(t.SubCategoryID)), ("PackageID", id(t.PackageID)), ("RateNameID", id(t.RateNameID)),
                 ("Cancel_TransactionID", id(t.CancelTransactionID)), ("Modifier_TransactionID", id(t.Modifier_TransactionID)),
@@ -415,7 +415,7 @@ namespace SdlUtils
             {
                 TransactionID = id("TransactionID"), PosTabID = id("PosTabID"), StandalonePosTabID = id("StandalonePosTabID"), UserID = id("UserID"),
                 ChargedByUserID = id("ChargedByUserID"), AccountID = id("AccountID"), ReservationID = id("ReservationID"), ContactID = id("ContactID"),
-                Room_ProductID = id("Room_ProductID"), ConfResID = id("ConfResID"), OriginalReservationID = id("OriginalReservationID"),
+                Room_ProductID = id("Room_ProductID"), ConfResID = id("Conf_ReservationID"), OriginalReservationID = id("OriginalReservationID"),
                 ProductID = id("ProductID"), CategoryID = id("CategoryID"), SubCategoryID = id("SubCategoryID"), PackageID = id("PackageID"),
                 RateNameID = id("RateNameID"), CancelTransactionID = id("Cancel_TransactionID"), Modifier_TransactionID = id("Modifier_TransactionID"),
                 ModifierExpenseTranID = id("ModifierExpenseTranID"), ModifierRuleID = id("ModifierRuleID"),

@@ -47,7 +47,7 @@ namespace StandalonePOS.Tests
             return string.Join(";", lRows);
         }
 
-        private static string lines(string pWhere = "") => rows("SELECT TransactionID, ReservationID, ContactID, AccountID, ConfResID, IsCashSale, TerminalID FROM SdTransactions " + pWhere + " ORDER BY TransactionID");
+        private static string lines(string pWhere = "") => rows("SELECT TransactionID, ReservationID, ContactID, AccountID, Conf_ReservationID, IsCashSale, TerminalID FROM SdTransactions " + pWhere + " ORDER BY TransactionID");
 
         [Fact]
         public async Task TransferPOSTransToRoom_ChargesTheUnpostedLinesToTheFolio_AndClosesTheTable()

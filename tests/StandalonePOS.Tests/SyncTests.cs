@@ -173,7 +173,7 @@ namespace StandalonePOS.Tests
             Assert.Equal((42, 42, 5, true), (lResponse.SyncData.Tables[0].PosTab.PosTabID, lLine.PosTabID, lLine.TransactionID, lLine.Saved));
             // The copy: a conference line under the new tab, its amount rounded into the reservation's balance.
             string lNewID = TestDatabase.Scalar("SELECT PosTabID FROM SdPosTabs WHERE StandalonePosTabID=42");
-            Assert.Equal("7:12.35", TestDatabase.Scalar("SELECT ConfResID || ':' || Amount FROM SdTransactions WHERE PosTabID=" + lNewID));
+            Assert.Equal("7:12.35", TestDatabase.Scalar("SELECT Conf_ReservationID || ':' || Amount FROM SdTransactions WHERE PosTabID=" + lNewID));
             Assert.Equal("12.35", TestDatabase.Scalar("SELECT Balance FROM SdReservations"));
             Assert.False(SyncUp.SyncUpHosted.PostSyncUpData(null).TablesSucceeded);
         }
