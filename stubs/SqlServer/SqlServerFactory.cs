@@ -78,7 +78,7 @@ namespace SqlServerStandIn
     /// <summary>A SQLite command that takes T-SQL text.</summary>
     public sealed class SqlServerCommand : SqliteCommand
     {
-        private static readonly Regex mBackup = new Regex(@"^\s*(BACKUP|RESTORE)\s+DATABASE\s+\S+\s+(?:TO|FROM)\s+DISK\s*=\s*N?'((?:[^']|'')*)'\s*;?\s*$", RegexOptions.IgnoreCase);
+        private static readonly Regex mBackup = new Regex(@"^\s*(BACKUP|RESTORE)\s+DATABASE\s+\S+\s+(?:TO|FROM)\s+DISK\s*=\s*@File\s*;?\s*$", RegexOptions.IgnoreCase);
 
         public override string CommandText
         {
@@ -93,7 +93,7 @@ namespace SqlServerStandIn
             Match lMatch = mBackup.Match(CommandText ?? "");
             if (!lMatch.Success)
                 return base.ExecuteNonQuery();
-            ((SqlServerConnection)Connection).BackupOrRestore(lMatch.Groups[1].Value.ToUpperInvariant() == "BACKUP", lMatch.Groups[2].Value.Replace("''", "'"));
+            ((SqlServerConnection)Connection).BackupOrRestore(lMatch.Groups[1].Value.ToUpperInvariant() == "BACKUP", (string)Parameters["@File"].Value);
             return -1;
         }
     }

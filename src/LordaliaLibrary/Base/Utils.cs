@@ -113,7 +113,8 @@ namespace LordaliaLibrary.Base
             {
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
                 {
-                    lDB.CreateCommand("BACKUP DATABASE [" + lName + "] TO DISK = " + SQLString(lFile, false));
+                    lDB.CreateCommand("BACKUP DATABASE [" + lName + "] TO DISK = @File");
+                    lDB.AddParameter("@File", DbType.String, lFile, ParameterDirection.Input);
                     lDB.SetCommandTimeout(0);
                     lDB.ExecuteNonQuery();
                 }
@@ -143,7 +144,8 @@ namespace LordaliaLibrary.Base
             {
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler(lMaster.ConnectionString))
                 {
-                    lDB.CreateCommand("RESTORE DATABASE [" + lName + "] FROM DISK = " + SQLString(pFile, false));
+                    lDB.CreateCommand("RESTORE DATABASE [" + lName + "] FROM DISK = @File");
+                    lDB.AddParameter("@File", DbType.String, pFile, ParameterDirection.Input);
                     lDB.SetCommandTimeout(0);
                     lDB.ExecuteNonQuery();
                 }
