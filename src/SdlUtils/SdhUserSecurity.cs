@@ -1,6 +1,6 @@
 using Infrastructure.Common.Structs;
-using SBase;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SdlUtils
 {
@@ -12,7 +12,8 @@ namespace SdlUtils
         /// <summary>True when the user holds the right.</summary>
         public static bool UserMayExecute(int pUserID, int pSecurityID)
         {
-            return Utils.CountRows("SxUserAppSecurity", "WHERE UserID=" + pUserID + " AND AppSecuretyID=" + pSecurityID) > 0;
+            return SdlCache.LoadList("SELECT COUNT(*) FROM SxUserAppSecurity WHERE UserID=@UserID AND AppSecuretyID=@SecurityID",
+                (db, r) => db.SQLGetId(r, 0), ("@UserID", pUserID), ("@SecurityID", pSecurityID)).FirstOrDefault() > 0;
         }
 
         /// <summary>Every SxUserAppSecurity row.</summary>
