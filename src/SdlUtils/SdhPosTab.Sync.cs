@@ -12,6 +12,7 @@ namespace SdlUtils
         /// @PosSyncedDate. pSavePosTabID true writes the tab's PosTabID, and a PosTabID of 0 or less
         /// first takes the next SdPosTabs id, which the tab then holds. The other columns are
         /// written as literals: ids of 0 or less as NULL, texts quoted.
+        /// The callers bind only that fixed parameter list, so the other values are inlined through the SQL literal helpers.
         /// </summary>
         public static string GetSavePosTabString(SdhPosTabModel pPosTab, bool pSavePosTabID)
         {

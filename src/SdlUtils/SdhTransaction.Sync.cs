@@ -21,6 +21,7 @@ namespace SdlUtils
         /// pSaveTranID false leaves the TransactionID to the database. The other columns are written
         /// as literals: ids of 0 or less as NULL, texts quoted. A synced line is neither prepaid nor
         /// transferred.
+        /// The callers bind only that fixed parameter list, so the other values are inlined through the SQL literal helpers.
         /// </summary>
         public static string GetTransactionInsertString(SdhTransactionModel pTran, bool pSaveTranID, IDatabase pDB, DbTransaction pDBTran)
         {
