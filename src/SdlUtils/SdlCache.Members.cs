@@ -69,7 +69,6 @@ namespace SdlUtils
         private static SdlInterfacesModel mInterfaces;
         private static List<SellingOptionsModel> mSellingOptions;
         private static List<SalesSubCategoryModel> mSalesSubCategories;
-        private static List<SalesSubCategoryModel> mSubCategories;
         private static List<LevyInfo> mLevies;
         private static List<TaxInfo> mTaxes;
         private static List<SalesProductTypeModel> mSalesProductTypes;
@@ -232,7 +231,7 @@ namespace SdlUtils
         }
 
         /// <summary>The sub-categories (only their count is read): those of SdlSalesSubCategories.</summary>
-        public static List<SalesSubCategoryModel> SubCategories { get => mSubCategories ??= SalesSubCategories; set => mSubCategories = value; }
+        public static List<SalesSubCategoryModel> SubCategories => SalesSubCategories;
 
         /// <summary>SdlLevies; mTransExist tells whether a transaction carries the levy.</summary>
         public static List<LevyInfo> Levies
@@ -458,7 +457,6 @@ namespace SdlUtils
             mInterfaces = null;
             mSellingOptions = null;
             mSalesSubCategories = null;
-            mSubCategories = null;
             mLevies = null;
             mTaxes = null;
             mSalesProductTypes = null;

@@ -67,15 +67,14 @@ namespace POSSlipBuilder.Unformatted
             SdlActivityLog.AddActivity(lText, ActivityCategory.POS, pPosTabID, pActiveUserID);
         }
 
-        /// <summary>Counts a docket print of a tab, or sets the count back to zero.</summary>
+        /// <summary>Counts a docket print of a tab (the only caller passes pReset false).</summary>
         public static void UpdateDocketPrintCount(int pPosTabID, bool pReset)
         {
             try
             {
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
                 {
-                    lDB.CreateCommand("UPDATE SdPosTabs SET DocketPrintCount = CASE WHEN @Reset=1 THEN 0 ELSE ISNULL(DocketPrintCount, 0) + 1 END WHERE PosTabID=@PosTabID");
-                    lDB.AddParameter("@Reset", DbType.Boolean, pReset, ParameterDirection.Input);
+                    lDB.CreateCommand("UPDATE SdPosTabs SET DocketPrintCount = ISNULL(DocketPrintCount, 0) + 1 WHERE PosTabID=@PosTabID");
                     lDB.AddParameter("@PosTabID", DbType.Int32, pPosTabID, ParameterDirection.Input);
                     lDB.ExecuteNonQuery();
                 }

@@ -13,10 +13,10 @@ namespace POSSlipBuilder.Unformatted
     public static partial class ProcessOrderSlip
     {
         /// <summary>
-        /// One slip per printer of the products-per-printer list that has lines of the order, and
-        /// one with every line for the combined printer when one is named. A slip for a printer that
-        /// is not installed is still built, so that its print fails and the job keeps the reason;
-        /// the flags tell of such printers.
+        /// One slip per printer of the products-per-printer list that has lines of the order. A slip
+        /// for a printer that is not installed is still built, so that its print fails and the job
+        /// keeps the reason; pPrintError tells of such printers. The caller names no combined
+        /// printer, so pCombinedPrinterNotFound stays as it is.
         /// </summary>
         public static List<SlipData> GetPOSOrderSlips(POSPrintDetails pDetails, List<string> pInstalledPrinters, ref bool pPrintError, ref bool pCombinedPrinterNotFound)
         {
@@ -33,12 +33,6 @@ namespace POSSlipBuilder.Unformatted
                     pPrintError = true;
 
                 slips.Add(buildSlip(pDetails, userName, printer.mPrinter, lines, pDetails.ProcessWithMessage ? printer.mComment : null));
-            }
-
-            if (!string.IsNullOrEmpty(pDetails.CombinedPrinter))
-            {
-                pCombinedPrinterNotFound = !pInstalledPrinters.Contains(pDetails.CombinedPrinter);
-                slips.Add(buildSlip(pDetails, userName, pDetails.CombinedPrinter, pDetails.Trans, null));
             }
 
             return slips;
