@@ -20,8 +20,8 @@ namespace SdlUtils
     /// </summary>
     public static partial class Cashup
     {
-        private const string mOutstanding = " WHERE T.UserID=@UserID AND T.CashUpNumber IS NULL AND (T.PosTabID IS NULL OR T.PosTabID IN " +
-                                            "(SELECT P.PosTabID FROM SdPosTabs P WHERE P.Closed=1))";
+        private const string mNotCashedUp = "T.CashUpNumber IS NULL AND (T.PosTabID IS NULL OR T.PosTabID IN (SELECT P.PosTabID FROM SdPosTabs P WHERE P.Closed=1))";
+        private const string mOutstanding = " WHERE T.UserID=@UserID AND " + mNotCashedUp;
 
         /// <summary>True when the user has lines not cashed up yet.</summary>
         public static bool AnyOutstandingCashups(int pUserID)
@@ -114,8 +114,7 @@ namespace SdlUtils
         /// <summary>The users with lines to cash up, by name.</summary>
         public static List<UsersModel> LoadCashUpUsers()
         {
-            return SdlCache.LoadList("SELECT DISTINCT T.UserID FROM SdTransactions T WHERE T.UserID > 0 AND T.CashUpNumber IS NULL AND (T.PosTabID IS NULL OR T.PosTabID IN " +
-                "(SELECT P.PosTabID FROM SdPosTabs P WHERE P.Closed=1))", (db, r) => db.SQLGetId(r, 0))
+            return SdlCache.LoadList("SELECT DISTINCT T.UserID FROM SdTransactions T WHERE T.UserID > 0 AND " + mNotCashedUp, (db, r) => db.SQLGetId(r, 0))
                 .Select(u => new UsersModel { UserID = u, Name = SdlUser.GetUserFirstLastName(u) }).OrderBy(u => u.Name).ToList();
         }
 

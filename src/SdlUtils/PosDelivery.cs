@@ -69,9 +69,7 @@ namespace SdlUtils
                 {
                     if (lDeliveryID <= 0)
                     {
-                        lDB.CreateCommand("SELECT MAX(DeliveryID) FROM SdPosDeliveries");
-                        using (DbDataReader lReader = lDB.ExecuteReader())
-                            lDeliveryID = Math.Max(lReader.Read() ? lDB.SQLGetId(lReader, 0) : 0, 0) + 1;
+                        lDeliveryID = SdlSequence.GetNextValue("SdPosDeliveries", lDB, null);
                         lDB.CreateCommand("INSERT INTO SdPosDeliveries (DeliveryID, PosTabID, ContactID, DateCreated, SpecialRequirements) " +
                                           "VALUES (@DeliveryID, @PosTabID, @ContactID, @DateCreated, @SpecialRequirements)");
                         lDB.AddParameter("@DateCreated", DbType.DateTime, Methods.GetCurrentDate(), ParameterDirection.Input);

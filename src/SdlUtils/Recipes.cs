@@ -1,13 +1,7 @@
-using DatabaseHandlers;
-using DatabaseHandlers.DatabaseInterface;
-using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Infrastructure.Common.Structs;
-using Logging;
 using System;
 using System.Collections.Generic;
-using System.Data;
-using System.Data.Common;
 using System.Linq;
 
 namespace SdlUtils
@@ -41,30 +35,13 @@ namespace SdlUtils
         /// <summary>A recipe's ingredients on a date.</summary>
         public static RecipeStruct Load(int pRecipeID, DateTime pDate)
         {
-            var lRecipe = new RecipeStruct { Products = new List<RecipeProductDetails>() };
-            try
+            return new RecipeStruct
             {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                {
-                    lDB.CreateCommand("SELECT ProductID, CostPrice, Quantity FROM SdRecipeProducts WHERE RecipeID=@RecipeID " +
-                                      "AND (StartDate IS NULL OR StartDate<=@Date) AND (EndDate IS NULL OR EndDate>=@Date) ORDER BY ProductID");
-                    lDB.AddParameter("@RecipeID", DbType.Int32, pRecipeID, ParameterDirection.Input);
-                    lDB.AddParameter("@Date", DbType.DateTime, pDate, ParameterDirection.Input);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                    {
-                        while (lReader.Read())
-                        {
-                            lRecipe.Products.Add(new RecipeProductDetails { ProductId = lDB.SQLGetId(lReader, 0), CostPrice = lDB.SQLGetDecimal(lReader, 1), Units = lDB.SQLGetDecimal(lReader, 2) });
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not load recipe " + pRecipeID, ex);
-                throw;
-            }
-            return lRecipe;
+                Products = SdlCache.LoadList("SELECT ProductID, CostPrice, Quantity FROM SdRecipeProducts WHERE RecipeID=@RecipeID " +
+                                             "AND (StartDate IS NULL OR StartDate<=@Date) AND (EndDate IS NULL OR EndDate>=@Date) ORDER BY ProductID",
+                    (db, r) => new RecipeProductDetails { ProductId = db.SQLGetId(r, 0), CostPrice = db.SQLGetDecimal(r, 1), Units = db.SQLGetDecimal(r, 2) },
+                    ("@RecipeID", pRecipeID), ("@Date", pDate))
+            };
         }
     }
 }

@@ -87,33 +87,10 @@ namespace SdlUtils
         /// </summary>
         public static List<SdhPosTabModel> LoadPosTabs(bool pClosed, bool pIgnoreStartEnd, DateTime pStartDate, DateTime pEndDate, int pUserID, int pActiveUserID, PosTableType pType)
         {
-            var lTabs = new List<SdhPosTabModel>();
             string lDateColumn = pClosed ? "Closed_Date" : "DateCreated";
             string lSql = "SELECT " + cColumns + " FROM SdPosTabs WHERE Closed=" + DatabaseHandler.SQLBoolean(pClosed) + (pUserID > 0 ? " AND UserID=@UserID" : "") +
                 (pIgnoreStartEnd ? "" : " AND " + lDateColumn + ">=@StartDate AND " + lDateColumn + "<@EndDate") + " ORDER BY Name";
-            try
-            {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                {
-                    lDB.CreateCommand(lSql);
-                    lDB.AddParameter("@UserID", DbType.Int32, pUserID, ParameterDirection.Input);
-                    lDB.AddParameter("@StartDate", DbType.DateTime, pStartDate, ParameterDirection.Input);
-                    lDB.AddParameter("@EndDate", DbType.DateTime, pEndDate, ParameterDirection.Input);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                    {
-                        while (lReader.Read())
-                        {
-                            lTabs.Add(readPosTab(lDB, lReader));
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not load POS tabs: " + lSql, ex);
-                throw;
-            }
-            return lTabs;
+            return SdlCache.LoadList(lSql, readPosTab, ("@UserID", pUserID), ("@StartDate", pStartDate), ("@EndDate", pEndDate));
         }
 
         /// <summary>A tab's name; "" for an unknown tab.</summary>

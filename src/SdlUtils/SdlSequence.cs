@@ -25,7 +25,8 @@ namespace SdlUtils
         {
             { "SdActivities", "ActivityID" },
             { "SdlExpenseTypes", "ExpenseTypeID" },
-            { "SdPosTabs", "PosTabID" }
+            { "SdPosTabs", "PosTabID" },
+            { "SdPosDeliveries", "DeliveryID" }
         };
 
         /// <summary>The next value of a sequence.</summary>

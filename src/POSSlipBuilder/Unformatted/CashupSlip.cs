@@ -1,14 +1,9 @@
-using DatabaseHandlers;
-using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
-using Logging;
 using POSSlipBuilder.Models;
 using SdlUtils;
 using System;
 using System.Collections.Generic;
-using System.Data;
-using System.Data.Common;
 using System.Linq;
 
 namespace POSSlipBuilder.Unformatted
@@ -32,7 +27,7 @@ namespace POSSlipBuilder.Unformatted
         public static SlipData GetCashUpSlip(int pCashupID, int pUserID, SdhTerminalModel pTerminal, bool pIsStandalone)
         {
             var text = new SlipText("CASH UP " + pCashupID, pTerminal, SdlUser.GetUserFirstLastName(pUserID));
-            var id = new Dictionary<string, object> { { "@CashupID", pCashupID } };
+            var id = ("@CashupID", (object)pCashupID);
 
             addTakings(text, query(takingsSql(false, "T.CashUpNumber=@CashupID"), id));
 
@@ -76,7 +71,7 @@ namespace POSSlipBuilder.Unformatted
                 .Line("From " + start.ToString("dd/MM/yyyy") + " to " + end.AddDays(-1).ToString("dd/MM/yyyy"));
 
             var rows = query(takingsSql(true, "T.CashUpNumber IS NOT NULL AND T.DateCashedUp >= @Start AND T.DateCashedUp < @End"),
-                             new Dictionary<string, object> { { "@Start", start }, { "@End", end } })
+                             ("@Start", start), ("@End", end))
                        .Where(R => users.Count == 0 || users.Contains(Convert.ToInt32(R[0]))).ToList();
 
             foreach (var user in rows.GroupBy(R => Convert.ToInt32(R[0])))
@@ -103,35 +98,9 @@ namespace POSSlipBuilder.Unformatted
         }
 
         /// <summary>The rows of pSql as values, null for NULL.</summary>
-        private static List<object[]> query(string pSql, Dictionary<string, object> pParameters)
+        private static List<object[]> query(string pSql, params (string Name, object Value)[] pParams)
         {
-            var rows = new List<object[]>();
-            try
-            {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                {
-                    lDB.CreateCommand(pSql);
-                    foreach (var parameter in pParameters)
-                        lDB.AddParameter(parameter.Key, parameter.Value is DateTime ? DbType.DateTime : DbType.Int32, parameter.Value, ParameterDirection.Input);
-
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                    {
-                        while (lReader.Read())
-                        {
-                            var row = new object[lReader.FieldCount];
-                            for (int i = 0; i < row.Length; i++)
-                                row[i] = lReader.IsDBNull(i) ? null : lReader.GetValue(i);
-                            rows.Add(row);
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not read the cash up rows", ex);
-                throw;
-            }
-            return rows;
+            return SdlCache.LoadList(pSql, (db, r) => Enumerable.Range(0, r.FieldCount).Select(i => r.IsDBNull(i) ? null : r.GetValue(i)).ToArray(), pParams);
         }
     }
 }

@@ -21,40 +21,18 @@ namespace POSSlipBuilder.Unformatted
         /// </summary>
         public static List<SdhTransactionModel> LoadLines(int pPosTabID, int pInvoiceID)
         {
-            var lLines = new List<SdhTransactionModel>();
             string lSql = "SELECT T.Quantity, T.Comments, T.Amount, T.PosTabID FROM SdTransactions T WHERE T.Cancel_TransactionID IS NULL AND " +
                           (pInvoiceID > 0
                               ? "T.TransactionID IN (SELECT I.TransactionID FROM SxInvoiceTransaction I WHERE I.InvoiceID=@InvoiceID)"
                               : "T.PosTabID=@PosTabID") +
                           " ORDER BY T.TransactionID";
-            try
+            return SdlCache.LoadList(lSql, (db, r) => new SdhTransactionModel
             {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                {
-                    lDB.CreateCommand(lSql);
-                    lDB.AddParameter("@PosTabID", DbType.Int32, pPosTabID, ParameterDirection.Input);
-                    lDB.AddParameter("@InvoiceID", DbType.Int32, pInvoiceID, ParameterDirection.Input);
-                    using (var lReader = lDB.ExecuteReader())
-                    {
-                        while (lReader.Read())
-                        {
-                            lLines.Add(new SdhTransactionModel
-                            {
-                                Quantity = (short)lDB.SQLGetId(lReader, 0),
-                                Comments = lDB.SQLGetString(lReader, 1),
-                                Amount = lDB.SQLGetDecimal(lReader, 2),
-                                PosTabID = lDB.SQLGetId(lReader, 3)
-                            });
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not load the docket lines of table " + pPosTabID, ex);
-                throw;
-            }
-            return lLines;
+                Quantity = (short)db.SQLGetId(r, 0),
+                Comments = db.SQLGetString(r, 1),
+                Amount = db.SQLGetDecimal(r, 2),
+                PosTabID = db.SQLGetId(r, 3)
+            }, ("@PosTabID", pPosTabID), ("@InvoiceID", pInvoiceID));
         }
 
         /// <summary>Logs that a tab's docket was printed, with its balance and any supervisor.</summary>

@@ -1,13 +1,8 @@
-using DatabaseHandlers;
-using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
-using Logging;
 using POSSlipBuilder.Models;
 using SdlUtils;
-using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 
 namespace POSSlipBuilder.Unformatted
@@ -26,30 +21,14 @@ namespace POSSlipBuilder.Unformatted
 
             if (ids.Count > 0)
             {
-                try
+                var lines = SdlCache.LoadList("SELECT PayoutReason, Amount FROM SdTransactions WHERE TransactionID IN (" +
+                                              string.Join(",", ids.Select((I, N) => "@T" + N)) + ") ORDER BY TransactionID",
+                                              (db, r) => (Reason: db.SQLGetString(r, 0), Amount: db.SQLGetDecimal(r, 1)),
+                                              ids.Select((I, N) => ("@T" + N, (object)I)).ToArray());
+                foreach (var line in lines)
                 {
-                    using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                    {
-                        lDB.CreateCommand("SELECT PayoutReason, Amount FROM SdTransactions WHERE TransactionID IN (" +
-                                          string.Join(",", ids.Select((I, N) => "@T" + N)) + ") ORDER BY TransactionID");
-                        for (int i = 0; i < ids.Count; i++)
-                            lDB.AddParameter("@T" + i, DbType.Int32, ids[i], ParameterDirection.Input);
-
-                        using (var lReader = lDB.ExecuteReader())
-                        {
-                            while (lReader.Read())
-                            {
-                                decimal amount = lDB.SQLGetDecimal(lReader, 1);
-                                text.Amount(lDB.SQLGetString(lReader, 0), amount);
-                                total += amount;
-                            }
-                        }
-                    }
-                }
-                catch (Exception ex)
-                {
-                    CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not read the payout lines", ex);
-                    throw;
+                    text.Amount(line.Reason, line.Amount);
+                    total += line.Amount;
                 }
             }
 
