@@ -15,11 +15,5 @@ namespace SdlUtils
             return SdlCache.LoadList("SELECT DeviceType FROM PaymentDevices WHERE PaymentDeviceID = @ID", (db, r) => db.SQLGetId(r, 0),
                 ("@ID", pDeviceID)).FirstOrDefault();
         }
-
-        /// <summary>Starts a transaction on the device through the PayBay gateway; returns its ID, empty on failure.</summary>
-        public static string StartTransaction(int pDeviceID, PayBayTransactionType pType, decimal pAmount, int pUserID)
-        {
-            return PayBayGateway.StartTransaction(pDeviceID, pType, pAmount, pUserID);
-        }
     }
 }
