@@ -38,12 +38,12 @@ namespace SqlServerStandIn
             {
                 s = Regex.Replace(s, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", I);
                 // Text compares without regard to case, as under SQL Server's default collation.
-                s = Regex.Replace(s, @"\b(n?varchar|n?char)\b(\s*\(\s*(\d+|max)\s*\))?", "$1 COLLATE NOCASE", I);
+                s = Regex.Replace(s, @"\bnvarchar\b(\s*\(\s*(\d+|max)\s*\))?", "nvarchar COLLATE NOCASE", I);
                 s = Regex.Replace(s, @"\bvarbinary\s*\(\s*max\s*\)", "varbinary", I);
             }
             s = Regex.Replace(s, @"(\bWITH\s*)?\(\s*NOLOCK\s*\)", "", I);
             s = Regex.Replace(s, @"\bISNULL\s*\(", "ifnull(", I);
-            s = Regex.Replace(s, @"\bCONVERT\s*\(\s*n?varchar\s*(\(\s*(\d+|max)\s*\))?\s*,", "sqlsrv_nvarchar(", I);
+            s = Regex.Replace(s, @"\bCONVERT\s*\(\s*nvarchar\s*,", "sqlsrv_nvarchar(", I);
             // CAST(.. AS date) compares as the date at midnight, in the stored text form.
             s = Regex.Replace(s, @"\bCAST\s*\(\s*\u0001(\d+)\u0002\s+AS\s+date\s*\)", m =>
             {
@@ -53,9 +53,9 @@ namespace SqlServerStandIn
                     ? mark("'" + lDate.Date.ToString(DateFormat, CultureInfo.InvariantCulture) + "'")
                     : m.Value;
             }, I);
-            s = Regex.Replace(s, @"\bCAST\s*\(\s*([\w.\[\]@\u0001\u0002]+)\s+AS\s+date\s*\)", "strftime('%Y-%m-%d 00:00:00.000', $1)", I);
+            s = Regex.Replace(s, @"\bCAST\s*\(\s*([\w.\[\]\u0001\u0002]+)\s+AS\s+date\s*\)", "strftime('%Y-%m-%d 00:00:00.000', $1)", I);
             s = splitStatements(s);
-            for (Match m; (m = Regex.Match(s, @"\bSELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s", I)).Success;)
+            for (Match m; (m = Regex.Match(s, @"\bSELECT\s+TOP\s+(\d+)\s", I)).Success;)
             {
                 int lEnd = endOfSelect(s, m.Index + m.Length);
                 s = s.Substring(0, m.Index) + "SELECT " + s.Substring(m.Index + m.Length, lEnd - m.Index - m.Length)
@@ -73,7 +73,6 @@ namespace SqlServerStandIn
             var lOut = new StringBuilder();
             int lDepth = 0;
             bool lInSelect = false;
-            string lPrevious = "";
             foreach (Match lToken in Regex.Matches(s, @"\w+|\s+|."))
             {
                 string t = lToken.Value;
@@ -82,11 +81,10 @@ namespace SqlServerStandIn
                 else if (t == ";") lInSelect = false;
                 else if (lDepth == 0 && t.Equals("SELECT", StringComparison.OrdinalIgnoreCase))
                 {
-                    if (lInSelect && !Regex.IsMatch(lPrevious, "^(UNION|ALL|EXCEPT|INTERSECT)$", I))
+                    if (lInSelect)
                         lOut.Append(';');
                     lInSelect = true;
                 }
-                if (!string.IsNullOrWhiteSpace(t)) lPrevious = t;
                 lOut.Append(t);
             }
             return lOut.ToString();
@@ -130,7 +128,7 @@ namespace SqlServerStandIn
             pConnection.CreateFunction("sqlsrv_nvarchar", (object pValue) =>
                 pValue is byte[] lBytes ? Encoding.Unicode.GetString(lBytes) : pValue == null ? null : Convert.ToString(pValue, CultureInfo.InvariantCulture));
             pConnection.CreateFunction("EncryptByPassPhrase", (string pPhrase, object pValue) =>
-                pValue == null ? null : crypt(true, pPhrase, pValue as byte[] ?? Encoding.Unicode.GetBytes(Convert.ToString(pValue, CultureInfo.InvariantCulture))));
+                pValue == null ? null : crypt(true, pPhrase, Encoding.Unicode.GetBytes(Convert.ToString(pValue, CultureInfo.InvariantCulture))));
             pConnection.CreateFunction("DecryptByPassPhrase", (string pPhrase, byte[] pValue) =>
                 pValue == null || pValue.Length < 32 ? null : crypt(false, pPhrase, pValue));
         }
