@@ -126,18 +126,18 @@ namespace SdlUtils
         }
 
         /// <summary>A tab from the columns of cColumns.</summary>
-        private static SdhPosTabModel readPosTab(IDatabase db, DbDataReader r)
+        private static SdhPosTabModel readPosTab(IDatabase pDB, DbDataReader pReader)
         {
             return new SdhPosTabModel
             {
-                PosTabID = db.SQLGetId(r, 0), StandalonePosTabID = db.SQLGetId(r, 1), UserID = db.SQLGetId(r, 2), Closed_UserID = db.SQLGetId(r, 3),
-                HeldByUserID = db.SQLGetId(r, 4), AccountID = db.SQLGetId(r, 5), ContactID = db.SQLGetId(r, 6), ExternalReservationID = db.SQLGetId(r, 7),
-                ExternalResContactID = db.SQLGetId(r, 8), ExternalResAccountID = db.SQLGetId(r, 9), ExternalAccountID = db.SQLGetId(r, 10),
-                OnlineOrderID = db.SQLGetId(r, 11), Covers = Math.Max(db.SQLGetId(r, 12), 0), Name = db.SQLGetString(r, 13),
-                SeparatorIndexes = SdlCache.ToIDList(db.SQLGetString(r, 14)), OpenTerminalID = db.SQLGetString(r, 15), BuyerAddress = db.SQLGetString(r, 16),
-                BuyerLPONumber = db.SQLGetString(r, 17), BuyerRegName = db.SQLGetString(r, 18), BuyerTaxAccName = db.SQLGetString(r, 19),
-                BuyerTPIN = db.SQLGetString(r, 20), Closed = db.SQLGetBoolean(r, 21), IsDeleted = db.SQLGetBoolean(r, 22),
-                Closed_Date = db.SQLGetDateTime(r, 23), DateCreated = db.SQLGetDateTime(r, 24), PosSyncedDate = db.SQLGetDateTime(r, 25),
+                PosTabID = pDB.SQLGetId(pReader, 0), StandalonePosTabID = pDB.SQLGetId(pReader, 1), UserID = pDB.SQLGetId(pReader, 2), Closed_UserID = pDB.SQLGetId(pReader, 3),
+                HeldByUserID = pDB.SQLGetId(pReader, 4), AccountID = pDB.SQLGetId(pReader, 5), ContactID = pDB.SQLGetId(pReader, 6), ExternalReservationID = pDB.SQLGetId(pReader, 7),
+                ExternalResContactID = pDB.SQLGetId(pReader, 8), ExternalResAccountID = pDB.SQLGetId(pReader, 9), ExternalAccountID = pDB.SQLGetId(pReader, 10),
+                OnlineOrderID = pDB.SQLGetId(pReader, 11), Covers = Math.Max(pDB.SQLGetId(pReader, 12), 0), Name = pDB.SQLGetString(pReader, 13),
+                SeparatorIndexes = SdlCache.ToIDList(pDB.SQLGetString(pReader, 14)), OpenTerminalID = pDB.SQLGetString(pReader, 15), BuyerAddress = pDB.SQLGetString(pReader, 16),
+                BuyerLPONumber = pDB.SQLGetString(pReader, 17), BuyerRegName = pDB.SQLGetString(pReader, 18), BuyerTaxAccName = pDB.SQLGetString(pReader, 19),
+                BuyerTPIN = pDB.SQLGetString(pReader, 20), Closed = pDB.SQLGetBoolean(pReader, 21), IsDeleted = pDB.SQLGetBoolean(pReader, 22),
+                Closed_Date = pDB.SQLGetDateTime(pReader, 23), DateCreated = pDB.SQLGetDateTime(pReader, 24), PosSyncedDate = pDB.SQLGetDateTime(pReader, 25),
                 Rooms = new List<int>()
             };
         }

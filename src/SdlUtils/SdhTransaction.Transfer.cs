@@ -77,17 +77,25 @@ namespace SdlUtils
         public static void TransferToReservation(int pTranID, int pResID, int pUserID, int pSupervisorUserID)
         {
             int lContactID = -1;
-            using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+            try
             {
-                lDB.CreateCommand("SELECT ContactID FROM SdReservations WHERE ReservationID=@ReservationID");
-                lDB.AddParameter("@ReservationID", DbType.Int32, pResID, ParameterDirection.Input);
-                using (DbDataReader lReader = lDB.ExecuteReader())
+                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
                 {
-                    if (lReader.Read())
+                    lDB.CreateCommand("SELECT ContactID FROM SdReservations WHERE ReservationID=@ReservationID");
+                    lDB.AddParameter("@ReservationID", DbType.Int32, pResID, ParameterDirection.Input);
+                    using (DbDataReader lReader = lDB.ExecuteReader())
                     {
-                        lContactID = lDB.SQLGetId(lReader, 0);
+                        if (lReader.Read())
+                        {
+                            lContactID = lDB.SQLGetId(lReader, 0);
+                        }
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not read the contact of reservation " + pResID, ex);
+                throw;
             }
             transfer(new List<int> { pTranID }, null, lContactID, -1, pResID, SdhReservation.IsConferenceReservation(pResID) ? "Conf" : "Acc");
         }

@@ -111,10 +111,13 @@ namespace SdlUtils
             return pTran;
         }
 
+        /// <summary>EditTransaction(pTran, pLog, pUserID); the extra arguments are ignored.</summary>
         public static SdhTransactionModel EditTransaction(SdhTransactionModel pTran, string pLog, int pUserID, bool pFlag) => EditTransaction(pTran, pLog, pUserID);
 
+        /// <summary>EditTransaction(pTran, pLog, pUserID); the extra arguments are ignored.</summary>
         public static SdhTransactionModel EditTransaction(SdhTransactionModel pTran, string pLog, int pUserID, bool pFlag, int pSupervisorUserID) => EditTransaction(pTran, pLog, pUserID);
 
+        /// <summary>EditTransaction(pTran, pLog, pUserID); the extra arguments are ignored.</summary>
         public static SdhTransactionModel EditTransaction(SdhTransactionModel pTran, string pLog, int pUserID, bool pFlag, bool pFlag2, int pSupervisorUserID, bool pFlag3) => EditTransaction(pTran, pLog, pUserID);
 
         /// <summary>
@@ -361,7 +364,7 @@ namespace SdlUtils
         }
 
         /// <summary>The columns of a line with their values: IDs of 0 or less and unset dates as NULL.</summary>
-        private static List<(string Column, (DbType Type, object Value) Value)> columnValues(SdhTransactionModel t)
+        private static List<(string Column, (DbType Type, object Value) Value)> columnValues(SdhTransactionModel pTran)
         {
             (DbType, object) id(int v) => (DbType.Int32, v > 0 ? v : (object)null);
             (DbType, object) date(DateTime v) => (DbType.DateTime, v == DateTime.MinValue ? (object)null : v);
@@ -370,47 +373,47 @@ namespace SdlUtils
             (DbType, object) bit(bool v) => (DbType.Boolean, v);
             return new List<(string, (DbType, object))>
             {
-                ("TransactionType", (DbType.Int32, (int)t.TransactionType)), ("PosTabID", id(t.PosTabID)), ("StandalonePosTabID", id(t.StandalonePosTabID)),
-                ("UserID", id(t.UserID)), ("ChargedByUserID", id(t.ChargedByUserID)), ("AccountID", id(t.AccountID)), ("ReservationID", id(t.ReservationID)),
-                ("ContactID", id(t.ContactID)), ("Room_ProductID", id(t.Room_ProductID)), ("Conf_ReservationID", id(t.ConfResID)),
-                ("OriginalReservationID", id(t.OriginalReservationID)), ("ProductID", id(t.ProductID)), ("CategoryID", id(t.CategoryID)),
-                ("SubCategoryID", id(t.SubCategoryID)), ("PackageID", id(t.PackageID)), ("RateNameID", id(t.RateNameID)),
-                ("Cancel_TransactionID", id(t.CancelTransactionID)), ("Modifier_TransactionID", id(t.Modifier_TransactionID)),
-                ("ModifierExpenseTranID", id(t.ModifierExpenseTranID)), ("ModifierRuleID", id(t.ModifierRuleID)),
-                ("LevySource_TransactionID", id(t.LevySource_TransactionID)), ("RecipeCredit_TransactionID", id(t.RecipeCredit_TransactionID)),
-                ("LevyID", id(t.LevyID)), ("POSRateRuleID", id(t.POSRateRuleID)), ("POSRateRuleLinkID", id(t.POSRateRuleLinkID)),
-                ("POSRateRuleTransactionID", id(t.POSRateRuleTransactionID)), ("PaymentTypeID", id(t.PaymentTypeID)),
-                ("PaymentDeviceID", id(t.PaymentDeviceID)), ("ExpenseTypeID", id(t.ExpenseTypeID)), ("InvoiceID", id(t.InvoiceID)),
-                ("MonthEndID", id(t.MonthEndID)), ("SalesReconID", id(t.SalesReconID)), ("Pastel_ExportID", id(t.Pastel_ExportID)),
-                ("POSRevenueID", id(t.POSRevenueID)), ("SalesDepartmentID", id(t.SalesDepartmentID)), ("StorageAreaID", id(t.StorageAreaID)),
-                ("Tax1ID", id(t.Tax1ID)), ("Tip_AccountID", id(t.Tip_AccountID)), ("Tip_UserID", id(t.Tip_UserID)), ("RefundID", id(t.RefundID)),
-                ("MealCategoryTimeID", id(t.MealCategoryTimeID)), ("Quantity", (DbType.Int16, t.Quantity)),
-                ("ReturnedType", (DbType.Byte, (byte)t.ReturnedType)), ("Tax1Perc", (DbType.Double, t.Tax1Perc)),
-                ("UnitPrice", money(t.UnitPrice)), ("Amount", money(t.Amount)), ("Tax1", money(t.Tax1)), ("AmountInclLevies", money(t.AmountInclLevies)),
-                ("ForexAmount", money(t.ForexAmount)), ("ForexExchangeRate", (DbType.Decimal, t.ForexExchangeRate)), ("CostPrice", money(t.CostPrice)),
-                ("CashChangeAmount", money(t.CashChangeAmount)), ("PromotionalValue", money(t.PromotionalValue)),
-                ("DateCreated", date(t.DateCreated)), ("PosSyncedDate", date(t.PosSyncedDate)), ("BankDate", date(t.BankDate)),
-                ("DateEffective", date(t.DateEffective)), ("DateChanged", date(t.DateChanged)), ("CRS_DateCreated", date(t.CRS_DateCreated)),
-                ("ReturnedDate", date(t.ReturnedDate)), ("ExportDate", date(t.ExportDate)),
-                ("Comments", text(t.Comments)), ("POSComment", text(t.POSComment)), ("PayoutReason", text(t.PayoutReason)),
-                ("ReturnedReason", text(t.ReturnedReason)), ("RecipeExclusions", text(t.RecipeExclusions == null ? null : string.Join(",", t.RecipeExclusions))),
-                ("POSReceipt", text(t.POSReceipt)), ("CreditCardReference", text(t.CreditCardReference)), ("Barcode", text(t.Barcode)),
-                ("POSTerminalID", text(t.POSTerminalID)), ("TerminalID", text(t.TerminalID)), ("TaxLabel", text(t.TaxLabel)),
-                ("IsPOSPrinted", bit(t.IsPOSPrinted)), ("HasBeenPlated", bit(t.HasBeenPlated)), ("IsPOSDouble", bit(t.IsPOSDouble)),
-                ("IsCashSale", bit(t.IsCashSale)), ("IsExpense", bit(t.IsExpense)), ("IsLongStay", bit(t.IsLongStay)),
-                ("ConsumedIndicator", bit(t.ConsumedIndicator)), ("StockUpdated", bit(t.StockUpdated)), ("StockExcluded", bit(t.StockExcluded)),
-                ("IsStockProcessed", bit(t.IsStockProcessed))
+                ("TransactionType", (DbType.Int32, (int)pTran.TransactionType)), ("PosTabID", id(pTran.PosTabID)), ("StandalonePosTabID", id(pTran.StandalonePosTabID)),
+                ("UserID", id(pTran.UserID)), ("ChargedByUserID", id(pTran.ChargedByUserID)), ("AccountID", id(pTran.AccountID)), ("ReservationID", id(pTran.ReservationID)),
+                ("ContactID", id(pTran.ContactID)), ("Room_ProductID", id(pTran.Room_ProductID)), ("Conf_ReservationID", id(pTran.ConfResID)),
+                ("OriginalReservationID", id(pTran.OriginalReservationID)), ("ProductID", id(pTran.ProductID)), ("CategoryID", id(pTran.CategoryID)),
+                ("SubCategoryID", id(pTran.SubCategoryID)), ("PackageID", id(pTran.PackageID)), ("RateNameID", id(pTran.RateNameID)),
+                ("Cancel_TransactionID", id(pTran.CancelTransactionID)), ("Modifier_TransactionID", id(pTran.Modifier_TransactionID)),
+                ("ModifierExpenseTranID", id(pTran.ModifierExpenseTranID)), ("ModifierRuleID", id(pTran.ModifierRuleID)),
+                ("LevySource_TransactionID", id(pTran.LevySource_TransactionID)), ("RecipeCredit_TransactionID", id(pTran.RecipeCredit_TransactionID)),
+                ("LevyID", id(pTran.LevyID)), ("POSRateRuleID", id(pTran.POSRateRuleID)), ("POSRateRuleLinkID", id(pTran.POSRateRuleLinkID)),
+                ("POSRateRuleTransactionID", id(pTran.POSRateRuleTransactionID)), ("PaymentTypeID", id(pTran.PaymentTypeID)),
+                ("PaymentDeviceID", id(pTran.PaymentDeviceID)), ("ExpenseTypeID", id(pTran.ExpenseTypeID)), ("InvoiceID", id(pTran.InvoiceID)),
+                ("MonthEndID", id(pTran.MonthEndID)), ("SalesReconID", id(pTran.SalesReconID)), ("Pastel_ExportID", id(pTran.Pastel_ExportID)),
+                ("POSRevenueID", id(pTran.POSRevenueID)), ("SalesDepartmentID", id(pTran.SalesDepartmentID)), ("StorageAreaID", id(pTran.StorageAreaID)),
+                ("Tax1ID", id(pTran.Tax1ID)), ("Tip_AccountID", id(pTran.Tip_AccountID)), ("Tip_UserID", id(pTran.Tip_UserID)), ("RefundID", id(pTran.RefundID)),
+                ("MealCategoryTimeID", id(pTran.MealCategoryTimeID)), ("Quantity", (DbType.Int16, pTran.Quantity)),
+                ("ReturnedType", (DbType.Byte, (byte)pTran.ReturnedType)), ("Tax1Perc", (DbType.Double, pTran.Tax1Perc)),
+                ("UnitPrice", money(pTran.UnitPrice)), ("Amount", money(pTran.Amount)), ("Tax1", money(pTran.Tax1)), ("AmountInclLevies", money(pTran.AmountInclLevies)),
+                ("ForexAmount", money(pTran.ForexAmount)), ("ForexExchangeRate", (DbType.Decimal, pTran.ForexExchangeRate)), ("CostPrice", money(pTran.CostPrice)),
+                ("CashChangeAmount", money(pTran.CashChangeAmount)), ("PromotionalValue", money(pTran.PromotionalValue)),
+                ("DateCreated", date(pTran.DateCreated)), ("PosSyncedDate", date(pTran.PosSyncedDate)), ("BankDate", date(pTran.BankDate)),
+                ("DateEffective", date(pTran.DateEffective)), ("DateChanged", date(pTran.DateChanged)), ("CRS_DateCreated", date(pTran.CRS_DateCreated)),
+                ("ReturnedDate", date(pTran.ReturnedDate)), ("ExportDate", date(pTran.ExportDate)),
+                ("Comments", text(pTran.Comments)), ("POSComment", text(pTran.POSComment)), ("PayoutReason", text(pTran.PayoutReason)),
+                ("ReturnedReason", text(pTran.ReturnedReason)), ("RecipeExclusions", text(pTran.RecipeExclusions == null ? null : string.Join(",", pTran.RecipeExclusions))),
+                ("POSReceipt", text(pTran.POSReceipt)), ("CreditCardReference", text(pTran.CreditCardReference)), ("Barcode", text(pTran.Barcode)),
+                ("POSTerminalID", text(pTran.POSTerminalID)), ("TerminalID", text(pTran.TerminalID)), ("TaxLabel", text(pTran.TaxLabel)),
+                ("IsPOSPrinted", bit(pTran.IsPOSPrinted)), ("HasBeenPlated", bit(pTran.HasBeenPlated)), ("IsPOSDouble", bit(pTran.IsPOSDouble)),
+                ("IsCashSale", bit(pTran.IsCashSale)), ("IsExpense", bit(pTran.IsExpense)), ("IsLongStay", bit(pTran.IsLongStay)),
+                ("ConsumedIndicator", bit(pTran.ConsumedIndicator)), ("StockUpdated", bit(pTran.StockUpdated)), ("StockExcluded", bit(pTran.StockExcluded)),
+                ("IsStockProcessed", bit(pTran.IsStockProcessed))
             };
         }
 
         /// <summary>A line from the columns load selects (NULL IDs as -1, NULL texts as "").</summary>
-        private static SdhTransactionModel readTransaction(IDatabase db, DbDataReader r)
+        private static SdhTransactionModel readTransaction(IDatabase pDB, DbDataReader pReader)
         {
-            int id(string c) => db.SQLGetId(r, r.GetOrdinal(c));
-            decimal money(string c) => db.SQLGetDecimal(r, r.GetOrdinal(c));
-            DateTime date(string c) => db.SQLGetDateTime(r, r.GetOrdinal(c));
-            string text(string c) => db.SQLGetString(r, r.GetOrdinal(c));
-            bool bit(string c) => db.SQLGetBoolean(r, r.GetOrdinal(c));
+            int id(string c) => pDB.SQLGetId(pReader, pReader.GetOrdinal(c));
+            decimal money(string c) => pDB.SQLGetDecimal(pReader, pReader.GetOrdinal(c));
+            DateTime date(string c) => pDB.SQLGetDateTime(pReader, pReader.GetOrdinal(c));
+            string text(string c) => pDB.SQLGetString(pReader, pReader.GetOrdinal(c));
+            bool bit(string c) => pDB.SQLGetBoolean(pReader, pReader.GetOrdinal(c));
             return new SdhTransactionModel(SdlCache.ActiveVenue.VenueID, (TransactionTypes)(int)money("TransactionType"))
             {
                 TransactionID = id("TransactionID"), PosTabID = id("PosTabID"), StandalonePosTabID = id("StandalonePosTabID"), UserID = id("UserID"),

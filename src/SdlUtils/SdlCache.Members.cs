@@ -394,8 +394,10 @@ namespace SdlUtils
         /// <summary>The product a scale's barcode charges; no table holds it, so it is 0 until set.</summary>
         public static int DefaultScaleProductID { get; set; }
 
-        /// <summary>How a table of the shared database (SdContacts, SdAccounts, SdlTitles) is named in SQL.</summary>
-        /// <summary>The plain name when Settings.SharedDatabase is empty, else the name qualified by that database.</summary>
+        /// <summary>
+        /// How a table of the shared database (SdContacts, SdAccounts, SdlTitles) is named in SQL: the
+        /// plain name when Settings.SharedDatabase is empty, else the name qualified by that database.
+        /// </summary>
         public static string GetSharedTableName(string pTableName)
         {
             string lShared = Settings.Current.SharedDatabase;
