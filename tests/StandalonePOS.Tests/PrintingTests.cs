@@ -23,6 +23,7 @@ namespace StandalonePOS.Tests
     public class PrintingTests
     {
         private static readonly string mNow = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
+        private readonly DateTime mStart = DateTime.Now;
 
         public PrintingTests()
         {
@@ -48,12 +49,13 @@ namespace StandalonePOS.Tests
                         File.Delete(lFile);
         }
 
-        /// <summary>The text of the PDF the printer's queue wrote, waiting up to a minute for it.</summary>
-        private static string printedText(string pPrinter)
+        /// <summary>The text of the PDF the printer's queue wrote since the test started, waiting up to a minute for it.</summary>
+        private string printedText(string pPrinter)
         {
             for (int i = 0; i < 120; i++, Thread.Sleep(500))
             {
-                string lFile = Directory.Exists("/var/spool/cups-pdf/" + pPrinter) ? Directory.GetFiles("/var/spool/cups-pdf/" + pPrinter, "*.pdf").FirstOrDefault() : null;
+                string lFile = Directory.Exists("/var/spool/cups-pdf/" + pPrinter)
+                    ? Directory.GetFiles("/var/spool/cups-pdf/" + pPrinter, "*.pdf").FirstOrDefault(F => File.GetLastWriteTime(F) >= mStart) : null;
                 if (lFile == null)
                     continue;
                 var lRun = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + lFile + "\" -") { RedirectStandardOutput = true, RedirectStandardError = true });
@@ -79,7 +81,7 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
-        public void StandaloneOrder_PrintsOneSlipOnEachPrinter_AndClearsTheQueue()
+        public void StandaloneOrder_PrintsOneSlipOnEachPrinter_ClearsTheQueue_AndMarksItsLinesPrinted()
         {
             clearPdfs("POSKitchen", "POSBar");
             var lOrder = order((101, "POSKitchen"), (201, "POSBar"));
@@ -96,6 +98,11 @@ namespace StandalonePOS.Tests
             Assert.Contains("1 x Beer", lBar);
             Assert.DoesNotContain("Burger", lBar);
             Assert.Equal(0, queueCount());
+            // The order marks its lines printed, in the background.
+            string unprinted() => TestDatabase.Scalar("SELECT COUNT(*) FROM SdTransactions WHERE PosTabID=42 AND IsPOSPrinted=0");
+            for (int i = 0; i < 50 && unprinted() != "0"; i++)
+                Thread.Sleep(100);
+            Assert.Equal("0", unprinted());
         }
 
         [Fact]
@@ -116,7 +123,7 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
-        public void StandaloneCashup_PrintsItsTotals_FromTheCashupRows()
+        public void StandaloneCashupAndPayout_PrintFromTheirRows_AndLeaveNoJob()
         {
             clearPdfs("POSKitchen");
             TestDatabase.Exec(
@@ -140,6 +147,14 @@ namespace StandalonePOS.Tests
             Assert.Matches(@"Total\s+135\.00", lText);
             Assert.Equal(0, queueCount());
             Assert.Contains("User Printed POS Cash Up 7", TestDatabase.Scalar("SELECT Description FROM SdActivities"));
+
+            // A payout prints the same way and leaves no job behind.
+            clearPdfs("POSKitchen");
+            TestDatabase.Exec("INSERT INTO SdTransactions (UserID, PaymentTypeID, Amount, PayoutReason) VALUES (1, 20, 12.5, 'Window cleaner')");
+            int lPayoutID = int.Parse(TestDatabase.Scalar("SELECT MAX(TransactionID) FROM SdTransactions"));
+            Assert.True(StandalonePrintingController.ProcessStandalonePayouts(new PayoutPrintModel { UserID = 1, POSTerminalID = 3, TransactionsIDs = new List<int> { lPayoutID } }));
+            Assert.Matches(@"Window cleaner\s+12\.50", printedText("POSKitchen"));
+            Assert.Equal(0, queueCount());
         }
 
         [Fact]
