@@ -129,6 +129,13 @@ namespace StandalonePOS.Tests
             Assert.True(TransactionsController.AddPOSDeviceRefund(lRefund).Result);
             Assert.Equal((false, 0m), (TransactionsController.DoRefundCheck(lTranID).CanRefund, TransactionsController.DoRefundCheck(lTranID).AvailableToRefund));
 
+            // PayWay refunds under a reference of the venue, the table and the time.
+            await TransactionsController.AddPOSPayment(payment(44, 2, 1, 40, 0), 1);
+            int lPayWayID = int.Parse(line("TransactionID", "PosTabID = 44"));
+            var lPayWay = TransactionsController.DoRefundCheck(lPayWayID);
+            Assert.True(TransactionsController.AddPOSDeviceRefund(new DevicePaymentData { Amount = -40, PaymentDeviceID = lPayWay.RefundDeviceID, PosTerminalID = 1, UserID = 1, PosTabID = 44, RefundTransactionReference = lPayWay.RefundCCReference }).Result);
+            Assert.StartsWith("-40|1-T44-", line("Amount, CreditCardReference", "RefundID = " + lPayWayID));
+
             // A card line the terminal never approved has no device provider.
             TestDatabase.Exec("INSERT INTO SdTransactions (PosTabID, Amount, CreditCardReference, IsIncome) VALUES (43, -10, 'X1', 1)");
             lRefund.RefundTransactionReference = "X1";
