@@ -1,32 +1,45 @@
+using Infrastructure.Common.Models;
 using Infrastructure.Common.Utilities;
 using SdlUtils;
 using StandalonePOS.Controllers;
+using System;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
 namespace StandalonePOS.Tests
 {
-    public class BackupTests
+    public class BackupTests : IDisposable
     {
+        private readonly List<string> mFiles = new List<string>();
+
         public BackupTests()
         {
             TestDatabase.Create();
             Settings.Current.BackupFolder = Path.GetTempPath();
         }
 
+        /// <summary>Deletes the backup and the file that is no backup (best effort).</summary>
+        public void Dispose() => mFiles.ForEach(TestDatabase.DeleteFile);
+
+        private static void createTable(string pName) =>
+            Assert.True(TablesController.CreateTable(new SdhPosTabModel { Name = pName, Covers = 1, UserID = 1 }, false, 1).Response);
+
         [Fact]
         public void Restore_BringsBackTheBackedUpTables_AndRefusesAFileThatIsNoBackup()
         {
-            TestDatabase.Exec("INSERT INTO SdPosTabs (PosTabID, Name) VALUES (1, 'T1')");
+            createTable("T1");
             var lBackup = VenueController.HybridPOSDataBaseBackUp(1);
             Assert.True(lBackup.Result);
-            TestDatabase.Exec("INSERT INTO SdPosTabs (PosTabID, Name) VALUES (2, 'T2')");
+            mFiles.Add(lBackup.Messages[0].Replace("Database backed up to ", ""));
+            createTable("T2");
 
-            var lRestore = VenueController.RestoreHybridPOSDatabase(lBackup.Messages[0].Replace("Database backed up to ", ""));
+            var lRestore = VenueController.RestoreHybridPOSDatabase(mFiles[0]);
             Assert.True(lRestore.Result);
             Assert.Equal("1:T1", TestDatabase.Scalar("SELECT CONVERT(nvarchar, COUNT(*)) + ':' + MAX(Name) FROM SdPosTabs"));
 
             string lText = Path.GetTempFileName();
+            mFiles.Add(lText);
             File.WriteAllText(lText, "not a database");
             lRestore = VenueController.RestoreHybridPOSDatabase(lText);
             Assert.False(lRestore.Result);

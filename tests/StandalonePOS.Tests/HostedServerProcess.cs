@@ -9,17 +9,18 @@ namespace StandalonePOS.Tests
 {
     /// <summary>
     /// The hosted-server stand-in (stubs/HostedServer), started as its own program on a free port
-    /// with settings that point it at pDatabaseFile, and stopped on Dispose.
+    /// with settings that point it at pDatabaseFile, and stopped on Dispose, which deletes its settings and log.
     /// </summary>
     internal sealed class HostedServerProcess : IDisposable
     {
         private readonly Process mProcess;
+        private readonly string mSettings;
 
         internal string Url { get; }
 
         internal HostedServerProcess(string pDatabaseFile)
         {
-            string lSettings = Path.ChangeExtension(pDatabaseFile, ".json");
+            string lSettings = mSettings = Path.ChangeExtension(pDatabaseFile, ".json");
             File.WriteAllText(lSettings, JsonConvert.SerializeObject(new
             {
                 ProviderFactory = "SqlServerStandIn.SqlServerFactory, SqlServerStandIn",
@@ -50,6 +51,8 @@ namespace StandalonePOS.Tests
             mProcess.Kill();
             mProcess.WaitForExit();
             mProcess.Dispose();
+            TestDatabase.DeleteFile(mSettings);
+            TestDatabase.DeleteFile(Path.ChangeExtension(mSettings, ".log"));
         }
     }
 }
