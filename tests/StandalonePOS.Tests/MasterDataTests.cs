@@ -96,7 +96,9 @@ namespace StandalonePOS.Tests
                 "INSERT INTO SdlDisplaySequenceCategory VALUES (1, 10, 1, 1)", "INSERT INTO SdlDisplaySequenceSubCategory VALUES (1, 10, 1, 20, 1)",
                 "INSERT INTO SdlDisplaySequenceProduct VALUES (1, 1, 10, 20, 1001, 1)",
                 "INSERT INTO SdlProducts (ProductID, Name, IsActive, ProductTypeID) VALUES (1001, 'Coke', 1, 1), (1002, 'Old', 0, 1)",
-                "INSERT INTO SxSalesCategoryProducts (LinkID, ProductID, Name, SalesProductTypeID) VALUES (1, 1001, 'Coke', 10)");
+                "INSERT INTO SxSalesCategoryProducts (LinkID, ProductID, Name, SalesProductTypeID) VALUES (1, 1001, 'Coke', 10)",
+                "INSERT INTO SdlDiscountReasons (DiscountReasonID, DiscountReason, IsActive) VALUES (1, 'Staff', 1), (2, 'Old', 0)",
+                "INSERT INTO SdlPOSVoidReasons (POSVoidReasonID, POSVoidReason, IsActive) VALUES (1, 'Spilt', 1), (2, 'Old', 0)");
 
             Assert.Equal("1", ids(await new PaymentTypesController().GetDataAsync(), m => m.PaymentTypeID));
             Assert.Equal("1", ids(await new ExpenseTypesController().GetDataAsync(), m => m.ExpenseTypeID));
@@ -135,6 +137,7 @@ namespace StandalonePOS.Tests
             Assert.Equal("20", ids(await new DisplaySequencesController.SubCategorySequencesController().GetDataAsync(), m => m.SubCategoryID));
             Assert.Equal("1001", ids(await new DisplaySequencesController.ProductSequencesController().GetDataAsync(), m => m.ProductID));
             Assert.Equal("1", ids(await new ProductRatesController().GetDataAsync(), m => m.MonthRateID));
+            Assert.Equal("Void:Spilt,Discount:Staff", ids(await new ReasonsController().GetDataAsync(), m => m.ReasonType + ":" + m.ReasonName));
             var lProducts = await new ProductsController().GetDataAsync();
             Assert.Equal(("1001:10", "1001"), (ids(lProducts.SalesProducts, m => m.ProductID + ":" + m.ProductTypeID), ids(lProducts.Products, m => m.ProductID)));
 
@@ -163,7 +166,10 @@ namespace StandalonePOS.Tests
                 "INSERT INTO SdlDisplaySequenceProduct VALUES (1, 3, 10, -1, 1002, 1), (2, 3, 10, -1, 1001, 2)",
                 "INSERT INTO SdlRateNames (RateNameID, Name) VALUES (1, 'Std')",
                 "INSERT INTO SdMonthRates (MonthRateID, ProductID, RateNameID, MonthVal, YearVal, RateType, IsActive, Unit) VALUES (1, 1001, 1, " + lMonth + "10'), " +
-                "(2, 1002, 1, " + lMonth + string.Join(",", Enumerable.Range(1, 31)) + "')");
+                "(2, 1002, 1, " + lMonth + string.Join(",", Enumerable.Range(1, 31)) + "')",
+                "UPDATE SdlProducts SET Description='Cola 330ml' WHERE ProductID=1001",
+                "INSERT INTO SdlProductTypes (ProductTypeID, Name, IsActive) VALUES (5, 'Drinks', 1)",
+                "INSERT INTO [Pre-Defined Tables] (TableID, Name, IsActive) VALUES (1, 'Patio', 1), (2, 'Old', 0)");
 
             // Categories in display order, one per category printer; none when blocked or unmapped.
             Assert.Equal("11:2,10:1", ids(CategoriesController.GetCategories(3), c => c.ProductTypeID + ":" + c.StorageAreaID));
@@ -174,6 +180,9 @@ namespace StandalonePOS.Tests
             Assert.Equal(RateTypeConsts.Unit, ProductsController.GetPOSProduct(1001).RateType);
             // A scale barcode (EAN code 21) names its product by the five digits after the code.
             Assert.Equal((1001, 1005), (ProductsController.GetProductFromBarCode("600123", 21).ProductID, ProductsController.GetProductFromBarCode("2112345015007", 21).ProductID));
+            Assert.Equal(("Drinks", "Cola 330ml", ""), (ProductsController.GetPOSProductType(5).Name, ProductsController.GetPOSProductDescriptionByName("Coke"), ProductsController.GetPOSProductDescriptionByName("Tea")));
+            // Predefined tables include the inactive ones.
+            Assert.Equal("Old,Patio", ids(TablesController.GetPredefinedTables(), t => t.Name));
         }
 
         [Fact]
