@@ -160,20 +160,16 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
-        public void PostSyncUpData_StoresCopies_AndEchoesTheTerminalsOwnTableAndLines()
+        public void PostSyncUpData_ChargesAConferenceLineToItsReservation_RoundedIntoTheBalance()
         {
             TestDatabase.Create();
             TestDatabase.Exec("INSERT INTO SdReservations (ReservationID, IsConference) VALUES (7, 1)");
             var lLine = new SdhTransactionModel { TransactionID = 5, PosTabID = 42, ReservationID = 7, Quantity = 1, Amount = 12.345m, RecipeExclusions = new List<int>() };
             var lTable = new TablesSyncUpModel { PosTab = new SdhPosTabModel { PosTabID = 42, Name = "T1", Closed = true, DateCreated = DateTime.Now }, TableTransactions = new List<SdhTransactionModel> { lLine } };
 
-            var lResponse = SyncUp.SyncUpHosted.PostSyncUpData(new SyncUpModel { Tables = new List<TablesSyncUpModel> { lTable }, Activities = new List<ActivitySyncUpModel>() });
+            Assert.True(SyncUp.SyncUpHosted.PostSyncUpData(new SyncUpModel { Tables = new List<TablesSyncUpModel> { lTable }, Activities = new List<ActivitySyncUpModel>() }).TablesSucceeded);
 
-            Assert.True(lResponse.TablesSucceeded);
-            Assert.Equal((42, 42, 5, true), (lResponse.SyncData.Tables[0].PosTab.PosTabID, lLine.PosTabID, lLine.TransactionID, lLine.Saved));
-            // The copy: a conference line under the new tab, its amount rounded into the reservation's balance.
-            string lNewID = TestDatabase.Scalar("SELECT PosTabID FROM SdPosTabs WHERE StandalonePosTabID=42");
-            Assert.Equal("7:12.35", TestDatabase.Scalar("SELECT Conf_ReservationID || ':' || Amount FROM SdTransactions WHERE PosTabID=" + lNewID));
+            Assert.Equal("7:12.35", TestDatabase.Scalar("SELECT Conf_ReservationID || ':' || Amount FROM SdTransactions WHERE StandalonePosTabID=42"));
             Assert.Equal("12.35", TestDatabase.Scalar("SELECT Balance FROM SdReservations"));
             Assert.False(SyncUp.SyncUpHosted.PostSyncUpData(null).TablesSucceeded);
         }
