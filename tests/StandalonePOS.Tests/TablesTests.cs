@@ -169,7 +169,9 @@ namespace StandalonePOS.Tests
                 "FROM SdTransactions T INNER JOIN SdTransactions C ON C.TransactionID=T.Cancel_TransactionID WHERE T.TransactionID=" + lBurger));
             Assert.Equal("-5", TestDatabase.Scalar("SELECT Amount FROM SdTransactions WHERE Cancel_TransactionID=" + lCheese));
             Assert.EndsWith("Table : T5 - Void Unprocessed Transaction(s): Burger ,Cheese", activities(lTab));
-            Assert.False(SdhTransaction.CancelTransaction(TransactionsController.LoadPOSTransaction1(lBurger), "again", 1));
+            // Voided again, the line gets no second cancelling line.
+            TransactionsController.VoidPOSUnprocessed(new List<SdhTransactionModel> { TransactionsController.LoadPOSTransaction1(lBurger) }, lTab, 1, 0);
+            Assert.Equal("1", TestDatabase.Scalar("SELECT COUNT(*) FROM SdTransactions WHERE Cancel_TransactionID=" + lBurger));
         }
 
         [Fact]
