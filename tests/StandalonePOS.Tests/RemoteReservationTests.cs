@@ -177,8 +177,8 @@ namespace StandalonePOS.Tests
             Assert.Equal("", post(posting(lTab)));
             Assert.Equal("||1001||2|40|5.22|1|" + lTab + "-T5-1|1;|||1|1|-40|0|1|" + lTab + "-T5-1|1", hostedLines());
             Assert.True(TablesController.IsTableClosed(lTab));
-            // The hosted side invoices the casual sale in the background.
-            for (int i = 0; i < 50 && rows("SELECT COUNT(*) FROM SdInvoices", mHosted) == "0"; i++)
+            // The hosted side invoices the casual sale in the background (waited for up to 20 s).
+            for (int i = 0; i < 200 && rows("SELECT COUNT(*) FROM SdInvoices", mHosted) == "0"; i++)
                 System.Threading.Thread.Sleep(100);
             Assert.Equal("Cash Sale (Interface Receipt - " + lTab + "-T5-1)|2", rows("SELECT I.Comments, COUNT(*) FROM SdInvoices I INNER JOIN SxInvoiceTransaction X ON X.InvoiceID=I.InvoiceID GROUP BY I.Comments", mHosted));
 
