@@ -108,7 +108,7 @@ CREATE TABLE SxReservationBillAccounts (ReservationID int, ContactID int, Accoun
 -- Master data rebuilt by SyncDown
 CREATE TABLE SdVenues (
     VenueID int PRIMARY KEY, Name nvarchar(255), RateNameID int, Scale_EAN_Code int, RemotePOSHostedVenueID int,
-    InterfaceUserID int, CurrencySymbol nvarchar(10), Child1Text nvarchar(50), Child2Text nvarchar(50),
+    InterfaceUserID int, DefaultScaleProductID int, CurrencySymbol nvarchar(10), Child1Text nvarchar(50), Child2Text nvarchar(50),
     Child3Text nvarchar(50), ExpiryValue nvarchar(100), RemotePOSHostedURL nvarchar(255), NightsBridgeBBID nvarchar(50),
     PromptReason bit, AllocateSupervisorPaymentsToWaiter bit, AutoInvPostedDebtorsFromPOS bit,
     POSRemoteResPostCasualSales bit, EnforceInHouseTablePosting bit, ActiveOutsInPOS bit, IsHybridDB bit

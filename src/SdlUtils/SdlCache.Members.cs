@@ -391,8 +391,15 @@ namespace SdlUtils
             set => mLuLookupTitles = value;
         }
 
-        /// <summary>The product a scale's barcode charges; no table holds it, so it is 0 until set.</summary>
-        public static int DefaultScaleProductID { get; set; }
+        private static int? mDefaultScaleProductID;
+
+        /// <summary>The product a scale's barcode charges by default (SdVenues.DefaultScaleProductID of the active venue); 0 when none.</summary>
+        public static int DefaultScaleProductID
+        {
+            get => mDefaultScaleProductID ??= Math.Max(0, LoadList("SELECT DefaultScaleProductID FROM SdVenues WHERE VenueID=@VenueID",
+                (db, r) => db.SQLGetId(r, 0), ("@VenueID", Settings.Current.VenueID)).FirstOrDefault());
+            set => mDefaultScaleProductID = value;
+        }
 
         /// <summary>
         /// How a table of the shared database (SdContacts, SdAccounts, SdlTitles) is named in SQL: the
@@ -467,6 +474,7 @@ namespace SdlUtils
             mCountries = null;
             mAccounts = null;
             mLuLookupTitles = null;
+            mDefaultScaleProductID = null;
         }
 
         /// <summary>The IDs of a comma-separated list such as "3, 7,"; empty for an empty text.</summary>

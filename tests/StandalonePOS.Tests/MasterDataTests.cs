@@ -120,7 +120,9 @@ namespace StandalonePOS.Tests
             Assert.Equal("1,4", ids(await new UsersController().GetDataAsync(), m => m.UserID));
             // Tips: "<None>", the active users, then the active accounts of type 7.
             Assert.Equal("<None>,Ann Lee,Cy Dee,Di Fox,Staff tips", ids(await new TipUsersAccountsController().GetDataAsync(), m => m.Name));
-            Assert.Equal("Test Venue", (await new VenueController().GetDataAsync()).Name);
+            TestDatabase.Exec("UPDATE SdVenues SET DefaultScaleProductID=1001");
+            var lVenue = await new VenueController().GetDataAsync();
+            Assert.Equal(("Test Venue", 1001), (lVenue.Name, lVenue.DefaultScaleProductID));
             Assert.Equal(9, (await new InterfaceController().GetDataAsync()).EstID);
             Assert.Equal("2", ids(await new RatesController().GetDataAsync(), m => m.RateNameID));
             Assert.Equal("1", ids(await new RateRulesController().GetDataAsync(), m => m.POSRateRuleID));
