@@ -118,6 +118,11 @@ namespace SqlServerStandIn
         /// <summary>Registers the T-SQL functions the library calls that SQLite does not have.</summary>
         public static void RegisterFunctions(SqliteConnection pConnection)
         {
+            // SUM adds as SQL Server adds money and decimal, exactly, where SQLite would add the
+            // stored REALs in floating point; it gives NULL when no row has a value.
+            pConnection.CreateAggregate("sum", (decimal?)null,
+                (decimal? pSum, double? pValue) => pValue == null ? pSum : (pSum ?? 0) + (decimal)pValue.Value,
+                (decimal? pSum) => pSum == null ? null : (double?)pSum.Value);
             pConnection.CreateFunction("IsNumeric", (object pValue) =>
                 decimal.TryParse(Convert.ToString(pValue, CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out _) ? 1 : 0);
             pConnection.CreateFunction("Replicate", (string pText, int pCount) =>

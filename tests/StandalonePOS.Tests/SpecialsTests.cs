@@ -7,6 +7,7 @@ using StandalonePOS.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace StandalonePOS.Tests
@@ -286,26 +287,35 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
-        public void DiscountAndGratuity_TakeAPercentageOfTheTabBalance_DiscountStoredNegativeAndTaxed()
+        public async Task DiscountAndGratuity_TakeAPercentageOfTheTabBalance_DiscountStoredNegativeAndTaxed_AndAnExactPaymentSettlesTheCents()
         {
-            int lCoke = sale(1001, 200);
-            Assert.True(TransactionsController.AddPOSDiscount(new POSTenderedStruct { Amount = 0, Percentage = 10 }, 43, "T1", 1, "Loyalty", 0));
+            int lCoke = sale(1001, 64);
+            sale(1001, 96);
+            Assert.True(TransactionsController.AddPOSDiscount(new POSTenderedStruct { Amount = 0, Percentage = 12.5m }, 43, "T1", 1, "Loyalty", 0));
             var lDiscount = SdhTransaction.LoadTransactions(" WHERE ExpenseTypeID=5").Single();
             // VAT of 15 % within -20.
             Assert.Equal((-20m, -2.61m, "Loyalty", TransactionTypes.Expense), (lDiscount.Amount, lDiscount.Tax1, lDiscount.Comments, lDiscount.TransactionType));
             // Only the lines without a product are marked printed; the Coke still goes to the kitchen.
             Assert.False(SdhTransaction.Load(lCoke).IsPOSPrinted);
             Assert.Equal("Table : T6 Discount added by Ann Lee", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=43"));
-            Assert.Equal(180m, TablesController.GetTabBalanceFromDatabase(43));
+            Assert.True(TransactionsController.AddPOSDiscount(new POSTenderedStruct { Amount = 15 }, 43, "T1", 1, "Loyalty", 0));
+            Assert.Equal(125m, TablesController.GetTabBalanceFromDatabase(43));
 
-            // 10 % of 180 to the tab's owner, signed in as user 2; a fixed 5 to a chosen tip user.
+            // 10 % of 125 to the tab's owner, signed in as user 2; a fixed 8.13 to a chosen tip user.
             Assert.True(TransactionsController.AddPOSGratuity(new POSTenderedStruct { Percentage = 10 }, 43, "T1", 2));
-            Assert.True(TransactionsController.AddPOSGratuity(new POSTenderedStruct { Amount = 5, TipUserID = 2 }, 43, "T1", 1));
-            Assert.Equal("18|1|2|0,5|2||0", string.Join(",", SdhTransaction.LoadTransactions(" WHERE ExpenseTypeID=26 ORDER BY TransactionID")
-                .Select(t => t.Amount.ToString("0") + "|" + t.Tip_UserID + "|" + (t.ChargedByUserID > 0 ? t.ChargedByUserID.ToString() : "") + "|" + t.Tax1.ToString("0"))));
+            Assert.True(TransactionsController.AddPOSGratuity(new POSTenderedStruct { Amount = 8.13m, TipUserID = 2 }, 43, "T1", 1));
+            Assert.Equal("12.50|1|2|0,8.13|2||0", string.Join(",", SdhTransaction.LoadTransactions(" WHERE ExpenseTypeID=26 ORDER BY TransactionID")
+                .Select(t => t.Amount.ToString("0.00") + "|" + t.Tip_UserID + "|" + (t.ChargedByUserID > 0 ? t.ChargedByUserID.ToString() : "") + "|" + t.Tax1.ToString("0"))));
             // A 0 amount at 0 % still saves a 0.00 discount.
             Assert.True(TransactionsController.AddPOSDiscount(new POSTenderedStruct(), 43, "T1", 1, "", 0));
             Assert.Equal("Discount", SdhTransaction.LoadTransactions(" WHERE ExpenseTypeID=5 AND Amount=0").Single().Comments);
+
+            // Cash of exactly the balance settles it to 0, as SQL Server adds money, so the tab may close.
+            Assert.Equal(145.63m, TablesController.GetTabBalanceFromDatabase(43));
+            TestDatabase.Exec("INSERT INTO SdlPaymentTypes (PaymentTypeID, Name, Description, IsActive) VALUES (1, 'Cash', 'Cash', 1)");
+            Assert.True((await TransactionsController.AddPOSPayment(new POSPaymentStruct { PosTabID = 43, PaymentTypeID = 1, Tendered = 145.63m, Description = "Cash", PosTerminalID = "T1", PosTabUserID = 1 }, 1)).Result);
+            Assert.Equal(0m, TablesController.GetTabBalanceFromDatabase(43));
+            Assert.True(TablesController.MayCloseTable(43));
         }
     }
 }
