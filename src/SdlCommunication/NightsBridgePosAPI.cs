@@ -84,6 +84,11 @@ namespace SdlCommunication.NightsBridge.Models
             try
             {
                 var lTab = SdhPosTab.Load(pPosTabID);
+                if (lTab.PosTabID <= 0)
+                {
+                    pErrMessage = "There is no table " + pPosTabID;
+                    return false;
+                }
                 var lPosting = new NightsBridgePosting
                 {
                     BookingID = pReservation.BookingID,

@@ -61,7 +61,7 @@ namespace SdlUtils
         {
             try
             {
-                SdlAccountModel lAccount = pPosTab == null ? null : GetStaffAccount(pPosTab.PosTabID, pPosTab.AccountID);
+                SdlAccountModel lAccount = pPosTab.PosTabID <= 0 ? null : GetStaffAccount(pPosTab.PosTabID, pPosTab.AccountID);
                 if (lAccount == null)
                     return false;
                 var lTranIDs = SdlCache.LoadList("SELECT TransactionID FROM SdTransactions WHERE PosTabID=@ID AND Cancel_TransactionID IS NULL AND ProductID > 0 " +
@@ -83,7 +83,7 @@ namespace SdlUtils
             }
             catch (Exception ex)
             {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.POSApp, "Could not apply the staff amount to table " + pPosTab?.PosTabID, ex);
+                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.POSApp, "Could not apply the staff amount to table " + pPosTab.PosTabID, ex);
                 throw new Exception("Could not apply the staff amount to the table", ex);
             }
         }

@@ -24,10 +24,10 @@ namespace SdlUtils
             "ExternalResContactID, ExternalResAccountID, ExternalAccountID, OnlineOrderID, Covers, Name, SeparatorIndexes, OpenTerminalID, " +
             "BuyerAddress, BuyerLPONumber, BuyerRegName, BuyerTaxAccName, BuyerTPIN, Closed, IsDeleted, Closed_Date, DateCreated, PosSyncedDate";
 
-        /// <summary>Loads a tab by its ID; null when it does not exist.</summary>
+        /// <summary>Loads a tab by its ID; for a tab that does not exist, a new tab whose PosTabID is 0.</summary>
         public static SdhPosTabModel Load(int pPosTabID)
         {
-            return SdlCache.LoadList("SELECT " + cColumns + " FROM SdPosTabs WHERE PosTabID=@ID", readPosTab, ("@ID", pPosTabID)).FirstOrDefault();
+            return SdlCache.LoadList("SELECT " + cColumns + " FROM SdPosTabs WHERE PosTabID=@ID", readPosTab, ("@ID", pPosTabID)).FirstOrDefault() ?? new SdhPosTabModel();
         }
 
         /// <summary>
@@ -96,13 +96,14 @@ namespace SdlUtils
         /// <summary>A tab's name; "" for an unknown tab.</summary>
         public static string GetName(int pPosTabID)
         {
-            return Load(pPosTabID)?.Name ?? "";
+            return Load(pPosTabID).Name ?? "";
         }
 
         /// <summary>The user holding a tab; -1 when none does.</summary>
         public static int GetHeldByUserID(int pPosTabID)
         {
-            return Load(pPosTabID)?.HeldByUserID ?? -1;
+            SdhPosTabModel lPosTab = Load(pPosTabID);
+            return lPosTab.PosTabID > 0 ? lPosTab.HeldByUserID : -1;
         }
 
         /// <summary>Takes the hold of a user on a tab, or releases it when that user holds it.</summary>

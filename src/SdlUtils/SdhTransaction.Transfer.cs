@@ -153,7 +153,7 @@ namespace SdlUtils
         public static bool CombinePOSTables(int pOldPosTabID, int pNewPosTabID, int pUserID)
         {
             SdhPosTabModel lOldTab = SdhPosTab.Load(pOldPosTabID);
-            if (lOldTab == null || pOldPosTabID == pNewPosTabID || SdhPosTab.Load(pNewPosTabID) == null)
+            if (lOldTab.PosTabID <= 0 || pOldPosTabID == pNewPosTabID || SdhPosTab.Load(pNewPosTabID).PosTabID <= 0)
             {
                 return false;
             }

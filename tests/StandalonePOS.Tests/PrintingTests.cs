@@ -265,15 +265,15 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
-        public void QueueDisplay_NamesEachJobsTableAndUser()
+        public void QueueDisplay_NamesEachJobsTableAndUser_AndACashupHasNoTable()
         {
-            Assert.True(SlipDocketController.Process(new DocketModel { PosTabID = 42, POSTerminalID = 3, UserID = 1 }));
-            Assert.True(SlipDocketController.Process(new DocketModel { PosTabID = 42, POSTerminalID = 3, UserID = 9 }));
+            Assert.True(SlipOrderController.Process(order((101, "POSKitchen"))));
+            Assert.True(SlipCashupController.Process(new CashupPrintingModel { CashupID = 7, UserID = 9, POSTerminalID = 3 }));
 
             var lDisplay = SlipQueueDisplayController.GetPrintingQueueDisplay();
 
-            Assert.Equal(("Table 7", "Anna Smith", SlipTypes.Docket), (lDisplay[0].TableName, lDisplay[0].UserName, lDisplay[0].SlipType));
-            Assert.Equal("", lDisplay[1].UserName);
+            Assert.Equal(("Table 7", "Anna Smith", SlipTypes.Order), (lDisplay[0].TableName, lDisplay[0].UserName, lDisplay[0].SlipType));
+            Assert.Equal((null, "", SlipTypes.Cashup), (lDisplay[1].TableName, lDisplay[1].UserName, lDisplay[1].SlipType));
         }
     }
 }

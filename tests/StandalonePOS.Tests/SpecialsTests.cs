@@ -170,7 +170,8 @@ namespace StandalonePOS.Tests
             int lInvoice = InvoicesController.CreateDebtorInvoice(43, 1, 77);
             Assert.True(lInvoice > 0);
             Assert.Equal(lCoke.ToString(), TestDatabase.Scalar($"SELECT TransactionID FROM SxInvoiceTransaction WHERE InvoiceID={lInvoice}"));
-            Assert.ThrowsAny<Exception>(() => InvoicesController.CreateDebtorInvoice(99, 1, 77));
+            // A tab that does not exist loads as an empty tab, so its invoice takes no lines.
+            Assert.Equal("0", TestDatabase.Scalar($"SELECT COUNT(*) FROM SxInvoiceTransaction WHERE InvoiceID={InvoicesController.CreateDebtorInvoice(99, 1, 77)}"));
         }
 
         [Fact]

@@ -50,8 +50,8 @@ namespace StandalonePOS.Controllers.Slip_Controllers
             // An invoice's docket lists the invoice's lines and is logged against their tab.
             var lines = POSSlipBuilder.Unformatted.DocketSlip.LoadLines(pItem.PosTabID, pItem.InvoiceID);
             int posTabID = pItem.InvoiceID > 0 ? (lines.Count > 0 ? lines[0].PosTabID : -1) : pItem.PosTabID;
-            var posTab = posTabID > 0 ? TablesController.Load(posTabID) : null;
-            if (posTab == null || posTab.PosTabID <= 0 || (posTab.IsDeleted && !pItem.ShowDeletedTables))
+            var posTab = TablesController.Load(posTabID);
+            if (posTab.PosTabID <= 0 || (posTab.IsDeleted && !pItem.ShowDeletedTables))
                 return null;
 
             var terminal = SdlUtils.SdhTerminal.Load(pItem.POSTerminalID);
