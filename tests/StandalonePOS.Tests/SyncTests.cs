@@ -107,7 +107,7 @@ namespace StandalonePOS.Tests
         }
 
         [Fact]
-        public async Task SyncTableData_StoresAClosedTableOnceUnderANewId_AndStampsIt()
+        public async Task SyncTimerData_StoresAClosedTableWithItsActivitiesOnceUnderANewId_AndStampsIt()
         {
             string lHosted = TestDatabase.Create();
             TestDatabase.Exec("INSERT INTO SdPosTabs (PosTabID, Name) VALUES (42, 'Another terminal''s')");
@@ -116,7 +116,7 @@ namespace StandalonePOS.Tests
 
             using (var lServer = new HostedServerProcess(lHosted))
             {
-                Assert.True(await SyncUp.SyncUpLocal.SyncTableData(lServer.Url, 42));
+                Assert.True(await SyncUp.SyncUpLocal.SyncTimerData(lServer.Url));
                 string lSynced = TestDatabase.Scalar("SELECT PosSyncedDate FROM SdPosTabs");
                 Assert.NotEqual("", lSynced);
                 Assert.Equal("0", TestDatabase.Scalar("SELECT COUNT(*) FROM SdTransactions WHERE PosSyncedDate IS NULL"));
@@ -125,7 +125,7 @@ namespace StandalonePOS.Tests
                 // Sent again, as when the answer was lost: the hosted side keeps its one copy and
                 // answers with its first date.
                 TestDatabase.Exec("UPDATE SdPosTabs SET PosSyncedDate=NULL", "UPDATE SdTransactions SET PosSyncedDate=NULL", "UPDATE SdActivities SET PosSyncedDate=NULL");
-                Assert.True(await SyncUp.SyncUpLocal.SyncTimerData(lServer.Url));
+                Assert.True(await SyncUp.SyncUpLocal.SyncTableData(lServer.Url, 42));
                 Assert.Equal(lSynced + "," + lSynced, TestDatabase.Scalar("SELECT PosSyncedDate FROM SdPosTabs") + "," + TestDatabase.Scalar("SELECT MIN(PosSyncedDate) FROM SdTransactions"));
             }
 

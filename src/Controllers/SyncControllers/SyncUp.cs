@@ -241,8 +241,9 @@ namespace StandalonePOS.Controllers.SyncControllers
 
             /// <summary>
             /// Fills pData.Tables with each closed, unsynced bill and its unsynced transactions. It
-            /// then replaces pData.Activities with the activities tagged to pPosTabID. A bill that
-            /// fails to load is logged and left out, and the remaining bills are still packed.
+            /// then replaces pData.Activities with the activities tagged to pPosTabID, or with -1 to
+            /// each packed bill. A bill that fails to load is logged and left out, and the remaining
+            /// bills are still packed.
             /// </summary>
             private static void packTableDataToSync(ref StandalonePOS.Controllers.Sync_Controllers.Sync_Models.SyncUpModel pData, int pPosTabID = -1)
             {
@@ -291,8 +292,9 @@ namespace StandalonePOS.Controllers.SyncControllers
                     }
 
                     // Only activities tagged with pPosTabID are included. When pPosTabID is -1
-                    // this list is empty, and the timer path adds the untagged ones afterwards.
-                    pData.Activities = getActivitiesToSync(true, pPosTabID);
+                    // those tagged with each packed bill are, and the timer path adds the
+                    // untagged ones afterwards.
+                    pData.Activities = pPosTabID > 0 ? getActivitiesToSync(true, pPosTabID) : pData.Tables.SelectMany(T => getActivitiesToSync(true, T.PosTab.PosTabID)).ToList();
                 }
                 catch (Exception ex)
                 {
