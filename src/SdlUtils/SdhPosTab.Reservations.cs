@@ -11,7 +11,7 @@ using System.Data.Common;
 
 namespace SdlUtils
 {
-    public partial class SdhPosTab
+    public static partial class SdhPosTab
     {
         /// <summary>
         /// The in-house reservations and conferences a tab can be charged to: the charge targets

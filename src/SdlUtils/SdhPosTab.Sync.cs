@@ -1,11 +1,11 @@
-using DatabaseHandlers;
 using Infrastructure.Common.Models;
 using LordaliaLibrary.Base;
-using System.Globalization;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace SdlUtils
 {
-    public partial class SdhPosTab
+    public static partial class SdhPosTab
     {
         /// <summary>
         /// INSERT INTO SdPosTabs for a synced tab; the caller binds @Closed_Date, @DateCreated and
@@ -19,24 +19,15 @@ namespace SdlUtils
             if (pSavePosTabID && pPosTab.PosTabID <= 0)
                 pPosTab.PosTabID = SdlSequence.GetNextValue("SdPosTabs");
 
-            string id(int pID) => Utils.SQLSetIdStr(pID);
-            string text(string pColumn, string pValue) => Tables.SQLString("SdPosTabs", pColumn, pValue);
-
-            return "INSERT INTO SdPosTabs (" + (pSavePosTabID ? "PosTabID, " : "") +
-                   "StandalonePosTabID, UserID, Closed_UserID, HeldByUserID, AccountID, ContactID, ExternalReservationID, " +
-                   "ExternalResContactID, ExternalResAccountID, ExternalAccountID, OnlineOrderID, Covers, Name, SeparatorIndexes, " +
-                   "OpenTerminalID, BuyerAddress, BuyerLPONumber, BuyerRegName, BuyerTaxAccName, BuyerTPIN, Closed, IsDeleted, " +
-                   "Closed_Date, DateCreated, PosSyncedDate) VALUES (" + (pSavePosTabID ? id(pPosTab.PosTabID) + ", " : "") +
-                   string.Join(", ", id(pPosTab.StandalonePosTabID), id(pPosTab.UserID), id(pPosTab.Closed_UserID), id(pPosTab.HeldByUserID),
-                       id(pPosTab.AccountID), id(pPosTab.ContactID), id(pPosTab.ExternalReservationID), id(pPosTab.ExternalResContactID),
-                       id(pPosTab.ExternalResAccountID), id(pPosTab.ExternalAccountID), id(pPosTab.OnlineOrderID),
-                       pPosTab.Covers.ToString(CultureInfo.InvariantCulture), text("Name", pPosTab.Name),
-                       text("SeparatorIndexes", pPosTab.SeparatorIndexes == null ? "" : string.Join(",", pPosTab.SeparatorIndexes)),
-                       text("OpenTerminalID", pPosTab.OpenTerminalID), text("BuyerAddress", pPosTab.BuyerAddress),
-                       text("BuyerLPONumber", pPosTab.BuyerLPONumber), text("BuyerRegName", pPosTab.BuyerRegName),
-                       text("BuyerTaxAccName", pPosTab.BuyerTaxAccName), text("BuyerTPIN", pPosTab.BuyerTPIN),
-                       DatabaseHandler.SQLBoolean(pPosTab.Closed), DatabaseHandler.SQLBoolean(pPosTab.IsDeleted)) +
-                   ", @Closed_Date, @DateCreated, @PosSyncedDate)";
+            string[] lColumns = cColumns.Split(", ");
+            object[] lValues = columnValues(pPosTab);
+            var lLiterals = new List<string>();
+            for (int i = pSavePosTabID ? 0 : 1; i < lColumns.Length; i++)
+            {
+                // The last three columns, the dates, are the parameters the callers bind.
+                lLiterals.Add(i >= 23 ? "@" + lColumns[i] : Tables.SQLValue("SdPosTabs", lColumns[i], lValues[i]));
+            }
+            return "INSERT INTO SdPosTabs (" + string.Join(", ", lColumns.Skip(pSavePosTabID ? 0 : 1)) + ") VALUES (" + string.Join(", ", lLiterals) + ")";
         }
     }
 }

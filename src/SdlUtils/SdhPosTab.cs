@@ -5,6 +5,7 @@ using Infrastructure.Common.Models;
 using Infrastructure.Common.Structs;
 using Infrastructure.Common.Utilities;
 using Logging;
+using LordaliaLibrary.Base;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -14,10 +15,9 @@ using System.Linq;
 namespace SdlUtils
 {
     /// <summary>
-    /// Reads and writes POS tabs (table SdPosTabs). Not static, because the sync mapping profile
-    /// names it as a type; every member is static.
+    /// Reads and writes POS tabs (table SdPosTabs).
     /// </summary>
-    public partial class SdhPosTab
+    public static partial class SdhPosTab
     {
         /// <summary>The SdPosTabs columns a tab is read with, in the order readPosTab reads them.</summary>
         private const string cColumns = "PosTabID, StandalonePosTabID, UserID, Closed_UserID, HeldByUserID, AccountID, ContactID, ExternalReservationID, " +
@@ -53,14 +53,7 @@ namespace SdlUtils
                 {
                     lDB.CreateCommand(lNew ? "INSERT INTO SdPosTabs (" + cColumns + ") VALUES (" + string.Join(", ", lColumns.Select(c => "@" + c)) + ")"
                         : "UPDATE SdPosTabs SET " + string.Join(", ", lColumns.Skip(1).Where(c => c != "DateCreated").Select(c => c + "=@" + c)) + " WHERE PosTabID=@PosTabID");
-                    object id(int pID) => pID > 0 ? pID : (object)null;
-                    object date(DateTime pDate) => pDate == DateTime.MinValue ? (object)null : pDate;
-                    object[] lValues = { pPosTab.PosTabID, id(pPosTab.StandalonePosTabID), id(pPosTab.UserID), id(pPosTab.Closed_UserID), id(pPosTab.HeldByUserID),
-                        id(pPosTab.AccountID), id(pPosTab.ContactID), id(pPosTab.ExternalReservationID), id(pPosTab.ExternalResContactID),
-                        id(pPosTab.ExternalResAccountID), id(pPosTab.ExternalAccountID), id(pPosTab.OnlineOrderID), pPosTab.Covers, pPosTab.Name,
-                        pPosTab.SeparatorIndexes == null ? "" : string.Join(",", pPosTab.SeparatorIndexes), pPosTab.OpenTerminalID,
-                        pPosTab.BuyerAddress, pPosTab.BuyerLPONumber, pPosTab.BuyerRegName, pPosTab.BuyerTaxAccName, pPosTab.BuyerTPIN,
-                        pPosTab.Closed, pPosTab.IsDeleted, date(pPosTab.Closed_Date), date(pPosTab.DateCreated), date(pPosTab.PosSyncedDate) };
+                    object[] lValues = columnValues(pPosTab);
                     for (int i = 0; i < lColumns.Length; i++)
                     {
                         lDB.AddParameter("@" + lColumns[i], i >= 23 ? DbType.DateTime : i >= 21 ? DbType.Boolean : i >= 13 ? DbType.String : DbType.Int32, lValues[i], ParameterDirection.Input);
@@ -124,6 +117,17 @@ namespace SdlUtils
             {
                 CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not update the hold on POS tab " + pPosTabID, ex);
             }
+        }
+
+        /// <summary>The values of a tab's cColumns, in their order: IDs of 0 or less and unset dates as null.</summary>
+        private static object[] columnValues(SdhPosTabModel pPosTab)
+        {
+            return new object[] { pPosTab.PosTabID, Utils.SQLSetIdPar(pPosTab.StandalonePosTabID), Utils.SQLSetIdPar(pPosTab.UserID), Utils.SQLSetIdPar(pPosTab.Closed_UserID), Utils.SQLSetIdPar(pPosTab.HeldByUserID),
+                Utils.SQLSetIdPar(pPosTab.AccountID), Utils.SQLSetIdPar(pPosTab.ContactID), Utils.SQLSetIdPar(pPosTab.ExternalReservationID), Utils.SQLSetIdPar(pPosTab.ExternalResContactID),
+                Utils.SQLSetIdPar(pPosTab.ExternalResAccountID), Utils.SQLSetIdPar(pPosTab.ExternalAccountID), Utils.SQLSetIdPar(pPosTab.OnlineOrderID), pPosTab.Covers, pPosTab.Name,
+                pPosTab.SeparatorIndexes == null ? "" : string.Join(",", pPosTab.SeparatorIndexes), pPosTab.OpenTerminalID,
+                pPosTab.BuyerAddress, pPosTab.BuyerLPONumber, pPosTab.BuyerRegName, pPosTab.BuyerTaxAccName, pPosTab.BuyerTPIN,
+                pPosTab.Closed, pPosTab.IsDeleted, Utils.SQLSetDatePar(pPosTab.Closed_Date), Utils.SQLSetDatePar(pPosTab.DateCreated), Utils.SQLSetDatePar(pPosTab.PosSyncedDate) };
         }
 
         /// <summary>A tab from the columns of cColumns.</summary>

@@ -6,7 +6,7 @@ namespace SdlUtils
     /// <summary>
     /// Lines received from an interface: the batches a remote POS posts to this (hosted) venue.
     /// </summary>
-    public partial class SdhTransaction
+    public static partial class SdhTransaction
     {
         /// <summary>
         /// Inserts a line received from an interface (the remote POS), as SaveNew does; the

@@ -5,7 +5,7 @@ namespace SdlUtils
     /// <summary>
     /// Lookups of the transaction data: the revenue centres.
     /// </summary>
-    public partial class SdhTransaction
+    public static partial class SdhTransaction
     {
         /// <summary>The revenue centres (SdlPOSRevenueCentres), inactive ones included.</summary>
         public static IEnumerable<PosRevenueStruct> GetRevenueCenters()

@@ -4,6 +4,7 @@ using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Infrastructure.Common.Utilities;
 using Logging;
+using LordaliaLibrary.Base;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -12,7 +13,7 @@ using System.Linq;
 
 namespace SdlUtils
 {
-    public partial class SdhTransaction
+    public static partial class SdhTransaction
     {
         /// <summary>
         /// Moves live lines to another tab: each is cancelled on its tab (by the supervisor, when
@@ -112,7 +113,6 @@ namespace SdlUtils
             {
                 return;
             }
-            object id(int pID) => pID > 0 ? pID : (object)null;
             try
             {
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
@@ -121,10 +121,10 @@ namespace SdlUtils
                     lDB.CreateCommand("UPDATE SdTransactions SET ReservationID=@ReservationID, Conf_ReservationID=@ConfResID, ContactID=@ContactID, AccountID=@AccountID, " +
                                       "IsCashSale=" + DatabaseHandler.SQLBoolean(false) + ", TerminalID=@TerminalID, DateChanged=@DateChanged WHERE TransactionID IN (" +
                                       string.Join(",", lIDs.Select((t, i) => "@T" + i)) + ")", lDBTran);
-                    lDB.AddParameter("@ReservationID", DbType.Int32, id(pResID), ParameterDirection.Input);
-                    lDB.AddParameter("@ConfResID", DbType.Int32, pResType == "Conf" ? id(pResID) : null, ParameterDirection.Input);
-                    lDB.AddParameter("@ContactID", DbType.Int32, id(pContactID), ParameterDirection.Input);
-                    lDB.AddParameter("@AccountID", DbType.Int32, id(pAccountID), ParameterDirection.Input);
+                    lDB.AddParameter("@ReservationID", DbType.Int32, Utils.SQLSetIdPar(pResID), ParameterDirection.Input);
+                    lDB.AddParameter("@ConfResID", DbType.Int32, pResType == "Conf" ? Utils.SQLSetIdPar(pResID) : null, ParameterDirection.Input);
+                    lDB.AddParameter("@ContactID", DbType.Int32, Utils.SQLSetIdPar(pContactID), ParameterDirection.Input);
+                    lDB.AddParameter("@AccountID", DbType.Int32, Utils.SQLSetIdPar(pAccountID), ParameterDirection.Input);
                     lDB.AddParameter("@TerminalID", DbType.String, pResType, ParameterDirection.Input);
                     lDB.AddParameter("@DateChanged", DbType.DateTime, Methods.GetCurrentDate(), ParameterDirection.Input);
                     for (int i = 0; i < lIDs.Count; i++)

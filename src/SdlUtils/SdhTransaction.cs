@@ -4,6 +4,7 @@ using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Infrastructure.Common.Utilities;
 using Logging;
+using LordaliaLibrary.Base;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -13,12 +14,11 @@ using System.Linq;
 namespace SdlUtils
 {
     /// <summary>
-    /// Reads and writes transaction lines (table SdTransactions). Not static, because the sync
-    /// mapping profile names it as a type; every member is static. A line is live while its
+    /// Reads and writes transaction lines (table SdTransactions). A line is live while its
     /// Cancel_TransactionID is NULL. Cancelling a line writes a cancelling line (the line's
     /// amounts and quantity negated) and the two point at each other through Cancel_TransactionID.
     /// </summary>
-    public partial class SdhTransaction
+    public static partial class SdhTransaction
     {
         /// <summary>Which ID column UpdateID sets.</summary>
         public enum UpdateType
@@ -35,6 +35,14 @@ namespace SdlUtils
             public bool Accomodation { get; set; }
             public bool Conference { get; set; }
             public bool POS { get; set; }
+        }
+
+        /// <summary>A column of a line with the type and value it is written with.</summary>
+        private class ColumnValue
+        {
+            public string Column { get; set; }
+            public DbType Type { get; set; }
+            public object Value { get; set; }
         }
 
         /// <summary>Columns written only when a line is inserted; an edit leaves them as they are.</summary>
@@ -112,13 +120,22 @@ namespace SdlUtils
         }
 
         /// <summary>EditTransaction(pTran, pLog, pUserID); the extra arguments are ignored.</summary>
-        public static SdhTransactionModel EditTransaction(SdhTransactionModel pTran, string pLog, int pUserID, bool pFlag) => EditTransaction(pTran, pLog, pUserID);
+        public static SdhTransactionModel EditTransaction(SdhTransactionModel pTran, string pLog, int pUserID, bool pFlag)
+        {
+            return EditTransaction(pTran, pLog, pUserID);
+        }
 
         /// <summary>EditTransaction(pTran, pLog, pUserID); the extra arguments are ignored.</summary>
-        public static SdhTransactionModel EditTransaction(SdhTransactionModel pTran, string pLog, int pUserID, bool pFlag, int pSupervisorUserID) => EditTransaction(pTran, pLog, pUserID);
+        public static SdhTransactionModel EditTransaction(SdhTransactionModel pTran, string pLog, int pUserID, bool pFlag, int pSupervisorUserID)
+        {
+            return EditTransaction(pTran, pLog, pUserID);
+        }
 
         /// <summary>EditTransaction(pTran, pLog, pUserID); the extra arguments are ignored.</summary>
-        public static SdhTransactionModel EditTransaction(SdhTransactionModel pTran, string pLog, int pUserID, bool pFlag, bool pFlag2, int pSupervisorUserID, bool pFlag3) => EditTransaction(pTran, pLog, pUserID);
+        public static SdhTransactionModel EditTransaction(SdhTransactionModel pTran, string pLog, int pUserID, bool pFlag, bool pFlag2, int pSupervisorUserID, bool pFlag3)
+        {
+            return EditTransaction(pTran, pLog, pUserID);
+        }
 
         /// <summary>
         /// Cancels a live line: writes its cancelling line, with pReason as its comment, and links
@@ -283,10 +300,10 @@ namespace SdlUtils
             if (pTran.DateEffective == DateTime.MinValue) pTran.DateEffective = pTran.DateCreated;
             var lColumns = columnValues(pTran);
             // A new line is neither prepaid, transferred nor posted, and no rate rule is applied to it yet.
-            lColumns.Add(("IsIncome", (DbType.Boolean, pTran.TransactionType == TransactionTypes.Income)));
+            lColumns.Add(column("IsIncome", DbType.Boolean, pTran.TransactionType == TransactionTypes.Income));
             foreach (string lColumn in new[] { "IsPrePaid", "IsTransferred", "IsPostedToSocket", "PosRateRuleApplied" })
             {
-                lColumns.Add((lColumn, (DbType.Boolean, false)));
+                lColumns.Add(column(lColumn, DbType.Boolean, false));
             }
             pDB.CreateCommand("INSERT INTO SdTransactions (" + string.Join(", ", lColumns.Select(c => c.Column)) + ") VALUES (" +
                               string.Join(", ", lColumns.Select(c => "@" + c.Column)) + ")", pDBTran);
@@ -300,11 +317,12 @@ namespace SdlUtils
             }
         }
 
-        private static void addParameters(IDatabase pDB, List<(string Column, (DbType Type, object Value) Value)> pColumns)
+        /// <summary>Binds each column's value as the parameter @Column.</summary>
+        private static void addParameters(IDatabase pDB, List<ColumnValue> pColumns)
         {
-            foreach (var lColumn in pColumns)
+            foreach (ColumnValue lColumn in pColumns)
             {
-                pDB.AddParameter("@" + lColumn.Column, lColumn.Value.Type, lColumn.Value.Value, ParameterDirection.Input);
+                pDB.AddParameter("@" + lColumn.Column, lColumn.Type, lColumn.Value, ParameterDirection.Input);
             }
         }
 
@@ -328,119 +346,108 @@ namespace SdlUtils
             }
         }
 
-        /// <summary>The lines SELECT ... FROM SdTransactions + pSqlTail gives, on pDB when given.</summary>
+        /// <summary>The lines SELECT ... FROM SdTransactions + pSqlTail gives, on pDB in pDBTran when given.</summary>
         private static List<SdhTransactionModel> load(string pSqlTail, IDatabase pDB, DbTransaction pDBTran, params (string Name, object Value)[] pParams)
         {
-            var lTrans = new List<SdhTransactionModel>();
-            IDatabase lDB = pDB ?? DatabaseHandler.GetDatabaseHandler();
-            try
-            {
-                lDB.CreateCommand("SELECT TransactionID, " + string.Join(", ", columnValues(new SdhTransactionModel()).Select(c => c.Column)) + " FROM SdTransactions " + pSqlTail, pDBTran);
-                foreach (var lParam in pParams)
-                {
-                    lDB.AddParameter(lParam.Name, DbType.Int32, lParam.Value, ParameterDirection.Input);
-                }
-                using (DbDataReader lReader = lDB.ExecuteReader())
-                {
-                    while (lReader.Read())
-                    {
-                        lTrans.Add(readTransaction(lDB, lReader));
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not load transactions: " + pSqlTail, ex);
-                throw;
-            }
-            finally
-            {
-                if (pDB == null)
-                {
-                    lDB.Dispose();
-                }
-            }
-            return lTrans;
+            return SdlCache.LoadList("SELECT TransactionID, " + string.Join(", ", columnValues(new SdhTransactionModel()).Select(c => c.Column)) + " FROM SdTransactions " + pSqlTail,
+                pDB, pDBTran, readTransaction, pParams);
         }
 
-        /// <summary>The columns of a line with their values: IDs of 0 or less and unset dates as NULL.</summary>
-        private static List<(string Column, (DbType Type, object Value) Value)> columnValues(SdhTransactionModel pTran)
+        /// <summary>
+        /// The columns of a line (all but TransactionID) with their values: IDs of 0 or less and
+        /// unset dates as NULL. Their order is the order load selects them in, after TransactionID.
+        /// </summary>
+        private static List<ColumnValue> columnValues(SdhTransactionModel pTran)
         {
-            (DbType, object) id(int v) => (DbType.Int32, v > 0 ? v : (object)null);
-            (DbType, object) date(DateTime v) => (DbType.DateTime, v == DateTime.MinValue ? (object)null : v);
-            (DbType, object) money(decimal v) => (DbType.Currency, v);
-            (DbType, object) text(string v) => (DbType.String, v);
-            (DbType, object) bit(bool v) => (DbType.Boolean, v);
-            return new List<(string, (DbType, object))>
+            return new List<ColumnValue>
             {
-                ("TransactionType", (DbType.Int32, (int)pTran.TransactionType)), ("PosTabID", id(pTran.PosTabID)), ("StandalonePosTabID", id(pTran.StandalonePosTabID)),
-                ("UserID", id(pTran.UserID)), ("ChargedByUserID", id(pTran.ChargedByUserID)), ("AccountID", id(pTran.AccountID)), ("ReservationID", id(pTran.ReservationID)),
-                ("ContactID", id(pTran.ContactID)), ("Room_ProductID", id(pTran.Room_ProductID)), ("Conf_ReservationID", id(pTran.ConfResID)),
-                ("OriginalReservationID", id(pTran.OriginalReservationID)), ("ProductID", id(pTran.ProductID)), ("CategoryID", id(pTran.CategoryID)),
-                ("SubCategoryID", id(pTran.SubCategoryID)), ("PackageID", id(pTran.PackageID)), ("RateNameID", id(pTran.RateNameID)),
-                ("Cancel_TransactionID", id(pTran.CancelTransactionID)), ("Modifier_TransactionID", id(pTran.Modifier_TransactionID)),
-                ("ModifierExpenseTranID", id(pTran.ModifierExpenseTranID)), ("ModifierRuleID", id(pTran.ModifierRuleID)),
-                ("LevySource_TransactionID", id(pTran.LevySource_TransactionID)), ("RecipeCredit_TransactionID", id(pTran.RecipeCredit_TransactionID)),
-                ("LevyID", id(pTran.LevyID)), ("POSRateRuleID", id(pTran.POSRateRuleID)), ("POSRateRuleLinkID", id(pTran.POSRateRuleLinkID)),
-                ("POSRateRuleTransactionID", id(pTran.POSRateRuleTransactionID)), ("PaymentTypeID", id(pTran.PaymentTypeID)),
-                ("PaymentDeviceID", id(pTran.PaymentDeviceID)), ("ExpenseTypeID", id(pTran.ExpenseTypeID)), ("InvoiceID", id(pTran.InvoiceID)),
-                ("MonthEndID", id(pTran.MonthEndID)), ("SalesReconID", id(pTran.SalesReconID)), ("Pastel_ExportID", id(pTran.Pastel_ExportID)),
-                ("POSRevenueID", id(pTran.POSRevenueID)), ("SalesDepartmentID", id(pTran.SalesDepartmentID)), ("StorageAreaID", id(pTran.StorageAreaID)),
-                ("Tax1ID", id(pTran.Tax1ID)), ("Tip_AccountID", id(pTran.Tip_AccountID)), ("Tip_UserID", id(pTran.Tip_UserID)), ("RefundID", id(pTran.RefundID)),
-                ("MealCategoryTimeID", id(pTran.MealCategoryTimeID)), ("Quantity", (DbType.Int16, pTran.Quantity)),
-                ("ReturnedType", (DbType.Byte, (byte)pTran.ReturnedType)), ("Tax1Perc", (DbType.Double, pTran.Tax1Perc)),
-                ("UnitPrice", money(pTran.UnitPrice)), ("Amount", money(pTran.Amount)), ("Tax1", money(pTran.Tax1)), ("AmountInclLevies", money(pTran.AmountInclLevies)),
-                ("ForexAmount", money(pTran.ForexAmount)), ("ForexExchangeRate", (DbType.Decimal, pTran.ForexExchangeRate)), ("CostPrice", money(pTran.CostPrice)),
-                ("CashChangeAmount", money(pTran.CashChangeAmount)), ("PromotionalValue", money(pTran.PromotionalValue)),
-                ("DateCreated", date(pTran.DateCreated)), ("PosSyncedDate", date(pTran.PosSyncedDate)), ("BankDate", date(pTran.BankDate)),
-                ("DateEffective", date(pTran.DateEffective)), ("DateChanged", date(pTran.DateChanged)), ("CRS_DateCreated", date(pTran.CRS_DateCreated)),
-                ("ReturnedDate", date(pTran.ReturnedDate)), ("ExportDate", date(pTran.ExportDate)),
-                ("Comments", text(pTran.Comments)), ("POSComment", text(pTran.POSComment)), ("PayoutReason", text(pTran.PayoutReason)),
-                ("ReturnedReason", text(pTran.ReturnedReason)), ("RecipeExclusions", text(pTran.RecipeExclusions == null ? null : string.Join(",", pTran.RecipeExclusions))),
-                ("POSReceipt", text(pTran.POSReceipt)), ("CreditCardReference", text(pTran.CreditCardReference)), ("Barcode", text(pTran.Barcode)),
-                ("POSTerminalID", text(pTran.POSTerminalID)), ("TerminalID", text(pTran.TerminalID)), ("TaxLabel", text(pTran.TaxLabel)),
-                ("IsPOSPrinted", bit(pTran.IsPOSPrinted)), ("HasBeenPlated", bit(pTran.HasBeenPlated)), ("IsPOSDouble", bit(pTran.IsPOSDouble)),
-                ("IsCashSale", bit(pTran.IsCashSale)), ("IsExpense", bit(pTran.IsExpense)), ("IsLongStay", bit(pTran.IsLongStay)),
-                ("ConsumedIndicator", bit(pTran.ConsumedIndicator)), ("StockUpdated", bit(pTran.StockUpdated)), ("StockExcluded", bit(pTran.StockExcluded)),
-                ("IsStockProcessed", bit(pTran.IsStockProcessed))
+                column("TransactionType", DbType.Int32, (int)pTran.TransactionType), idColumn("PosTabID", pTran.PosTabID),
+                idColumn("StandalonePosTabID", pTran.StandalonePosTabID), idColumn("UserID", pTran.UserID), idColumn("ChargedByUserID", pTran.ChargedByUserID),
+                idColumn("AccountID", pTran.AccountID), idColumn("ReservationID", pTran.ReservationID), idColumn("ContactID", pTran.ContactID),
+                idColumn("Room_ProductID", pTran.Room_ProductID), idColumn("Conf_ReservationID", pTran.ConfResID),
+                idColumn("OriginalReservationID", pTran.OriginalReservationID), idColumn("ProductID", pTran.ProductID), idColumn("CategoryID", pTran.CategoryID),
+                idColumn("SubCategoryID", pTran.SubCategoryID), idColumn("PackageID", pTran.PackageID), idColumn("RateNameID", pTran.RateNameID),
+                idColumn("Cancel_TransactionID", pTran.CancelTransactionID), idColumn("Modifier_TransactionID", pTran.Modifier_TransactionID),
+                idColumn("ModifierExpenseTranID", pTran.ModifierExpenseTranID), idColumn("ModifierRuleID", pTran.ModifierRuleID),
+                idColumn("LevySource_TransactionID", pTran.LevySource_TransactionID), idColumn("RecipeCredit_TransactionID", pTran.RecipeCredit_TransactionID),
+                idColumn("LevyID", pTran.LevyID), idColumn("POSRateRuleID", pTran.POSRateRuleID), idColumn("POSRateRuleLinkID", pTran.POSRateRuleLinkID),
+                idColumn("POSRateRuleTransactionID", pTran.POSRateRuleTransactionID), idColumn("PaymentTypeID", pTran.PaymentTypeID),
+                idColumn("PaymentDeviceID", pTran.PaymentDeviceID), idColumn("ExpenseTypeID", pTran.ExpenseTypeID), idColumn("InvoiceID", pTran.InvoiceID),
+                idColumn("MonthEndID", pTran.MonthEndID), idColumn("SalesReconID", pTran.SalesReconID), idColumn("Pastel_ExportID", pTran.Pastel_ExportID),
+                idColumn("POSRevenueID", pTran.POSRevenueID), idColumn("SalesDepartmentID", pTran.SalesDepartmentID),
+                idColumn("StorageAreaID", pTran.StorageAreaID), idColumn("Tax1ID", pTran.Tax1ID), idColumn("Tip_AccountID", pTran.Tip_AccountID),
+                idColumn("Tip_UserID", pTran.Tip_UserID), idColumn("RefundID", pTran.RefundID), idColumn("MealCategoryTimeID", pTran.MealCategoryTimeID),
+                column("Quantity", DbType.Int16, pTran.Quantity), column("ReturnedType", DbType.Byte, (byte)pTran.ReturnedType),
+                column("Tax1Perc", DbType.Double, pTran.Tax1Perc), column("UnitPrice", DbType.Currency, pTran.UnitPrice),
+                column("Amount", DbType.Currency, pTran.Amount), column("Tax1", DbType.Currency, pTran.Tax1),
+                column("AmountInclLevies", DbType.Currency, pTran.AmountInclLevies), column("ForexAmount", DbType.Currency, pTran.ForexAmount),
+                column("ForexExchangeRate", DbType.Decimal, pTran.ForexExchangeRate), column("CostPrice", DbType.Currency, pTran.CostPrice),
+                column("CashChangeAmount", DbType.Currency, pTran.CashChangeAmount), column("PromotionalValue", DbType.Currency, pTran.PromotionalValue),
+                dateColumn("DateCreated", pTran.DateCreated), dateColumn("PosSyncedDate", pTran.PosSyncedDate), dateColumn("BankDate", pTran.BankDate),
+                dateColumn("DateEffective", pTran.DateEffective), dateColumn("DateChanged", pTran.DateChanged),
+                dateColumn("CRS_DateCreated", pTran.CRS_DateCreated), dateColumn("ReturnedDate", pTran.ReturnedDate), dateColumn("ExportDate", pTran.ExportDate),
+                column("Comments", DbType.String, pTran.Comments), column("POSComment", DbType.String, pTran.POSComment),
+                column("PayoutReason", DbType.String, pTran.PayoutReason), column("ReturnedReason", DbType.String, pTran.ReturnedReason),
+                column("RecipeExclusions", DbType.String, pTran.RecipeExclusions == null ? null : string.Join(",", pTran.RecipeExclusions)),
+                column("POSReceipt", DbType.String, pTran.POSReceipt), column("CreditCardReference", DbType.String, pTran.CreditCardReference),
+                column("Barcode", DbType.String, pTran.Barcode), column("POSTerminalID", DbType.String, pTran.POSTerminalID),
+                column("TerminalID", DbType.String, pTran.TerminalID), column("TaxLabel", DbType.String, pTran.TaxLabel),
+                column("IsPOSPrinted", DbType.Boolean, pTran.IsPOSPrinted), column("HasBeenPlated", DbType.Boolean, pTran.HasBeenPlated),
+                column("IsPOSDouble", DbType.Boolean, pTran.IsPOSDouble), column("IsCashSale", DbType.Boolean, pTran.IsCashSale),
+                column("IsExpense", DbType.Boolean, pTran.IsExpense), column("IsLongStay", DbType.Boolean, pTran.IsLongStay),
+                column("ConsumedIndicator", DbType.Boolean, pTran.ConsumedIndicator), column("StockUpdated", DbType.Boolean, pTran.StockUpdated),
+                column("StockExcluded", DbType.Boolean, pTran.StockExcluded), column("IsStockProcessed", DbType.Boolean, pTran.IsStockProcessed)
             };
         }
 
-        /// <summary>A line from the columns load selects (NULL IDs as -1, NULL texts as "").</summary>
+        /// <summary>A column with the type and value it is written with.</summary>
+        private static ColumnValue column(string pColumn, DbType pType, object pValue)
+        {
+            return new ColumnValue { Column = pColumn, Type = pType, Value = pValue };
+        }
+
+        /// <summary>An ID column; an ID of 0 or less is written as NULL.</summary>
+        private static ColumnValue idColumn(string pColumn, int pID)
+        {
+            return column(pColumn, DbType.Int32, Utils.SQLSetIdPar(pID));
+        }
+
+        /// <summary>A date column; an unset date is written as NULL.</summary>
+        private static ColumnValue dateColumn(string pColumn, DateTime pDate)
+        {
+            return column(pColumn, DbType.DateTime, Utils.SQLSetDatePar(pDate));
+        }
+
+        /// <summary>A line from the columns load selects, in their order (NULL IDs as -1, NULL texts as "").</summary>
         private static SdhTransactionModel readTransaction(IDatabase pDB, DbDataReader pReader)
         {
-            int id(string c) => pDB.SQLGetId(pReader, pReader.GetOrdinal(c));
-            decimal money(string c) => pDB.SQLGetDecimal(pReader, pReader.GetOrdinal(c));
-            DateTime date(string c) => pDB.SQLGetDateTime(pReader, pReader.GetOrdinal(c));
-            string text(string c) => pDB.SQLGetString(pReader, pReader.GetOrdinal(c));
-            bool bit(string c) => pDB.SQLGetBoolean(pReader, pReader.GetOrdinal(c));
-            return new SdhTransactionModel(SdlCache.ActiveVenue.VenueID, (TransactionTypes)(int)money("TransactionType"))
+            return new SdhTransactionModel(SdlCache.ActiveVenue.VenueID, (TransactionTypes)(int)pDB.SQLGetDecimal(pReader, 1))
             {
-                TransactionID = id("TransactionID"), PosTabID = id("PosTabID"), StandalonePosTabID = id("StandalonePosTabID"), UserID = id("UserID"),
-                ChargedByUserID = id("ChargedByUserID"), AccountID = id("AccountID"), ReservationID = id("ReservationID"), ContactID = id("ContactID"),
-                Room_ProductID = id("Room_ProductID"), ConfResID = id("Conf_ReservationID"), OriginalReservationID = id("OriginalReservationID"),
-                ProductID = id("ProductID"), CategoryID = id("CategoryID"), SubCategoryID = id("SubCategoryID"), PackageID = id("PackageID"),
-                RateNameID = id("RateNameID"), CancelTransactionID = id("Cancel_TransactionID"), Modifier_TransactionID = id("Modifier_TransactionID"),
-                ModifierExpenseTranID = id("ModifierExpenseTranID"), ModifierRuleID = id("ModifierRuleID"),
-                LevySource_TransactionID = id("LevySource_TransactionID"), RecipeCredit_TransactionID = id("RecipeCredit_TransactionID"),
-                LevyID = id("LevyID"), POSRateRuleID = id("POSRateRuleID"), POSRateRuleLinkID = id("POSRateRuleLinkID"),
-                POSRateRuleTransactionID = id("POSRateRuleTransactionID"), PaymentTypeID = id("PaymentTypeID"), PaymentDeviceID = id("PaymentDeviceID"),
-                ExpenseTypeID = id("ExpenseTypeID"), InvoiceID = id("InvoiceID"), MonthEndID = id("MonthEndID"), SalesReconID = id("SalesReconID"),
-                Pastel_ExportID = id("Pastel_ExportID"), POSRevenueID = id("POSRevenueID"), SalesDepartmentID = id("SalesDepartmentID"),
-                StorageAreaID = id("StorageAreaID"), Tax1ID = id("Tax1ID"), Tip_AccountID = id("Tip_AccountID"), Tip_UserID = id("Tip_UserID"),
-                RefundID = id("RefundID"), MealCategoryTimeID = id("MealCategoryTimeID"), Quantity = (short)money("Quantity"),
-                ReturnedType = (ReturnedTypes)(byte)money("ReturnedType"), Tax1Perc = (double)money("Tax1Perc"),
-                UnitPrice = money("UnitPrice"), Amount = money("Amount"), Tax1 = money("Tax1"), AmountInclLevies = money("AmountInclLevies"),
-                ForexAmount = money("ForexAmount"), ForexExchangeRate = money("ForexExchangeRate"), CostPrice = money("CostPrice"),
-                CashChangeAmount = money("CashChangeAmount"), PromotionalValue = money("PromotionalValue"),
-                DateCreated = date("DateCreated"), PosSyncedDate = date("PosSyncedDate"), BankDate = date("BankDate"), DateEffective = date("DateEffective"),
-                DateChanged = date("DateChanged"), CRS_DateCreated = date("CRS_DateCreated"), ReturnedDate = date("ReturnedDate"), ExportDate = date("ExportDate"),
-                Comments = text("Comments"), POSComment = text("POSComment"), PayoutReason = text("PayoutReason"), ReturnedReason = text("ReturnedReason"),
-                RecipeExclusions = SdlCache.ToIDList(text("RecipeExclusions")), POSReceipt = text("POSReceipt"), CreditCardReference = text("CreditCardReference"),
-                Barcode = text("Barcode"), POSTerminalID = text("POSTerminalID"), TerminalID = text("TerminalID"), TaxLabel = text("TaxLabel"),
-                IsPOSPrinted = bit("IsPOSPrinted"), HasBeenPlated = bit("HasBeenPlated"), IsPOSDouble = bit("IsPOSDouble"), IsCashSale = bit("IsCashSale"),
-                IsExpense = bit("IsExpense"), IsLongStay = bit("IsLongStay"), ConsumedIndicator = bit("ConsumedIndicator"), StockUpdated = bit("StockUpdated"),
-                StockExcluded = bit("StockExcluded"), IsStockProcessed = bit("IsStockProcessed")
+                TransactionID = pDB.SQLGetId(pReader, 0), PosTabID = pDB.SQLGetId(pReader, 2), StandalonePosTabID = pDB.SQLGetId(pReader, 3), UserID = pDB.SQLGetId(pReader, 4),
+                ChargedByUserID = pDB.SQLGetId(pReader, 5), AccountID = pDB.SQLGetId(pReader, 6), ReservationID = pDB.SQLGetId(pReader, 7), ContactID = pDB.SQLGetId(pReader, 8),
+                Room_ProductID = pDB.SQLGetId(pReader, 9), ConfResID = pDB.SQLGetId(pReader, 10), OriginalReservationID = pDB.SQLGetId(pReader, 11),
+                ProductID = pDB.SQLGetId(pReader, 12), CategoryID = pDB.SQLGetId(pReader, 13), SubCategoryID = pDB.SQLGetId(pReader, 14), PackageID = pDB.SQLGetId(pReader, 15),
+                RateNameID = pDB.SQLGetId(pReader, 16), CancelTransactionID = pDB.SQLGetId(pReader, 17), Modifier_TransactionID = pDB.SQLGetId(pReader, 18),
+                ModifierExpenseTranID = pDB.SQLGetId(pReader, 19), ModifierRuleID = pDB.SQLGetId(pReader, 20),
+                LevySource_TransactionID = pDB.SQLGetId(pReader, 21), RecipeCredit_TransactionID = pDB.SQLGetId(pReader, 22),
+                LevyID = pDB.SQLGetId(pReader, 23), POSRateRuleID = pDB.SQLGetId(pReader, 24), POSRateRuleLinkID = pDB.SQLGetId(pReader, 25),
+                POSRateRuleTransactionID = pDB.SQLGetId(pReader, 26), PaymentTypeID = pDB.SQLGetId(pReader, 27), PaymentDeviceID = pDB.SQLGetId(pReader, 28),
+                ExpenseTypeID = pDB.SQLGetId(pReader, 29), InvoiceID = pDB.SQLGetId(pReader, 30), MonthEndID = pDB.SQLGetId(pReader, 31), SalesReconID = pDB.SQLGetId(pReader, 32),
+                Pastel_ExportID = pDB.SQLGetId(pReader, 33), POSRevenueID = pDB.SQLGetId(pReader, 34), SalesDepartmentID = pDB.SQLGetId(pReader, 35),
+                StorageAreaID = pDB.SQLGetId(pReader, 36), Tax1ID = pDB.SQLGetId(pReader, 37), Tip_AccountID = pDB.SQLGetId(pReader, 38), Tip_UserID = pDB.SQLGetId(pReader, 39),
+                RefundID = pDB.SQLGetId(pReader, 40), MealCategoryTimeID = pDB.SQLGetId(pReader, 41), Quantity = (short)pDB.SQLGetDecimal(pReader, 42),
+                ReturnedType = (ReturnedTypes)(byte)pDB.SQLGetDecimal(pReader, 43), Tax1Perc = (double)pDB.SQLGetDecimal(pReader, 44),
+                UnitPrice = pDB.SQLGetDecimal(pReader, 45), Amount = pDB.SQLGetDecimal(pReader, 46), Tax1 = pDB.SQLGetDecimal(pReader, 47), AmountInclLevies = pDB.SQLGetDecimal(pReader, 48),
+                ForexAmount = pDB.SQLGetDecimal(pReader, 49), ForexExchangeRate = pDB.SQLGetDecimal(pReader, 50), CostPrice = pDB.SQLGetDecimal(pReader, 51),
+                CashChangeAmount = pDB.SQLGetDecimal(pReader, 52), PromotionalValue = pDB.SQLGetDecimal(pReader, 53),
+                DateCreated = pDB.SQLGetDateTime(pReader, 54), PosSyncedDate = pDB.SQLGetDateTime(pReader, 55), BankDate = pDB.SQLGetDateTime(pReader, 56), DateEffective = pDB.SQLGetDateTime(pReader, 57),
+                DateChanged = pDB.SQLGetDateTime(pReader, 58), CRS_DateCreated = pDB.SQLGetDateTime(pReader, 59), ReturnedDate = pDB.SQLGetDateTime(pReader, 60), ExportDate = pDB.SQLGetDateTime(pReader, 61),
+                Comments = pDB.SQLGetString(pReader, 62), POSComment = pDB.SQLGetString(pReader, 63), PayoutReason = pDB.SQLGetString(pReader, 64), ReturnedReason = pDB.SQLGetString(pReader, 65),
+                RecipeExclusions = SdlCache.ToIDList(pDB.SQLGetString(pReader, 66)), POSReceipt = pDB.SQLGetString(pReader, 67), CreditCardReference = pDB.SQLGetString(pReader, 68),
+                Barcode = pDB.SQLGetString(pReader, 69), POSTerminalID = pDB.SQLGetString(pReader, 70), TerminalID = pDB.SQLGetString(pReader, 71), TaxLabel = pDB.SQLGetString(pReader, 72),
+                IsPOSPrinted = pDB.SQLGetBoolean(pReader, 73), HasBeenPlated = pDB.SQLGetBoolean(pReader, 74), IsPOSDouble = pDB.SQLGetBoolean(pReader, 75), IsCashSale = pDB.SQLGetBoolean(pReader, 76),
+                IsExpense = pDB.SQLGetBoolean(pReader, 77), IsLongStay = pDB.SQLGetBoolean(pReader, 78), ConsumedIndicator = pDB.SQLGetBoolean(pReader, 79), StockUpdated = pDB.SQLGetBoolean(pReader, 80),
+                StockExcluded = pDB.SQLGetBoolean(pReader, 81), IsStockProcessed = pDB.SQLGetBoolean(pReader, 82)
             };
         }
     }

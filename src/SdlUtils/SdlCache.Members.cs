@@ -489,23 +489,32 @@ namespace SdlUtils
         /// </summary>
         internal static List<T> LoadList<T>(string pSql, Func<IDatabase, DbDataReader, T> pRead, params (string Name, object Value)[] pParams)
         {
+            return LoadList(pSql, null, null, pRead, pParams);
+        }
+
+        /// <summary>LoadList on pDB in pDBTran; on a connection of its own when pDB is null.</summary>
+        internal static List<T> LoadList<T>(string pSql, IDatabase pDB, DbTransaction pDBTran, Func<IDatabase, DbDataReader, T> pRead, params (string Name, object Value)[] pParams)
+        {
             var lList = new List<T>();
+            IDatabase lDB = pDB ?? DatabaseHandler.GetDatabaseHandler();
             try
             {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                {
-                    lDB.CreateCommand(pSql);
-                    foreach (var lParam in pParams)
-                        lDB.AddParameter(lParam.Name, lParam.Value is int ? DbType.Int32 : DbType.String, lParam.Value, ParameterDirection.Input);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                        while (lReader.Read())
-                            lList.Add(pRead(lDB, lReader));
-                }
+                lDB.CreateCommand(pSql, pDBTran);
+                foreach (var lParam in pParams)
+                    lDB.AddParameter(lParam.Name, lParam.Value is int ? DbType.Int32 : DbType.String, lParam.Value, ParameterDirection.Input);
+                using (DbDataReader lReader = lDB.ExecuteReader())
+                    while (lReader.Read())
+                        lList.Add(pRead(lDB, lReader));
             }
             catch (Exception ex)
             {
                 CustomLogger.CreateLog(Settings.Current.VenueID, LordaliaLogType.Exception, "Could not read: " + pSql, ex);
                 throw;
+            }
+            finally
+            {
+                if (pDB == null)
+                    lDB.Dispose();
             }
             return lList;
         }

@@ -3,11 +3,13 @@ using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Utilities;
 using Logging;
+using SdlUtils;
 using System;
 using System.Data;
 using System.Data.Common;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace LordaliaLibrary.Base
 {
@@ -21,36 +23,13 @@ namespace LordaliaLibrary.Base
         /// <summary>The number of rows of a table that match pWhere (which starts with WHERE); runs on pDB when given.</summary>
         public static int CountRows(string pTable, string pWhere, IDatabase pDB = null)
         {
-            return countRows(pTable, pWhere, pDB, null, DateTime.MinValue);
+            return SdlCache.LoadList("SELECT COUNT(*) FROM " + pTable + " " + pWhere, pDB, null, (db, r) => db.SQLGetId(r, 0)).FirstOrDefault();
         }
 
         /// <summary>CountRows with a date bound as the parameter pParamName of pWhere.</summary>
         public static int CountRows(string pTable, DateTime pParamValue, string pWhere, string pParamName)
         {
-            return countRows(pTable, pWhere, null, pParamName, pParamValue);
-        }
-
-        private static int countRows(string pTable, string pWhere, IDatabase pDB, string pParamName, DateTime pParamValue)
-        {
-            IDatabase lDB = pDB ?? DatabaseHandler.GetDatabaseHandler();
-            try
-            {
-                lDB.CreateCommand("SELECT COUNT(*) FROM " + pTable + " " + pWhere);
-                if (pParamName != null)
-                    lDB.AddParameter(pParamName, DbType.DateTime, pParamValue, ParameterDirection.Input);
-                using (DbDataReader lReader = lDB.ExecuteReader())
-                    return lReader.Read() ? lDB.SQLGetId(lReader, 0) : 0;
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(Settings.Current.VenueID, LordaliaLogType.Exception, "Could not count the rows of " + pTable, ex);
-                throw;
-            }
-            finally
-            {
-                if (pDB == null)
-                    lDB.Dispose();
-            }
+            return SdlCache.LoadList("SELECT COUNT(*) FROM " + pTable + " " + pWhere, (db, r) => db.SQLGetId(r, 0), (pParamName, pParamValue)).FirstOrDefault();
         }
 
         /// <summary>True when a row of a table matches pWhere.</summary>
@@ -76,6 +55,18 @@ namespace LordaliaLibrary.Base
         public static string SQLSetIdStr(int pID)
         {
             return pID > 0 ? pID.ToString(CultureInfo.InvariantCulture) : "NULL";
+        }
+
+        /// <summary>An ID as a parameter value; 0 or less gives null, bound as NULL.</summary>
+        public static object SQLSetIdPar(int pID)
+        {
+            return pID > 0 ? pID : (object)null;
+        }
+
+        /// <summary>A date as a parameter value; an unset date gives null, bound as NULL.</summary>
+        public static object SQLSetDatePar(DateTime pDate)
+        {
+            return pDate == DateTime.MinValue ? (object)null : pDate;
         }
 
         /// <summary>An ID as SQL text inside a condition.</summary>
@@ -194,6 +185,18 @@ namespace LordaliaLibrary.Base
         public static string SQLString(string pTable, string pColumn, string pValue, bool pNullIfEmpty = true)
         {
             return Utils.SQLString(pValue, pNullIfEmpty);
+        }
+
+        /// <summary>A value for a column of a table as an SQL literal: null as NULL, a text as SQLString gives it, a bit as 1 or 0.</summary>
+        public static string SQLValue(string pTable, string pColumn, object pValue)
+        {
+            if (pValue == null)
+                return "NULL";
+            if (pValue is string)
+                return SQLString(pTable, pColumn, (string)pValue);
+            if (pValue is bool)
+                return DatabaseHandler.SQLBoolean((bool)pValue);
+            return Convert.ToString(pValue, CultureInfo.InvariantCulture);
         }
     }
 }
