@@ -24,8 +24,11 @@ namespace DatabaseHandlers
 
         private DatabaseHandler(string pConnectionString)
         {
-            mFactory ??= (DbProviderFactory)Type.GetType(Settings.Current.ProviderFactory, true)
-                .GetField("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
+            if (mFactory == null)
+            {
+                mFactory = (DbProviderFactory)Type.GetType(Settings.Current.ProviderFactory, true)
+                    .GetField("Instance", BindingFlags.Public | BindingFlags.Static).GetValue(null);
+            }
             mConnection = mFactory.CreateConnection();
             try
             {
@@ -64,10 +67,14 @@ namespace DatabaseHandlers
 
         public void CreateCommand(string pSql, DbTransaction pTransaction)
         {
-            mCommand?.Dispose();
+            if (mCommand != null)
+            {
+                mCommand.Dispose();
+            }
             mCommand = mConnection.CreateCommand();
             mCommand.CommandText = pSql;
-            mCommand.Transaction = pTransaction is HandlerTransaction lOwn ? lOwn.mInner : pTransaction;
+            HandlerTransaction lOwn = pTransaction as HandlerTransaction;
+            mCommand.Transaction = lOwn != null ? lOwn.mInner : pTransaction;
         }
 
         public void AddParameter(string pName, DbType pType, object pValue, ParameterDirection pDirection)
@@ -140,8 +147,14 @@ namespace DatabaseHandlers
         /// <summary>Rolls back a transaction that was not committed and closes the connection.</summary>
         public void Dispose()
         {
-            mCommand?.Dispose();
-            mTransaction?.Rollback();
+            if (mCommand != null)
+            {
+                mCommand.Dispose();
+            }
+            if (mTransaction != null)
+            {
+                mTransaction.Rollback();
+            }
             mConnection.Dispose();
         }
 
@@ -159,9 +172,21 @@ namespace DatabaseHandlers
                 mInner = pInner;
             }
 
-            protected override DbConnection DbConnection => mInner.Connection;
+            protected override DbConnection DbConnection
+            {
+                get
+                {
+                    return mInner.Connection;
+                }
+            }
 
-            public override IsolationLevel IsolationLevel => mInner.IsolationLevel;
+            public override IsolationLevel IsolationLevel
+            {
+                get
+                {
+                    return mInner.IsolationLevel;
+                }
+            }
 
             public override void Commit()
             {

@@ -23,7 +23,7 @@ namespace Logging
                     pVenueID,
                     pLogType,
                     oneLine(pMessage),
-                    oneLine(pException?.ToString()));
+                    oneLine(pException == null ? null : pException.ToString()));
 
                 lock (mLock)
                 {

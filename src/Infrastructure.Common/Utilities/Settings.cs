@@ -32,7 +32,13 @@ namespace Infrastructure.Common.Utilities
         /// <summary>Makes the card terminal and card gateway stand-ins decline every transaction (to try the error path).</summary>
         public bool CardTerminalDeclines { get; set; }
 
-        public static Settings Current => mCurrent.Value;
+        public static Settings Current
+        {
+            get
+            {
+                return mCurrent.Value;
+            }
+        }
 
         private static Settings load()
         {
