@@ -20,13 +20,13 @@ namespace SdlUtils
     /// </summary>
     public static partial class Cashup
     {
-        private const string mNotCashedUp = "T.CashUpNumber IS NULL AND (T.PosTabID IS NULL OR T.PosTabID IN (SELECT P.PosTabID FROM SdPosTabs P WHERE P.Closed=1))";
-        private const string mOutstanding = " WHERE T.UserID=@UserID AND " + mNotCashedUp;
+        private const string cNotCashedUp = "T.CashUpNumber IS NULL AND (T.PosTabID IS NULL OR T.PosTabID IN (SELECT P.PosTabID FROM SdPosTabs P WHERE P.Closed=1))";
+        private const string cOutstanding = " WHERE T.UserID=@UserID AND " + cNotCashedUp;
 
         /// <summary>True when the user has lines not cashed up yet.</summary>
         public static bool AnyOutstandingCashups(int pUserID)
         {
-            return SdlCache.LoadList("SELECT COUNT(*) FROM SdTransactions T" + mOutstanding, (db, r) => db.SQLGetId(r, 0), ("@UserID", pUserID)).FirstOrDefault() > 0;
+            return SdlCache.LoadList("SELECT COUNT(*) FROM SdTransactions T" + cOutstanding, (db, r) => db.SQLGetId(r, 0), ("@UserID", pUserID)).FirstOrDefault() > 0;
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace SdlUtils
                     using (DbDataReader lReader = lDB.ExecuteReader())
                         lCashupNumber = lReader.Read() ? lDB.SQLGetId(lReader, 0) : 1;
 
-                    lDB.CreateCommand("UPDATE SdTransactions SET CashUpNumber=@CashUpNumber, DateCashedUp=@Date WHERE TransactionID IN (SELECT T.TransactionID FROM SdTransactions T" + mOutstanding + ")", lDBTran);
+                    lDB.CreateCommand("UPDATE SdTransactions SET CashUpNumber=@CashUpNumber, DateCashedUp=@Date WHERE TransactionID IN (SELECT T.TransactionID FROM SdTransactions T" + cOutstanding + ")", lDBTran);
                     lDB.AddParameter("@CashUpNumber", DbType.Int32, lCashupNumber, ParameterDirection.Input);
                     lDB.AddParameter("@Date", DbType.DateTime, Methods.GetCurrentDate(), ParameterDirection.Input);
                     lDB.AddParameter("@UserID", DbType.Int32, pUserID, ParameterDirection.Input);
@@ -86,11 +86,12 @@ namespace SdlUtils
         /// <summary>The turnover of a user's outstanding lines (live ones only) and the user's float.</summary>
         public static CashUpTurnoverModel LoadTurnOverAmounts(int pUserID)
         {
+            SdlUserModel lUser = SdlUser.Load(pUserID);
             var lTurnover = new CashUpTurnoverModel
             {
                 UserID = pUserID,
-                FloatAmount = SdlUser.Load(pUserID)?.FloatAmount ?? 0,
-                Payments = SdlCache.LoadList("SELECT T.PaymentTypeID, -SUM(T.Amount) FROM SdTransactions T" + mOutstanding + " AND T.Cancel_TransactionID IS NULL " +
+                FloatAmount = lUser == null ? 0 : lUser.FloatAmount,
+                Payments = SdlCache.LoadList("SELECT T.PaymentTypeID, -SUM(T.Amount) FROM SdTransactions T" + cOutstanding + " AND T.Cancel_TransactionID IS NULL " +
                     "AND T.PaymentTypeID > 0 GROUP BY T.PaymentTypeID ORDER BY T.PaymentTypeID", (db, r) => new UserCashupPayments
                     {
                         CashupID = -1,
@@ -114,14 +115,14 @@ namespace SdlUtils
         /// <summary>The users with lines to cash up, by name.</summary>
         public static List<UsersModel> LoadCashUpUsers()
         {
-            return SdlCache.LoadList("SELECT DISTINCT T.UserID FROM SdTransactions T WHERE T.UserID > 0 AND " + mNotCashedUp, (db, r) => db.SQLGetId(r, 0))
+            return SdlCache.LoadList("SELECT DISTINCT T.UserID FROM SdTransactions T WHERE T.UserID > 0 AND " + cNotCashedUp, (db, r) => db.SQLGetId(r, 0))
                 .Select(u => new UsersModel { UserID = u, Name = SdlUser.GetUserFirstLastName(u) }).OrderBy(u => u.Name).ToList();
         }
 
         /// <summary>The sales (lines without a payment type) of the user's outstanding live lines that have pColumn set.</summary>
         private static decimal closedToSum(string pColumn, int pUserID)
         {
-            return SdlCache.LoadList("SELECT SUM(T.Amount) FROM SdTransactions T" + mOutstanding + " AND T.Cancel_TransactionID IS NULL AND T.PaymentTypeID IS NULL AND " +
+            return SdlCache.LoadList("SELECT SUM(T.Amount) FROM SdTransactions T" + cOutstanding + " AND T.Cancel_TransactionID IS NULL AND T.PaymentTypeID IS NULL AND " +
                 pColumn + " IS NOT NULL", (db, r) => db.SQLGetDecimal(r, 0), ("@UserID", pUserID)).FirstOrDefault();
         }
     }

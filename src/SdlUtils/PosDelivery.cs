@@ -51,9 +51,18 @@ namespace SdlUtils
         /// <summary>The contacts not blocked from the POS whose names and cell number start with the criteria's, by name.</summary>
         public static List<DeliveryContact> PosDeliverySearchContact(ContactSearchCriteria pCriteria)
         {
+            string lFirstname = "";
+            string lLastname = "";
+            string lCellNo = "";
+            if (pCriteria != null)
+            {
+                lFirstname = pCriteria.Firstname ?? "";
+                lLastname = pCriteria.Lastname ?? "";
+                lCellNo = pCriteria.CellNo ?? "";
+            }
             return searchContacts(" WHERE (C.BlockFromPOS IS NULL OR C.BlockFromPOS=" + DatabaseHandler.SQLBoolean(false) + ") AND ISNULL(C.Firstname, '') LIKE @First " +
-                "AND ISNULL(C.Lastname, '') LIKE @Last AND ISNULL(C.TelNumberCell, '') LIKE @Cell ORDER BY C.Firstname, C.Lastname", ("@First", (pCriteria?.Firstname ?? "").Trim() + "%"),
-                ("@Last", (pCriteria?.Lastname ?? "").Trim() + "%"), ("@Cell", (pCriteria?.CellNo ?? "").Trim() + "%"));
+                "AND ISNULL(C.Lastname, '') LIKE @Last AND ISNULL(C.TelNumberCell, '') LIKE @Cell ORDER BY C.Firstname, C.Lastname", ("@First", lFirstname.Trim() + "%"),
+                ("@Last", lLastname.Trim() + "%"), ("@Cell", lCellNo.Trim() + "%"));
         }
 
         /// <summary>

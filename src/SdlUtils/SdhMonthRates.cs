@@ -62,17 +62,17 @@ namespace SdlUtils
             SdhMonthRateValues lRate = pRates.mRateVals.Find(v => v.mProductID == pProductID);
             if (lRate != null)
             {
-                int d = pDate.Day - 1;
+                int lDay = pDate.Day - 1;
                 lPrice.RateType = (RateTypeConsts)lRate.mRateType;
-                lPrice.Price = lPrice.RateType != RateTypeConsts.PerPerson ? lRate.mUnit[d]
-                    : new[] { lRate.mAdultpp[d], lRate.mChild1pp[d], lRate.mChild2pp[d], lRate.mChild3pp[d] }.FirstOrDefault(p => p > 0);
+                lPrice.Price = lPrice.RateType != RateTypeConsts.PerPerson ? lRate.mUnit[lDay]
+                    : new[] { lRate.mAdultpp[lDay], lRate.mChild1pp[lDay], lRate.mChild2pp[lDay], lRate.mChild3pp[lDay] }.FirstOrDefault(p => p > 0);
             }
             return lPrice;
         }
 
         private static decimal[] dayPrices(string pText)
         {
-            decimal[] lValues = pText.Split(',').Select(s => decimal.TryParse(s.Trim(), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal v) ? v : 0).ToArray();
+            decimal[] lValues = pText.Split(',').Select(s => decimal.TryParse(s.Trim(), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal lValue) ? lValue : 0).ToArray();
             return Enumerable.Range(0, 31).Select(d => lValues[Math.Min(d, lValues.Length - 1)]).ToArray();
         }
     }

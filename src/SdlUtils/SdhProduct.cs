@@ -76,31 +76,36 @@ namespace SdlUtils
         /// <summary>A product's name; "" for an unknown product.</summary>
         public static string GetProductName(int pProductID)
         {
-            return GetProduct(pProductID)?.Name ?? "";
+            SdhProductModel lProduct = GetProduct(pProductID);
+            return lProduct == null ? "" : lProduct.Name ?? "";
         }
 
         /// <summary>The description of the product with this (room) name; "" when none has it.</summary>
         public static string GetProductDescriptionByName(string pName)
         {
-            return loadProducts(" WHERE P.Name=@ID", pName ?? "").FirstOrDefault()?.Description ?? "";
+            SdhProductModel lProduct = loadProducts(" WHERE P.Name=@ID", pName ?? "").FirstOrDefault();
+            return lProduct == null ? "" : lProduct.Description ?? "";
         }
 
         /// <summary>A product's product type (category); -1 for an unknown product.</summary>
         public static int GetProductTypeID(int pProductID)
         {
-            return GetProduct(pProductID)?.ProductTypeID ?? -1;
+            SdhProductModel lProduct = GetProduct(pProductID);
+            return lProduct == null ? -1 : lProduct.ProductTypeID;
         }
 
         /// <summary>The active product a remote POS names (by name, case ignored); -1 when none.</summary>
         public static int GetSocketPOSProductID(string pName)
         {
-            return loadProducts(" WHERE P.Name=@ID AND P.IsActive=" + DatabaseHandler.SQLBoolean(true), (pName ?? "").Trim()).FirstOrDefault()?.ProductID ?? -1;
+            SdhProductModel lProduct = loadProducts(" WHERE P.Name=@ID AND P.IsActive=" + DatabaseHandler.SQLBoolean(true), (pName ?? "").Trim()).FirstOrDefault();
+            return lProduct == null ? -1 : lProduct.ProductID;
         }
 
         /// <summary>True when the product's product type is not accommodation.</summary>
         public static bool IsNonAccommodation(int pProductID)
         {
-            return SdhProductType.GetProductType(GetProductTypeID(pProductID))?.ProductTypeType != ProductTypeTypes.Accommodation;
+            SdhProductTypeModel lProductType = SdhProductType.GetProductType(GetProductTypeID(pProductID));
+            return lProductType == null || lProductType.ProductTypeType != ProductTypeTypes.Accommodation;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using DatabaseHandlers;
 using Infrastructure.Common.Enums;
+using Infrastructure.Common.Models;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -13,7 +14,8 @@ namespace SdlUtils
         /// <summary>A rate name's name; "" for an unknown one.</summary>
         public static string GetRateName(int pRateNameID)
         {
-            return SdlCache.RateNames.Find(r => r.RateNameID == pRateNameID)?.Name ?? "";
+            SdhRateNameModel lRateName = SdlCache.RateNames.Find(r => r.RateNameID == pRateNameID);
+            return lRateName == null ? "" : lRateName.Name ?? "";
         }
 
         /// <summary>

@@ -14,8 +14,8 @@ namespace SdlUtils
         /// <summary>Tax in an amount for a tax; 0 for an unknown or inactive tax.</summary>
         public static decimal CalculateTax(decimal pAmount, int pTaxID)
         {
-            int i = SdlCache.Taxes.FindIndex(t => t.mTaxID == pTaxID && t.mIsActive);
-            return i < 0 ? 0 : taxIn(pAmount, SdlCache.Taxes[i].mPercentage);
+            int lIndex = SdlCache.Taxes.FindIndex(t => t.mTaxID == pTaxID && t.mIsActive);
+            return lIndex < 0 ? 0 : taxIn(pAmount, SdlCache.Taxes[lIndex].mPercentage);
         }
 
         /// <summary>
@@ -26,12 +26,12 @@ namespace SdlUtils
         /// </summary>
         public static decimal CalculateTax(ref bool pIsLongStay, decimal pAmount, int pTaxID, int pProductID, DateTime pDate, ref string pTaxLabel, short pQty, bool pFlag = false, int pRateNameID = -1)
         {
-            int i = SdlCache.Taxes.FindIndex(t => t.mTaxID == pTaxID && t.mIsActive);
-            if (i < 0)
+            int lIndex = SdlCache.Taxes.FindIndex(t => t.mTaxID == pTaxID && t.mIsActive);
+            if (lIndex < 0)
             {
                 return 0;
             }
-            TaxInfo lTax = SdlCache.Taxes[i];
+            TaxInfo lTax = SdlCache.Taxes[lIndex];
             pTaxLabel = lTax.mName;
             if (lTax.mRuleActive && lTax.mRuleDays > 0 && pQty > lTax.mRuleDays && !SdhProduct.IsNonAccommodation(pProductID)
                 && (lTax.mRuleInclPackages || !SdhRateName.IsPackageFromDB(pRateNameID)))

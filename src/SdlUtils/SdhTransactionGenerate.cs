@@ -36,11 +36,12 @@ namespace SdlUtils
             {
                 return;
             }
-            int d = pEffectiveDate.Day - 1;
+            int lDay = pEffectiveDate.Day - 1;
             decimal lAmount = (RateTypeConsts)lRate.mRateType == RateTypeConsts.PerPerson
-                ? pAdults * lRate.mAdultpp[d] + pChild1 * lRate.mChild1pp[d] + pChild2 * lRate.mChild2pp[d] + pChild3 * lRate.mChild3pp[d]
-                : lRate.mUnit[d];
+                ? pAdults * lRate.mAdultpp[lDay] + pChild1 * lRate.mChild1pp[lDay] + pChild2 * lRate.mChild2pp[lDay] + pChild3 * lRate.mChild3pp[lDay]
+                : lRate.mUnit[lDay];
             bool lPackage = SdhRateName.IsPackageFromDB(lRateNameID);
+            SdhTerminalModel lTerminal = SdlCache.Terminals.Find(t => t.PosTerminalID == mActiveTerminalID);
             var lTran = new SdhTransactionModel(SdlCache.ActiveVenue.VenueID, TransactionTypes.Income)
             {
                 ProductID = pProductID,
@@ -54,7 +55,7 @@ namespace SdlUtils
                 ReservationID = pReservationID,
                 PackageID = lPackage ? lRateNameID : -1,
                 RateNameID = lPackage ? -1 : lRateNameID,
-                POSTerminalID = SdlCache.Terminals.Find(t => t.PosTerminalID == mActiveTerminalID)?.TermNo
+                POSTerminalID = lTerminal == null ? null : lTerminal.TermNo
             };
             List<TaxInfo> lTaxes = SdhTaxes.GetTaxInfos(lTran.CategoryID, pReservationID, false);
             if (lTaxes.Count > 0 && lTaxes[0].mIsActive)

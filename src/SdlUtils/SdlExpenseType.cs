@@ -17,13 +17,15 @@ namespace SdlUtils
         /// <summary>An expense type's description; "" for an unknown one.</summary>
         public static string GetExpenseTypeDescription(int pExpenseTypeID)
         {
-            return SdlCache.ExpenseTypes.Find(e => e.ExpenseTypeID == pExpenseTypeID)?.Description ?? "";
+            SdlExpenseTypeModel lExpenseType = SdlCache.ExpenseTypes.Find(e => e.ExpenseTypeID == pExpenseTypeID);
+            return lExpenseType == null ? "" : lExpenseType.Description ?? "";
         }
 
         /// <summary>An expense type's name; "" for an unknown one.</summary>
         public static string GetExpenseTypeName(int pExpenseTypeID)
         {
-            return SdlCache.ExpenseTypes.Find(e => e.ExpenseTypeID == pExpenseTypeID)?.Name ?? "";
+            SdlExpenseTypeModel lExpenseType = SdlCache.ExpenseTypes.Find(e => e.ExpenseTypeID == pExpenseTypeID);
+            return lExpenseType == null ? "" : lExpenseType.Name ?? "";
         }
 
         /// <summary>Every expense type (active only unless pIncludeInactive).</summary>

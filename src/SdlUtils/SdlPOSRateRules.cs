@@ -74,8 +74,9 @@ namespace SdlUtils
 
         private static bool forTerminal(SdlPOSRateRulesModel pRule, string pTerminalNo)
         {
+            string lTerminalNo = pTerminalNo == null ? null : pTerminalNo.Trim();
             return string.IsNullOrWhiteSpace(pRule.TerminalNo)
-                || pRule.TerminalNo.Split(',').Any(t => string.Equals(t.Trim(), pTerminalNo?.Trim(), StringComparison.OrdinalIgnoreCase));
+                || pRule.TerminalNo.Split(',').Any(t => string.Equals(t.Trim(), lTerminalNo, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using Infrastructure.Common.Models;
 using System;
 
 namespace SdlUtils
@@ -10,7 +11,8 @@ namespace SdlUtils
         /// <summary>1 PayWay, 2 XPIM, 3 PayWay Net, 0 no device.</summary>
         public static int GetPaymentDeviceProvider(int pPaymentDeviceID)
         {
-            return SdlCache.PaymentDevices.Find(d => d.PaymentDeviceID == pPaymentDeviceID)?.ModelID ?? 0;
+            SdlPaymentDevicesModel lDevice = SdlCache.PaymentDevices.Find(d => d.PaymentDeviceID == pPaymentDeviceID);
+            return lDevice == null ? 0 : lDevice.ModelID;
         }
     }
 }

@@ -1,3 +1,4 @@
+using Infrastructure.Common.Models;
 using System;
 
 namespace SdlUtils
@@ -16,13 +17,15 @@ namespace SdlUtils
         /// <summary>A payment type's description.</summary>
         public static string GetPaymentTypeDescription(int pPaymentTypeID)
         {
-            return SdlCache.PaymentTypes.Find(p => p.PaymentTypeID == pPaymentTypeID)?.Description ?? "";
+            SdlPaymentTypeModel lType = SdlCache.PaymentTypes.Find(p => p.PaymentTypeID == pPaymentTypeID);
+            return lType == null ? "" : lType.Description ?? "";
         }
 
         /// <summary>A payment type's name.</summary>
         public static string GetPaymentTypeName(int pPaymentTypeID)
         {
-            return SdlCache.PaymentTypes.Find(p => p.PaymentTypeID == pPaymentTypeID)?.Name ?? "";
+            SdlPaymentTypeModel lType = SdlCache.PaymentTypes.Find(p => p.PaymentTypeID == pPaymentTypeID);
+            return lType == null ? "" : lType.Name ?? "";
         }
     }
 }

@@ -66,7 +66,7 @@ namespace SdlUtils
             string lName = (pWaiterName ?? "").Trim();
             SdlUserModel lUser = SdlCache.Users.Find(u => string.Equals((u.Firstname + " " + u.Lastname).Trim(), lName, StringComparison.OrdinalIgnoreCase)
                                                          || string.Equals(u.LoginName, lName, StringComparison.OrdinalIgnoreCase));
-            return lUser?.UserID ?? -1;
+            return lUser == null ? -1 : lUser.UserID;
         }
     }
 }
