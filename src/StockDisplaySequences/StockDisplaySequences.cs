@@ -51,7 +51,11 @@ namespace StockDisplaySequences
         public static List<SalesProductTypeModel> OrderBySequence(int pTerminalID, List<SalesProductTypeModel> pCategories)
         {
             List<CategorySequenceModel> lSequence = GetDisplaySequence().Where(q => q.TerminalID == pTerminalID).ToList();
-            return Sequences.Order(pCategories, c => lSequence.Find(q => q.CategoryID == c.SalesProductTypeID)?.DisplayIndex);
+            return Sequences.Order(pCategories, c =>
+            {
+                CategorySequenceModel lRow = lSequence.Find(q => q.CategoryID == c.SalesProductTypeID);
+                return lRow == null ? (int?)null : lRow.DisplayIndex;
+            });
         }
 
         /// <summary>Every category sequence row.</summary>
@@ -82,7 +86,11 @@ namespace StockDisplaySequences
         public static List<SalesSubCategoryModel> OrderBySequence(int pTerminalID, int pCategoryID, List<SalesSubCategoryModel> pSubCategories)
         {
             List<SubCategorySequenceModel> lSequence = GetDisplaySequence().Where(q => q.TerminalID == pTerminalID && q.CategoryID == pCategoryID).ToList();
-            return Sequences.Order(pSubCategories, c => lSequence.Find(q => q.SubCategoryID == c.SalesSubCategoryID)?.DisplayIndex);
+            return Sequences.Order(pSubCategories, c =>
+            {
+                SubCategorySequenceModel lRow = lSequence.Find(q => q.SubCategoryID == c.SalesSubCategoryID);
+                return lRow == null ? (int?)null : lRow.DisplayIndex;
+            });
         }
 
         /// <summary>Every sub-category sequence row.</summary>
@@ -119,7 +127,11 @@ namespace StockDisplaySequences
         {
             List<ProductSequenceModel> lSequence = GetAllProductSequences().Where(q => q.TerminalID == pTerminalID
                 && (pCategoryID <= 0 || q.CategoryID == pCategoryID) && (pSubCategoryID <= 0 || q.SubCategoryID == pSubCategoryID)).ToList();
-            return Sequences.Order(pProducts, p => lSequence.Find(q => q.ProductID == p.ProductID && (q.CategoryID <= 0 || q.CategoryID == p.ProductTypeID))?.DisplayIndex);
+            return Sequences.Order(pProducts, p =>
+            {
+                ProductSequenceModel lRow = lSequence.Find(q => q.ProductID == p.ProductID && (q.CategoryID <= 0 || q.CategoryID == p.ProductTypeID));
+                return lRow == null ? (int?)null : lRow.DisplayIndex;
+            });
         }
 
         /// <summary>Every product sequence row of every terminal.</summary>
