@@ -49,8 +49,8 @@ namespace SdlUtils
                     TableTypeSelectionIDs = SdlCache.ToIDList(db.SQLGetString(r, 18)),
                     IsActive = db.SQLGetBoolean(r, 19)
                 }, ("@PosTerminalID", pPosTerminalID));
-            var lPrinters = SdlCache.LoadList("SELECT TerminalID, CategoryID, StorageAreaID, Printer, Printer2, CombinedPrint, UseRecipeStorageArea FROM SxCategoryStorageArea" +
-                pWhere.Replace("PosTerminalID=", "TerminalID=") + " ORDER BY LinkID", (db, r) => (TerminalID: db.SQLGetId(r, 0), Printer: new CategoryStoragePrinter
+            List<KeyValuePair<int, CategoryStoragePrinter>> lPrinters = SdlCache.LoadList("SELECT TerminalID, CategoryID, StorageAreaID, Printer, Printer2, CombinedPrint, UseRecipeStorageArea FROM SxCategoryStorageArea" +
+                pWhere.Replace("PosTerminalID=", "TerminalID=") + " ORDER BY LinkID", (db, r) => new KeyValuePair<int, CategoryStoragePrinter>(db.SQLGetId(r, 0), new CategoryStoragePrinter
                 {
                     CategoryID = db.SQLGetId(r, 1),
                     StorageAreaID = db.SQLGetId(r, 2),
@@ -59,7 +59,7 @@ namespace SdlUtils
                     CombinedPrint = db.SQLGetBoolean(r, 5),
                     UseRecipeStorageArea = db.SQLGetBoolean(r, 6)
                 }), ("@PosTerminalID", pPosTerminalID));
-            lTerminals.ForEach(t => t.CategoryStoragePrinterList = lPrinters.Where(p => p.TerminalID == t.PosTerminalID).Select(p => p.Printer).ToList());
+            lTerminals.ForEach(t => t.CategoryStoragePrinterList = lPrinters.Where(p => p.Key == t.PosTerminalID).Select(p => p.Value).ToList());
             return lTerminals;
         }
     }
