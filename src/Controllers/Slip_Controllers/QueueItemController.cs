@@ -19,7 +19,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
     public partial class QueueItemController : IOrder, ICashup, IDocket, IPayout, ICashupSummary
     {
         // The columns of SlipQueue apart from QueueID, in the order Save binds and the constructor reads them.
-        private const string mColumns = "PosTabID,UserID,POSTerminalID,SlipType,DateQueued,TransactionIDs,CashupID,ReservationID," +
+        private const string cColumns = "PosTabID,UserID,POSTerminalID,SlipType,DateQueued,TransactionIDs,CashupID,ReservationID," +
                                         "AccountName,RoomName,PrintRaw,UserFirstName,UserLastName,SupervisorID,ShowDeletedTables,InvoiceID," +
                                         "FailureReason,ProductsPerPrinterList,OrderItems,IsVoid,IsCashDrawer,CMIsSummaryCashup,CMUserID," +
                                         "CMStartDate,CMEndDate,CMSummaryUserIDs,CMCashupDate,IsStandalone";
@@ -36,43 +36,43 @@ namespace StandalonePOS.Controllers.Slip_Controllers
             {
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
                 {
-                    lDB.CreateCommand("SELECT QueueID," + mColumns + " FROM SlipQueue WHERE QueueID=@QueueID");
+                    lDB.CreateCommand("SELECT QueueID," + cColumns + " FROM SlipQueue WHERE QueueID=@QueueID");
                     lDB.AddParameter("@QueueID", DbType.Int32, pQueueID, ParameterDirection.Input);
                     using (var lReader = lDB.ExecuteReader())
                     {
                         if (!lReader.Read())
                             return;
 
-                        int i = 0;
-                        QueueID = lDB.SQLGetId(lReader, i++);
-                        PosTabID = lDB.SQLGetId(lReader, i++);
-                        UserID = lDB.SQLGetId(lReader, i++);
-                        POSTerminalID = lDB.SQLGetId(lReader, i++);
-                        SlipType = (SlipTypes)lDB.SQLGetId(lReader, i++);
-                        DateQueued = lDB.SQLGetDateTime(lReader, i++);
-                        TransactionIDs = idList(lDB.SQLGetString(lReader, i++));
-                        CashupID = lDB.SQLGetId(lReader, i++);
-                        ReservationID = lDB.SQLGetId(lReader, i++);
-                        AccountName = lDB.SQLGetString(lReader, i++);
-                        RoomName = lDB.SQLGetString(lReader, i++);
-                        PrintRaw = lDB.SQLGetBoolean(lReader, i++);
-                        UserFirstName = lDB.SQLGetString(lReader, i++);
-                        UserLastName = lDB.SQLGetString(lReader, i++);
-                        SupervisorID = lDB.SQLGetId(lReader, i++);
-                        ShowDeletedTables = lDB.SQLGetBoolean(lReader, i++);
-                        InvoiceID = lDB.SQLGetId(lReader, i++);
-                        FailureReason = lDB.SQLGetString(lReader, i++);
-                        ProductsPerPrinterList = GetObjectFromJson<List<POSProductsPerPrinter>>(lDB.SQLGetString(lReader, i++));
-                        OrderItems = GetObjectFromJson<List<PosTransactionListViewDetails>>(lDB.SQLGetString(lReader, i++));
-                        IsVoid = lDB.SQLGetBoolean(lReader, i++);
-                        IsCashDrawer = lDB.SQLGetBoolean(lReader, i++);
-                        CMIsSummaryCashup = lDB.SQLGetBoolean(lReader, i++);
-                        CMUserID = lDB.SQLGetId(lReader, i++);
-                        CMStartDate = lDB.SQLGetDateTime(lReader, i++);
-                        CMEndDate = lDB.SQLGetDateTime(lReader, i++);
-                        CMSummaryUserIDs = idList(lDB.SQLGetString(lReader, i++));
-                        CMCashupDate = lDB.SQLGetDateTime(lReader, i++);
-                        IsStandalone = lDB.SQLGetBoolean(lReader, i);
+                        int lIndex = 0;
+                        QueueID = lDB.SQLGetId(lReader, lIndex++);
+                        PosTabID = lDB.SQLGetId(lReader, lIndex++);
+                        UserID = lDB.SQLGetId(lReader, lIndex++);
+                        POSTerminalID = lDB.SQLGetId(lReader, lIndex++);
+                        SlipType = (SlipTypes)lDB.SQLGetId(lReader, lIndex++);
+                        DateQueued = lDB.SQLGetDateTime(lReader, lIndex++);
+                        TransactionIDs = idList(lDB.SQLGetString(lReader, lIndex++));
+                        CashupID = lDB.SQLGetId(lReader, lIndex++);
+                        ReservationID = lDB.SQLGetId(lReader, lIndex++);
+                        AccountName = lDB.SQLGetString(lReader, lIndex++);
+                        RoomName = lDB.SQLGetString(lReader, lIndex++);
+                        PrintRaw = lDB.SQLGetBoolean(lReader, lIndex++);
+                        UserFirstName = lDB.SQLGetString(lReader, lIndex++);
+                        UserLastName = lDB.SQLGetString(lReader, lIndex++);
+                        SupervisorID = lDB.SQLGetId(lReader, lIndex++);
+                        ShowDeletedTables = lDB.SQLGetBoolean(lReader, lIndex++);
+                        InvoiceID = lDB.SQLGetId(lReader, lIndex++);
+                        FailureReason = lDB.SQLGetString(lReader, lIndex++);
+                        ProductsPerPrinterList = GetObjectFromJson<List<POSProductsPerPrinter>>(lDB.SQLGetString(lReader, lIndex++));
+                        OrderItems = GetObjectFromJson<List<PosTransactionListViewDetails>>(lDB.SQLGetString(lReader, lIndex++));
+                        IsVoid = lDB.SQLGetBoolean(lReader, lIndex++);
+                        IsCashDrawer = lDB.SQLGetBoolean(lReader, lIndex++);
+                        CMIsSummaryCashup = lDB.SQLGetBoolean(lReader, lIndex++);
+                        CMUserID = lDB.SQLGetId(lReader, lIndex++);
+                        CMStartDate = lDB.SQLGetDateTime(lReader, lIndex++);
+                        CMEndDate = lDB.SQLGetDateTime(lReader, lIndex++);
+                        CMSummaryUserIDs = idList(lDB.SQLGetString(lReader, lIndex++));
+                        CMCashupDate = lDB.SQLGetDateTime(lReader, lIndex++);
+                        IsStandalone = lDB.SQLGetBoolean(lReader, lIndex);
                     }
                 }
             }
@@ -124,8 +124,8 @@ namespace StandalonePOS.Controllers.Slip_Controllers
             try
             {
                 string lSql = QueueID == -1
-                    ? "INSERT INTO SlipQueue (" + mColumns + ") VALUES (@" + mColumns.Replace(",", ",@") + ")"
-                    : "UPDATE SlipQueue SET " + string.Join(",", mColumns.Split(',').Select(C => C + "=@" + C)) + " WHERE QueueID=@QueueID";
+                    ? "INSERT INTO SlipQueue (" + cColumns + ") VALUES (@" + cColumns.Replace(",", ",@") + ")"
+                    : "UPDATE SlipQueue SET " + string.Join(",", cColumns.Split(',').Select(C => C + "=@" + C)) + " WHERE QueueID=@QueueID";
 
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
                 {
@@ -207,10 +207,19 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         }
 
         // An unset date (DateTime.MinValue) is stored as NULL, which SQL Server's datetime cannot hold otherwise.
-        private static object date(DateTime pDate) => pDate == DateTime.MinValue ? null : (object)pDate;
+        private static object date(DateTime pDate)
+        {
+            return pDate == DateTime.MinValue ? null : (object)pDate;
+        }
 
-        private static string idText(List<int> pIDs) => pIDs == null ? null : string.Join(",", pIDs);
+        private static string idText(List<int> pIDs)
+        {
+            return pIDs == null ? null : string.Join(",", pIDs);
+        }
 
-        private static List<int> idList(string pText) => pText.Split(',').Where(S => S.Length > 0).Select(int.Parse).ToList();
+        private static List<int> idList(string pText)
+        {
+            return pText.Split(',').Where(S => S.Length > 0).Select(int.Parse).ToList();
+        }
     }
 }

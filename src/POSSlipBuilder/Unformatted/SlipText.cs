@@ -9,7 +9,7 @@ namespace POSSlipBuilder.Unformatted
     /// </summary>
     internal class SlipText
     {
-        private const int mWidth = 40;
+        private const int cWidth = 40;
         private readonly StringBuilder mText = new StringBuilder();
 
         /// <summary>Starts a slip with its title, the terminal, the user and the time it was built.</summary>
@@ -34,11 +34,17 @@ namespace POSSlipBuilder.Unformatted
         internal SlipText Amount(string pLabel, decimal pAmount)
         {
             string lAmount = pAmount.ToString("0.00");
-            return Line(pLabel.PadRight(mWidth - lAmount.Length - 1) + " " + lAmount);
+            return Line(pLabel.PadRight(cWidth - lAmount.Length - 1) + " " + lAmount);
         }
 
-        internal SlipText Rule() => Line(new string('-', mWidth));
+        internal SlipText Rule()
+        {
+            return Line(new string('-', cWidth));
+        }
 
-        public override string ToString() => mText.ToString();
+        public override string ToString()
+        {
+            return mText.ToString();
+        }
     }
 }
