@@ -24,38 +24,48 @@ namespace SdlUtils
         /// <summary>The active venue (SdVenues, the VenueID of the settings); only that ID while the venue has no row.</summary>
         public static SdlVenueInfoModel ActiveVenue
         {
-            get => mActiveVenue ??= LoadList("SELECT VenueID, Name, PromptReason, AllocateSupervisorPaymentsToWaiter, CurrencySymbol, RateNameID, " +
-                "Child1Text, Child2Text, Child3Text, AutoInvPostedDebtorsFromPOS, Scale_EAN_Code, ExpiryValue, NightsBridgeBBID, " +
-                "EnforceInHouseTablePosting, ActiveOutsInPOS, InterfaceUserID, RemotePOSHostedURL, RemotePOSHostedVenueID, " +
-                "POSRemoteResPostCasualSales, IsHybridDB FROM SdVenues WHERE VenueID=@VenueID", (db, r) => new SdlVenueInfoModel
+            get
+            {
+                if (mActiveVenue == null)
                 {
-                    VenueID = db.SQLGetId(r, 0),
-                    Name = db.SQLGetString(r, 1),
-                    PromptReason = db.SQLGetBoolean(r, 2),
-                    AllocateSupervisorPaymentsToWaiter = db.SQLGetBoolean(r, 3),
-                    CurrencySymbol = db.SQLGetString(r, 4),
-                    DefaultRateNameID = db.SQLGetId(r, 5),
-                    Child1Text = db.SQLGetString(r, 6),
-                    Child2Text = db.SQLGetString(r, 7),
-                    Child3Text = db.SQLGetString(r, 8),
-                    AutoInvPostedDebtorsFromPOS = db.SQLGetBoolean(r, 9),
-                    ScaleEANCode = db.SQLGetId(r, 10),
-                    ExpiryValue = db.SQLGetString(r, 11),
-                    NightsBridgeBBID = db.SQLGetString(r, 12),
-                    EnforceInHouseTablePosting = db.SQLGetBoolean(r, 13),
-                    ActiveOutsInPOS = db.SQLGetBoolean(r, 14),
-                    InterfaceUserID = db.SQLGetId(r, 15),
-                    POSRemoteRes = new POSRemoteRes
-                    {
-                        RemotePOSHostedURL = db.SQLGetString(r, 16),
-                        RemotePOSHostedVenueID = db.SQLGetId(r, 17),
-                        PostCasualSales = db.SQLGetBoolean(r, 18)
-                    },
-                    IsHybridDB = db.SQLGetBoolean(r, 19)
-                }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault()
-                // A new terminal knows only the venue's ID from its settings until its first sync down.
-                ?? new SdlVenueInfoModel { VenueID = Settings.Current.VenueID, POSRemoteRes = new POSRemoteRes() };
-            set => mActiveVenue = value;
+                    mActiveVenue = LoadList("SELECT VenueID, Name, PromptReason, AllocateSupervisorPaymentsToWaiter, CurrencySymbol, RateNameID, " +
+                        "Child1Text, Child2Text, Child3Text, AutoInvPostedDebtorsFromPOS, Scale_EAN_Code, ExpiryValue, NightsBridgeBBID, " +
+                        "EnforceInHouseTablePosting, ActiveOutsInPOS, InterfaceUserID, RemotePOSHostedURL, RemotePOSHostedVenueID, " +
+                        "POSRemoteResPostCasualSales, IsHybridDB FROM SdVenues WHERE VenueID=@VenueID", (db, r) => new SdlVenueInfoModel
+                        {
+                            VenueID = db.SQLGetId(r, 0),
+                            Name = db.SQLGetString(r, 1),
+                            PromptReason = db.SQLGetBoolean(r, 2),
+                            AllocateSupervisorPaymentsToWaiter = db.SQLGetBoolean(r, 3),
+                            CurrencySymbol = db.SQLGetString(r, 4),
+                            DefaultRateNameID = db.SQLGetId(r, 5),
+                            Child1Text = db.SQLGetString(r, 6),
+                            Child2Text = db.SQLGetString(r, 7),
+                            Child3Text = db.SQLGetString(r, 8),
+                            AutoInvPostedDebtorsFromPOS = db.SQLGetBoolean(r, 9),
+                            ScaleEANCode = db.SQLGetId(r, 10),
+                            ExpiryValue = db.SQLGetString(r, 11),
+                            NightsBridgeBBID = db.SQLGetString(r, 12),
+                            EnforceInHouseTablePosting = db.SQLGetBoolean(r, 13),
+                            ActiveOutsInPOS = db.SQLGetBoolean(r, 14),
+                            InterfaceUserID = db.SQLGetId(r, 15),
+                            POSRemoteRes = new POSRemoteRes
+                            {
+                                RemotePOSHostedURL = db.SQLGetString(r, 16),
+                                RemotePOSHostedVenueID = db.SQLGetId(r, 17),
+                                PostCasualSales = db.SQLGetBoolean(r, 18)
+                            },
+                            IsHybridDB = db.SQLGetBoolean(r, 19)
+                        }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault()
+                        // A new terminal knows only the venue's ID from its settings until its first sync down.
+                        ?? new SdlVenueInfoModel { VenueID = Settings.Current.VenueID, POSRemoteRes = new POSRemoteRes() };
+                }
+                return mActiveVenue;
+            }
+            set
+            {
+                mActiveVenue = value;
+            }
         }
 
         private static List<SdlUserModel> mUsers;
@@ -81,246 +91,425 @@ namespace SdlUtils
         /// <summary>SdUsers, with each password decrypted by the user's login name (the pass phrase SyncDown writes it with).</summary>
         public static List<SdlUserModel> Users
         {
-            get => mUsers ??= LoadList("SELECT UserID, Firstname, Lastname, IsActive, IsSuperUser, FloatControl, FloatAmount, Username, " +
-                "CONVERT(nvarchar, DecryptByPassPhrase(Username, Password)), AuthApps FROM SdUsers", (db, r) => new SdlUserModel
+            get
+            {
+                if (mUsers == null)
                 {
-                    UserID = db.SQLGetId(r, 0),
-                    Firstname = db.SQLGetString(r, 1),
-                    Lastname = db.SQLGetString(r, 2),
-                    IsActive = db.SQLGetBoolean(r, 3),
-                    IsSuperUser = db.SQLGetBoolean(r, 4),
-                    FloatControl = db.SQLGetBoolean(r, 5),
-                    FloatAmount = db.SQLGetDecimal(r, 6),
-                    LoginName = db.SQLGetString(r, 7),
-                    LoginPassword = db.SQLGetString(r, 8),
-                    AuthApps = (ShAppTypes)db.SQLGetId(r, 9)
-                });
-            set => mUsers = value;
+                    mUsers = LoadList("SELECT UserID, Firstname, Lastname, IsActive, IsSuperUser, FloatControl, FloatAmount, Username, " +
+                        "CONVERT(nvarchar, DecryptByPassPhrase(Username, Password)), AuthApps FROM SdUsers", (db, r) => new SdlUserModel
+                        {
+                            UserID = db.SQLGetId(r, 0),
+                            Firstname = db.SQLGetString(r, 1),
+                            Lastname = db.SQLGetString(r, 2),
+                            IsActive = db.SQLGetBoolean(r, 3),
+                            IsSuperUser = db.SQLGetBoolean(r, 4),
+                            FloatControl = db.SQLGetBoolean(r, 5),
+                            FloatAmount = db.SQLGetDecimal(r, 6),
+                            LoginName = db.SQLGetString(r, 7),
+                            LoginPassword = db.SQLGetString(r, 8),
+                            AuthApps = (ShAppTypes)db.SQLGetId(r, 9)
+                        });
+                }
+                return mUsers;
+            }
+            set
+            {
+                mUsers = value;
+            }
         }
 
         /// <summary>The active products of SdlProducts.</summary>
-        public static List<SdhProductModel> Products { get => mProducts ??= SdhProduct.LoadAll(false); set => mProducts = value; }
+        public static List<SdhProductModel> Products
+        {
+            get
+            {
+                if (mProducts == null)
+                {
+                    mProducts = SdhProduct.LoadAll(false);
+                }
+                return mProducts;
+            }
+            set
+            {
+                mProducts = value;
+            }
+        }
 
         /// <summary>The active expense types of SdlExpenseTypes.</summary>
-        public static List<SdlExpenseTypeModel> ExpenseTypes { get => mExpenseTypes ??= SdlExpenseType.LoadAll(false); set => mExpenseTypes = value; }
+        public static List<SdlExpenseTypeModel> ExpenseTypes
+        {
+            get
+            {
+                if (mExpenseTypes == null)
+                {
+                    mExpenseTypes = SdlExpenseType.LoadAll(false);
+                }
+                return mExpenseTypes;
+            }
+            set
+            {
+                mExpenseTypes = value;
+            }
+        }
 
         /// <summary>SdlPaymentTypes.</summary>
         public static List<SdlPaymentTypeModel> PaymentTypes
         {
-            get => mPaymentTypes ??= LoadList("SELECT PaymentTypeID, Name, Description, DispSelection, PosSelectable, ShowRefund, IsActive FROM SdlPaymentTypes",
-                (db, r) => new SdlPaymentTypeModel
+            get
+            {
+                if (mPaymentTypes == null)
                 {
-                    PaymentTypeID = db.SQLGetId(r, 0),
-                    Name = db.SQLGetString(r, 1),
-                    Description = db.SQLGetString(r, 2),
-                    DispSelection = db.SQLGetBoolean(r, 3),
-                    PosSelectable = db.SQLGetBoolean(r, 4),
-                    ShowAsRefund = db.SQLGetBoolean(r, 5),
-                    IsActive = db.SQLGetBoolean(r, 6)
-                });
-            set => mPaymentTypes = value;
+                    mPaymentTypes = LoadList("SELECT PaymentTypeID, Name, Description, DispSelection, PosSelectable, ShowRefund, IsActive FROM SdlPaymentTypes",
+                        (db, r) => new SdlPaymentTypeModel
+                        {
+                            PaymentTypeID = db.SQLGetId(r, 0),
+                            Name = db.SQLGetString(r, 1),
+                            Description = db.SQLGetString(r, 2),
+                            DispSelection = db.SQLGetBoolean(r, 3),
+                            PosSelectable = db.SQLGetBoolean(r, 4),
+                            ShowAsRefund = db.SQLGetBoolean(r, 5),
+                            IsActive = db.SQLGetBoolean(r, 6)
+                        });
+                }
+                return mPaymentTypes;
+            }
+            set
+            {
+                mPaymentTypes = value;
+            }
         }
 
         /// <summary>SdPosTerminals with their category printers.</summary>
-        public static List<SdhTerminalModel> Terminals { get => mTerminals ??= SdhTerminal.LoadAll(); set => mTerminals = value; }
+        public static List<SdhTerminalModel> Terminals
+        {
+            get
+            {
+                if (mTerminals == null)
+                {
+                    mTerminals = SdhTerminal.LoadAll();
+                }
+                return mTerminals;
+            }
+            set
+            {
+                mTerminals = value;
+            }
+        }
 
         /// <summary>SdlRateNames.</summary>
         public static List<SdhRateNameModel> RateNames
         {
-            get => mRateNames ??= LoadList("SELECT RateNameID, VenueID, IsActive, IsPackage, IsInternet, HasChanged, IsMonthRate, Name, Description, " +
-                "WebGUIDno, ConfOnlyRate, PackageDetails, LinkedRateID, LinkedWithRuleID, IsChargeMonthlyRate, ProductIDs, ProductTypeIDs FROM SdlRateNames",
-                (db, r) => new SdhRateNameModel
+            get
+            {
+                if (mRateNames == null)
                 {
-                    RateNameID = db.SQLGetId(r, 0),
-                    VenueID = db.SQLGetId(r, 1),
-                    IsActive = db.SQLGetBoolean(r, 2),
-                    IsPackage = db.SQLGetBoolean(r, 3),
-                    IsInternet = db.SQLGetBoolean(r, 4),
-                    HasChanged = db.SQLGetBoolean(r, 5),
-                    IsMonthRate = db.SQLGetBoolean(r, 6),
-                    Name = db.SQLGetString(r, 7),
-                    Description = db.SQLGetString(r, 8),
-                    WebGUID = Guid.TryParse(db.SQLGetString(r, 9), out Guid lGuid) ? lGuid : Guid.Empty,
-                    ConfOnlyRate = db.SQLGetBoolean(r, 10),
-                    PackageDetails = db.SQLGetString(r, 11),
-                    LinkedRateID = db.SQLGetId(r, 12),
-                    LinkedWithRuleID = db.SQLGetId(r, 13),
-                    IsChargeMonthlyRate = db.SQLGetBoolean(r, 14),
-                    ProductIDs = ToIDList(db.SQLGetString(r, 15)),
-                    ProductTypeIDs = ToIDList(db.SQLGetString(r, 16))
-                });
-            set => mRateNames = value;
+                    mRateNames = LoadList("SELECT RateNameID, VenueID, IsActive, IsPackage, IsInternet, HasChanged, IsMonthRate, Name, Description, " +
+                        "WebGUIDno, ConfOnlyRate, PackageDetails, LinkedRateID, LinkedWithRuleID, IsChargeMonthlyRate, ProductIDs, ProductTypeIDs FROM SdlRateNames",
+                        (db, r) => new SdhRateNameModel
+                        {
+                            RateNameID = db.SQLGetId(r, 0),
+                            VenueID = db.SQLGetId(r, 1),
+                            IsActive = db.SQLGetBoolean(r, 2),
+                            IsPackage = db.SQLGetBoolean(r, 3),
+                            IsInternet = db.SQLGetBoolean(r, 4),
+                            HasChanged = db.SQLGetBoolean(r, 5),
+                            IsMonthRate = db.SQLGetBoolean(r, 6),
+                            Name = db.SQLGetString(r, 7),
+                            Description = db.SQLGetString(r, 8),
+                            WebGUID = Guid.TryParse(db.SQLGetString(r, 9), out Guid lGuid) ? lGuid : Guid.Empty,
+                            ConfOnlyRate = db.SQLGetBoolean(r, 10),
+                            PackageDetails = db.SQLGetString(r, 11),
+                            LinkedRateID = db.SQLGetId(r, 12),
+                            LinkedWithRuleID = db.SQLGetId(r, 13),
+                            IsChargeMonthlyRate = db.SQLGetBoolean(r, 14),
+                            ProductIDs = ToIDList(db.SQLGetString(r, 15)),
+                            ProductTypeIDs = ToIDList(db.SQLGetString(r, 16))
+                        });
+                }
+                return mRateNames;
+            }
+            set
+            {
+                mRateNames = value;
+            }
         }
 
         /// <summary>[Pre-Defined Tables].</summary>
-        public static List<PredefinedTableModel> PredefinedTables { get => mPredefinedTables ??= PredefinedTable.LoadAll(); set => mPredefinedTables = value; }
+        public static List<PredefinedTableModel> PredefinedTables
+        {
+            get
+            {
+                if (mPredefinedTables == null)
+                {
+                    mPredefinedTables = PredefinedTable.LoadAll();
+                }
+                return mPredefinedTables;
+            }
+            set
+            {
+                mPredefinedTables = value;
+            }
+        }
 
         /// <summary>PaymentDevices.</summary>
         public static List<SdlPaymentDevicesModel> PaymentDevices
         {
-            get => mPaymentDevices ??= LoadList("SELECT PaymentDeviceID, ModelID, Name, PortNumber, IsActive FROM PaymentDevices", (db, r) => new SdlPaymentDevicesModel
+            get
             {
-                PaymentDeviceID = db.SQLGetId(r, 0),
-                ModelID = db.SQLGetId(r, 1),
-                Name = db.SQLGetString(r, 2),
-                PortNumber = db.SQLGetId(r, 3),
-                IsActive = db.SQLGetBoolean(r, 4)
-            });
-            set => mPaymentDevices = value;
+                if (mPaymentDevices == null)
+                {
+                    mPaymentDevices = LoadList("SELECT PaymentDeviceID, ModelID, Name, PortNumber, IsActive FROM PaymentDevices", (db, r) => new SdlPaymentDevicesModel
+                    {
+                        PaymentDeviceID = db.SQLGetId(r, 0),
+                        ModelID = db.SQLGetId(r, 1),
+                        Name = db.SQLGetString(r, 2),
+                        PortNumber = db.SQLGetId(r, 3),
+                        IsActive = db.SQLGetBoolean(r, 4)
+                    });
+                }
+                return mPaymentDevices;
+            }
+            set
+            {
+                mPaymentDevices = value;
+            }
         }
 
         /// <summary>The venue's SdlInterfaces row; null when it has none.</summary>
         public static SdlInterfacesModel Interfaces
         {
-            get => mInterfaces ??= LoadList("SELECT VenueID, EstID, CRSSync, CRSAddress, CRSTimerSpeed, ESDActive, ESDDeviceID, ESDHostName, ESDPort, " +
-                "ESDPosSerialNumber, ESDPosVendor, ESDStartDate, ESDTerminalID, ESDPortName, ThirdPartyServer, ESDCurrency FROM SdlInterfaces WHERE VenueID=@VenueID",
-                (db, r) => new SdlInterfacesModel
+            get
+            {
+                if (mInterfaces == null)
                 {
-                    VenueID = db.SQLGetId(r, 0),
-                    EstID = db.SQLGetId(r, 1),
-                    CRSSync = db.SQLGetBoolean(r, 2),
-                    CRSAddress = db.SQLGetString(r, 3),
-                    CRSTimerSpeed = db.SQLGetId(r, 4),
-                    ESDActive = db.SQLGetBoolean(r, 5),
-                    ESDDeviceID = db.SQLGetId(r, 6),
-                    ESDHostName = db.SQLGetString(r, 7),
-                    ESDPort = db.SQLGetId(r, 8),
-                    ESDPosSerialNumber = db.SQLGetString(r, 9),
-                    ESDPosVendor = db.SQLGetString(r, 10),
-                    ESDStartDate = db.SQLGetDateTime(r, 11),
-                    ESDTerminalID = db.SQLGetString(r, 12),
-                    ESDPortName = db.SQLGetString(r, 13),
-                    ThirdPartyServer = db.SQLGetString(r, 14),
-                    ESDCurrency = db.SQLGetString(r, 15)
-                }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault();
-            set => mInterfaces = value;
+                    mInterfaces = LoadList("SELECT VenueID, EstID, CRSSync, CRSAddress, CRSTimerSpeed, ESDActive, ESDDeviceID, ESDHostName, ESDPort, " +
+                        "ESDPosSerialNumber, ESDPosVendor, ESDStartDate, ESDTerminalID, ESDPortName, ThirdPartyServer, ESDCurrency FROM SdlInterfaces WHERE VenueID=@VenueID",
+                        (db, r) => new SdlInterfacesModel
+                        {
+                            VenueID = db.SQLGetId(r, 0),
+                            EstID = db.SQLGetId(r, 1),
+                            CRSSync = db.SQLGetBoolean(r, 2),
+                            CRSAddress = db.SQLGetString(r, 3),
+                            CRSTimerSpeed = db.SQLGetId(r, 4),
+                            ESDActive = db.SQLGetBoolean(r, 5),
+                            ESDDeviceID = db.SQLGetId(r, 6),
+                            ESDHostName = db.SQLGetString(r, 7),
+                            ESDPort = db.SQLGetId(r, 8),
+                            ESDPosSerialNumber = db.SQLGetString(r, 9),
+                            ESDPosVendor = db.SQLGetString(r, 10),
+                            ESDStartDate = db.SQLGetDateTime(r, 11),
+                            ESDTerminalID = db.SQLGetString(r, 12),
+                            ESDPortName = db.SQLGetString(r, 13),
+                            ThirdPartyServer = db.SQLGetString(r, 14),
+                            ESDCurrency = db.SQLGetString(r, 15)
+                        }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault();
+                }
+                return mInterfaces;
+            }
+            set
+            {
+                mInterfaces = value;
+            }
         }
 
         /// <summary>SdlPOSComments (selling options).</summary>
         public static List<SellingOptionsModel> SellingOptions
         {
-            get => mSellingOptions ??= LoadList("SELECT POSCommentID, POSComment, Price, Quantity, GroupID, ProductID, OnlineModifierDescription, IsActive FROM SdlPOSComments",
-                (db, r) => new SellingOptionsModel
+            get
+            {
+                if (mSellingOptions == null)
                 {
-                    CommentID = db.SQLGetId(r, 0),
-                    Comment = db.SQLGetString(r, 1),
-                    Price = db.SQLGetDecimal(r, 2),
-                    Quantity = db.SQLGetDecimal(r, 3),
-                    GroupID = db.SQLGetId(r, 4),
-                    ProductID = db.SQLGetId(r, 5),
-                    OnlineModifierDescription = db.SQLGetString(r, 6),
-                    IsActive = db.SQLGetBoolean(r, 7)
-                });
-            set => mSellingOptions = value;
+                    mSellingOptions = LoadList("SELECT POSCommentID, POSComment, Price, Quantity, GroupID, ProductID, OnlineModifierDescription, IsActive FROM SdlPOSComments",
+                        (db, r) => new SellingOptionsModel
+                        {
+                            CommentID = db.SQLGetId(r, 0),
+                            Comment = db.SQLGetString(r, 1),
+                            Price = db.SQLGetDecimal(r, 2),
+                            Quantity = db.SQLGetDecimal(r, 3),
+                            GroupID = db.SQLGetId(r, 4),
+                            ProductID = db.SQLGetId(r, 5),
+                            OnlineModifierDescription = db.SQLGetString(r, 6),
+                            IsActive = db.SQLGetBoolean(r, 7)
+                        });
+                }
+                return mSellingOptions;
+            }
+            set
+            {
+                mSellingOptions = value;
+            }
         }
 
         /// <summary>SdlSalesSubCategories.</summary>
         public static List<SalesSubCategoryModel> SalesSubCategories
         {
-            get => mSalesSubCategories ??= LoadList("SELECT SalesSubCategoryID, Name, Description, SalesProductTypeID, OnlineOrderingDisplayIndex, IsActive FROM SdlSalesSubCategories",
-                (db, r) => new SalesSubCategoryModel
+            get
+            {
+                if (mSalesSubCategories == null)
                 {
-                    SalesSubCategoryID = db.SQLGetId(r, 0),
-                    Name = db.SQLGetString(r, 1),
-                    Description = db.SQLGetString(r, 2),
-                    SalesProductTypeID = db.SQLGetId(r, 3),
-                    OnlineOrderingDisplayIndex = db.SQLGetId(r, 4),
-                    IsActive = db.SQLGetBoolean(r, 5)
-                });
-            set => mSalesSubCategories = value;
+                    mSalesSubCategories = LoadList("SELECT SalesSubCategoryID, Name, Description, SalesProductTypeID, OnlineOrderingDisplayIndex, IsActive FROM SdlSalesSubCategories",
+                        (db, r) => new SalesSubCategoryModel
+                        {
+                            SalesSubCategoryID = db.SQLGetId(r, 0),
+                            Name = db.SQLGetString(r, 1),
+                            Description = db.SQLGetString(r, 2),
+                            SalesProductTypeID = db.SQLGetId(r, 3),
+                            OnlineOrderingDisplayIndex = db.SQLGetId(r, 4),
+                            IsActive = db.SQLGetBoolean(r, 5)
+                        });
+                }
+                return mSalesSubCategories;
+            }
+            set
+            {
+                mSalesSubCategories = value;
+            }
         }
 
         /// <summary>The sub-categories (only their count is read): those of SdlSalesSubCategories.</summary>
-        public static List<SalesSubCategoryModel> SubCategories => SalesSubCategories;
+        public static List<SalesSubCategoryModel> SubCategories
+        {
+            get { return SalesSubCategories; }
+        }
 
         /// <summary>SdlLevies; mTransExist tells whether a transaction carries the levy.</summary>
         public static List<LevyInfo> Levies
         {
-            get => mLevies ??= LoadList("SELECT L.LevyID, L.VenueID, L.Name, L.Description, L.Amount, L.AmountType, L.AccomOnly, L.IsActive, L.ESDTaxCategoryCode, " +
-                "(SELECT COUNT(*) FROM SdTransactions T WHERE T.LevyID=L.LevyID) FROM SdlLevies L", (db, r) => new LevyInfo
+            get
+            {
+                if (mLevies == null)
                 {
-                    mLevyID = db.SQLGetId(r, 0),
-                    mVenueID = db.SQLGetId(r, 1),
-                    mName = db.SQLGetString(r, 2),
-                    mDescription = db.SQLGetString(r, 3),
-                    mAmount = (double)db.SQLGetDecimal(r, 4),
-                    mAmountType = (LevyAmountTypes)db.SQLGetId(r, 5),
-                    mAccomOnly = db.SQLGetBoolean(r, 6),
-                    mIsActive = db.SQLGetBoolean(r, 7),
-                    mESDTaxCategoryCode = db.SQLGetString(r, 8),
-                    mTransExist = db.SQLGetId(r, 9) > 0
-                });
-            set => mLevies = value;
+                    mLevies = LoadList("SELECT L.LevyID, L.VenueID, L.Name, L.Description, L.Amount, L.AmountType, L.AccomOnly, L.IsActive, L.ESDTaxCategoryCode, " +
+                        "(SELECT COUNT(*) FROM SdTransactions T WHERE T.LevyID=L.LevyID) FROM SdlLevies L", (db, r) => new LevyInfo
+                        {
+                            mLevyID = db.SQLGetId(r, 0),
+                            mVenueID = db.SQLGetId(r, 1),
+                            mName = db.SQLGetString(r, 2),
+                            mDescription = db.SQLGetString(r, 3),
+                            mAmount = (double)db.SQLGetDecimal(r, 4),
+                            mAmountType = (LevyAmountTypes)db.SQLGetId(r, 5),
+                            mAccomOnly = db.SQLGetBoolean(r, 6),
+                            mIsActive = db.SQLGetBoolean(r, 7),
+                            mESDTaxCategoryCode = db.SQLGetString(r, 8),
+                            mTransExist = db.SQLGetId(r, 9) > 0
+                        });
+                }
+                return mLevies;
+            }
+            set
+            {
+                mLevies = value;
+            }
         }
 
         /// <summary>SdlTaxes.</summary>
         public static List<TaxInfo> Taxes
         {
-            get => mTaxes ??= LoadList("SELECT TaxID, Name, Percentage, RuleDays, RulePercentage, RuleActive, RuleInclPackages, IsActive FROM SdlTaxes",
-                (db, r) => new TaxInfo
+            get
+            {
+                if (mTaxes == null)
                 {
-                    mTaxID = db.SQLGetId(r, 0),
-                    mName = db.SQLGetString(r, 1),
-                    mPercentage = (double)db.SQLGetDecimal(r, 2),
-                    mRuleDays = db.SQLGetId(r, 3),
-                    mRulePercentage = (double)db.SQLGetDecimal(r, 4),
-                    mRuleActive = db.SQLGetBoolean(r, 5),
-                    mRuleInclPackages = db.SQLGetBoolean(r, 6),
-                    mIsActive = db.SQLGetBoolean(r, 7)
-                });
-            set => mTaxes = value;
+                    mTaxes = LoadList("SELECT TaxID, Name, Percentage, RuleDays, RulePercentage, RuleActive, RuleInclPackages, IsActive FROM SdlTaxes",
+                        (db, r) => new TaxInfo
+                        {
+                            mTaxID = db.SQLGetId(r, 0),
+                            mName = db.SQLGetString(r, 1),
+                            mPercentage = (double)db.SQLGetDecimal(r, 2),
+                            mRuleDays = db.SQLGetId(r, 3),
+                            mRulePercentage = (double)db.SQLGetDecimal(r, 4),
+                            mRuleActive = db.SQLGetBoolean(r, 5),
+                            mRuleInclPackages = db.SQLGetBoolean(r, 6),
+                            mIsActive = db.SQLGetBoolean(r, 7)
+                        });
+                }
+                return mTaxes;
+            }
+            set
+            {
+                mTaxes = value;
+            }
         }
 
         /// <summary>SdlSalesProductTypes.</summary>
         public static List<SalesProductTypeModel> SalesProductTypes
         {
-            get => mSalesProductTypes ??= LoadList("SELECT SalesProductTypeID, Name, Description, IsActive, BlockPOS, VenueID, IsReturnedCategory FROM SdlSalesProductTypes",
-                (db, r) => new SalesProductTypeModel
+            get
+            {
+                if (mSalesProductTypes == null)
                 {
-                    SalesProductTypeID = db.SQLGetId(r, 0),
-                    Name = db.SQLGetString(r, 1),
-                    Description = db.SQLGetString(r, 2),
-                    IsActive = db.SQLGetBoolean(r, 3),
-                    BlockPOS = db.SQLGetBoolean(r, 4),
-                    VenueID = db.SQLGetId(r, 5),
-                    IsReturnedCategory = db.SQLGetBoolean(r, 6)
-                });
-            set => mSalesProductTypes = value;
+                    mSalesProductTypes = LoadList("SELECT SalesProductTypeID, Name, Description, IsActive, BlockPOS, VenueID, IsReturnedCategory FROM SdlSalesProductTypes",
+                        (db, r) => new SalesProductTypeModel
+                        {
+                            SalesProductTypeID = db.SQLGetId(r, 0),
+                            Name = db.SQLGetString(r, 1),
+                            Description = db.SQLGetString(r, 2),
+                            IsActive = db.SQLGetBoolean(r, 3),
+                            BlockPOS = db.SQLGetBoolean(r, 4),
+                            VenueID = db.SQLGetId(r, 5),
+                            IsReturnedCategory = db.SQLGetBoolean(r, 6)
+                        });
+                }
+                return mSalesProductTypes;
+            }
+            set
+            {
+                mSalesProductTypes = value;
+            }
         }
 
         /// <summary>SdlProductTypes.</summary>
         public static List<SdhProductTypeModel> ProductTypes
         {
-            get => mProductTypes ??= LoadList("SELECT ProductTypeID, ProductTypeType, VenueID, IsActive, Printer, Name, Description, BlockPOS, DateCreated, " +
-                "SalesDepartments, StorageAreas, IsMiniBar, IsReturnedCategory FROM SdlProductTypes", (db, r) => new SdhProductTypeModel
+            get
+            {
+                if (mProductTypes == null)
                 {
-                    ProductTypeID = db.SQLGetId(r, 0),
-                    ProductTypeType = (ProductTypeTypes)db.SQLGetId(r, 1),
-                    VenueID = db.SQLGetId(r, 2),
-                    IsActive = db.SQLGetBoolean(r, 3),
-                    Printer = db.SQLGetString(r, 4),
-                    Name = db.SQLGetString(r, 5),
-                    Description = db.SQLGetString(r, 6),
-                    BlockPOS = db.SQLGetBoolean(r, 7),
-                    DateCreated = db.SQLGetDateTime(r, 8),
-                    SalesDepartments = ToIDList(db.SQLGetString(r, 9)),
-                    StorageAreas = ToIDList(db.SQLGetString(r, 10)),
-                    IsMiniBar = db.SQLGetBoolean(r, 11),
-                    IsReturnedCategory = db.SQLGetBoolean(r, 12)
-                });
-            set => mProductTypes = value;
+                    mProductTypes = LoadList("SELECT ProductTypeID, ProductTypeType, VenueID, IsActive, Printer, Name, Description, BlockPOS, DateCreated, " +
+                        "SalesDepartments, StorageAreas, IsMiniBar, IsReturnedCategory FROM SdlProductTypes", (db, r) => new SdhProductTypeModel
+                        {
+                            ProductTypeID = db.SQLGetId(r, 0),
+                            ProductTypeType = (ProductTypeTypes)db.SQLGetId(r, 1),
+                            VenueID = db.SQLGetId(r, 2),
+                            IsActive = db.SQLGetBoolean(r, 3),
+                            Printer = db.SQLGetString(r, 4),
+                            Name = db.SQLGetString(r, 5),
+                            Description = db.SQLGetString(r, 6),
+                            BlockPOS = db.SQLGetBoolean(r, 7),
+                            DateCreated = db.SQLGetDateTime(r, 8),
+                            SalesDepartments = ToIDList(db.SQLGetString(r, 9)),
+                            StorageAreas = ToIDList(db.SQLGetString(r, 10)),
+                            IsMiniBar = db.SQLGetBoolean(r, 11),
+                            IsReturnedCategory = db.SQLGetBoolean(r, 12)
+                        });
+                }
+                return mProductTypes;
+            }
+            set
+            {
+                mProductTypes = value;
+            }
         }
 
         /// <summary>SdlStorageAreas.</summary>
         public static List<StorageAreaModel> StorageAreas
         {
-            get => mStorageAreas ??= LoadList("SELECT AreaID, Name, IsActive FROM SdlStorageAreas", (db, r) => new StorageAreaModel
+            get
             {
-                AreaID = db.SQLGetId(r, 0),
-                Name = db.SQLGetString(r, 1),
-                IsActive = db.SQLGetBoolean(r, 2)
-            });
-            set => mStorageAreas = value;
+                if (mStorageAreas == null)
+                {
+                    mStorageAreas = LoadList("SELECT AreaID, Name, IsActive FROM SdlStorageAreas", (db, r) => new StorageAreaModel
+                    {
+                        AreaID = db.SQLGetId(r, 0),
+                        Name = db.SQLGetString(r, 1),
+                        IsActive = db.SQLGetBoolean(r, 2)
+                    });
+                }
+                return mStorageAreas;
+            }
+            set
+            {
+                mStorageAreas = value;
+            }
         }
 
         /// <summary>SlCountries, each with its SdlProvinces (as divisions, with their cities) and its SdlCities.</summary>
@@ -360,35 +549,58 @@ namespace SdlUtils
                 }
                 return mCountries;
             }
-            set => mCountries = value;
+            set
+            {
+                mCountries = value;
+            }
         }
 
         /// <summary>SdAccounts (of the shared database).</summary>
         public static List<AccountsStruct> Accounts
         {
-            get => mAccounts ??= LoadList("SELECT AccountID, Name, AccountTypeID, IsActive FROM " + GetSharedTableName("SdAccounts"), (db, r) => new AccountsStruct
+            get
             {
-                mAccountID = db.SQLGetId(r, 0),
-                mName = db.SQLGetString(r, 1),
-                mAccountTypeID = db.SQLGetId(r, 2),
-                mIsActive = db.SQLGetBoolean(r, 3)
-            });
-            set => mAccounts = value;
+                if (mAccounts == null)
+                {
+                    mAccounts = LoadList("SELECT AccountID, Name, AccountTypeID, IsActive FROM " + GetSharedTableName("SdAccounts"), (db, r) => new AccountsStruct
+                    {
+                        mAccountID = db.SQLGetId(r, 0),
+                        mName = db.SQLGetString(r, 1),
+                        mAccountTypeID = db.SQLGetId(r, 2),
+                        mIsActive = db.SQLGetBoolean(r, 3)
+                    });
+                }
+                return mAccounts;
+            }
+            set
+            {
+                mAccounts = value;
+            }
         }
 
         /// <summary>SdlTitles (of the shared database).</summary>
         public static SdlLookup LuLookupTitles
         {
-            get => mLuLookupTitles ??= new SdlLookup
+            get
             {
-                List = LoadList("SELECT TitleID, Name, IsActive FROM " + GetSharedTableName("SdlTitles") + " ORDER BY Name", (db, r) => new SdlLookupElement
+                if (mLuLookupTitles == null)
                 {
-                    ID = db.SQLGetId(r, 0),
-                    name = db.SQLGetString(r, 1),
-                    IsActive = db.SQLGetBoolean(r, 2)
-                })
-            };
-            set => mLuLookupTitles = value;
+                    mLuLookupTitles = new SdlLookup
+                    {
+                        List = LoadList("SELECT TitleID, Name, IsActive FROM " + GetSharedTableName("SdlTitles") + " ORDER BY Name", (db, r) => new SdlLookupElement
+                        {
+                            ID = db.SQLGetId(r, 0),
+                            name = db.SQLGetString(r, 1),
+                            IsActive = db.SQLGetBoolean(r, 2)
+                        })
+                    };
+                }
+                return mLuLookupTitles;
+            }
+            set
+            {
+                mLuLookupTitles = value;
+            }
         }
 
         private static int? mDefaultScaleProductID;
@@ -396,9 +608,19 @@ namespace SdlUtils
         /// <summary>The product a scale's barcode charges by default (SdVenues.DefaultScaleProductID of the active venue); 0 when none.</summary>
         public static int DefaultScaleProductID
         {
-            get => mDefaultScaleProductID ??= Math.Max(0, LoadList("SELECT DefaultScaleProductID FROM SdVenues WHERE VenueID=@VenueID",
-                (db, r) => db.SQLGetId(r, 0), ("@VenueID", Settings.Current.VenueID)).FirstOrDefault());
-            set => mDefaultScaleProductID = value;
+            get
+            {
+                if (mDefaultScaleProductID == null)
+                {
+                    mDefaultScaleProductID = Math.Max(0, LoadList("SELECT DefaultScaleProductID FROM SdVenues WHERE VenueID=@VenueID",
+                        (db, r) => db.SQLGetId(r, 0), ("@VenueID", Settings.Current.VenueID)).FirstOrDefault());
+                }
+                return mDefaultScaleProductID.Value;
+            }
+            set
+            {
+                mDefaultScaleProductID = value;
+            }
         }
 
         /// <summary>
@@ -447,8 +669,9 @@ namespace SdlUtils
         /// <summary>The LevyID of a levy name (case ignored); -1 when no levy has it.</summary>
         public static int GetLevyIDFromName(string pLevyName)
         {
-            int i = Levies.FindIndex(l => string.Equals(l.mName, pLevyName?.Trim(), StringComparison.OrdinalIgnoreCase));
-            return i >= 0 ? Levies[i].mLevyID : -1;
+            string lLevyName = pLevyName == null ? null : pLevyName.Trim();
+            int lIndex = Levies.FindIndex(l => string.Equals(l.mName, lLevyName, StringComparison.OrdinalIgnoreCase));
+            return lIndex >= 0 ? Levies[lIndex].mLevyID : -1;
         }
 
         /// <summary>Clears every cached list, so each is reloaded on its next read.</summary>
