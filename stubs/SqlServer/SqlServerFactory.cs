@@ -15,10 +15,25 @@ namespace SqlServerStandIn
     {
         public static readonly SqlServerFactory Instance = new SqlServerFactory();
 
-        public override DbConnection CreateConnection() => new SqlServerConnection();
-        public override DbCommand CreateCommand() => new SqlServerCommand();
-        public override DbParameter CreateParameter() => new SqlServerParameter();
-        public override DbDataAdapter CreateDataAdapter() => new SqlServerDataAdapter();
+        public override DbConnection CreateConnection()
+        {
+            return new SqlServerConnection();
+        }
+
+        public override DbCommand CreateCommand()
+        {
+            return new SqlServerCommand();
+        }
+
+        public override DbParameter CreateParameter()
+        {
+            return new SqlServerParameter();
+        }
+
+        public override DbDataAdapter CreateDataAdapter()
+        {
+            return new SqlServerDataAdapter();
+        }
     }
 
     /// <summary>
@@ -32,8 +47,10 @@ namespace SqlServerStandIn
             TSql.RegisterFunctions(this);
         }
 
-        public override SqliteCommand CreateCommand() =>
-            new SqlServerCommand { Connection = this, CommandTimeout = DefaultTimeout, Transaction = Transaction };
+        public override SqliteCommand CreateCommand()
+        {
+            return new SqlServerCommand { Connection = this, CommandTimeout = DefaultTimeout, Transaction = Transaction };
+        }
 
         /// <summary>
         /// Opens the database in WAL mode, so that, as on SQL Server, a connection may write while
@@ -82,11 +99,20 @@ namespace SqlServerStandIn
 
         public override string CommandText
         {
-            get => base.CommandText;
-            set => base.CommandText = TSql.Rewrite(value);
+            get
+            {
+                return base.CommandText;
+            }
+            set
+            {
+                base.CommandText = TSql.Rewrite(value);
+            }
         }
 
-        public override SqliteParameter CreateParameter() => new SqlServerParameter();
+        public override SqliteParameter CreateParameter()
+        {
+            return new SqlServerParameter();
+        }
 
         public override int ExecuteNonQuery()
         {
@@ -106,14 +132,21 @@ namespace SqlServerStandIn
     {
         public override object Value
         {
-            get => base.Value;
-            set => base.Value = value switch
+            get
             {
-                DateTime lDate => lDate.ToString(TSql.DateFormat, CultureInfo.InvariantCulture),
-                decimal lDecimal => (double)lDecimal,
-                Guid lGuid => lGuid.ToString(),
-                _ => value
-            };
+                return base.Value;
+            }
+            set
+            {
+                if (value is DateTime)
+                    base.Value = ((DateTime)value).ToString(TSql.cDateFormat, CultureInfo.InvariantCulture);
+                else if (value is decimal)
+                    base.Value = (double)(decimal)value;
+                else if (value is Guid)
+                    base.Value = ((Guid)value).ToString();
+                else
+                    base.Value = value;
+            }
         }
     }
 

@@ -14,10 +14,10 @@ namespace SqlServerStandIn
     internal static class TSql
     {
         /// <summary>How dates are stored and compared: as text that sorts as the date does.</summary>
-        internal const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
+        internal const string cDateFormat = "yyyy-MM-dd HH:mm:ss.fff";
 
-        private const RegexOptions I = RegexOptions.IgnoreCase;
-        private const string TextFunctions = @"(ifnull|replicate|right|left|sqlsrv_nvarchar)";
+        private const RegexOptions cIgnoreCase = RegexOptions.IgnoreCase;
+        private const string cTextFunctions = @"(ifnull|replicate|right|left|sqlsrv_nvarchar)";
 
         /// <summary>Returns pSql with its T-SQL forms turned into SQLite.</summary>
         public static string Rewrite(string pSql)
@@ -27,92 +27,95 @@ namespace SqlServerStandIn
 
             // String literals are set aside as \u0001n\u0002, so that no rule looks inside them.
             var lLiterals = new List<string>();
-            string mark(string pLiteral)
-            {
-                lLiterals.Add(pLiteral);
-                return "\u0001" + (lLiterals.Count - 1) + "\u0002";
-            }
-            string s = Regex.Replace(pSql, "'(?:[^']|'')*'", m => mark(m.Value));
+            string lSql = Regex.Replace(pSql, "'(?:[^']|'')*'", m => mark(lLiterals, m.Value));
 
-            if (Regex.IsMatch(s, @"\bCREATE\s+TABLE\b", I))
+            if (Regex.IsMatch(lSql, @"\bCREATE\s+TABLE\b", cIgnoreCase))
             {
-                s = Regex.Replace(s, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", I);
+                lSql = Regex.Replace(lSql, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", cIgnoreCase);
                 // Text compares without regard to case, as under SQL Server's default collation.
-                s = Regex.Replace(s, @"\bnvarchar\b(\s*\(\s*(\d+|max)\s*\))?", "nvarchar COLLATE NOCASE", I);
-                s = Regex.Replace(s, @"\bvarbinary\s*\(\s*max\s*\)", "varbinary", I);
+                lSql = Regex.Replace(lSql, @"\bnvarchar\b(\s*\(\s*(\d+|max)\s*\))?", "nvarchar COLLATE NOCASE", cIgnoreCase);
+                lSql = Regex.Replace(lSql, @"\bvarbinary\s*\(\s*max\s*\)", "varbinary", cIgnoreCase);
             }
-            s = Regex.Replace(s, @"(\bWITH\s*)?\(\s*NOLOCK\s*\)", "", I);
-            s = Regex.Replace(s, @"\bISNULL\s*\(", "ifnull(", I);
-            s = Regex.Replace(s, @"\bCONVERT\s*\(\s*nvarchar\s*,", "sqlsrv_nvarchar(", I);
+            lSql = Regex.Replace(lSql, @"(\bWITH\s*)?\(\s*NOLOCK\s*\)", "", cIgnoreCase);
+            lSql = Regex.Replace(lSql, @"\bISNULL\s*\(", "ifnull(", cIgnoreCase);
+            lSql = Regex.Replace(lSql, @"\bCONVERT\s*\(\s*nvarchar\s*,", "sqlsrv_nvarchar(", cIgnoreCase);
             // CAST(.. AS date) compares as the date at midnight, in the stored text form.
-            s = Regex.Replace(s, @"\bCAST\s*\(\s*\u0001(\d+)\u0002\s+AS\s+date\s*\)", m =>
+            lSql = Regex.Replace(lSql, @"\bCAST\s*\(\s*\u0001(\d+)\u0002\s+AS\s+date\s*\)", m =>
             {
                 string lText = lLiterals[int.Parse(m.Groups[1].Value)].Trim('\'');
-                return DateTime.TryParse(lText, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime lDate)
+                DateTime lDate;
+                return DateTime.TryParse(lText, CultureInfo.CurrentCulture, DateTimeStyles.None, out lDate)
                        || DateTime.TryParse(lText, CultureInfo.InvariantCulture, DateTimeStyles.None, out lDate)
-                    ? mark("'" + lDate.Date.ToString(DateFormat, CultureInfo.InvariantCulture) + "'")
+                    ? mark(lLiterals, "'" + lDate.Date.ToString(cDateFormat, CultureInfo.InvariantCulture) + "'")
                     : m.Value;
-            }, I);
-            s = Regex.Replace(s, @"\bCAST\s*\(\s*([\w.\[\]\u0001\u0002]+)\s+AS\s+date\s*\)", "strftime('%Y-%m-%d 00:00:00.000', $1)", I);
-            s = splitStatements(s);
-            for (Match m; (m = Regex.Match(s, @"\bSELECT\s+TOP\s+(\d+)\s", I)).Success;)
+            }, cIgnoreCase);
+            lSql = Regex.Replace(lSql, @"\bCAST\s*\(\s*([\w.\[\]\u0001\u0002]+)\s+AS\s+date\s*\)", "strftime('%Y-%m-%d 00:00:00.000', $1)", cIgnoreCase);
+            lSql = splitStatements(lSql);
+            for (Match lMatch; (lMatch = Regex.Match(lSql, @"\bSELECT\s+TOP\s+(\d+)\s", cIgnoreCase)).Success;)
             {
-                int lEnd = endOfSelect(s, m.Index + m.Length);
-                s = s.Substring(0, m.Index) + "SELECT " + s.Substring(m.Index + m.Length, lEnd - m.Index - m.Length)
-                    + " LIMIT " + m.Groups[1].Value + s.Substring(lEnd);
+                int lEnd = endOfSelect(lSql, lMatch.Index + lMatch.Length);
+                lSql = lSql.Substring(0, lMatch.Index) + "SELECT " + lSql.Substring(lMatch.Index + lMatch.Length, lEnd - lMatch.Index - lMatch.Length)
+                    + " LIMIT " + lMatch.Groups[1].Value + lSql.Substring(lEnd);
             }
             // '+' joins strings when an operand is a literal or a function that returns text.
-            s = Regex.Replace(s, @"\+", m => leftIsText(s, m.Index - 1) || Regex.IsMatch(s.Substring(m.Index + 1), @"^\s*(\u0001|" + TextFunctions + @"\s*\()", I) ? "||" : "+");
+            lSql = Regex.Replace(lSql, @"\+", m => leftIsText(lSql, m.Index - 1) || Regex.IsMatch(lSql.Substring(m.Index + 1), @"^\s*(\u0001|" + cTextFunctions + @"\s*\()", cIgnoreCase) ? "||" : "+");
 
-            return Regex.Replace(s, "\u0001(\\d+)\u0002", m => lLiterals[int.Parse(m.Groups[1].Value)]);
+            return Regex.Replace(lSql, "\u0001(\\d+)\u0002", m => lLiterals[int.Parse(m.Groups[1].Value)]);
+        }
+
+        /// <summary>Adds pLiteral to pLiterals and returns the mark that stands for it in the SQL.</summary>
+        private static string mark(List<string> pLiterals, string pLiteral)
+        {
+            pLiterals.Add(pLiteral);
+            return "\u0001" + (pLiterals.Count - 1) + "\u0002";
         }
 
         /// <summary>Ends a SELECT where the next one starts, for SELECTs sent one after another with no ';'.</summary>
-        private static string splitStatements(string s)
+        private static string splitStatements(string pSql)
         {
             var lOut = new StringBuilder();
             int lDepth = 0;
             bool lInSelect = false;
-            foreach (Match lToken in Regex.Matches(s, @"\w+|\s+|."))
+            foreach (Match lToken in Regex.Matches(pSql, @"\w+|\s+|."))
             {
-                string t = lToken.Value;
-                if (t == "(") lDepth++;
-                else if (t == ")") lDepth--;
-                else if (t == ";") lInSelect = false;
-                else if (lDepth == 0 && t.Equals("SELECT", StringComparison.OrdinalIgnoreCase))
+                string lTokenText = lToken.Value;
+                if (lTokenText == "(") lDepth++;
+                else if (lTokenText == ")") lDepth--;
+                else if (lTokenText == ";") lInSelect = false;
+                else if (lDepth == 0 && lTokenText.Equals("SELECT", StringComparison.OrdinalIgnoreCase))
                 {
                     if (lInSelect)
                         lOut.Append(';');
                     lInSelect = true;
                 }
-                lOut.Append(t);
+                lOut.Append(lTokenText);
             }
             return lOut.ToString();
         }
 
         /// <summary>Where the SELECT whose list starts at pStart ends: its closing ')' or ';' or the end.</summary>
-        private static int endOfSelect(string s, int pStart)
+        private static int endOfSelect(string pSql, int pStart)
         {
-            for (int i = pStart, lDepth = 0; i < s.Length; i++)
+            for (int lIndex = pStart, lDepth = 0; lIndex < pSql.Length; lIndex++)
             {
-                if (s[i] == '(') lDepth++;
-                else if (s[i] == ')' && lDepth-- == 0) return i;
-                else if (s[i] == ';' && lDepth == 0) return i;
+                if (pSql[lIndex] == '(') lDepth++;
+                else if (pSql[lIndex] == ')' && lDepth-- == 0) return lIndex;
+                else if (pSql[lIndex] == ';' && lDepth == 0) return lIndex;
             }
-            return s.Length;
+            return pSql.Length;
         }
 
-        private static bool leftIsText(string s, int i)
+        private static bool leftIsText(string pSql, int pIndex)
         {
-            while (i >= 0 && char.IsWhiteSpace(s[i])) i--;
-            if (i < 0 || s[i] == '\u0002') return i >= 0;
-            if (s[i] != ')') return false;
-            for (int lDepth = 0; i >= 0; i--)
+            while (pIndex >= 0 && char.IsWhiteSpace(pSql[pIndex])) pIndex--;
+            if (pIndex < 0 || pSql[pIndex] == '\u0002') return pIndex >= 0;
+            if (pSql[pIndex] != ')') return false;
+            for (int lDepth = 0; pIndex >= 0; pIndex--)
             {
-                if (s[i] == ')') lDepth++;
-                else if (s[i] == '(' && --lDepth == 0) break;
+                if (pSql[pIndex] == ')') lDepth++;
+                else if (pSql[pIndex] == '(' && --lDepth == 0) break;
             }
-            return i > 0 && Regex.IsMatch(s.Substring(0, i), @"\b" + TextFunctions + @"\s*$", I);
+            return pIndex > 0 && Regex.IsMatch(pSql.Substring(0, pIndex), @"\b" + cTextFunctions + @"\s*$", cIgnoreCase);
         }
 
         /// <summary>Registers the T-SQL functions the library calls that SQLite does not have.</summary>
@@ -124,14 +127,22 @@ namespace SqlServerStandIn
                 (decimal? pSum, double? pValue) => pValue == null ? pSum : (pSum ?? 0) + (decimal)pValue.Value,
                 (decimal? pSum) => pSum == null ? null : (double?)pSum.Value);
             pConnection.CreateFunction("IsNumeric", (object pValue) =>
-                decimal.TryParse(Convert.ToString(pValue, CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out _) ? 1 : 0);
+            {
+                decimal lNumber;
+                return decimal.TryParse(Convert.ToString(pValue, CultureInfo.InvariantCulture), NumberStyles.Any, CultureInfo.InvariantCulture, out lNumber) ? 1 : 0;
+            });
             pConnection.CreateFunction("Replicate", (string pText, int pCount) =>
                 pText == null ? null : string.Concat(Enumerable.Repeat(pText, Math.Max(pCount, 0))));
-            pConnection.CreateFunction("Right", (string pText, int pCount) => pText?.Substring(Math.Max(pText.Length - Math.Max(pCount, 0), 0)));
-            pConnection.CreateFunction("Left", (string pText, int pCount) => pText?.Substring(0, Math.Min(Math.Max(pCount, 0), pText.Length)));
+            pConnection.CreateFunction("Right", (string pText, int pCount) => pText == null ? null : pText.Substring(Math.Max(pText.Length - Math.Max(pCount, 0), 0)));
+            pConnection.CreateFunction("Left", (string pText, int pCount) => pText == null ? null : pText.Substring(0, Math.Min(Math.Max(pCount, 0), pText.Length)));
             // CONVERT(nvarchar, x); varbinary holds nvarchar text as UTF-16.
             pConnection.CreateFunction("sqlsrv_nvarchar", (object pValue) =>
-                pValue is byte[] lBytes ? Encoding.Unicode.GetString(lBytes) : pValue == null ? null : Convert.ToString(pValue, CultureInfo.InvariantCulture));
+            {
+                byte[] lBytes = pValue as byte[];
+                if (lBytes != null)
+                    return Encoding.Unicode.GetString(lBytes);
+                return pValue == null ? null : Convert.ToString(pValue, CultureInfo.InvariantCulture);
+            });
             pConnection.CreateFunction("EncryptByPassPhrase", (string pPhrase, object pValue) =>
                 pValue == null ? null : crypt(true, pPhrase, Encoding.Unicode.GetBytes(Convert.ToString(pValue, CultureInfo.InvariantCulture))));
             pConnection.CreateFunction("DecryptByPassPhrase", (string pPhrase, byte[] pValue) =>
