@@ -29,9 +29,9 @@ namespace HostedServer
         private static readonly Dictionary<string, Func<NameValueCollection, string, object>> mRoutes =
             new Dictionary<string, Func<NameValueCollection, string, object>>(StringComparer.OrdinalIgnoreCase)
             {
-                ["GET /POSApp/GetSyncDownData"] = (pQuery, pBody) => SyncDown.SyncDownHosted.FetchStandaloneData().GetAwaiter().GetResult(),
-                ["POST /POSApp/PostSyncUpData"] = (pQuery, pBody) => SyncUp.SyncUpHosted.PostSyncUpData(JsonConvert.DeserializeObject<SyncUpModel>(pBody)),
-                ["POST /POSApp/PostSyncUpCashupData"] = (pQuery, pBody) => SyncUp.SyncUpHosted.PostSyncUpCashupData(JsonConvert.DeserializeObject<List<CashupSyncUpModel>>(pBody))
+                { "GET /POSApp/GetSyncDownData", (pQuery, pBody) => SyncDown.SyncDownHosted.FetchStandaloneData().GetAwaiter().GetResult() },
+                { "POST /POSApp/PostSyncUpData", (pQuery, pBody) => SyncUp.SyncUpHosted.PostSyncUpData(JsonConvert.DeserializeObject<SyncUpModel>(pBody)) },
+                { "POST /POSApp/PostSyncUpCashupData", (pQuery, pBody) => SyncUp.SyncUpHosted.PostSyncUpCashupData(JsonConvert.DeserializeObject<List<CashupSyncUpModel>>(pBody)) }
             };
 
         public static void Main(string[] pArgs)
@@ -79,7 +79,8 @@ namespace HostedServer
                 string lBody;
                 using (var lReader = new StreamReader(pContext.Request.InputStream))
                     lBody = lReader.ReadToEnd();
-                if (mRoutes.TryGetValue(pContext.Request.HttpMethod + " " + pContext.Request.Url.AbsolutePath, out var lRoute))
+                Func<NameValueCollection, string, object> lRoute;
+                if (mRoutes.TryGetValue(pContext.Request.HttpMethod + " " + pContext.Request.Url.AbsolutePath, out lRoute))
                     lAnswer = JsonConvert.SerializeObject(lRoute(pContext.Request.QueryString, lBody));
                 else
                     lStatus = 404;

@@ -27,16 +27,16 @@ namespace HostedServer
         internal static readonly Dictionary<string, Func<NameValueCollection, string, object>> Routes =
             new Dictionary<string, Func<NameValueCollection, string, object>>
             {
-                ["GET /reservations/GetRemotePOSGuestsAndAccounts"] = (pQuery, pBody) => ReservationsController.LoadPOSPostReservations(-1),
-                ["POST /accounts/GetRemotePOSVenueSupplierAccounts"] = (pQuery, pBody) => AccountsController.GetAccounts(
-                    JsonConvert.DeserializeObject<List<string>>(pBody), int.Parse(pQuery["pAccTypeFilter"]), bool.Parse(pQuery["pStaffOnly"])),
-                ["GET /transactions/GetDebtorAgeingDebtorBalance"] = (pQuery, pBody) => SdhDebtor.GetDebtorAgeingDebtorBalance(int.Parse(pQuery["pAccountID"])),
-                ["GET /POSApp/ReverseReceiptTransactions"] = (pQuery, pBody) => reverseReceipt(pQuery["pReceipt"], int.Parse(pQuery["pUserID"])),
-                ["POST /POSApp/RemoteRes/SaveRemotePOSPostedTable"] = (pQuery, pBody) =>
-                    RemotePOSTransactions.SaveRemotePOSPostedTable(JsonConvert.DeserializeObject<RemotePostedData>(pBody)),
-                ["GET /nightsbridge/online"] = (pQuery, pBody) => isVenue(pQuery),
-                ["GET /nightsbridge/reservations/inhouse"] = (pQuery, pBody) => inHouseBookings(pQuery),
-                ["POST /nightsbridge/reservations/posttable"] = (pQuery, pBody) => postToBooking(pQuery, JsonConvert.DeserializeObject<NightsBridgePosting>(pBody))
+                { "GET /reservations/GetRemotePOSGuestsAndAccounts", (pQuery, pBody) => ReservationsController.LoadPOSPostReservations(-1) },
+                { "POST /accounts/GetRemotePOSVenueSupplierAccounts", (pQuery, pBody) => AccountsController.GetAccounts(
+                    JsonConvert.DeserializeObject<List<string>>(pBody), int.Parse(pQuery["pAccTypeFilter"]), bool.Parse(pQuery["pStaffOnly"])) },
+                { "GET /transactions/GetDebtorAgeingDebtorBalance", (pQuery, pBody) => SdhDebtor.GetDebtorAgeingDebtorBalance(int.Parse(pQuery["pAccountID"])) },
+                { "GET /POSApp/ReverseReceiptTransactions", (pQuery, pBody) => reverseReceipt(pQuery["pReceipt"], int.Parse(pQuery["pUserID"])) },
+                { "POST /POSApp/RemoteRes/SaveRemotePOSPostedTable", (pQuery, pBody) =>
+                    RemotePOSTransactions.SaveRemotePOSPostedTable(JsonConvert.DeserializeObject<RemotePostedData>(pBody)) },
+                { "GET /nightsbridge/online", (pQuery, pBody) => isVenue(pQuery) },
+                { "GET /nightsbridge/reservations/inhouse", (pQuery, pBody) => inHouseBookings(pQuery) },
+                { "POST /nightsbridge/reservations/posttable", (pQuery, pBody) => postToBooking(pQuery, JsonConvert.DeserializeObject<NightsBridgePosting>(pBody)) }
             };
 
         /// <summary>
