@@ -26,33 +26,33 @@ namespace POSSlipBuilder.Unformatted
         /// <summary>The slip of one cashup, for the terminal's printer.</summary>
         public static SlipData GetCashUpSlip(int pCashupID, int pUserID, SdhTerminalModel pTerminal, bool pIsStandalone)
         {
-            var text = new SlipText("CASH UP " + pCashupID, pTerminal, SdlUser.GetUserFirstLastName(pUserID));
-            var id = ("@CashupID", (object)pCashupID);
+            var lText = new SlipText("CASH UP " + pCashupID, pTerminal, SdlUser.GetUserFirstLastName(pUserID));
+            var lCashupParameter = ("@CashupID", (object)pCashupID);
 
-            addTakings(text, query(takingsSql(false, "T.CashUpNumber=@CashupID"), id));
+            addTakings(lText, query(takingsSql(false, "T.CashUpNumber=@CashupID"), lCashupParameter));
 
-            var declared = query("SELECT P.Name, C.Amount FROM SdCashupPayments C LEFT JOIN SdlPaymentTypes P ON P.PaymentTypeID=C.PaymentTypeID " +
-                                 "WHERE C.CashUpID=@CashupID ORDER BY C.CashUpPaymentID", id);
-            if (declared.Count > 0)
+            var lDeclared = query("SELECT P.Name, C.Amount FROM SdCashupPayments C LEFT JOIN SdlPaymentTypes P ON P.PaymentTypeID=C.PaymentTypeID " +
+                                  "WHERE C.CashUpID=@CashupID ORDER BY C.CashUpPaymentID", lCashupParameter);
+            if (lDeclared.Count > 0)
             {
-                text.Rule().Line("Declared");
-                foreach (var row in declared)
-                    text.Amount("  " + row[0], Convert.ToDecimal(row[1]));
+                lText.Rule().Line("Declared");
+                foreach (var lRow in lDeclared)
+                    lText.Amount("  " + lRow[0], Convert.ToDecimal(lRow[1]));
             }
 
-            foreach (var row in query("SELECT FloatReceived, UserFloatAmount, UserCashOnHand, ClosedToAccAmount, ClosedToResAmount, Total " +
-                                      "FROM SXCashUps WHERE CashUpNumber=@CashupID ORDER BY LinkID", id))
+            foreach (var lRow in query("SELECT FloatReceived, UserFloatAmount, UserCashOnHand, ClosedToAccAmount, ClosedToResAmount, Total " +
+                                       "FROM SXCashUps WHERE CashUpNumber=@CashupID ORDER BY LinkID", lCashupParameter))
             {
-                text.Rule()
-                    .Amount("Float Received", Convert.ToDecimal(row[0]))
-                    .Amount("User Float", Convert.ToDecimal(row[1]))
-                    .Amount("Cash On Hand", Convert.ToDecimal(row[2]))
-                    .Amount("Closed To Accounts", Convert.ToDecimal(row[3]))
-                    .Amount("Closed To Reservations", Convert.ToDecimal(row[4]))
-                    .Amount("Total", Convert.ToDecimal(row[5]));
+                lText.Rule()
+                    .Amount("Float Received", Convert.ToDecimal(lRow[0]))
+                    .Amount("User Float", Convert.ToDecimal(lRow[1]))
+                    .Amount("Cash On Hand", Convert.ToDecimal(lRow[2]))
+                    .Amount("Closed To Accounts", Convert.ToDecimal(lRow[3]))
+                    .Amount("Closed To Reservations", Convert.ToDecimal(lRow[4]))
+                    .Amount("Total", Convert.ToDecimal(lRow[5]));
             }
 
-            return new SlipData { SlipType = SlipTypes.Cashup, PrinterName = pTerminal != null ? pTerminal.Printer : "", SlipText = text.ToString() };
+            return new SlipData { SlipType = SlipTypes.Cashup, PrinterName = pTerminal != null ? pTerminal.Printer : "", SlipText = lText.ToString() };
         }
 
         /// <summary>
@@ -62,37 +62,37 @@ namespace POSSlipBuilder.Unformatted
         /// </summary>
         public static SlipData GetCashupManagementSummrySlip(CashupSummaryModel pSummary)
         {
-            var terminal = SdhTerminal.Load(pSummary.POSTerminalID);
-            DateTime start = (pSummary.CMIsSummaryCashup ? pSummary.CMStartDate : pSummary.CMCashupDate).Date;
-            DateTime end = (pSummary.CMIsSummaryCashup ? pSummary.CMEndDate : pSummary.CMCashupDate).Date.AddDays(1);
-            var users = pSummary.CMIsSummaryCashup ? (pSummary.CMSummaryUserIDs ?? new List<int>()) : new List<int> { pSummary.CMUserID };
+            var lTerminal = SdhTerminal.Load(pSummary.POSTerminalID);
+            DateTime lStart = (pSummary.CMIsSummaryCashup ? pSummary.CMStartDate : pSummary.CMCashupDate).Date;
+            DateTime lEnd = (pSummary.CMIsSummaryCashup ? pSummary.CMEndDate : pSummary.CMCashupDate).Date.AddDays(1);
+            var lUsers = pSummary.CMIsSummaryCashup ? (pSummary.CMSummaryUserIDs ?? new List<int>()) : new List<int> { pSummary.CMUserID };
 
-            var text = new SlipText("CASH UP SUMMARY", terminal, null)
-                .Line("From " + start.ToString("dd/MM/yyyy") + " to " + end.AddDays(-1).ToString("dd/MM/yyyy"));
+            var lText = new SlipText("CASH UP SUMMARY", lTerminal, null)
+                .Line("From " + lStart.ToString("dd/MM/yyyy") + " to " + lEnd.AddDays(-1).ToString("dd/MM/yyyy"));
 
-            var rows = query(takingsSql(true, "T.CashUpNumber IS NOT NULL AND T.DateCashedUp >= @Start AND T.DateCashedUp < @End"),
-                             ("@Start", start), ("@End", end))
-                       .Where(R => users.Count == 0 || users.Contains(Convert.ToInt32(R[0]))).ToList();
+            var lRows = query(takingsSql(true, "T.CashUpNumber IS NOT NULL AND T.DateCashedUp >= @Start AND T.DateCashedUp < @End"),
+                              ("@Start", lStart), ("@End", lEnd))
+                        .Where(R => lUsers.Count == 0 || lUsers.Contains(Convert.ToInt32(R[0]))).ToList();
 
-            foreach (var user in rows.GroupBy(R => Convert.ToInt32(R[0])))
+            foreach (var lUser in lRows.GroupBy(R => Convert.ToInt32(R[0])))
             {
-                text.Rule().Line(SdlUser.GetUserFirstLastName(user.Key));
-                addTakings(text, user.ToList());
+                lText.Rule().Line(SdlUser.GetUserFirstLastName(lUser.Key));
+                addTakings(lText, lUser.ToList());
             }
 
-            return new SlipData { SlipType = SlipTypes.CashupSummary, PrinterName = terminal != null ? terminal.Printer : "", SlipText = text.ToString() };
+            return new SlipData { SlipType = SlipTypes.CashupSummary, PrinterName = lTerminal != null ? lTerminal.Printer : "", SlipText = lText.ToString() };
         }
 
         /// <summary>Adds the sales and, per payment type, the takings (payments are stored negative).</summary>
         private static void addTakings(SlipText pText, List<object[]> pRows)
         {
-            foreach (var row in pRows)
+            foreach (var lRow in pRows)
             {
-                decimal amount = Convert.ToDecimal(row[3]);
-                if (Convert.ToInt32(row[1]) <= 0)
-                    pText.Amount("Sales", amount);
+                decimal lAmount = Convert.ToDecimal(lRow[3]);
+                if (Convert.ToInt32(lRow[1]) <= 0)
+                    pText.Amount("Sales", lAmount);
                 else
-                    pText.Amount("  " + row[2], -amount);
+                    pText.Amount("  " + lRow[2], -lAmount);
             }
             pText.Amount("Takings", -pRows.Where(R => Convert.ToInt32(R[1]) > 0).Sum(R => Convert.ToDecimal(R[3])));
         }

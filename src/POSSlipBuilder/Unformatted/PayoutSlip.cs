@@ -15,25 +15,25 @@ namespace POSSlipBuilder.Unformatted
         /// <summary>The slip of the payout lines pTransactionIDs, with their reasons and total, for the terminal's printer.</summary>
         public static SlipData GetPayoutSlip(List<int> pTransactionIDs, int pUserID, SdhTerminalModel pTerminal)
         {
-            var text = new SlipText("PAYOUT", pTerminal, SdlUser.GetUserFirstLastName(pUserID));
-            var ids = pTransactionIDs ?? new List<int>();
-            decimal total = 0;
+            var lText = new SlipText("PAYOUT", pTerminal, SdlUser.GetUserFirstLastName(pUserID));
+            var lIDs = pTransactionIDs ?? new List<int>();
+            decimal lTotal = 0;
 
-            if (ids.Count > 0)
+            if (lIDs.Count > 0)
             {
-                var lines = SdlCache.LoadList("SELECT PayoutReason, Amount FROM SdTransactions WHERE TransactionID IN (" +
-                                              string.Join(",", ids.Select((I, N) => "@T" + N)) + ") ORDER BY TransactionID",
-                                              (db, r) => (Reason: db.SQLGetString(r, 0), Amount: db.SQLGetDecimal(r, 1)),
-                                              ids.Select((I, N) => ("@T" + N, (object)I)).ToArray());
-                foreach (var line in lines)
+                var lLines = SdlCache.LoadList("SELECT PayoutReason, Amount FROM SdTransactions WHERE TransactionID IN (" +
+                                               string.Join(",", lIDs.Select((I, N) => "@T" + N)) + ") ORDER BY TransactionID",
+                                               (db, r) => new KeyValuePair<string, decimal>(db.SQLGetString(r, 0), db.SQLGetDecimal(r, 1)),
+                                               lIDs.Select((I, N) => ("@T" + N, (object)I)).ToArray());
+                foreach (var lLine in lLines)
                 {
-                    text.Amount(line.Reason, line.Amount);
-                    total += line.Amount;
+                    lText.Amount(lLine.Key, lLine.Value);
+                    lTotal += lLine.Value;
                 }
             }
 
-            text.Rule().Amount("Total Paid Out", total);
-            return new SlipData { SlipType = SlipTypes.Payout, PrinterName = pTerminal != null ? pTerminal.Printer : "", SlipText = text.ToString() };
+            lText.Rule().Amount("Total Paid Out", lTotal);
+            return new SlipData { SlipType = SlipTypes.Payout, PrinterName = pTerminal != null ? pTerminal.Printer : "", SlipText = lText.ToString() };
         }
     }
 }

@@ -20,41 +20,41 @@ namespace POSSlipBuilder.Unformatted
         /// </summary>
         public static List<SlipData> GetPOSOrderSlips(POSPrintDetails pDetails, List<string> pInstalledPrinters, ref bool pPrintError, ref bool pCombinedPrinterNotFound)
         {
-            var slips = new List<SlipData>();
-            string userName = SdlUser.GetUserFirstLastName(pDetails.UserId);
+            var lSlips = new List<SlipData>();
+            string lUserName = SdlUser.GetUserFirstLastName(pDetails.UserId);
 
-            foreach (var printer in pDetails.PosProductsPerPrinterList)
+            foreach (var lPrinter in pDetails.PosProductsPerPrinterList)
             {
-                var lines = pDetails.Trans.Where(T => printer.mProductIDs != null && printer.mProductIDs.Contains(T.ProductID)).ToList();
-                if (lines.Count <= 0)
+                var lLines = pDetails.Trans.Where(T => lPrinter.mProductIDs != null && lPrinter.mProductIDs.Contains(T.ProductID)).ToList();
+                if (lLines.Count <= 0)
                     continue;
 
-                if (!pInstalledPrinters.Contains(printer.mPrinter))
+                if (!pInstalledPrinters.Contains(lPrinter.mPrinter))
                     pPrintError = true;
 
-                slips.Add(buildSlip(pDetails, userName, printer.mPrinter, lines, pDetails.ProcessWithMessage ? printer.mComment : null));
+                lSlips.Add(buildSlip(pDetails, lUserName, lPrinter.mPrinter, lLines, pDetails.ProcessWithMessage ? lPrinter.mComment : null));
             }
 
-            return slips;
+            return lSlips;
         }
 
         private static SlipData buildSlip(POSPrintDetails pDetails, string pUserName, string pPrinter, List<SdhTransactionModel> pLines, string pMessage)
         {
-            var text = new SlipText(pDetails.IsVoid ? "*** VOID ORDER ***" : "ORDER", pDetails.PosTerminal, pUserName)
+            var lText = new SlipText(pDetails.IsVoid ? "*** VOID ORDER ***" : "ORDER", pDetails.PosTerminal, pUserName)
                 .Line("Table: " + pDetails.TableName)
                 .Rule();
 
-            foreach (var line in pLines)
+            foreach (var lLine in pLines)
             {
-                text.Line(line.Quantity + " x " + line.Comments);
-                if (!string.IsNullOrEmpty(line.POSComment))
-                    text.Line("    " + line.POSComment);
+                lText.Line(lLine.Quantity + " x " + lLine.Comments);
+                if (!string.IsNullOrEmpty(lLine.POSComment))
+                    lText.Line("    " + lLine.POSComment);
             }
 
             if (!string.IsNullOrEmpty(pMessage))
-                text.Rule().Line(pMessage);
+                lText.Rule().Line(pMessage);
 
-            return new SlipData { SlipType = SlipTypes.Order, PrinterName = pPrinter, SlipText = text.ToString() };
+            return new SlipData { SlipType = SlipTypes.Order, PrinterName = pPrinter, SlipText = lText.ToString() };
         }
     }
 }
