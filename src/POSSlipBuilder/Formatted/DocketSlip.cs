@@ -16,48 +16,48 @@ namespace POSSlipBuilder.Formatted
         /// </summary>
         public PrintDocument GetPrintDocument(DocketConstructionData pData)
         {
-            int next = 0;
-            var document = new PrintDocument { DocumentName = "Docket " + pData.TableName };
-            document.PrinterSettings.PrinterName = pData.PrinterName ?? "";
-            document.PrintPage += (sender, e) =>
+            int lNext = 0;
+            var lDocument = new PrintDocument { DocumentName = "Docket " + pData.TableName };
+            lDocument.PrinterSettings.PrinterName = pData.PrinterName ?? "";
+            lDocument.PrintPage += (sender, e) =>
             {
-                using (var titleFont = new Font(FontFamily.GenericSansSerif, 12, FontStyle.Bold))
-                using (var font = new Font(FontFamily.GenericSansSerif, 9))
+                using (var lTitleFont = new Font(FontFamily.GenericSansSerif, 12, FontStyle.Bold))
+                using (var lFont = new Font(FontFamily.GenericSansSerif, 9))
                 {
                     // Laid out in points, on a slip printer's width (80 mm paper) from the left margin.
                     e.Graphics.PageUnit = GraphicsUnit.Point;
-                    float left = e.MarginBounds.Left * 0.72f, right = left + Math.Min(e.MarginBounds.Width * 0.72f, 200f);
-                    float bottom = e.MarginBounds.Bottom * 0.72f, y = e.MarginBounds.Top * 0.72f;
-                    float height = font.GetHeight(e.Graphics);
+                    float lLeft = e.MarginBounds.Left * 0.72f, lRight = lLeft + Math.Min(e.MarginBounds.Width * 0.72f, 200f);
+                    float lBottom = e.MarginBounds.Bottom * 0.72f, lY = e.MarginBounds.Top * 0.72f;
+                    float lHeight = lFont.GetHeight(e.Graphics);
 
-                    if (next == 0)
+                    if (lNext == 0)
                     {
-                        e.Graphics.DrawString("DOCKET", titleFont, Brushes.Black, left, y);
-                        y += titleFont.GetHeight(e.Graphics) * 1.5f;
-                        e.Graphics.DrawString("Table: " + pData.TableName, font, Brushes.Black, left, y);
+                        e.Graphics.DrawString("DOCKET", lTitleFont, Brushes.Black, lLeft, lY);
+                        lY += lTitleFont.GetHeight(e.Graphics) * 1.5f;
+                        e.Graphics.DrawString("Table: " + pData.TableName, lFont, Brushes.Black, lLeft, lY);
                         if (!string.IsNullOrEmpty(pData.UserName))
-                            e.Graphics.DrawString("Served by: " + pData.UserName, font, Brushes.Black, left, y += height);
-                        y += height * 2;
+                            e.Graphics.DrawString("Served by: " + pData.UserName, lFont, Brushes.Black, lLeft, lY += lHeight);
+                        lY += lHeight * 2;
                     }
 
-                    var lines = pData.Lines;
-                    for (; lines != null && next < lines.Count && y + height * 3 <= bottom; next++, y += height)
+                    var lLines = pData.Lines;
+                    for (; lLines != null && lNext < lLines.Count && lY + lHeight * 3 <= lBottom; lNext++, lY += lHeight)
                     {
-                        e.Graphics.DrawString(lines[next].Quantity + " x " + lines[next].Comments, font, Brushes.Black, left, y);
-                        drawRight(e.Graphics, lines[next].Amount.ToString("0.00"), font, right, y);
+                        e.Graphics.DrawString(lLines[lNext].Quantity + " x " + lLines[lNext].Comments, lFont, Brushes.Black, lLeft, lY);
+                        drawRight(e.Graphics, lLines[lNext].Amount.ToString("0.00"), lFont, lRight, lY);
                     }
 
-                    e.HasMorePages = lines != null && next < lines.Count;
+                    e.HasMorePages = lLines != null && lNext < lLines.Count;
                     if (!e.HasMorePages)
                     {
-                        e.Graphics.DrawLine(Pens.Black, left, y + height / 2, right, y + height / 2);
-                        y += height;
-                        e.Graphics.DrawString("Balance Due", titleFont, Brushes.Black, left, y);
-                        drawRight(e.Graphics, pData.BalanceDue.ToString("0.00"), titleFont, right, y);
+                        e.Graphics.DrawLine(Pens.Black, lLeft, lY + lHeight / 2, lRight, lY + lHeight / 2);
+                        lY += lHeight;
+                        e.Graphics.DrawString("Balance Due", lTitleFont, Brushes.Black, lLeft, lY);
+                        drawRight(e.Graphics, pData.BalanceDue.ToString("0.00"), lTitleFont, lRight, lY);
                     }
                 }
             };
-            return document;
+            return lDocument;
         }
 
         /// <summary>Draws text ending at pRight.</summary>

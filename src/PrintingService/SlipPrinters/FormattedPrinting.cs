@@ -31,26 +31,26 @@ namespace PrintingService.SlipPrinters
         /// <summary>Prints a slip's text on a printer, in a fixed-width font; returns the error text, empty on success.</summary>
         public string Print(SlipTypes pSlipType, string pPrinterName, string pSlipText)
         {
-            var lines = (pSlipText ?? "").TrimEnd().Replace("\r", "").Split('\n');
-            int next = 0;
+            var lLines = (pSlipText ?? "").TrimEnd().Replace("\r", "").Split('\n');
+            int lNext = 0;
 
-            var document = new PrintDocument { DocumentName = pSlipType.ToString() };
-            document.PrinterSettings.PrinterName = pPrinterName ?? "";
-            document.PrintPage += (sender, e) =>
+            var lDocument = new PrintDocument { DocumentName = pSlipType.ToString() };
+            lDocument.PrinterSettings.PrinterName = pPrinterName ?? "";
+            lDocument.PrintPage += (sender, e) =>
             {
-                using (var font = new Font(FontFamily.GenericMonospace, 9))
+                using (var lFont = new Font(FontFamily.GenericMonospace, 9))
                 {
                     // Laid out in points: the margins are in hundredths of an inch.
                     e.Graphics.PageUnit = GraphicsUnit.Point;
-                    float y = e.MarginBounds.Top * 0.72f;
-                    float height = font.GetHeight(e.Graphics);
-                    for (; next < lines.Length && y + height <= e.MarginBounds.Bottom * 0.72f; next++, y += height)
-                        e.Graphics.DrawString(lines[next], font, Brushes.Black, e.MarginBounds.Left * 0.72f, y);
+                    float lY = e.MarginBounds.Top * 0.72f;
+                    float lHeight = lFont.GetHeight(e.Graphics);
+                    for (; lNext < lLines.Length && lY + lHeight <= e.MarginBounds.Bottom * 0.72f; lNext++, lY += lHeight)
+                        e.Graphics.DrawString(lLines[lNext], lFont, Brushes.Black, e.MarginBounds.Left * 0.72f, lY);
                 }
-                e.HasMorePages = next < lines.Length;
+                e.HasMorePages = lNext < lLines.Length;
             };
 
-            return Print(document);
+            return Print(lDocument);
         }
     }
 }
