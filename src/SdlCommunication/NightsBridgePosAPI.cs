@@ -17,7 +17,6 @@ namespace SdlCommunication.NightsBridge.Models
     {
         public int BookingID { get; set; }
         public string GuestName { get; set; }
-        public string Room { get; set; }
     }
 
     /// <summary>
@@ -48,7 +47,11 @@ namespace SdlCommunication.NightsBridge.Models
     {
         private readonly string mURL = Settings.Current.NightsBridgeURL;
 
-        private string bbid => Uri.EscapeDataString(SdlCache.ActiveVenue.NightsBridgeBBID ?? "");
+        /// <summary>The venue's NightsBridge id, as a query value.</summary>
+        private string bbid
+        {
+            get { return Uri.EscapeDataString(SdlCache.ActiveVenue.NightsBridgeBBID ?? ""); }
+        }
 
         /// <summary>True when the NightsBridge server answers; false with no URL set or no answer.</summary>
         public bool IsOnline()
@@ -99,7 +102,7 @@ namespace SdlCommunication.NightsBridge.Models
                 var lResponse = new CommunicationWrapper(mURL).Post<PostedTableResponse>("/reservations/posttable?pBBID=" + bbid, lPosting);
                 if (lResponse == null || !lResponse.Saved)
                 {
-                    pErrMessage = lResponse?.ErrorMessage;
+                    pErrMessage = lResponse == null ? null : lResponse.ErrorMessage;
                     return false;
                 }
                 return true;

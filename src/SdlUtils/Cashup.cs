@@ -47,9 +47,7 @@ namespace SdlUtils
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
                 {
                     DbTransaction lDBTran = lDB.BeginTransaction();
-                    lDB.CreateCommand("SELECT ISNULL(MAX(CashUpNumber + 1), 1) FROM SdTransactions", lDBTran);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                        lCashupNumber = lReader.Read() ? lDB.SQLGetId(lReader, 0) : 1;
+                    lCashupNumber = SdlCache.LoadList("SELECT ISNULL(MAX(CashUpNumber + 1), 1) FROM SdTransactions", lDB, lDBTran, (db, r) => db.SQLGetId(r, 0)).DefaultIfEmpty(1).First();
 
                     lDB.CreateCommand("UPDATE SdTransactions SET CashUpNumber=@CashUpNumber, DateCashedUp=@Date WHERE TransactionID IN (SELECT T.TransactionID FROM SdTransactions T" + cOutstanding + ")", lDBTran);
                     lDB.AddParameter("@CashUpNumber", DbType.Int32, lCashupNumber, ParameterDirection.Input);

@@ -40,12 +40,7 @@ namespace SdlUtils
                     lDB.AddParameter("@BuyerTPIN", DbType.String, pInvoice.BuyerTPIN, ParameterDirection.Input);
                     lDB.AddParameter("@IsCancelled", DbType.Boolean, false, ParameterDirection.Input);
                     lDB.ExecuteNonQuery();
-                    lDB.CreateCommand("SELECT MAX(InvoiceID) FROM SdInvoices", lDBTran);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                    {
-                        lReader.Read();
-                        pInvoice.InvoiceID = lDB.SQLGetId(lReader, 0);
-                    }
+                    pInvoice.InvoiceID = SdlCache.LoadList("SELECT MAX(InvoiceID) FROM SdInvoices", lDB, lDBTran, (db, r) => db.SQLGetId(r, 0)).First();
                     foreach (SdhTransactionModel lTran in pInvoice.Transactions ?? new List<SdhTransactionModel>())
                     {
                         lDB.CreateCommand("INSERT INTO SxInvoiceTransaction (InvoiceID, TransactionID, IsCancelled) VALUES (@InvoiceID, @TransactionID, @IsCancelled)", lDBTran);

@@ -1,10 +1,4 @@
-using DatabaseHandlers;
-using DatabaseHandlers.DatabaseInterface;
-using Infrastructure.Common.Enums;
-using Logging;
-using System;
-using System.Data;
-using System.Data.Common;
+using System.Linq;
 
 namespace SdlUtils
 {
@@ -13,21 +7,7 @@ namespace SdlUtils
         /// <summary>True when the reservation is a conference (SdReservations.IsConference).</summary>
         public static bool IsConferenceReservation(int pResID)
         {
-            try
-            {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                {
-                    lDB.CreateCommand("SELECT IsConference FROM SdReservations WHERE ReservationID=@ReservationID");
-                    lDB.AddParameter("@ReservationID", DbType.Int32, pResID, ParameterDirection.Input);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                        return lReader.Read() && lDB.SQLGetBoolean(lReader, 0);
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not read reservation " + pResID, ex);
-                throw;
-            }
+            return SdlCache.LoadList("SELECT IsConference FROM SdReservations WHERE ReservationID=@ReservationID", (db, r) => db.SQLGetBoolean(r, 0), ("@ReservationID", pResID)).FirstOrDefault();
         }
     }
 }

@@ -1,11 +1,5 @@
-using DatabaseHandlers;
-using DatabaseHandlers.DatabaseInterface;
-using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
-using Logging;
-using System;
-using System.Data;
-using System.Data.Common;
+using System.Linq;
 
 namespace SdlUtils
 {
@@ -20,24 +14,8 @@ namespace SdlUtils
         /// </summary>
         public static string GetGuestName(int pResID)
         {
-            string lContacts = SdlCache.GetSharedTableName("SdContacts");
-            try
-            {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                {
-                    lDB.CreateCommand("SELECT C.Firstname, C.Lastname FROM SdReservations R INNER JOIN " + lContacts + " C ON C.ContactID=R.ContactID WHERE R.ReservationID=@ReservationID");
-                    lDB.AddParameter("@ReservationID", DbType.Int32, pResID, ParameterDirection.Input);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                    {
-                        return lReader.Read() ? (lDB.SQLGetString(lReader, 0).Trim() + " " + lDB.SQLGetString(lReader, 1).Trim()).Trim() : "";
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not get the guest name of reservation " + pResID, ex);
-                throw;
-            }
+            return SdlCache.LoadList("SELECT C.Firstname, C.Lastname FROM SdReservations R INNER JOIN " + SdlCache.GetSharedTableName("SdContacts") + " C ON C.ContactID=R.ContactID " +
+                "WHERE R.ReservationID=@ReservationID", (db, r) => (db.SQLGetString(r, 0).Trim() + " " + db.SQLGetString(r, 1).Trim()).Trim(), ("@ReservationID", pResID)).DefaultIfEmpty("").First();
         }
 
         /// <summary>
@@ -46,32 +24,15 @@ namespace SdlUtils
         /// </summary>
         public static SdhReservationModel Load(int pFolio)
         {
-            SdhReservationModel lRes = new SdhReservationModel(SdlCache.ActiveVenue.VenueID);
-            try
-            {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
+            return SdlCache.LoadList("SELECT ReservationID, Agent_AccountID, ConfResID, GroupReservationFolio, IsConference FROM SdReservations WHERE ReservationID=@ReservationID",
+                (db, r) => new SdhReservationModel(SdlCache.ActiveVenue.VenueID)
                 {
-                    lDB.CreateCommand("SELECT ReservationID, Agent_AccountID, ConfResID, GroupReservationFolio, IsConference FROM SdReservations WHERE ReservationID=@ReservationID");
-                    lDB.AddParameter("@ReservationID", DbType.Int32, pFolio, ParameterDirection.Input);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                    {
-                        if (lReader.Read())
-                        {
-                            lRes.ReservationID = lDB.SQLGetId(lReader, 0);
-                            lRes.AgentID = lDB.SQLGetId(lReader, 1);
-                            lRes.ConfResID = lDB.SQLGetId(lReader, 2);
-                            lRes.GroupReservationFolio = lDB.SQLGetId(lReader, 3);
-                            lRes.IsConference = lDB.SQLGetBoolean(lReader, 4);
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not load reservation " + pFolio, ex);
-                throw;
-            }
-            return lRes;
+                    ReservationID = db.SQLGetId(r, 0),
+                    AgentID = db.SQLGetId(r, 1),
+                    ConfResID = db.SQLGetId(r, 2),
+                    GroupReservationFolio = db.SQLGetId(r, 3),
+                    IsConference = db.SQLGetBoolean(r, 4)
+                }, ("@ReservationID", pFolio)).FirstOrDefault() ?? new SdhReservationModel(SdlCache.ActiveVenue.VenueID);
         }
     }
 }

@@ -77,27 +77,7 @@ namespace SdlUtils
         /// </summary>
         public static void TransferToReservation(int pTranID, int pResID, int pUserID, int pSupervisorUserID)
         {
-            int lContactID = -1;
-            try
-            {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                {
-                    lDB.CreateCommand("SELECT ContactID FROM SdReservations WHERE ReservationID=@ReservationID");
-                    lDB.AddParameter("@ReservationID", DbType.Int32, pResID, ParameterDirection.Input);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                    {
-                        if (lReader.Read())
-                        {
-                            lContactID = lDB.SQLGetId(lReader, 0);
-                        }
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.Exception, "Could not read the contact of reservation " + pResID, ex);
-                throw;
-            }
+            int lContactID = SdlCache.LoadList("SELECT ContactID FROM SdReservations WHERE ReservationID=@ReservationID", (db, r) => db.SQLGetId(r, 0), ("@ReservationID", pResID)).DefaultIfEmpty(-1).First();
             transfer(new List<int> { pTranID }, null, lContactID, -1, pResID, SdhReservation.IsConferenceReservation(pResID) ? "Conf" : "Acc");
         }
 

@@ -97,12 +97,8 @@ namespace SdlUtils
                     pTran.DateChanged = Methods.GetCurrentDate();
                     if (pTran.AmountInclLevies != 0)
                     {
-                        lDB.CreateCommand("SELECT SUM(Amount) FROM SdTransactions WHERE LevySource_TransactionID=@TransactionID AND Cancel_TransactionID IS NULL");
-                        lDB.AddParameter("@TransactionID", DbType.Int32, pTran.TransactionID, ParameterDirection.Input);
-                        using (DbDataReader lReader = lDB.ExecuteReader())
-                        {
-                            pTran.AmountInclLevies = pTran.Amount + (lReader.Read() ? lDB.SQLGetDecimal(lReader, 0) : 0);
-                        }
+                        pTran.AmountInclLevies = pTran.Amount + SdlCache.LoadList("SELECT SUM(Amount) FROM SdTransactions WHERE LevySource_TransactionID=@TransactionID AND Cancel_TransactionID IS NULL",
+                            lDB, null, (db, r) => db.SQLGetDecimal(r, 0), ("@TransactionID", pTran.TransactionID)).FirstOrDefault();
                     }
                     var lColumns = columnValues(pTran).Where(c => !mInsertOnlyColumns.Contains(c.Column)).ToList();
                     lDB.CreateCommand("UPDATE SdTransactions SET " + string.Join(", ", lColumns.Select(c => c.Column + "=@" + c.Column)) + " WHERE TransactionID=@TransactionID");
@@ -309,12 +305,7 @@ namespace SdlUtils
                               string.Join(", ", lColumns.Select(c => "@" + c.Column)) + ")", pDBTran);
             addParameters(pDB, lColumns);
             pDB.ExecuteNonQuery();
-            pDB.CreateCommand("SELECT MAX(TransactionID) FROM SdTransactions", pDBTran);
-            using (DbDataReader lReader = pDB.ExecuteReader())
-            {
-                lReader.Read();
-                pTran.TransactionID = pDB.SQLGetId(lReader, 0);
-            }
+            pTran.TransactionID = SdlCache.LoadList("SELECT MAX(TransactionID) FROM SdTransactions", pDB, pDBTran, (db, r) => db.SQLGetId(r, 0)).First();
         }
 
         /// <summary>Binds each column's value as the parameter @Column.</summary>

@@ -14,8 +14,8 @@ using System.Linq;
 namespace SdlUtils
 {
     /// <summary>
-    /// The library's cache of master data. Each list is loaded from the database on first read and
-    /// may be set (null clears it so the next read reloads it).
+    /// The library's cache of master data. Each list is loaded from the database on first read;
+    /// ResetAll clears them all, and some may be set (null clears one so its next read reloads it).
     /// </summary>
     public static partial class SdlCache
     {
@@ -26,41 +26,37 @@ namespace SdlUtils
         {
             get
             {
-                if (mActiveVenue == null)
-                {
-                    mActiveVenue = LoadList("SELECT VenueID, Name, PromptReason, AllocateSupervisorPaymentsToWaiter, CurrencySymbol, RateNameID, " +
-                        "Child1Text, Child2Text, Child3Text, AutoInvPostedDebtorsFromPOS, Scale_EAN_Code, ExpiryValue, NightsBridgeBBID, " +
-                        "EnforceInHouseTablePosting, ActiveOutsInPOS, InterfaceUserID, RemotePOSHostedURL, RemotePOSHostedVenueID, " +
-                        "POSRemoteResPostCasualSales, IsHybridDB FROM SdVenues WHERE VenueID=@VenueID", (db, r) => new SdlVenueInfoModel
+                return cached(ref mActiveVenue, () => LoadList("SELECT VenueID, Name, PromptReason, AllocateSupervisorPaymentsToWaiter, CurrencySymbol, RateNameID, " +
+                    "Child1Text, Child2Text, Child3Text, AutoInvPostedDebtorsFromPOS, Scale_EAN_Code, ExpiryValue, NightsBridgeBBID, " +
+                    "EnforceInHouseTablePosting, ActiveOutsInPOS, InterfaceUserID, RemotePOSHostedURL, RemotePOSHostedVenueID, " +
+                    "POSRemoteResPostCasualSales, IsHybridDB FROM SdVenues WHERE VenueID=@VenueID", (db, r) => new SdlVenueInfoModel
+                    {
+                        VenueID = db.SQLGetId(r, 0),
+                        Name = db.SQLGetString(r, 1),
+                        PromptReason = db.SQLGetBoolean(r, 2),
+                        AllocateSupervisorPaymentsToWaiter = db.SQLGetBoolean(r, 3),
+                        CurrencySymbol = db.SQLGetString(r, 4),
+                        DefaultRateNameID = db.SQLGetId(r, 5),
+                        Child1Text = db.SQLGetString(r, 6),
+                        Child2Text = db.SQLGetString(r, 7),
+                        Child3Text = db.SQLGetString(r, 8),
+                        AutoInvPostedDebtorsFromPOS = db.SQLGetBoolean(r, 9),
+                        ScaleEANCode = db.SQLGetId(r, 10),
+                        ExpiryValue = db.SQLGetString(r, 11),
+                        NightsBridgeBBID = db.SQLGetString(r, 12),
+                        EnforceInHouseTablePosting = db.SQLGetBoolean(r, 13),
+                        ActiveOutsInPOS = db.SQLGetBoolean(r, 14),
+                        InterfaceUserID = db.SQLGetId(r, 15),
+                        POSRemoteRes = new POSRemoteRes
                         {
-                            VenueID = db.SQLGetId(r, 0),
-                            Name = db.SQLGetString(r, 1),
-                            PromptReason = db.SQLGetBoolean(r, 2),
-                            AllocateSupervisorPaymentsToWaiter = db.SQLGetBoolean(r, 3),
-                            CurrencySymbol = db.SQLGetString(r, 4),
-                            DefaultRateNameID = db.SQLGetId(r, 5),
-                            Child1Text = db.SQLGetString(r, 6),
-                            Child2Text = db.SQLGetString(r, 7),
-                            Child3Text = db.SQLGetString(r, 8),
-                            AutoInvPostedDebtorsFromPOS = db.SQLGetBoolean(r, 9),
-                            ScaleEANCode = db.SQLGetId(r, 10),
-                            ExpiryValue = db.SQLGetString(r, 11),
-                            NightsBridgeBBID = db.SQLGetString(r, 12),
-                            EnforceInHouseTablePosting = db.SQLGetBoolean(r, 13),
-                            ActiveOutsInPOS = db.SQLGetBoolean(r, 14),
-                            InterfaceUserID = db.SQLGetId(r, 15),
-                            POSRemoteRes = new POSRemoteRes
-                            {
-                                RemotePOSHostedURL = db.SQLGetString(r, 16),
-                                RemotePOSHostedVenueID = db.SQLGetId(r, 17),
-                                PostCasualSales = db.SQLGetBoolean(r, 18)
-                            },
-                            IsHybridDB = db.SQLGetBoolean(r, 19)
-                        }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault()
-                        // A new terminal knows only the venue's ID from its settings until its first sync down.
-                        ?? new SdlVenueInfoModel { VenueID = Settings.Current.VenueID, POSRemoteRes = new POSRemoteRes() };
-                }
-                return mActiveVenue;
+                            RemotePOSHostedURL = db.SQLGetString(r, 16),
+                            RemotePOSHostedVenueID = db.SQLGetId(r, 17),
+                            PostCasualSales = db.SQLGetBoolean(r, 18)
+                        },
+                        IsHybridDB = db.SQLGetBoolean(r, 19)
+                    }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault()
+                    // A new terminal knows only the venue's ID from its settings until its first sync down.
+                    ?? new SdlVenueInfoModel { VenueID = Settings.Current.VenueID, POSRemoteRes = new POSRemoteRes() });
             }
             set
             {
@@ -93,24 +89,20 @@ namespace SdlUtils
         {
             get
             {
-                if (mUsers == null)
-                {
-                    mUsers = LoadList("SELECT UserID, Firstname, Lastname, IsActive, IsSuperUser, FloatControl, FloatAmount, Username, " +
-                        "CONVERT(nvarchar, DecryptByPassPhrase(Username, Password)), AuthApps FROM SdUsers", (db, r) => new SdlUserModel
-                        {
-                            UserID = db.SQLGetId(r, 0),
-                            Firstname = db.SQLGetString(r, 1),
-                            Lastname = db.SQLGetString(r, 2),
-                            IsActive = db.SQLGetBoolean(r, 3),
-                            IsSuperUser = db.SQLGetBoolean(r, 4),
-                            FloatControl = db.SQLGetBoolean(r, 5),
-                            FloatAmount = db.SQLGetDecimal(r, 6),
-                            LoginName = db.SQLGetString(r, 7),
-                            LoginPassword = db.SQLGetString(r, 8),
-                            AuthApps = (ShAppTypes)db.SQLGetId(r, 9)
-                        });
-                }
-                return mUsers;
+                return cached(ref mUsers, () => LoadList("SELECT UserID, Firstname, Lastname, IsActive, IsSuperUser, FloatControl, FloatAmount, Username, " +
+                    "CONVERT(nvarchar, DecryptByPassPhrase(Username, Password)), AuthApps FROM SdUsers", (db, r) => new SdlUserModel
+                    {
+                        UserID = db.SQLGetId(r, 0),
+                        Firstname = db.SQLGetString(r, 1),
+                        Lastname = db.SQLGetString(r, 2),
+                        IsActive = db.SQLGetBoolean(r, 3),
+                        IsSuperUser = db.SQLGetBoolean(r, 4),
+                        FloatControl = db.SQLGetBoolean(r, 5),
+                        FloatAmount = db.SQLGetDecimal(r, 6),
+                        LoginName = db.SQLGetString(r, 7),
+                        LoginPassword = db.SQLGetString(r, 8),
+                        AuthApps = (ShAppTypes)db.SQLGetId(r, 9)
+                    }));
             }
             set
             {
@@ -123,11 +115,7 @@ namespace SdlUtils
         {
             get
             {
-                if (mProducts == null)
-                {
-                    mProducts = SdhProduct.LoadAll(false);
-                }
-                return mProducts;
+                return cached(ref mProducts, () => SdhProduct.LoadAll(false));
             }
             set
             {
@@ -140,11 +128,7 @@ namespace SdlUtils
         {
             get
             {
-                if (mExpenseTypes == null)
-                {
-                    mExpenseTypes = SdlExpenseType.LoadAll(false);
-                }
-                return mExpenseTypes;
+                return cached(ref mExpenseTypes, () => SdlExpenseType.LoadAll(false));
             }
             set
             {
@@ -157,25 +141,17 @@ namespace SdlUtils
         {
             get
             {
-                if (mPaymentTypes == null)
-                {
-                    mPaymentTypes = LoadList("SELECT PaymentTypeID, Name, Description, DispSelection, PosSelectable, ShowRefund, IsActive FROM SdlPaymentTypes",
-                        (db, r) => new SdlPaymentTypeModel
-                        {
-                            PaymentTypeID = db.SQLGetId(r, 0),
-                            Name = db.SQLGetString(r, 1),
-                            Description = db.SQLGetString(r, 2),
-                            DispSelection = db.SQLGetBoolean(r, 3),
-                            PosSelectable = db.SQLGetBoolean(r, 4),
-                            ShowAsRefund = db.SQLGetBoolean(r, 5),
-                            IsActive = db.SQLGetBoolean(r, 6)
-                        });
-                }
-                return mPaymentTypes;
-            }
-            set
-            {
-                mPaymentTypes = value;
+                return cached(ref mPaymentTypes, () => LoadList("SELECT PaymentTypeID, Name, Description, DispSelection, PosSelectable, ShowRefund, IsActive FROM SdlPaymentTypes",
+                    (db, r) => new SdlPaymentTypeModel
+                    {
+                        PaymentTypeID = db.SQLGetId(r, 0),
+                        Name = db.SQLGetString(r, 1),
+                        Description = db.SQLGetString(r, 2),
+                        DispSelection = db.SQLGetBoolean(r, 3),
+                        PosSelectable = db.SQLGetBoolean(r, 4),
+                        ShowAsRefund = db.SQLGetBoolean(r, 5),
+                        IsActive = db.SQLGetBoolean(r, 6)
+                    }));
             }
         }
 
@@ -184,11 +160,7 @@ namespace SdlUtils
         {
             get
             {
-                if (mTerminals == null)
-                {
-                    mTerminals = SdhTerminal.LoadAll();
-                }
-                return mTerminals;
+                return cached(ref mTerminals, SdhTerminal.LoadAll);
             }
             set
             {
@@ -201,36 +173,28 @@ namespace SdlUtils
         {
             get
             {
-                if (mRateNames == null)
-                {
-                    mRateNames = LoadList("SELECT RateNameID, VenueID, IsActive, IsPackage, IsInternet, HasChanged, IsMonthRate, Name, Description, " +
-                        "WebGUIDno, ConfOnlyRate, PackageDetails, LinkedRateID, LinkedWithRuleID, IsChargeMonthlyRate, ProductIDs, ProductTypeIDs FROM SdlRateNames",
-                        (db, r) => new SdhRateNameModel
-                        {
-                            RateNameID = db.SQLGetId(r, 0),
-                            VenueID = db.SQLGetId(r, 1),
-                            IsActive = db.SQLGetBoolean(r, 2),
-                            IsPackage = db.SQLGetBoolean(r, 3),
-                            IsInternet = db.SQLGetBoolean(r, 4),
-                            HasChanged = db.SQLGetBoolean(r, 5),
-                            IsMonthRate = db.SQLGetBoolean(r, 6),
-                            Name = db.SQLGetString(r, 7),
-                            Description = db.SQLGetString(r, 8),
-                            WebGUID = Guid.TryParse(db.SQLGetString(r, 9), out Guid lGuid) ? lGuid : Guid.Empty,
-                            ConfOnlyRate = db.SQLGetBoolean(r, 10),
-                            PackageDetails = db.SQLGetString(r, 11),
-                            LinkedRateID = db.SQLGetId(r, 12),
-                            LinkedWithRuleID = db.SQLGetId(r, 13),
-                            IsChargeMonthlyRate = db.SQLGetBoolean(r, 14),
-                            ProductIDs = ToIDList(db.SQLGetString(r, 15)),
-                            ProductTypeIDs = ToIDList(db.SQLGetString(r, 16))
-                        });
-                }
-                return mRateNames;
-            }
-            set
-            {
-                mRateNames = value;
+                return cached(ref mRateNames, () => LoadList("SELECT RateNameID, VenueID, IsActive, IsPackage, IsInternet, HasChanged, IsMonthRate, Name, Description, " +
+                    "WebGUIDno, ConfOnlyRate, PackageDetails, LinkedRateID, LinkedWithRuleID, IsChargeMonthlyRate, ProductIDs, ProductTypeIDs FROM SdlRateNames",
+                    (db, r) => new SdhRateNameModel
+                    {
+                        RateNameID = db.SQLGetId(r, 0),
+                        VenueID = db.SQLGetId(r, 1),
+                        IsActive = db.SQLGetBoolean(r, 2),
+                        IsPackage = db.SQLGetBoolean(r, 3),
+                        IsInternet = db.SQLGetBoolean(r, 4),
+                        HasChanged = db.SQLGetBoolean(r, 5),
+                        IsMonthRate = db.SQLGetBoolean(r, 6),
+                        Name = db.SQLGetString(r, 7),
+                        Description = db.SQLGetString(r, 8),
+                        WebGUID = Guid.TryParse(db.SQLGetString(r, 9), out Guid lGuid) ? lGuid : Guid.Empty,
+                        ConfOnlyRate = db.SQLGetBoolean(r, 10),
+                        PackageDetails = db.SQLGetString(r, 11),
+                        LinkedRateID = db.SQLGetId(r, 12),
+                        LinkedWithRuleID = db.SQLGetId(r, 13),
+                        IsChargeMonthlyRate = db.SQLGetBoolean(r, 14),
+                        ProductIDs = ToIDList(db.SQLGetString(r, 15)),
+                        ProductTypeIDs = ToIDList(db.SQLGetString(r, 16))
+                    }));
             }
         }
 
@@ -239,11 +203,7 @@ namespace SdlUtils
         {
             get
             {
-                if (mPredefinedTables == null)
-                {
-                    mPredefinedTables = PredefinedTable.LoadAll();
-                }
-                return mPredefinedTables;
+                return cached(ref mPredefinedTables, PredefinedTable.LoadAll);
             }
             set
             {
@@ -256,22 +216,14 @@ namespace SdlUtils
         {
             get
             {
-                if (mPaymentDevices == null)
+                return cached(ref mPaymentDevices, () => LoadList("SELECT PaymentDeviceID, ModelID, Name, PortNumber, IsActive FROM PaymentDevices", (db, r) => new SdlPaymentDevicesModel
                 {
-                    mPaymentDevices = LoadList("SELECT PaymentDeviceID, ModelID, Name, PortNumber, IsActive FROM PaymentDevices", (db, r) => new SdlPaymentDevicesModel
-                    {
-                        PaymentDeviceID = db.SQLGetId(r, 0),
-                        ModelID = db.SQLGetId(r, 1),
-                        Name = db.SQLGetString(r, 2),
-                        PortNumber = db.SQLGetId(r, 3),
-                        IsActive = db.SQLGetBoolean(r, 4)
-                    });
-                }
-                return mPaymentDevices;
-            }
-            set
-            {
-                mPaymentDevices = value;
+                    PaymentDeviceID = db.SQLGetId(r, 0),
+                    ModelID = db.SQLGetId(r, 1),
+                    Name = db.SQLGetString(r, 2),
+                    PortNumber = db.SQLGetId(r, 3),
+                    IsActive = db.SQLGetBoolean(r, 4)
+                }));
             }
         }
 
@@ -280,35 +232,27 @@ namespace SdlUtils
         {
             get
             {
-                if (mInterfaces == null)
-                {
-                    mInterfaces = LoadList("SELECT VenueID, EstID, CRSSync, CRSAddress, CRSTimerSpeed, ESDActive, ESDDeviceID, ESDHostName, ESDPort, " +
-                        "ESDPosSerialNumber, ESDPosVendor, ESDStartDate, ESDTerminalID, ESDPortName, ThirdPartyServer, ESDCurrency FROM SdlInterfaces WHERE VenueID=@VenueID",
-                        (db, r) => new SdlInterfacesModel
-                        {
-                            VenueID = db.SQLGetId(r, 0),
-                            EstID = db.SQLGetId(r, 1),
-                            CRSSync = db.SQLGetBoolean(r, 2),
-                            CRSAddress = db.SQLGetString(r, 3),
-                            CRSTimerSpeed = db.SQLGetId(r, 4),
-                            ESDActive = db.SQLGetBoolean(r, 5),
-                            ESDDeviceID = db.SQLGetId(r, 6),
-                            ESDHostName = db.SQLGetString(r, 7),
-                            ESDPort = db.SQLGetId(r, 8),
-                            ESDPosSerialNumber = db.SQLGetString(r, 9),
-                            ESDPosVendor = db.SQLGetString(r, 10),
-                            ESDStartDate = db.SQLGetDateTime(r, 11),
-                            ESDTerminalID = db.SQLGetString(r, 12),
-                            ESDPortName = db.SQLGetString(r, 13),
-                            ThirdPartyServer = db.SQLGetString(r, 14),
-                            ESDCurrency = db.SQLGetString(r, 15)
-                        }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault();
-                }
-                return mInterfaces;
-            }
-            set
-            {
-                mInterfaces = value;
+                return cached(ref mInterfaces, () => LoadList("SELECT VenueID, EstID, CRSSync, CRSAddress, CRSTimerSpeed, ESDActive, ESDDeviceID, ESDHostName, ESDPort, " +
+                    "ESDPosSerialNumber, ESDPosVendor, ESDStartDate, ESDTerminalID, ESDPortName, ThirdPartyServer, ESDCurrency FROM SdlInterfaces WHERE VenueID=@VenueID",
+                    (db, r) => new SdlInterfacesModel
+                    {
+                        VenueID = db.SQLGetId(r, 0),
+                        EstID = db.SQLGetId(r, 1),
+                        CRSSync = db.SQLGetBoolean(r, 2),
+                        CRSAddress = db.SQLGetString(r, 3),
+                        CRSTimerSpeed = db.SQLGetId(r, 4),
+                        ESDActive = db.SQLGetBoolean(r, 5),
+                        ESDDeviceID = db.SQLGetId(r, 6),
+                        ESDHostName = db.SQLGetString(r, 7),
+                        ESDPort = db.SQLGetId(r, 8),
+                        ESDPosSerialNumber = db.SQLGetString(r, 9),
+                        ESDPosVendor = db.SQLGetString(r, 10),
+                        ESDStartDate = db.SQLGetDateTime(r, 11),
+                        ESDTerminalID = db.SQLGetString(r, 12),
+                        ESDPortName = db.SQLGetString(r, 13),
+                        ThirdPartyServer = db.SQLGetString(r, 14),
+                        ESDCurrency = db.SQLGetString(r, 15)
+                    }, ("@VenueID", Settings.Current.VenueID)).FirstOrDefault());
             }
         }
 
@@ -317,26 +261,18 @@ namespace SdlUtils
         {
             get
             {
-                if (mSellingOptions == null)
-                {
-                    mSellingOptions = LoadList("SELECT POSCommentID, POSComment, Price, Quantity, GroupID, ProductID, OnlineModifierDescription, IsActive FROM SdlPOSComments",
-                        (db, r) => new SellingOptionsModel
-                        {
-                            CommentID = db.SQLGetId(r, 0),
-                            Comment = db.SQLGetString(r, 1),
-                            Price = db.SQLGetDecimal(r, 2),
-                            Quantity = db.SQLGetDecimal(r, 3),
-                            GroupID = db.SQLGetId(r, 4),
-                            ProductID = db.SQLGetId(r, 5),
-                            OnlineModifierDescription = db.SQLGetString(r, 6),
-                            IsActive = db.SQLGetBoolean(r, 7)
-                        });
-                }
-                return mSellingOptions;
-            }
-            set
-            {
-                mSellingOptions = value;
+                return cached(ref mSellingOptions, () => LoadList("SELECT POSCommentID, POSComment, Price, Quantity, GroupID, ProductID, OnlineModifierDescription, IsActive FROM SdlPOSComments",
+                    (db, r) => new SellingOptionsModel
+                    {
+                        CommentID = db.SQLGetId(r, 0),
+                        Comment = db.SQLGetString(r, 1),
+                        Price = db.SQLGetDecimal(r, 2),
+                        Quantity = db.SQLGetDecimal(r, 3),
+                        GroupID = db.SQLGetId(r, 4),
+                        ProductID = db.SQLGetId(r, 5),
+                        OnlineModifierDescription = db.SQLGetString(r, 6),
+                        IsActive = db.SQLGetBoolean(r, 7)
+                    }));
             }
         }
 
@@ -345,24 +281,16 @@ namespace SdlUtils
         {
             get
             {
-                if (mSalesSubCategories == null)
-                {
-                    mSalesSubCategories = LoadList("SELECT SalesSubCategoryID, Name, Description, SalesProductTypeID, OnlineOrderingDisplayIndex, IsActive FROM SdlSalesSubCategories",
-                        (db, r) => new SalesSubCategoryModel
-                        {
-                            SalesSubCategoryID = db.SQLGetId(r, 0),
-                            Name = db.SQLGetString(r, 1),
-                            Description = db.SQLGetString(r, 2),
-                            SalesProductTypeID = db.SQLGetId(r, 3),
-                            OnlineOrderingDisplayIndex = db.SQLGetId(r, 4),
-                            IsActive = db.SQLGetBoolean(r, 5)
-                        });
-                }
-                return mSalesSubCategories;
-            }
-            set
-            {
-                mSalesSubCategories = value;
+                return cached(ref mSalesSubCategories, () => LoadList("SELECT SalesSubCategoryID, Name, Description, SalesProductTypeID, OnlineOrderingDisplayIndex, IsActive FROM SdlSalesSubCategories",
+                    (db, r) => new SalesSubCategoryModel
+                    {
+                        SalesSubCategoryID = db.SQLGetId(r, 0),
+                        Name = db.SQLGetString(r, 1),
+                        Description = db.SQLGetString(r, 2),
+                        SalesProductTypeID = db.SQLGetId(r, 3),
+                        OnlineOrderingDisplayIndex = db.SQLGetId(r, 4),
+                        IsActive = db.SQLGetBoolean(r, 5)
+                    }));
             }
         }
 
@@ -377,28 +305,20 @@ namespace SdlUtils
         {
             get
             {
-                if (mLevies == null)
-                {
-                    mLevies = LoadList("SELECT L.LevyID, L.VenueID, L.Name, L.Description, L.Amount, L.AmountType, L.AccomOnly, L.IsActive, L.ESDTaxCategoryCode, " +
-                        "(SELECT COUNT(*) FROM SdTransactions T WHERE T.LevyID=L.LevyID) FROM SdlLevies L", (db, r) => new LevyInfo
-                        {
-                            mLevyID = db.SQLGetId(r, 0),
-                            mVenueID = db.SQLGetId(r, 1),
-                            mName = db.SQLGetString(r, 2),
-                            mDescription = db.SQLGetString(r, 3),
-                            mAmount = (double)db.SQLGetDecimal(r, 4),
-                            mAmountType = (LevyAmountTypes)db.SQLGetId(r, 5),
-                            mAccomOnly = db.SQLGetBoolean(r, 6),
-                            mIsActive = db.SQLGetBoolean(r, 7),
-                            mESDTaxCategoryCode = db.SQLGetString(r, 8),
-                            mTransExist = db.SQLGetId(r, 9) > 0
-                        });
-                }
-                return mLevies;
-            }
-            set
-            {
-                mLevies = value;
+                return cached(ref mLevies, () => LoadList("SELECT L.LevyID, L.VenueID, L.Name, L.Description, L.Amount, L.AmountType, L.AccomOnly, L.IsActive, L.ESDTaxCategoryCode, " +
+                    "(SELECT COUNT(*) FROM SdTransactions T WHERE T.LevyID=L.LevyID) FROM SdlLevies L", (db, r) => new LevyInfo
+                    {
+                        mLevyID = db.SQLGetId(r, 0),
+                        mVenueID = db.SQLGetId(r, 1),
+                        mName = db.SQLGetString(r, 2),
+                        mDescription = db.SQLGetString(r, 3),
+                        mAmount = (double)db.SQLGetDecimal(r, 4),
+                        mAmountType = (LevyAmountTypes)db.SQLGetId(r, 5),
+                        mAccomOnly = db.SQLGetBoolean(r, 6),
+                        mIsActive = db.SQLGetBoolean(r, 7),
+                        mESDTaxCategoryCode = db.SQLGetString(r, 8),
+                        mTransExist = db.SQLGetId(r, 9) > 0
+                    }));
             }
         }
 
@@ -407,26 +327,18 @@ namespace SdlUtils
         {
             get
             {
-                if (mTaxes == null)
-                {
-                    mTaxes = LoadList("SELECT TaxID, Name, Percentage, RuleDays, RulePercentage, RuleActive, RuleInclPackages, IsActive FROM SdlTaxes",
-                        (db, r) => new TaxInfo
-                        {
-                            mTaxID = db.SQLGetId(r, 0),
-                            mName = db.SQLGetString(r, 1),
-                            mPercentage = (double)db.SQLGetDecimal(r, 2),
-                            mRuleDays = db.SQLGetId(r, 3),
-                            mRulePercentage = (double)db.SQLGetDecimal(r, 4),
-                            mRuleActive = db.SQLGetBoolean(r, 5),
-                            mRuleInclPackages = db.SQLGetBoolean(r, 6),
-                            mIsActive = db.SQLGetBoolean(r, 7)
-                        });
-                }
-                return mTaxes;
-            }
-            set
-            {
-                mTaxes = value;
+                return cached(ref mTaxes, () => LoadList("SELECT TaxID, Name, Percentage, RuleDays, RulePercentage, RuleActive, RuleInclPackages, IsActive FROM SdlTaxes",
+                    (db, r) => new TaxInfo
+                    {
+                        mTaxID = db.SQLGetId(r, 0),
+                        mName = db.SQLGetString(r, 1),
+                        mPercentage = (double)db.SQLGetDecimal(r, 2),
+                        mRuleDays = db.SQLGetId(r, 3),
+                        mRulePercentage = (double)db.SQLGetDecimal(r, 4),
+                        mRuleActive = db.SQLGetBoolean(r, 5),
+                        mRuleInclPackages = db.SQLGetBoolean(r, 6),
+                        mIsActive = db.SQLGetBoolean(r, 7)
+                    }));
             }
         }
 
@@ -435,25 +347,17 @@ namespace SdlUtils
         {
             get
             {
-                if (mSalesProductTypes == null)
-                {
-                    mSalesProductTypes = LoadList("SELECT SalesProductTypeID, Name, Description, IsActive, BlockPOS, VenueID, IsReturnedCategory FROM SdlSalesProductTypes",
-                        (db, r) => new SalesProductTypeModel
-                        {
-                            SalesProductTypeID = db.SQLGetId(r, 0),
-                            Name = db.SQLGetString(r, 1),
-                            Description = db.SQLGetString(r, 2),
-                            IsActive = db.SQLGetBoolean(r, 3),
-                            BlockPOS = db.SQLGetBoolean(r, 4),
-                            VenueID = db.SQLGetId(r, 5),
-                            IsReturnedCategory = db.SQLGetBoolean(r, 6)
-                        });
-                }
-                return mSalesProductTypes;
-            }
-            set
-            {
-                mSalesProductTypes = value;
+                return cached(ref mSalesProductTypes, () => LoadList("SELECT SalesProductTypeID, Name, Description, IsActive, BlockPOS, VenueID, IsReturnedCategory FROM SdlSalesProductTypes",
+                    (db, r) => new SalesProductTypeModel
+                    {
+                        SalesProductTypeID = db.SQLGetId(r, 0),
+                        Name = db.SQLGetString(r, 1),
+                        Description = db.SQLGetString(r, 2),
+                        IsActive = db.SQLGetBoolean(r, 3),
+                        BlockPOS = db.SQLGetBoolean(r, 4),
+                        VenueID = db.SQLGetId(r, 5),
+                        IsReturnedCategory = db.SQLGetBoolean(r, 6)
+                    }));
             }
         }
 
@@ -462,31 +366,23 @@ namespace SdlUtils
         {
             get
             {
-                if (mProductTypes == null)
-                {
-                    mProductTypes = LoadList("SELECT ProductTypeID, ProductTypeType, VenueID, IsActive, Printer, Name, Description, BlockPOS, DateCreated, " +
-                        "SalesDepartments, StorageAreas, IsMiniBar, IsReturnedCategory FROM SdlProductTypes", (db, r) => new SdhProductTypeModel
-                        {
-                            ProductTypeID = db.SQLGetId(r, 0),
-                            ProductTypeType = (ProductTypeTypes)db.SQLGetId(r, 1),
-                            VenueID = db.SQLGetId(r, 2),
-                            IsActive = db.SQLGetBoolean(r, 3),
-                            Printer = db.SQLGetString(r, 4),
-                            Name = db.SQLGetString(r, 5),
-                            Description = db.SQLGetString(r, 6),
-                            BlockPOS = db.SQLGetBoolean(r, 7),
-                            DateCreated = db.SQLGetDateTime(r, 8),
-                            SalesDepartments = ToIDList(db.SQLGetString(r, 9)),
-                            StorageAreas = ToIDList(db.SQLGetString(r, 10)),
-                            IsMiniBar = db.SQLGetBoolean(r, 11),
-                            IsReturnedCategory = db.SQLGetBoolean(r, 12)
-                        });
-                }
-                return mProductTypes;
-            }
-            set
-            {
-                mProductTypes = value;
+                return cached(ref mProductTypes, () => LoadList("SELECT ProductTypeID, ProductTypeType, VenueID, IsActive, Printer, Name, Description, BlockPOS, DateCreated, " +
+                    "SalesDepartments, StorageAreas, IsMiniBar, IsReturnedCategory FROM SdlProductTypes", (db, r) => new SdhProductTypeModel
+                    {
+                        ProductTypeID = db.SQLGetId(r, 0),
+                        ProductTypeType = (ProductTypeTypes)db.SQLGetId(r, 1),
+                        VenueID = db.SQLGetId(r, 2),
+                        IsActive = db.SQLGetBoolean(r, 3),
+                        Printer = db.SQLGetString(r, 4),
+                        Name = db.SQLGetString(r, 5),
+                        Description = db.SQLGetString(r, 6),
+                        BlockPOS = db.SQLGetBoolean(r, 7),
+                        DateCreated = db.SQLGetDateTime(r, 8),
+                        SalesDepartments = ToIDList(db.SQLGetString(r, 9)),
+                        StorageAreas = ToIDList(db.SQLGetString(r, 10)),
+                        IsMiniBar = db.SQLGetBoolean(r, 11),
+                        IsReturnedCategory = db.SQLGetBoolean(r, 12)
+                    }));
             }
         }
 
@@ -495,20 +391,12 @@ namespace SdlUtils
         {
             get
             {
-                if (mStorageAreas == null)
+                return cached(ref mStorageAreas, () => LoadList("SELECT AreaID, Name, IsActive FROM SdlStorageAreas", (db, r) => new StorageAreaModel
                 {
-                    mStorageAreas = LoadList("SELECT AreaID, Name, IsActive FROM SdlStorageAreas", (db, r) => new StorageAreaModel
-                    {
-                        AreaID = db.SQLGetId(r, 0),
-                        Name = db.SQLGetString(r, 1),
-                        IsActive = db.SQLGetBoolean(r, 2)
-                    });
-                }
-                return mStorageAreas;
-            }
-            set
-            {
-                mStorageAreas = value;
+                    AreaID = db.SQLGetId(r, 0),
+                    Name = db.SQLGetString(r, 1),
+                    IsActive = db.SQLGetBoolean(r, 2)
+                }));
             }
         }
 
@@ -549,10 +437,6 @@ namespace SdlUtils
                 }
                 return mCountries;
             }
-            set
-            {
-                mCountries = value;
-            }
         }
 
         /// <summary>SdAccounts (of the shared database).</summary>
@@ -560,21 +444,13 @@ namespace SdlUtils
         {
             get
             {
-                if (mAccounts == null)
+                return cached(ref mAccounts, () => LoadList("SELECT AccountID, Name, AccountTypeID, IsActive FROM " + GetSharedTableName("SdAccounts"), (db, r) => new AccountsStruct
                 {
-                    mAccounts = LoadList("SELECT AccountID, Name, AccountTypeID, IsActive FROM " + GetSharedTableName("SdAccounts"), (db, r) => new AccountsStruct
-                    {
-                        mAccountID = db.SQLGetId(r, 0),
-                        mName = db.SQLGetString(r, 1),
-                        mAccountTypeID = db.SQLGetId(r, 2),
-                        mIsActive = db.SQLGetBoolean(r, 3)
-                    });
-                }
-                return mAccounts;
-            }
-            set
-            {
-                mAccounts = value;
+                    mAccountID = db.SQLGetId(r, 0),
+                    mName = db.SQLGetString(r, 1),
+                    mAccountTypeID = db.SQLGetId(r, 2),
+                    mIsActive = db.SQLGetBoolean(r, 3)
+                }));
             }
         }
 
@@ -583,23 +459,15 @@ namespace SdlUtils
         {
             get
             {
-                if (mLuLookupTitles == null)
+                return cached(ref mLuLookupTitles, () => new SdlLookup
                 {
-                    mLuLookupTitles = new SdlLookup
+                    List = LoadList("SELECT TitleID, Name, IsActive FROM " + GetSharedTableName("SdlTitles") + " ORDER BY Name", (db, r) => new SdlLookupElement
                     {
-                        List = LoadList("SELECT TitleID, Name, IsActive FROM " + GetSharedTableName("SdlTitles") + " ORDER BY Name", (db, r) => new SdlLookupElement
-                        {
-                            ID = db.SQLGetId(r, 0),
-                            name = db.SQLGetString(r, 1),
-                            IsActive = db.SQLGetBoolean(r, 2)
-                        })
-                    };
-                }
-                return mLuLookupTitles;
-            }
-            set
-            {
-                mLuLookupTitles = value;
+                        ID = db.SQLGetId(r, 0),
+                        name = db.SQLGetString(r, 1),
+                        IsActive = db.SQLGetBoolean(r, 2)
+                    })
+                });
             }
         }
 
@@ -610,16 +478,8 @@ namespace SdlUtils
         {
             get
             {
-                if (mDefaultScaleProductID == null)
-                {
-                    mDefaultScaleProductID = Math.Max(0, LoadList("SELECT DefaultScaleProductID FROM SdVenues WHERE VenueID=@VenueID",
-                        (db, r) => db.SQLGetId(r, 0), ("@VenueID", Settings.Current.VenueID)).FirstOrDefault());
-                }
-                return mDefaultScaleProductID.Value;
-            }
-            set
-            {
-                mDefaultScaleProductID = value;
+                return cached(ref mDefaultScaleProductID, () => (int?)Math.Max(0, LoadList("SELECT DefaultScaleProductID FROM SdVenues WHERE VenueID=@VenueID",
+                    (db, r) => db.SQLGetId(r, 0), ("@VenueID", Settings.Current.VenueID)).FirstOrDefault())).Value;
             }
         }
 
@@ -704,6 +564,16 @@ namespace SdlUtils
         internal static List<int> ToIDList(string pList)
         {
             return (pList ?? "").Split(',').Select(s => int.TryParse(s.Trim(), out int lID) ? lID : 0).Where(i => i != 0).ToList();
+        }
+
+        /// <summary>pValue, first loaded through pLoad when it is null.</summary>
+        private static T cached<T>(ref T pValue, Func<T> pLoad)
+        {
+            if (pValue == null)
+            {
+                pValue = pLoad();
+            }
+            return pValue;
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using Infrastructure.Common.Models;
 using Logging;
 using System;
 using System.Data;
-using System.Data.Common;
 using System.Linq;
 
 namespace SdlUtils
@@ -41,9 +40,7 @@ namespace SdlUtils
                 {
                     if (pContact.ContactID <= 0)
                     {
-                        lDB.CreateCommand("SELECT MAX(ContactID) FROM " + lTable);
-                        using (DbDataReader lReader = lDB.ExecuteReader())
-                            pContact.ContactID = Math.Max(lReader.Read() ? lDB.SQLGetId(lReader, 0) : 0, 0) + 1;
+                        pContact.ContactID = Math.Max(SdlCache.LoadList("SELECT MAX(ContactID) FROM " + lTable, lDB, null, (db, r) => db.SQLGetId(r, 0)).FirstOrDefault(), 0) + 1;
                         lDB.CreateCommand("INSERT INTO " + lTable + " (ContactID, TitleID, Firstname, Lastname, TelNumberCell, EmailAddress, PersonalAuth, GuestConsent) " +
                                           "VALUES (@ContactID, @TitleID, @Firstname, @Lastname, @TelNumberCell, @EmailAddress, @PersonalAuth, @GuestConsent)");
                     }

@@ -6,6 +6,7 @@ using Logging;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Linq;
 
 namespace SdlUtils
 {
@@ -46,10 +47,7 @@ namespace SdlUtils
                 string lMemoryKey = SdlCache.mStrDBConnectionString + "|" + pSequenceName;
                 lock (mLock)
                 {
-                    pDB.CreateCommand("SELECT MAX(" + lKey + ") FROM " + pSequenceName, pDBTran);
-                    int lNext;
-                    using (DbDataReader lReader = pDB.ExecuteReader())
-                        lNext = Math.Max(lReader.Read() ? pDB.SQLGetId(lReader, 0) : 0, 0) + 1;
+                    int lNext = Math.Max(SdlCache.LoadList("SELECT MAX(" + lKey + ") FROM " + pSequenceName, pDB, pDBTran, (db, r) => db.SQLGetId(r, 0)).FirstOrDefault(), 0) + 1;
                     if (mLastValues.TryGetValue(lMemoryKey, out int lLast) && lLast >= lNext)
                         lNext = lLast + 1;
                     mLastValues[lMemoryKey] = lNext;

@@ -74,7 +74,7 @@ namespace HostedServer
             if (!isVenue(pQuery))
                 throw new InvalidOperationException("Unknown NightsBridge id");
             return ReservationsController.LoadInHouseReservationsForPOS().GroupBy(r => r.ResID)
-                .Select(g => new NightsBridgeReservation { BookingID = g.Key, GuestName = g.First().Name, Room = g.First().Room }).ToList();
+                .Select(g => new NightsBridgeReservation { BookingID = g.Key, GuestName = g.First().Name }).ToList();
         }
 
         /// <summary>Books a posted tab's lines to the reservation of the booking, once per receipt.</summary>

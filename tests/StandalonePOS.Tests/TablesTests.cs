@@ -321,7 +321,7 @@ namespace StandalonePOS.Tests
             TestDatabase.Exec("UPDATE SdTransactions SET MonthEndID=3 WHERE TransactionID=" + lCoke);
             Assert.False(TablesController.MayReinstateTable(lTab));
             TestDatabase.Exec("UPDATE SdlInterfaces SET ESDActive=1");
-            SdlCache.Interfaces = null;
+            SdlCache.ResetAll();
             Assert.False(TablesController.MayReinstateTable(lOther));
         }
 

@@ -10,10 +10,6 @@ namespace Infrastructure.Common.Models
     /// </summary>
     public class SdhInvoiceModel
     {
-        public SdhInvoiceModel()
-        {
-        }
-
         public SdhInvoiceModel(int pVenueID)
         {
             VenueID = pVenueID;
@@ -156,10 +152,6 @@ namespace Infrastructure.Common.Models
     /// </summary>
     public class SdhReservationModel
     {
-        public SdhReservationModel()
-        {
-        }
-
         public SdhReservationModel(int pVenueID)
         {
             VenueID = pVenueID;
