@@ -15,7 +15,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         /// <summary>Queues a docket job with every field of pData.</summary>
         public static bool Process(DocketModel pData, bool pIsStandalone = false)
         {
-            var queueItem = new QueueItemController
+            var lQueueItem = new QueueItemController
             {
                 QueueID = -1,
                 SlipType = SlipTypes.Docket,
@@ -35,7 +35,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                 IsStandalone = pIsStandalone
             };
 
-            return queueItem.Save();
+            return lQueueItem.Save();
         }
 
         /// <summary>
@@ -48,24 +48,24 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                 return null;
 
             // An invoice's docket lists the invoice's lines and is logged against their tab.
-            var lines = POSSlipBuilder.Unformatted.DocketSlip.LoadLines(pItem.PosTabID, pItem.InvoiceID);
-            int posTabID = pItem.InvoiceID > 0 ? (lines.Count > 0 ? lines[0].PosTabID : -1) : pItem.PosTabID;
-            var posTab = TablesController.Load(posTabID);
-            if (posTab.PosTabID <= 0 || (posTab.IsDeleted && !pItem.ShowDeletedTables))
+            var lLines = POSSlipBuilder.Unformatted.DocketSlip.LoadLines(pItem.PosTabID, pItem.InvoiceID);
+            int lPosTabID = pItem.InvoiceID > 0 ? (lLines.Count > 0 ? lLines[0].PosTabID : -1) : pItem.PosTabID;
+            var lPosTab = TablesController.Load(lPosTabID);
+            if (lPosTab.PosTabID <= 0 || (lPosTab.IsDeleted && !pItem.ShowDeletedTables))
                 return null;
 
-            var terminal = SdlUtils.SdhTerminal.Load(pItem.POSTerminalID);
+            var lTerminal = SdlUtils.SdhTerminal.Load(pItem.POSTerminalID);
 
             return new DocketConstructionData
             {
-                PosTab = posTab,
-                TableName = posTab.Name,
-                BalanceDue = pItem.InvoiceID > 0 ? lines.Sum(L => L.Amount) : TablesController.GetTabBalanceFromDatabase(posTabID),
+                PosTab = lPosTab,
+                TableName = lPosTab.Name,
+                BalanceDue = pItem.InvoiceID > 0 ? lLines.Sum(L => L.Amount) : TablesController.GetTabBalanceFromDatabase(lPosTabID),
                 ActiveUserID = pItem.UserID,
                 SupervisorID = pItem.SupervisorID,
-                PrinterName = terminal != null ? terminal.Printer : "",
+                PrinterName = lTerminal != null ? lTerminal.Printer : "",
                 UserName = (pItem.UserFirstName + " " + pItem.UserLastName).Trim(),
-                Lines = lines
+                Lines = lLines
             };
         }
     }

@@ -16,7 +16,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         /// <summary>Queues a payout job for the payout lines of pData.</summary>
         public static bool Process(PayoutPrintModel pData, bool pIsStandalone = false)
         {
-            var queueItem = new QueueItemController
+            var lQueueItem = new QueueItemController
             {
                 QueueID = -1,
                 SlipType = SlipTypes.Payout,
@@ -28,19 +28,19 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                 IsStandalone = pIsStandalone
             };
 
-            return queueItem.Save();
+            return lQueueItem.Save();
         }
 
         /// <summary>The payout slips of a queued job (at least one), typed Payout.</summary>
         public static List<SlipData> GetSlips(IPayout pItem)
         {
-            var posTerminalInformation = SdlUtils.SdhTerminal.Load(pItem.POSTerminalID);
+            var lPosTerminalInformation = SdlUtils.SdhTerminal.Load(pItem.POSTerminalID);
 
-            var payoutSlip = PayoutSlip.GetPayoutSlip(pItem.TransactionIDs, pItem.UserID, posTerminalInformation);
-            payoutSlip.PrintRaw = pItem.PrintRaw;
-            payoutSlip.SlipType = SlipTypes.Payout;
+            var lPayoutSlip = PayoutSlip.GetPayoutSlip(pItem.TransactionIDs, pItem.UserID, lPosTerminalInformation);
+            lPayoutSlip.PrintRaw = pItem.PrintRaw;
+            lPayoutSlip.SlipType = SlipTypes.Payout;
 
-            return new List<SlipData> { payoutSlip };
+            return new List<SlipData> { lPayoutSlip };
         }
     }
 }
