@@ -1,5 +1,6 @@
 using Infrastructure.Common.Models;
 using SdlUtils;
+using StandalonePOS.Controllers;
 using StandalonePOS.Controllers.Sync_Controllers.Sync_Models;
 using StandalonePOS.Controllers.SyncControllers;
 using Newtonsoft.Json;
@@ -113,6 +114,7 @@ namespace StandalonePOS.Tests
             TestDatabase.Exec("INSERT INTO SdPosTabs (PosTabID, Name) VALUES (42, 'Another terminal''s')");
             TestDatabase.Create();
             closedTab42();
+            ActivityLogsController.AddPosActivity("Float counted", -1, 22);
 
             using (var lServer = new HostedServerProcess(lHosted))
             {
@@ -120,7 +122,10 @@ namespace StandalonePOS.Tests
                 string lSynced = TestDatabase.Scalar("SELECT PosSyncedDate FROM SdPosTabs");
                 Assert.NotEqual("", lSynced);
                 Assert.Equal("0", TestDatabase.Scalar("SELECT COUNT(*) FROM SdTransactions WHERE PosSyncedDate IS NULL"));
-                Assert.Equal(lSynced, TestDatabase.Scalar("SELECT PosSyncedDate FROM SdActivities"));
+                Assert.Equal(lSynced, TestDatabase.Scalar("SELECT PosSyncedDate FROM SdActivities WHERE Tag=42"));
+                // The untagged activity is stamped too, so the next tick has nothing to send.
+                Assert.Equal("0", TestDatabase.Scalar("SELECT COUNT(*) FROM SdActivities WHERE PosSyncedDate IS NULL"));
+                Assert.False(await SyncUp.SyncUpLocal.SyncTimerData(lServer.Url));
 
                 // Sent again, as when the answer was lost: the hosted side keeps its one copy and
                 // answers with its first date.
@@ -133,7 +138,7 @@ namespace StandalonePOS.Tests
             string lNewID = TestDatabase.Scalar("SELECT PosTabID FROM SdPosTabs WHERE StandalonePosTabID=42");
             Assert.Equal(("1", "43"), (TestDatabase.Scalar("SELECT COUNT(*) FROM SdPosTabs WHERE StandalonePosTabID=42"), lNewID));
             Assert.Equal("2", TestDatabase.Scalar("SELECT COUNT(*) FROM SdTransactions WHERE StandalonePosTabID=42 AND PosTabID=" + lNewID));
-            Assert.Equal("Table : T1 - Closed", TestDatabase.Scalar("SELECT Description FROM SdActivities"));
+            Assert.Equal("Table : T1 - Closed,Float counted", TestDatabase.Scalar("SELECT group_concat(Description) FROM (SELECT Description FROM SdActivities ORDER BY ActivityID)"));
             Assert.Equal("2", TestDatabase.Scalar("SELECT COUNT(*) FROM SxInvoiceTransaction"));
         }
 

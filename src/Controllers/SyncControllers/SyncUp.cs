@@ -729,10 +729,10 @@ namespace StandalonePOS.Controllers.SyncControllers
                             string sql = "UPDATE SdActivities SET PosSyncedDate=@PosSyncDate WHERE (PosSyncedDate IS NULL OR CAST(PosSyncedDate AS date) = CAST('" + SqlDateTime.MinValue.Value.Date.ToString() + "' AS date))" +
                                          " AND ActivityID=" + A.ActivityID.ToString();
 
-                            // Example: with tags 12 and 15 the clause is "AND Tag NOT IN (12,
-                            // 15)". Because NULL NOT IN (...) is not true in SQL, untagged
-                            // activities are then also left unmarked in this call.
-                            if (!string.IsNullOrEmpty(excludeString)) sql += " AND Tag NOT IN (" + excludeString + ")";
+                            // Example: with tags 12 and 15 the clause is "AND (Tag IS NULL OR Tag
+                            // NOT IN (12, 15))". NULL NOT IN (...) is not true in SQL, so the IS NULL
+                            // test is what marks the untagged activities.
+                            if (!string.IsNullOrEmpty(excludeString)) sql += " AND (Tag IS NULL OR Tag NOT IN (" + excludeString + "))";
 
                             using (IDatabase DB = DatabaseHandler.GetDatabaseHandler())
                             {
