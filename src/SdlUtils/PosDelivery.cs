@@ -35,17 +35,23 @@ namespace SdlUtils
         /// <summary>A tab's delivery with its contact; a new one (DeliveryID -1) for the tab when it has none.</summary>
         public static PosDeliveryModel LoadByPosTabID(int pPosTabID)
         {
-            PosDeliveryModel lDelivery = SdlCache.LoadList("SELECT DeliveryID, PosTabID, ContactID, DateCreated, SpecialRequirements FROM SdPosDeliveries " +
-                "WHERE PosTabID=@ID ORDER BY DateCreated DESC", (db, r) => new PosDeliveryModel
+            PosDeliveryModel lDelivery = loadDeliveries("PosTabID=@ID", pPosTabID).FirstOrDefault() ?? new PosDeliveryModel { DeliveryID = -1, PosTabID = pPosTabID, ContactID = -1, SpecialRequirements = "" };
+            lDelivery.Contact = GetDeliveryContact(lDelivery.ContactID);
+            return lDelivery;
+        }
+
+        /// <summary>The deliveries that pWhere (with its @ID set to pID) selects, newest first.</summary>
+        private static List<PosDeliveryModel> loadDeliveries(string pWhere, int pID)
+        {
+            return SdlCache.LoadList("SELECT DeliveryID, PosTabID, ContactID, DateCreated, SpecialRequirements FROM SdPosDeliveries " +
+                "WHERE " + pWhere + " ORDER BY DateCreated DESC", (db, r) => new PosDeliveryModel
                 {
                     DeliveryID = db.SQLGetId(r, 0),
                     PosTabID = db.SQLGetId(r, 1),
                     ContactID = db.SQLGetId(r, 2),
                     DateCreated = db.SQLGetDateTime(r, 3),
                     SpecialRequirements = db.SQLGetString(r, 4)
-                }, ("@ID", pPosTabID)).FirstOrDefault() ?? new PosDeliveryModel { DeliveryID = -1, PosTabID = pPosTabID, ContactID = -1, SpecialRequirements = "" };
-            lDelivery.Contact = GetDeliveryContact(lDelivery.ContactID);
-            return lDelivery;
+                }, ("@ID", pID));
         }
 
         /// <summary>The contacts not blocked from the POS whose names and cell number start with the criteria's, by name.</summary>

@@ -50,7 +50,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                         POSTerminalID = lDB.SQLGetId(lReader, lIndex++);
                         SlipType = (SlipTypes)lDB.SQLGetId(lReader, lIndex++);
                         DateQueued = lDB.SQLGetDateTime(lReader, lIndex++);
-                        TransactionIDs = idList(lDB.SQLGetString(lReader, lIndex++));
+                        TransactionIDs = SdlCache.ToIDList(lDB.SQLGetString(lReader, lIndex++));
                         CashupID = lDB.SQLGetId(lReader, lIndex++);
                         ReservationID = lDB.SQLGetId(lReader, lIndex++);
                         AccountName = lDB.SQLGetString(lReader, lIndex++);
@@ -70,7 +70,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                         CMUserID = lDB.SQLGetId(lReader, lIndex++);
                         CMStartDate = lDB.SQLGetDateTime(lReader, lIndex++);
                         CMEndDate = lDB.SQLGetDateTime(lReader, lIndex++);
-                        CMSummaryUserIDs = idList(lDB.SQLGetString(lReader, lIndex++));
+                        CMSummaryUserIDs = SdlCache.ToIDList(lDB.SQLGetString(lReader, lIndex++));
                         CMCashupDate = lDB.SQLGetDateTime(lReader, lIndex++);
                         IsStandalone = lDB.SQLGetBoolean(lReader, lIndex);
                     }
@@ -215,11 +215,6 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         private static string idText(List<int> pIDs)
         {
             return pIDs == null ? null : string.Join(",", pIDs);
-        }
-
-        private static List<int> idList(string pText)
-        {
-            return pText.Split(',').Where(S => S.Length > 0).Select(int.Parse).ToList();
         }
     }
 }
