@@ -5,6 +5,7 @@ using Infrastructure.Common.Models;
 using Infrastructure.Common.Structs;
 using Infrastructure.Common.Utilities;
 using Logging;
+using LordaliaLibrary.Base;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -26,7 +27,7 @@ namespace SdlUtils
         /// <summary>True when the user has lines not cashed up yet.</summary>
         public static bool AnyOutstandingCashups(int pUserID)
         {
-            return SdlCache.LoadList("SELECT COUNT(*) FROM SdTransactions T" + cOutstanding, (db, r) => db.SQLGetId(r, 0), ("@UserID", pUserID)).FirstOrDefault() > 0;
+            return Utils.CountRows("SdTransactions T", cOutstanding, null, ("@UserID", pUserID)) > 0;
         }
 
         /// <summary>

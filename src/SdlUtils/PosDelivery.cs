@@ -5,6 +5,7 @@ using Infrastructure.Common.Models;
 using Infrastructure.Common.Structs;
 using Infrastructure.Common.Utilities;
 using Logging;
+using LordaliaLibrary.Base;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -79,7 +80,7 @@ namespace SdlUtils
         {
             try
             {
-                int lDeliveryID = pDelivery.DeliveryID > 0 ? pDelivery.DeliveryID : LoadByPosTabID(pDelivery.PosTabID).DeliveryID;
+                int lDeliveryID = pDelivery.DeliveryID > 0 ? pDelivery.DeliveryID : loadDeliveries("PosTabID=@ID", pDelivery.PosTabID).Select(d => d.DeliveryID).FirstOrDefault();
                 using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
                 {
                     if (lDeliveryID <= 0)
@@ -95,7 +96,7 @@ namespace SdlUtils
                     }
                     lDB.AddParameter("@DeliveryID", DbType.Int32, lDeliveryID, ParameterDirection.Input);
                     lDB.AddParameter("@PosTabID", DbType.Int32, pDelivery.PosTabID, ParameterDirection.Input);
-                    lDB.AddParameter("@ContactID", DbType.Int32, pDelivery.ContactID > 0 ? pDelivery.ContactID : (object)null, ParameterDirection.Input);
+                    lDB.AddParameter("@ContactID", DbType.Int32, Utils.SQLSetIdPar(pDelivery.ContactID), ParameterDirection.Input);
                     lDB.AddParameter("@SpecialRequirements", DbType.String, pDelivery.SpecialRequirements ?? "", ParameterDirection.Input);
                     return lDB.ExecuteNonQuery() > 0 ? lDeliveryID : -1;
                 }

@@ -64,11 +64,9 @@ namespace SdlUtils
                 SdlAccountModel lAccount = pPosTab.PosTabID <= 0 ? null : GetStaffAccount(pPosTab.PosTabID, pPosTab.AccountID);
                 if (lAccount == null)
                     return false;
-                var lTranIDs = SdlCache.LoadList("SELECT TransactionID FROM SdTransactions WHERE PosTabID=@ID AND Cancel_TransactionID IS NULL AND ProductID > 0 " +
-                    "AND LevyID IS NULL AND PaymentTypeID IS NULL AND ExpenseTypeID IS NULL AND POSRateRuleID IS NULL AND Amount > 0", (db, r) => db.SQLGetId(r, 0), ("@ID", pPosTab.PosTabID));
-                foreach (int lTranID in lTranIDs)
+                foreach (SdhTransactionModel lTran in SdhTransaction.LoadPosTableTransactions(pPosTab.PosTabID).Where(t => t.ProductID > 0 && t.LevyID <= 0
+                    && t.PaymentTypeID <= 0 && t.ExpenseTypeID <= 0 && t.POSRateRuleID <= 0 && t.Amount > 0))
                 {
-                    SdhTransactionModel lTran = SdhTransaction.Load(lTranID);
                     decimal lAmount = GetStaffAmount(SdhProduct.GetProduct(lTran.ProductID), lTran.Amount, lTran.Quantity, lTran.StorageAreaID, lAccount);
                     if (lAmount == lTran.Amount)
                         continue;

@@ -4,6 +4,7 @@ using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Infrastructure.Common.Utilities;
 using Logging;
+using LordaliaLibrary.Base;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -29,7 +30,7 @@ namespace SdlUtils
                     DbTransaction lDBTran = lDB.BeginTransaction();
                     lDB.CreateCommand("INSERT INTO SdInvoices (AccountID, UserID, DateCreated, Comments, BuyerAddress, BuyerLPONumber, BuyerRegName, BuyerTaxAccName, BuyerTPIN, IsCancelled) " +
                                       "VALUES (@AccountID, @UserID, @DateCreated, @Comments, @BuyerAddress, @BuyerLPONumber, @BuyerRegName, @BuyerTaxAccName, @BuyerTPIN, @IsCancelled)", lDBTran);
-                    lDB.AddParameter("@AccountID", DbType.Int32, pInvoice.AccountID > 0 ? pInvoice.AccountID : (object)null, ParameterDirection.Input);
+                    lDB.AddParameter("@AccountID", DbType.Int32, Utils.SQLSetIdPar(pInvoice.AccountID), ParameterDirection.Input);
                     lDB.AddParameter("@UserID", DbType.Int32, pUserID, ParameterDirection.Input);
                     lDB.AddParameter("@DateCreated", DbType.DateTime, Methods.GetCurrentDate(), ParameterDirection.Input);
                     lDB.AddParameter("@Comments", DbType.String, pInvoice.Comments, ParameterDirection.Input);

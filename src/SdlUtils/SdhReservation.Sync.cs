@@ -1,5 +1,3 @@
-using System.Linq;
-
 namespace SdlUtils
 {
     public static partial class SdhReservation
@@ -7,7 +5,7 @@ namespace SdlUtils
         /// <summary>True when the reservation is a conference (SdReservations.IsConference).</summary>
         public static bool IsConferenceReservation(int pResID)
         {
-            return SdlCache.LoadList("SELECT IsConference FROM SdReservations WHERE ReservationID=@ReservationID", (db, r) => db.SQLGetBoolean(r, 0), ("@ReservationID", pResID)).FirstOrDefault();
+            return Load(pResID).IsConference;
         }
     }
 }

@@ -1,5 +1,5 @@
 using Infrastructure.Common.Models;
-using System.Linq;
+using LordaliaLibrary.Base;
 
 namespace SdlUtils
 {
@@ -27,8 +27,7 @@ namespace SdlUtils
         /// </summary>
         public static bool CheckReceiptExists(string pReceipt)
         {
-            return SdlCache.LoadList("SELECT COUNT(*) FROM SdTransactions WHERE POSReceipt=@Receipt AND Cancel_TransactionID IS NULL",
-                (db, r) => db.SQLGetId(r, 0), ("@Receipt", pReceipt)).FirstOrDefault() > 0;
+            return Utils.CountRows("SdTransactions", "WHERE POSReceipt=@Receipt AND Cancel_TransactionID IS NULL", null, ("@Receipt", pReceipt)) > 0;
         }
     }
 }

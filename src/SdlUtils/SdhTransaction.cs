@@ -60,10 +60,10 @@ namespace SdlUtils
             return load(" WHERE TransactionID=@TransactionID", pDB, pDBTran, ("@TransactionID", pTransactionID)).FirstOrDefault();
         }
 
-        /// <summary>SELECT ... FROM SdTransactions followed by pSqlTail (a WHERE clause, may start with WITH (NOLOCK) and end in ORDER BY).</summary>
-        public static List<SdhTransactionModel> LoadTransactions(string pSqlTail, IDatabase pDB = null)
+        /// <summary>SELECT ... FROM SdTransactions followed by pSqlTail (a WHERE clause, may start with WITH (NOLOCK) and end in ORDER BY), with its parameters bound.</summary>
+        public static List<SdhTransactionModel> LoadTransactions(string pSqlTail, IDatabase pDB = null, params (string Name, object Value)[] pParams)
         {
-            return load(pSqlTail, pDB, null);
+            return load(pSqlTail, pDB, null, pParams);
         }
 
         /// <summary>The live lines of a tab, oldest first.</summary>
@@ -230,14 +230,13 @@ namespace SdlUtils
         /// <summary>Sets one ID column of a line; pOriginalReservationID is not used.</summary>
         public static bool UpdateID(UpdateType pWhat, int pTranID, int pValue, int pOriginalReservationID)
         {
-            return execute("UPDATE SdTransactions SET " + pWhat + "=@Value WHERE TransactionID=@ID", pTranID, DbType.Int32, pValue > 0 ? pValue : (object)null) > 0;
+            return execute("UPDATE SdTransactions SET " + pWhat + "=@Value WHERE TransactionID=@ID", pTranID, DbType.Int32, Utils.SQLSetIdPar(pValue)) > 0;
         }
 
         /// <summary>True when the line is on an invoice that is not cancelled.</summary>
         public static bool IsInvoiced(int pTranID)
         {
-            return SdlCache.LoadList("SELECT COUNT(*) FROM SxInvoiceTransaction WHERE TransactionID=@ID AND IsCancelled=" + DatabaseHandler.SQLBoolean(false),
-                (db, r) => db.SQLGetId(r, 0), ("@ID", pTranID)).FirstOrDefault() > 0;
+            return Utils.CountRows("SxInvoiceTransaction", "WHERE TransactionID=@ID AND IsCancelled=" + DatabaseHandler.SQLBoolean(false), null, ("@ID", pTranID)) > 0;
         }
 
         /// <summary>The amount of the live refund lines (RefundID) against a line.</summary>

@@ -1,6 +1,6 @@
 using Infrastructure.Common.Structs;
+using LordaliaLibrary.Base;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace SdlUtils
 {
@@ -12,8 +12,7 @@ namespace SdlUtils
         /// <summary>True when the user holds the right.</summary>
         public static bool UserMayExecute(int pUserID, int pSecurityID)
         {
-            return SdlCache.LoadList("SELECT COUNT(*) FROM SxUserAppSecurity WHERE UserID=@UserID AND AppSecuretyID=@SecurityID",
-                (db, r) => db.SQLGetId(r, 0), ("@UserID", pUserID), ("@SecurityID", pSecurityID)).FirstOrDefault() > 0;
+            return Utils.CountRows("SxUserAppSecurity", "WHERE UserID=@UserID AND AppSecuretyID=@SecurityID", null, ("@UserID", pUserID), ("@SecurityID", pSecurityID)) > 0;
         }
 
         /// <summary>Every SxUserAppSecurity row.</summary>

@@ -3,6 +3,7 @@ using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Utilities;
 using Logging;
+using LordaliaLibrary.Base;
 using System;
 using System.Data;
 
@@ -28,7 +29,7 @@ namespace SdlUtils
                     lDB.AddParameter("@Description", DbType.String, pText, ParameterDirection.Input);
                     lDB.AddParameter("@ActionDate", DbType.DateTime, Methods.GetCurrentDate(), ParameterDirection.Input);
                     lDB.AddParameter("@Category", DbType.Int32, (int)pCategory, ParameterDirection.Input);
-                    lDB.AddParameter("@Tag", DbType.Int32, pTag > 0 ? pTag : (object)null, ParameterDirection.Input);
+                    lDB.AddParameter("@Tag", DbType.Int32, Utils.SQLSetIdPar(pTag), ParameterDirection.Input);
                     lDB.ExecuteNonQuery();
                 }
             }

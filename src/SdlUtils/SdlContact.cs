@@ -3,6 +3,7 @@ using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Logging;
+using LordaliaLibrary.Base;
 using System;
 using System.Data;
 using System.Linq;
@@ -50,7 +51,7 @@ namespace SdlUtils
                                           "EmailAddress=@EmailAddress, PersonalAuth=@PersonalAuth, GuestConsent=@GuestConsent WHERE ContactID=@ContactID");
                     }
                     lDB.AddParameter("@ContactID", DbType.Int32, pContact.ContactID, ParameterDirection.Input);
-                    lDB.AddParameter("@TitleID", DbType.Int32, pContact.TitleID > 0 ? pContact.TitleID : (object)null, ParameterDirection.Input);
+                    lDB.AddParameter("@TitleID", DbType.Int32, Utils.SQLSetIdPar(pContact.TitleID), ParameterDirection.Input);
                     lDB.AddParameter("@Firstname", DbType.String, pContact.Firstname ?? "", ParameterDirection.Input);
                     lDB.AddParameter("@Lastname", DbType.String, pContact.Lastname ?? "", ParameterDirection.Input);
                     lDB.AddParameter("@TelNumberCell", DbType.String, pContact.TelNumberCell ?? "", ParameterDirection.Input);

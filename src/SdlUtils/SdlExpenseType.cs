@@ -3,6 +3,7 @@ using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Logging;
+using LordaliaLibrary.Base;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -68,7 +69,7 @@ namespace SdlUtils
                     lDB.AddParameter("@ShowRefund", DbType.Boolean, pExpenseType.ShowAsRefund, ParameterDirection.Input);
                     lDB.AddParameter("@IsCredit", DbType.Boolean, pExpenseType.IsCredit, ParameterDirection.Input);
                     lDB.AddParameter("@IsActive", DbType.Boolean, true, ParameterDirection.Input);
-                    lDB.AddParameter("@TaxID", DbType.Int32, pExpenseType.TaxID > 0 ? pExpenseType.TaxID : (object)null, ParameterDirection.Input);
+                    lDB.AddParameter("@TaxID", DbType.Int32, Utils.SQLSetIdPar(pExpenseType.TaxID), ParameterDirection.Input);
                     lDB.ExecuteNonQuery();
                 }
             }

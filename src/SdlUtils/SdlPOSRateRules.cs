@@ -101,11 +101,10 @@ namespace SdlUtils
                         continue;
                     short lFree = short.TryParse(lRule.ReplaceValue2, out short lValue) && lValue > 0 ? lValue : (short)1;
                     string lScope = lRule.ProductID > 0 ? "ProductID" : lRule.ProductTypeID > 0 ? "CategoryID" : "SubCategoryID";
-                    List<SdhTransactionModel> lLines = SdlCache.LoadList("SELECT TransactionID FROM SdTransactions WHERE PosTabID=@TabID AND Cancel_TransactionID IS NULL " +
+                    List<SdhTransactionModel> lLines = SdhTransaction.LoadTransactions(" WHERE PosTabID=@TabID AND Cancel_TransactionID IS NULL " +
                         "AND POSRateRuleID IS NULL AND (PosRateRuleApplied IS NULL OR PosRateRuleApplied=" + DatabaseHandler.SQLBoolean(false) + ") AND Amount > 0 AND " + lScope +
-                        "=@ScopeID ORDER BY DateCreated, TransactionID", (db, r) => db.SQLGetId(r, 0), ("@TabID", pRules.PosTabID),
-                        ("@ScopeID", lRule.ProductID > 0 ? lRule.ProductID : lRule.ProductTypeID > 0 ? lRule.ProductTypeID : lRule.SubCategoryID))
-                        .Select(id => SdhTransaction.Load(id)).ToList();
+                        "=@ScopeID ORDER BY DateCreated, TransactionID", null, ("@TabID", pRules.PosTabID),
+                        ("@ScopeID", lRule.ProductID > 0 ? lRule.ProductID : lRule.ProductTypeID > 0 ? lRule.ProductTypeID : lRule.SubCategoryID));
                     while (lLines.Sum(t => t.Quantity) >= lBuy)
                     {
                         var lUsed = new List<int>();

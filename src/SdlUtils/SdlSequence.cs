@@ -1,4 +1,3 @@
-using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Utilities;
@@ -33,8 +32,7 @@ namespace SdlUtils
         /// <summary>The next value of a sequence.</summary>
         public static int GetNextValue(string pSequenceName)
         {
-            using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                return GetNextValue(pSequenceName, lDB, null);
+            return GetNextValue(pSequenceName, null, null);
         }
 
         /// <summary>The next value of a sequence, drawn through an open transaction.</summary>

@@ -3,8 +3,6 @@
 // and, under /nightsbridge, a stand-in for the NightsBridge booking system that the library's
 // NightsBridgePosAPI calls. Each answers from the stand-in's own database through the library's
 // data classes; a posted batch is handed on to RemotePOSTransactions.SaveRemotePOSPostedTable.
-using DatabaseHandlers;
-using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Models;
 using Infrastructure.Common.Structs;
@@ -15,8 +13,6 @@ using StandalonePOS.Controllers;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Data;
-using System.Data.Common;
 using System.Linq;
 
 namespace HostedServer
@@ -45,19 +41,11 @@ namespace HostedServer
         /// </summary>
         private static ResponseStruct reverseReceipt(string pReceipt, int pUserID)
         {
-            var lIDs = new List<int>();
-            using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-            {
-                lDB.CreateCommand("SELECT TransactionID FROM SdTransactions WHERE POSReceipt=@Receipt AND Cancel_TransactionID IS NULL");
-                lDB.AddParameter("@Receipt", DbType.String, pReceipt, ParameterDirection.Input);
-                using (DbDataReader lReader = lDB.ExecuteReader())
-                    while (lReader.Read())
-                        lIDs.Add(lDB.SQLGetId(lReader, 0));
-            }
-            if (lIDs.Count == 0)
+            List<SdhTransactionModel> lLines = SdhTransaction.LoadTransactions(" WHERE POSReceipt=@Receipt AND Cancel_TransactionID IS NULL", null, ("@Receipt", pReceipt));
+            if (lLines.Count == 0)
                 return new ResponseStruct { Result = false, CaptionText = "Reverse Receipt", MessageText = "No transactions found for receipt " + pReceipt };
 
-            var lCancelled = SdhTransaction.GetTransactions(lIDs).Select(t => SdhTransaction.CancelTransaction(t, "Receipt " + pReceipt + " reversed", pUserID)).ToList();
+            var lCancelled = lLines.Select(t => SdhTransaction.CancelTransaction(t, "Receipt " + pReceipt + " reversed", pUserID)).ToList();
             return lCancelled.All(c => c)
                 ? new ResponseStruct { Result = true, CaptionText = "Reverse Receipt", MessageText = "" }
                 : new ResponseStruct { Result = false, CaptionText = "Reverse Receipt", MessageText = "Could not reverse receipt " + pReceipt };

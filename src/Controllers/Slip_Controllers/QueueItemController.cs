@@ -2,6 +2,7 @@ using DatabaseHandlers;
 using DatabaseHandlers.DatabaseInterface;
 using Infrastructure.Common.Enums;
 using Infrastructure.Common.Structs;
+using LordaliaLibrary.Base;
 using Logging;
 using Newtonsoft.Json;
 using SdlUtils;
@@ -135,7 +136,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                     lDB.AddParameter("@UserID", DbType.Int32, UserID, ParameterDirection.Input);
                     lDB.AddParameter("@POSTerminalID", DbType.Int32, POSTerminalID, ParameterDirection.Input);
                     lDB.AddParameter("@SlipType", DbType.Int32, (int)SlipType, ParameterDirection.Input);
-                    lDB.AddParameter("@DateQueued", DbType.DateTime, date(DateQueued), ParameterDirection.Input);
+                    lDB.AddParameter("@DateQueued", DbType.DateTime, Utils.SQLSetDatePar(DateQueued), ParameterDirection.Input);
                     lDB.AddParameter("@TransactionIDs", DbType.String, idText(TransactionIDs), ParameterDirection.Input);
                     lDB.AddParameter("@CashupID", DbType.Int32, CashupID, ParameterDirection.Input);
                     lDB.AddParameter("@ReservationID", DbType.Int32, ReservationID, ParameterDirection.Input);
@@ -154,10 +155,10 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                     lDB.AddParameter("@IsCashDrawer", DbType.Boolean, IsCashDrawer, ParameterDirection.Input);
                     lDB.AddParameter("@CMIsSummaryCashup", DbType.Boolean, CMIsSummaryCashup, ParameterDirection.Input);
                     lDB.AddParameter("@CMUserID", DbType.Int32, CMUserID, ParameterDirection.Input);
-                    lDB.AddParameter("@CMStartDate", DbType.DateTime, date(CMStartDate), ParameterDirection.Input);
-                    lDB.AddParameter("@CMEndDate", DbType.DateTime, date(CMEndDate), ParameterDirection.Input);
+                    lDB.AddParameter("@CMStartDate", DbType.DateTime, Utils.SQLSetDatePar(CMStartDate), ParameterDirection.Input);
+                    lDB.AddParameter("@CMEndDate", DbType.DateTime, Utils.SQLSetDatePar(CMEndDate), ParameterDirection.Input);
                     lDB.AddParameter("@CMSummaryUserIDs", DbType.String, idText(CMSummaryUserIDs), ParameterDirection.Input);
-                    lDB.AddParameter("@CMCashupDate", DbType.DateTime, date(CMCashupDate), ParameterDirection.Input);
+                    lDB.AddParameter("@CMCashupDate", DbType.DateTime, Utils.SQLSetDatePar(CMCashupDate), ParameterDirection.Input);
                     lDB.AddParameter("@IsStandalone", DbType.Boolean, IsStandalone, ParameterDirection.Input);
                     return lDB.ExecuteNonQuery() > 0;
                 }
@@ -204,12 +205,6 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                 CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.LordaliaGeneralError, "Could not update print queue item " + pQueueID, ex);
                 return false;
             }
-        }
-
-        // An unset date (DateTime.MinValue) is stored as NULL, which SQL Server's datetime cannot hold otherwise.
-        private static object date(DateTime pDate)
-        {
-            return pDate == DateTime.MinValue ? null : (object)pDate;
         }
 
         private static string idText(List<int> pIDs)

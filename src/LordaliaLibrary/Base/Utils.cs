@@ -20,35 +20,22 @@ namespace LordaliaLibrary.Base
     /// </summary>
     public partial class Utils
     {
-        /// <summary>The number of rows of a table that match pWhere (which starts with WHERE); runs on pDB when given.</summary>
-        public static int CountRows(string pTable, string pWhere, IDatabase pDB = null)
+        /// <summary>The number of rows of a table that match pWhere (which starts with WHERE), with its parameters bound; runs on pDB when given.</summary>
+        public static int CountRows(string pTable, string pWhere, IDatabase pDB = null, params (string Name, object Value)[] pParams)
         {
-            return SdlCache.LoadList("SELECT COUNT(*) FROM " + pTable + " " + pWhere, pDB, null, (db, r) => db.SQLGetId(r, 0)).FirstOrDefault();
+            return SdlCache.LoadList("SELECT COUNT(*) FROM " + pTable + " " + pWhere, pDB, null, (db, r) => db.SQLGetId(r, 0), pParams).FirstOrDefault();
         }
 
         /// <summary>CountRows with a date bound as the parameter pParamName of pWhere.</summary>
         public static int CountRows(string pTable, DateTime pParamValue, string pWhere, string pParamName)
         {
-            return SdlCache.LoadList("SELECT COUNT(*) FROM " + pTable + " " + pWhere, (db, r) => db.SQLGetId(r, 0), (pParamName, pParamValue)).FirstOrDefault();
+            return CountRows(pTable, pWhere, null, (pParamName, pParamValue));
         }
 
         /// <summary>True when a row of a table matches pWhere.</summary>
         public static bool RowsExist(string pTable, string pColumn, string pWhere)
         {
-            try
-            {
-                using (IDatabase lDB = DatabaseHandler.GetDatabaseHandler())
-                {
-                    lDB.CreateCommand("SELECT " + pColumn + " FROM " + pTable + " " + pWhere);
-                    using (DbDataReader lReader = lDB.ExecuteReader())
-                        return lReader.Read();
-                }
-            }
-            catch (Exception ex)
-            {
-                CustomLogger.CreateLog(Settings.Current.VenueID, LordaliaLogType.Exception, "Could not read the rows of " + pTable, ex);
-                throw;
-            }
+            return CountRows(pTable, pWhere) > 0;
         }
 
         /// <summary>An ID as SQL text; 0 or less gives NULL.</summary>
