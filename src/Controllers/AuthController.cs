@@ -75,7 +75,7 @@ namespace StandalonePOS.Controllers
 
                 if (pActiveUser != null && pActiveUser.UserID > 0)
                 {
-                    return getSessionData(pActiveUser.UserID, pActiveUser.Password,
+                    return getSessionData(pActiveUser.UserID, pPassword,
                             pVenueID, pSuperPassword);
                 }
                 return new POSLoginSessionModel();
@@ -92,7 +92,7 @@ namespace StandalonePOS.Controllers
             int pUserID, string pPassword, int pVenueID, string pSuperPassword)
         {
             var pRole = "User";
-            if (pPassword == pSuperPassword)
+            if (!string.IsNullOrEmpty(pSuperPassword) && pPassword == pSuperPassword)
             {
                 pRole = "SupportSuperUser";
             }

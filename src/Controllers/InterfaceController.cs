@@ -64,7 +64,7 @@ namespace StandalonePOS.Controllers
                 ESDActive = pInterface.ESDActive,
                 ESDDeviceID = pInterface.ESDDeviceID,
                 ESDHostName = pInterface.ESDHostName,
-                ESDPort = pInterface.ESDPort.Value,
+                ESDPort = pInterface.ESDPort,
                 ESDPosSerialNumber = pInterface.ESDPosSerialNumber,
                 ESDPosVendor = pInterface.ESDPosVendor,
                 ESDStartDate = pInterface.ESDStartDate,

@@ -5,6 +5,7 @@ using SdlUtils;
 using StandalonePOS.Models;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Threading.Tasks;
@@ -43,7 +44,7 @@ namespace StandalonePOS.Controllers
                 Users = SdlCache.Users;
             }
 
-            Users = Users.Where(U => U.IsActive == true && String.Compare(U.LoginPassword, "CRS", false) != 0 && ((Convert.ToInt32(U.AuthApps) & 2048) != 0)).ToList();
+            Users = Users.Where(U => String.Compare(U.LoginPassword, "CRS", false) != 0 && ((Convert.ToInt32(U.AuthApps) & 2048) != 0)).ToList();
 
             foreach (SdlUserModel U in Users)
             {
@@ -89,9 +90,10 @@ namespace StandalonePOS.Controllers
             {
                 using (DatabaseHandlers.DatabaseInterface.IDatabase Dbh = DatabaseHandlers.DatabaseHandler.GetDatabaseHandler())
                 {
-                    string SQL = "UPDATE SdUsers SET FloatAmount =" + pFloatAmount.ToString() + " WHERE UserID =" + pUserID.ToString();
+                    string SQL = "UPDATE SdUsers SET FloatAmount =@FloatAmount WHERE UserID =" + pUserID.ToString();
 
                     Dbh.CreateCommand(SQL);
+                    Dbh.AddParameter("@FloatAmount", DbType.Decimal, pFloatAmount, ParameterDirection.Input);
                     if (Dbh.ExecuteNonQuery() > 0)
                     {
                         Result = true;

@@ -5,6 +5,7 @@ using StandalonePOS.Controllers;
 using StandalonePOS.Models;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
@@ -48,6 +49,16 @@ namespace StandalonePOS.Tests
             // A float update clears the users cache, so the next read shows it.
             Assert.True(UsersController.UpdateUserFloat(50, 1));
             Assert.Equal(50, UsersController.GetUser(1).FloatAmount);
+            // A fractional float where the decimal separator is a comma.
+            var lCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.True(UsersController.UpdateUserFloat(12.5m, 1)); }
+            finally { CultureInfo.CurrentCulture = lCulture; }
+            Assert.Equal(12.5m, UsersController.GetUser(1).FloatAmount);
+            // A user whose stored password is empty logs in with it as a plain user.
+            TestDatabase.Exec("INSERT INTO SdUsers (UserID, Firstname, Lastname, Username, Password, AuthApps, IsSuperUser, IsActive) VALUES (5, 'Ed', 'Gray', 'ed', EncryptByPassPhrase('ed', CONVERT(nvarchar, '')), 2048, 0, 1)");
+            SdlCache.Users = null;
+            Assert.Equal((5, "User"), (AuthController.GetStandaloneLogin(1, "").SessionLordaliaUserID, AuthController.GetStandaloneLogin(1, "").Role));
         }
 
         [Fact]
@@ -117,7 +128,7 @@ namespace StandalonePOS.Tests
             Assert.Equal(("GP", "Pta", "Pta"), (lCountry.Divisions[0].Name, lCountry.Divisions[0].Cities[0].Name, lCountry.Cities[0].Name));
             // Terminals: active ones by name, without TERMINAL 1, TERMINAL 2 and POSADMIN.
             Assert.Equal("5,1", ids(await new TerminalsController().GetDataAsync(), m => m.PosTerminalID));
-            Assert.Equal("1,4", ids(await new UsersController().GetDataAsync(), m => m.UserID));
+            Assert.Equal("1,2,4", ids(await new UsersController().GetDataAsync(), m => m.UserID));
             // Tips: "<None>", the active users, then the active accounts of type 7.
             Assert.Equal("<None>,Ann Lee,Cy Dee,Di Fox,Staff tips", ids(await new TipUsersAccountsController().GetDataAsync(), m => m.Name));
             TestDatabase.Exec("UPDATE SdVenues SET DefaultScaleProductID=1001");
