@@ -152,7 +152,9 @@ namespace StandalonePOS.Tests
                 "UPDATE SdTransactions SET CashUpNumber=7 WHERE PosTabID=9");
             TestDatabase.Create();
             closedTab42(", CashUpNumber, DateCashedUp", ", 3, '" + mNow + "'");
-            TestDatabase.Exec("INSERT INTO SdCashupPayments VALUES (1, 3, 1, 30)", "INSERT INTO SXCashUps VALUES (1, 3, 100, 130, 100, 0, 0, 30)");
+            // A second waiter's line on the same tab: the tab is still sent once.
+            TestDatabase.Exec("INSERT INTO SdTransactions (PosTabID, UserID, Amount, CashUpNumber, DateCashedUp) VALUES (42, 2, 0, 3, '" + mNow + "')",
+                "INSERT INTO SdCashupPayments VALUES (1, 3, 1, 30)", "INSERT INTO SXCashUps VALUES (1, 3, 100, 130, 100, 0, 0, 30)");
 
             using (var lServer = new HostedServerProcess(lHosted))
                 await SyncUp.SyncUpLocal.SyncCashupsTimerData(lServer.Url);

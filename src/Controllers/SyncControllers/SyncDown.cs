@@ -170,9 +170,9 @@ namespace StandalonePOS.Controllers.SyncControllers
                     // type is declared.
                     req.ContentLength = 0;
 
-                    // GetResponse throws a WebException for most 4xx and 5xx replies. Those cases
-                    // reach the catch below, not the else branch.
-                    var resp = req.GetResponse();
+                    // GetResponseAsync throws a WebException for most 4xx and 5xx replies. Those
+                    // cases reach the catch below, not the else branch.
+                    using var resp = await req.GetResponseAsync();
 
                     // Only 200 is treated as success. Any other status that does not throw is
                     // logged and ends in a false return.
@@ -791,7 +791,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             database.AddParameter("@IsSuperUser", DbType.Boolean, userObj.IsSuperUser, ParameterDirection.Input);
                                             database.AddParameter("@FloatControl", DbType.Boolean, userObj.FloatControl, ParameterDirection.Input);
                                             database.AddParameter("@FloatAmount", DbType.Decimal, userObj.FloatAmount, ParameterDirection.Input);
-                                            database.AddParameter("@Username", DbType.Decimal, userObj.LoginName, ParameterDirection.Input);
+                                            database.AddParameter("@Username", DbType.String, userObj.LoginName, ParameterDirection.Input);
                                             // AuthApps is an enum. It is bound as its integer value.
                                             database.AddParameter("@AuthApps", DbType.Int32, (int)userObj.AuthApps, ParameterDirection.Input);
 
@@ -1235,12 +1235,12 @@ namespace StandalonePOS.Controllers.SyncControllers
 
                                             //Setup parameters
                                             database.AddParameter("@POSCommentID", DbType.Int32, commentObj.CommentID, ParameterDirection.Input);
-                                            database.AddParameter("@POSComment", DbType.Int32, commentObj.Comment, ParameterDirection.Input);
-                                            database.AddParameter("@Price", DbType.Int32, commentObj.Price, ParameterDirection.Input);
-                                            database.AddParameter("@Quantity", DbType.Int32, commentObj.Quantity, ParameterDirection.Input);
+                                            database.AddParameter("@POSComment", DbType.String, commentObj.Comment, ParameterDirection.Input);
+                                            database.AddParameter("@Price", DbType.Decimal, commentObj.Price, ParameterDirection.Input);
+                                            database.AddParameter("@Quantity", DbType.Decimal, commentObj.Quantity, ParameterDirection.Input);
                                             database.AddParameter("@GroupID", DbType.Int32, commentObj.GroupID, ParameterDirection.Input);
                                             database.AddParameter("@ProductID", DbType.Int32, commentObj.ProductID, ParameterDirection.Input);
-                                            database.AddParameter("@OnlineModifierDescription", DbType.Int32, commentObj.OnlineModifierDescription, ParameterDirection.Input);
+                                            database.AddParameter("@OnlineModifierDescription", DbType.String, commentObj.OnlineModifierDescription, ParameterDirection.Input);
                                             database.AddParameter("@IsActive", DbType.Boolean, commentObj.IsActive, ParameterDirection.Input);
 
 
@@ -1401,8 +1401,8 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             if (result)
                                             {
                                                 // An exception from the link inserts is logged here
-                                                // and does not stop the terminal loop. In that case
-                                                // result keeps its last value.
+                                                // and sets result to false, so the terminal loop
+                                                // ends and everything is rolled back.
                                                 try
                                                 {
                                                     // When the list is null, the links for this terminal
@@ -1465,6 +1465,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                                     // the log shows the stack trace even without reading
                                                     // the attached exception.
                                                     writeLog(e.ToString(), LordaliaLogType.Both, e);
+                                                    result = false;
                                                 }
                                             }
                                         }
@@ -1797,7 +1798,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             database.AddParameter("@Name", DbType.String, categoryObj.Name, ParameterDirection.Input);
                                             database.AddParameter("@Description", DbType.String, categoryObj.Description, ParameterDirection.Input);
                                             database.AddParameter("@BlockPOS", DbType.Boolean, categoryObj.BlockPOS, ParameterDirection.Input);
-                                            database.AddParameter("@VenueID", DbType.Boolean, categoryObj.VenueID, ParameterDirection.Input);
+                                            database.AddParameter("@VenueID", DbType.Int32, categoryObj.VenueID, ParameterDirection.Input);
 
                                             //execute insert command
                                             result = database.ExecuteNonQuery() > 0;
@@ -2104,7 +2105,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             //Setup parameters
                                             database.AddParameter("@AccountID", DbType.Int32, accountObj.AccountID, ParameterDirection.Input);
                                             database.AddParameter("@AccountTypeID", DbType.Int32, accountObj.AccountTypeID, ParameterDirection.Input);
-                                            database.AddParameter("@Name", DbType.Int32, accountObj.Name, ParameterDirection.Input);
+                                            database.AddParameter("@Name", DbType.String, accountObj.Name, ParameterDirection.Input);
                                             database.AddParameter("@Taxed", DbType.Int32, accountObj.Taxed, ParameterDirection.Input);
                                             database.AddParameter("@IsActive", DbType.Int32, accountObj.IsActive, ParameterDirection.Input);
                                             database.AddParameter("@DepositRequired", DbType.Int32, accountObj.DepositPerc, ParameterDirection.Input);
@@ -2264,7 +2265,7 @@ namespace StandalonePOS.Controllers.SyncControllers
 
                                         database.CreateCommand(sqlVenue, venueTransaction);
 
-                                        database.AddParameter("@Name", DbType.Int32, mData.Venue.Name, ParameterDirection.Input);
+                                        database.AddParameter("@Name", DbType.String, mData.Venue.Name, ParameterDirection.Input);
                                         database.AddParameter("@VenueID", DbType.Int32, mData.Venue.VenueID, ParameterDirection.Input);
                                         database.AddParameter("@PromptReason", DbType.Boolean, mData.Venue.PromptReason, ParameterDirection.Input);
                                         database.AddParameter("@AllocateSupervisorPaymentsToWaiter", DbType.Boolean, mData.Venue.AllocateSupervisorPaymentsToWaiter, ParameterDirection.Input);
@@ -2281,7 +2282,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                         database.AddParameter("@RemotePOSHostedURL", DbType.String, mData.Venue.RemotePOSHostedURL, ParameterDirection.Input);
                                         database.AddParameter("@RemotePOSHostedVenueID", DbType.Int32, mData.Venue.RemotePOSHostedVenueID, ParameterDirection.Input);
                                         database.AddParameter("@POSRemoteResPostCasualSales", DbType.Boolean, mData.Venue.POSRemoteResPostCasualSales, ParameterDirection.Input);
-                                        database.AddParameter("@NightsBridgeBBID", DbType.Boolean, mData.Venue.NightsBridgeBBID, ParameterDirection.Input);
+                                        database.AddParameter("@NightsBridgeBBID", DbType.String, mData.Venue.NightsBridgeBBID, ParameterDirection.Input);
                                         database.AddParameter("@EnforceInHouseTablePosting", DbType.Boolean, mData.Venue.EnforceInHouseTablePosting, ParameterDirection.Input);
                                         // IsHybridDB is always written as true, whatever the
                                         // downloaded venue says.

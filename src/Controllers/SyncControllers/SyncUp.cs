@@ -365,13 +365,12 @@ namespace StandalonePOS.Controllers.SyncControllers
 
                     foreach (int cashupID in cashupIDs)
                     {
-                        // Grouping on PosTabID, DateCashedUp and UserID gives one row per distinct
-                        // combination. A bill can therefore appear twice if its transactions
-                        // differ in date or user.
-                        string sqlPosTabIDs = "SELECT T.PosTabID, T.DateCashedUp, T.UserID " +
+                        // Grouping on PosTabID alone gives one row per bill, even when its
+                        // transactions differ in date or user.
+                        string sqlPosTabIDs = "SELECT T.PosTabID, MAX(T.DateCashedUp), MAX(T.UserID) " +
                                               "FROM SdTransactions T WITH (NOLOCK) " +
                                               "WHERE T.CashUpNumber IS NOT NULL AND T.PosTabID IS NOT NULL AND T.CashUpNumber = " + cashupID.ToString() + " " +
-                                              "GROUP BY T.PosTabID, T.DateCashedUp, T.UserID";
+                                              "GROUP BY T.PosTabID";
 
                         CashupSyncUpModel cashupData = new CashupSyncUpModel();
                         cashupData.PosTabs = new List<SdhPosTabModel>();
