@@ -326,7 +326,7 @@ namespace StandalonePOS.Controllers
                                         // against the external ID.
                                         var lAct = lAccountsList.FirstOrDefault(A => A.AccountNumber == externalAccountID.ToString());
 
-                                        if (!string.IsNullOrEmpty(lAct.AccountNumber.Trim()))
+                                        if (lAct != null && !string.IsNullOrEmpty(lAct.AccountNumber.Trim()))
                                         {
                                             lDescription = "Allocated To : " + lAct.Name;
                                         }
@@ -577,8 +577,9 @@ namespace StandalonePOS.Controllers
             tran.TransactionID = -1;
 
             // Clears the links copied from the payment so the gratuity is not tied to its levy,
-            // payment type or product.
+            // payment type, product or card reference.
             tran.LevyID = tran.PaymentTypeID = tran.ProductID = -1;
+            tran.CreditCardReference = string.Empty;
             tran.ExpenseTypeID = (int)ExpenseTypeConsts.Gratuity;
 
             tran.AmountInclLevies = 0;
@@ -628,9 +629,9 @@ namespace StandalonePOS.Controllers
                 }
 
             }
-            // The user passed to the save is the tip user, or the tip account ID when no tip user
-            // is set.
-            return SaveNewTransaction(ref tran, -1, -1, -1, -1, true, tran.Tip_UserID != -1 ? tran.Tip_UserID : tran.Tip_AccountID);
+            // The user passed to the save is the tip user, or the tab's user when no tip user is
+            // set.
+            return SaveNewTransaction(ref tran, -1, -1, -1, -1, true, tran.Tip_UserID != -1 ? tran.Tip_UserID : pPosTabUserID);
 
         }
 
@@ -1925,7 +1926,7 @@ namespace StandalonePOS.Controllers
                                 lTran.Tax1ID = taxIDList[i].mTaxID;
                                 bool isLongStay = false;
                                 string labels = lTran.TaxLabel;
-                                lTran.Tax1 = SdhTaxes.CalculateTax(ref isLongStay, lTran.Amount, taxIDList[i].mTaxID, lTran.ProductID, Methods.GetCurrentDate().Date, ref labels, lTran.Quantity, false, lTran.RateNameID);
+                                lTran.Tax1 = SdhTaxes.CalculateTax(ref isLongStay, lTran.Amount, taxIDList[i].mTaxID, lTran.ProductID, Methods.GetCurrentDate().Date, ref labels, lTran.Quantity, false, lRateNameID);
                                 lTran.Tax1Perc = taxIDList[i].mPercentage;
                                 lTran.IsLongStay = isLongStay;
                                 lTran.TaxLabel = labels;
@@ -2664,9 +2665,9 @@ namespace StandalonePOS.Controllers
                     int lCounter = i;
                     foreach (int lProdID1 in laProdList)
                     {
-                        lCounter += 1;
                         if (!lProductList.Contains(lProdID1))
                         {
+                            lCounter += 1;
                             var laRecipeStruct = new RecipeProductStockStruct();
                             laRecipeStruct.RecipeID = lRecipeProduct.ProductID;
                             laRecipeStruct.ProductID = lProdID1;
@@ -2718,8 +2719,8 @@ namespace StandalonePOS.Controllers
 
         public static bool SaveNewTransaction(ref SdhTransactionModel pTran, int pAccountID, int pResID, int pProductID, int pPaymentID, bool pIsCashSale, int pActiveUserID)
         {
-            // The card reference is cleared before every save through this method.
-            pTran.CreditCardReference = string.Empty;
+            // A line without a card reference is saved with an empty one.
+            pTran.CreditCardReference = pTran.CreditCardReference ?? string.Empty;
             pTran.MealCategoryTimeID = SdhTransaction.GetMealCategoryEnum();
             
             pTran = SdhTransaction.SaveNew(pTran, pAccountID, pResID, pProductID, pPaymentID, pIsCashSale, pActiveUserID);
@@ -2834,6 +2835,12 @@ namespace StandalonePOS.Controllers
                         // This provider voids the payment and takes the amount ×100.
                         amount = Math.Abs(pRefund.Amount) * 100;
                         transType = (int)CardType.Void;
+                        break;
+
+                    case 3: //PayWay Net
+                        refundReference = SdlCache.ActiveVenue.VenueID.ToString() + "-T" + pRefund.PosTabID.ToString() + "-" + Methods.GetCurrentDate().ToString("yyMMddHHmmss");
+                        amount = Math.Abs(pRefund.Amount) * 100;
+                        transType = (int)CardType.Refund;
                         break;
                 }
 

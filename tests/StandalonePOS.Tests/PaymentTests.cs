@@ -80,6 +80,8 @@ namespace StandalonePOS.Tests
             var lPayBay = await TransactionsController.AddPOSPayment(payment(45, 2, 5, 50, 5), 1);
             Assert.True(lPayBay.Result);
             Assert.Equal("-45|5", line("SUM(CASE WHEN ExpenseTypeID = 26 THEN 0 ELSE Amount END), SUM(CASE WHEN ExpenseTypeID = 26 THEN Amount ELSE 0 END)", "PosTabID = 45"));
+            // The payment keeps the gateway's transaction ID as its card reference.
+            Assert.StartsWith("PB5-", line("CreditCardReference", "PosTabID = 45 AND IsIncome = 1"));
         }
 
         [Fact]
@@ -135,6 +137,13 @@ namespace StandalonePOS.Tests
             var lPayWay = TransactionsController.DoRefundCheck(lPayWayID);
             Assert.True(TransactionsController.AddPOSDeviceRefund(new DevicePaymentData { Amount = -40, PaymentDeviceID = lPayWay.RefundDeviceID, PosTerminalID = 1, UserID = 1, PosTabID = 44, RefundTransactionReference = lPayWay.RefundCCReference }).Result);
             Assert.StartsWith("-40|1-T44-", line("Amount, CreditCardReference", "RefundID = " + lPayWayID));
+            // PayWay Net refunds as PayWay does, sending the amount in cents.
+            await TransactionsController.AddPOSPayment(payment(43, 2, 3, 40, 0), 1);
+            int lNetID = int.Parse(line("TransactionID", "PosTabID = 43"));
+            var lNet = TransactionsController.DoRefundCheck(lNetID);
+            Assert.True(TransactionsController.AddPOSDeviceRefund(new DevicePaymentData { Amount = -40, PaymentDeviceID = lNet.RefundDeviceID, PosTerminalID = 1, UserID = 1, PosTabID = 43, RefundTransactionReference = lNet.RefundCCReference }).Result);
+            string lNetRef = line("CreditCardReference", "RefundID = " + lNetID);
+            Assert.Equal((true, 40d), (lNetRef.StartsWith("1-T43-"), PaymentDevices.Entry.GetDevicePaymentInfo(lNetRef).AmountTotal));
 
             // A card line the terminal never approved has no device provider.
             TestDatabase.Exec("INSERT INTO SdTransactions (PosTabID, Amount, CreditCardReference, IsIncome) VALUES (43, -10, 'X1', 1)");

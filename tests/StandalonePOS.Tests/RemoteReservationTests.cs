@@ -164,6 +164,9 @@ namespace StandalonePOS.Tests
             Assert.Equal("|7|1001||2|40", hostedLines("ReservationID, AccountID, ProductID, PaymentTypeID, Quantity, Amount"));
             Assert.Equal("1|7", rows("SELECT Closed, ExternalAccountID FROM SdPosTabs WHERE PosTabID=" + lTab));
             Assert.Equal(40m, lController.GetRemoteAccountBalance(7));
+            // The bill of a tab closed to a remote account the hosted side no longer lists still shows.
+            TestDatabase.Exec("UPDATE SdPosTabs SET ExternalAccountID=8 WHERE PosTabID=" + lTab);
+            Assert.EndsWith("|Allocated To Remote Account:-40.00", string.Join("|", TransactionsController.GetTransactions(lTab, true, "").Select(t => t.Description + ":" + t.Total.ToString("0.00"))));
         }
 
         [Fact]

@@ -101,6 +101,18 @@ namespace StandalonePOS.Tests
                 ProductID = 1002, Product = new SdhProductModel { Description = "Burger" }, CategoryID = 5, PosTabID = lTab, Qty = 1, Price = 50, Terminal = new POSChargeTerminal(), ActiveUserID = 1
             }));
             Assert.Equal(90m + 40 - 2 + 50, TablesController.GetTabBalanceFromDatabase(lTab));
+
+            // On a package rate the long-stay rule (0 % past 2 nights, not for packages) does not apply to 3 nights of a room.
+            TestDatabase.Exec("INSERT INTO SdlProductTypes (ProductTypeID, ProductTypeType, Name, IsActive) VALUES (6, 1, 'Rooms', 1)", "INSERT INTO SxProductTypeTax (LinkID, ProductTypeID, TaxID) VALUES (2, 6, 1)",
+                "INSERT INTO SdlProducts (ProductID, ProductTypeID, Name, IsActive) VALUES (1005, 6, 'Room', 1)", "INSERT INTO SdlRateNames (RateNameID, Name, IsPackage, IsActive) VALUES (2, 'B&B', 1, 1)",
+                "UPDATE SdlTaxes SET RuleDays=2, RulePercentage=0, RuleActive=1, RuleInclPackages=0");
+            SdlCache.ResetAll();
+            var lRoom = TransactionsController.LoadPOSTransaction1(TransactionsController.ChargePOSTransactionProduct(new POSProductChargeStruct
+            {
+                ProductID = 1005, Product = new SdhProductModel { ProductID = 1005, Description = "Room" }, CategoryID = 6, PosTabID = lTab, Qty = 3, Price = 300,
+                TranComment = "", Terminal = new POSChargeTerminal { TerminalNo = "T1", RateNameID = 2 }, ActiveUserID = 1
+            }).TransID);
+            Assert.Equal((39.13m, false, 2), (lRoom.Tax1, lRoom.IsLongStay, lRoom.PackageID));
         }
 
         private static string stock(int pProductID) => TestDatabase.Scalar("SELECT Quantity FROM SdStockOnHand WHERE ProductID=" + pProductID + " AND StorageAreaID=1");
@@ -177,8 +189,9 @@ namespace StandalonePOS.Tests
         [Fact]
         public void VoidPOSTransactions_CancelsPrintedLines_ReturningStock_RecipesThroughTheirIngredients_OrBookingALoss()
         {
-            TestDatabase.Exec("INSERT INTO SdlProducts (ProductID, ProductTypeID, Name, IsRecipe, IsActive) VALUES (1003, 5, 'Mojito', 1, 1)",
-                "INSERT INTO SdRecipeProducts (RecipeID, ProductID, Quantity, CostPrice) VALUES (1003, 1001, 2, 10)",
+            // The mojito's syrup is a recipe of coke, which the mojito already lists, and burger.
+            TestDatabase.Exec("INSERT INTO SdlProducts (ProductID, ProductTypeID, Name, IsRecipe, IsActive) VALUES (1003, 5, 'Mojito', 1, 1), (1004, 5, 'Syrup', 1, 1)",
+                "INSERT INTO SdRecipeProducts (RecipeID, ProductID, Quantity, CostPrice) VALUES (1003, 1001, 2, 10), (1003, 1004, 1, 5), (1004, 1001, 1, 1), (1004, 1002, 1, 4)",
                 "INSERT INTO SdPosTerminals (PosTerminalID, TerminalNo) VALUES (3, 'T1')");
             int lTab = open("T5");
             int lCoke = charge(lTab, 1001, 2, 40);
@@ -189,8 +202,8 @@ namespace StandalonePOS.Tests
             var lResult = TransactionsController.VoidPOSTransactions(TransactionsController.GetPOSTransactions(new List<int> { lCoke, lMojito }), "", "Wrong order", true, lTab, 1, 3, 1, 0);
             Assert.Equal("- Void Transaction(s) : Coke, Mojito", lResult.VoidLog);
             Assert.Equal(2, lResult.Trans.Count);
-            // 2 cokes back, and 2 more through the mojito's ingredients.
-            Assert.Equal("4", stock(1001));
+            // 2 cokes back, and 2 more through the mojito's ingredients; a burger through its syrup.
+            Assert.Equal(("4", "1"), (stock(1001), stock(1002)));
             TransactionsController.VoidPOSTransactions(TransactionsController.GetPOSTransactions(new List<int> { lBurger }), "", "Dropped", false, lTab, 1, 3, 1, 0);
             Assert.Equal(lBurger + "|1|Dropped", TestDatabase.Scalar("SELECT CONVERT(nvarchar, TransactionID) + '|' + CONVERT(nvarchar, Quantity) + '|' + Reason FROM SdStockLosses"));
             Assert.Equal("", rows(lTab));
