@@ -120,6 +120,34 @@ namespace StandalonePOS.Tests
             Assert.Matches(@"1 x Beer\s+5\.00", lText);
             Assert.Matches(@"Balance Due\s+25\.00", lText);
             Assert.Equal(0, queueCount());
+
+            // A docket still pending for a printer that is not installed fails in the next run, though the new one prints.
+            Assert.True(SlipDocketController.Process(new DocketModel { PosTabID = 42, POSTerminalID = 4, UserID = 1 }, true));
+            Assert.False(StandalonePrintingController.ProcessStandaloneDockets(new DocketModel { PosTabID = 42, POSTerminalID = 3, UserID = 1 }));
+            Assert.Contains("POSNowhere", TestDatabase.Scalar("SELECT FailureReason FROM SlipQueue"));
+        }
+
+        [Fact]
+        public void Reprint_PrintsTheRequestedDocketOrDrawer_WhileOthersArePending()
+        {
+            clearPdfs("POSKitchen");
+            string lLog = Path.Combine(Settings.Current.CashDrawerFolder, "POSKitchen.log");
+            if (File.Exists(lLog))
+                File.Delete(lLog);
+            // An earlier job of each kind waits for the printer that is not installed.
+            Assert.True(SlipDocketController.Process(new DocketModel { PosTabID = 42, POSTerminalID = 4, UserID = 1 }, true));
+            Assert.True(CashDrawerController.Process(1, 4, true));
+            Assert.True(SlipDocketController.Process(new DocketModel { PosTabID = 42, POSTerminalID = 3, UserID = 1 }, true));
+            Assert.True(CashDrawerController.Process(1, 3, true));
+            var lIDs = SlipQueueController.LoadAll().Select(Q => Q.QueueID).ToList();
+
+            Assert.True(StandalonePrintingController.ReprintSlipFromQueue(lIDs[2]));
+            Assert.True(StandalonePrintingController.ReprintSlipFromQueue(lIDs[3]));
+
+            Assert.Contains("Table: Table 7", printedText("POSKitchen"));
+            Assert.Single(File.ReadAllLines(lLog));
+            Assert.Equal(lIDs.Take(2), SlipQueueController.LoadAll().Select(Q => Q.QueueID));
+            Assert.Equal("0", TestDatabase.Scalar("SELECT COUNT(*) FROM SlipQueue WHERE FailureReason IS NOT NULL"));
         }
 
         [Fact]
@@ -191,7 +219,7 @@ namespace StandalonePOS.Tests
             Assert.Equal(new[] { "Error Printing Slip", "Out of paper" }, lQueue.Select(Q => Q.FailureReason));
             Assert.Equal("1", TestDatabase.Scalar("SELECT DocketPrintCount FROM SdPosTabs WHERE PosTabID=42"));
             Assert.Equal("Table : Table 7 - Docket Printed. Balance Due: 35.00 (Supervisor: Ben Cole)", TestDatabase.Scalar("SELECT Description FROM SdActivities WHERE Tag=42"));
-            // The last delete decides the result: a job already gone gives false.
+            // A job already gone gives false.
             Assert.False(SlipQueueController.UpdatePOSPrinterQueue(new List<UpdateQueueModel> { new UpdateQueueModel { QueueID = lIDs[2], Printed = true } }));
         }
 
@@ -262,6 +290,8 @@ namespace StandalonePOS.Tests
             // A drawer on a printer that is not installed fails and keeps its job.
             Assert.False(StandalonePrintingController.ProcessStandaloneCashDrawers(1, 4));
             Assert.Contains("POSNowhere", TestDatabase.Scalar("SELECT FailureReason FROM SlipQueue WHERE IsStandalone=1"));
+            // That drawer fails again in the next run, though the new one opens.
+            Assert.False(StandalonePrintingController.ProcessStandaloneCashDrawers(1, 3));
         }
 
         [Fact]

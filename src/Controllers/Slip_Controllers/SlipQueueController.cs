@@ -319,7 +319,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         /// <returns></returns>
         public static bool UpdatePOSPrinterQueue(List<UpdateQueueModel> pData)
         {
-            // Only the last delete decides the result, and failure flags do not affect it.
+            // Any failed delete makes the result false; failure flags do not affect it.
             bool success = true;
             try
             {
@@ -334,7 +334,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                         continue;
                     }
 
-                    success = QueueItemController.Delete(item.QueueID);
+                    success = QueueItemController.Delete(item.QueueID) && success;
                     if (item.DocketData != null)
                     {
                         // Runs only after the delete, so a throw here leaves the job already

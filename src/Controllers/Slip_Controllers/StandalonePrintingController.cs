@@ -20,10 +20,10 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         /// <returns></returns>
         public static bool ProcessStandaloneDockets(DocketModel pData)
         {
-            var allFine = true;
+            var allFine = SlipDocketController.Process(pData, true);
             // The docket is queued first and then every pending standalone docket is printed, so
             // earlier queued dockets print here too.
-            if (SlipDocketController.Process(pData, true))
+            if (allFine)
             {
                 var docketsToPrintFormatted = SlipQueueController.GetFormattedDocketSlipsToPrint(true);
 
@@ -36,7 +36,9 @@ namespace StandalonePOS.Controllers.Slip_Controllers
 
                     foreach (var docket in docketsToPrintFormatted)
                     {
-                        printDocket(docket, ref allFine);
+                        var lPrinted = false;
+                        printDocket(docket, ref lPrinted);
+                        allFine = allFine && lPrinted;
                     }
 
                 }
@@ -52,7 +54,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                     throw;
                 }
             }
-            // Also false when queuing itself fails, because allFine is only set by printing.
+            // Also false when queuing itself fails.
             return allFine;
         }
 
@@ -93,8 +95,7 @@ namespace StandalonePOS.Controllers.Slip_Controllers
             }
             else
             {
-                // Each call overwrites pPrinted, so the caller's flag reflects the last docket
-                // printed, not all of them.
+                // Each call overwrites pPrinted, so callers pass a flag of their own per docket.
                 pPrinted = true;
             }
         }
@@ -107,8 +108,8 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         /// <returns></returns>
         public static bool ProcessStandaloneSlips(POSPrintDetails pData)
         {
-            var allFine = true;
-            if (SlipOrderController.Process(pData, true))
+            var allFine = SlipOrderController.Process(pData, true);
+            if (allFine)
             {
                 var installedPrinters = PrinterSettings.InstalledPrinters.Cast<string>().ToList();
                 var slipsToPrint = new List<SlipData>();
@@ -126,7 +127,9 @@ namespace StandalonePOS.Controllers.Slip_Controllers
 
                     foreach (var slip in slipsToPrint)
                     {
-                        printSlip(slip, ref allFine);
+                        var lPrinted = false;
+                        printSlip(slip, ref lPrinted);
+                        allFine = allFine && lPrinted;
                     }
                 }
                 catch (Exception ex)
@@ -184,8 +187,8 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         /// <returns></returns>
         public static bool ProcessStandaloneCashDrawers(int pUserID, int pPosTerminalID)
         {
-            var allFine = true;
-            if (CashDrawerController.Process(pUserID, pPosTerminalID, true))
+            var allFine = CashDrawerController.Process(pUserID, pPosTerminalID, true);
+            if (allFine)
             {
                 var cashdrawerToPrint = new List<CashDrawerConstructionData>();
 
@@ -198,7 +201,9 @@ namespace StandalonePOS.Controllers.Slip_Controllers
 
                     foreach (var cashdrawer in cashdrawerToPrint)
                     {
-                        openCashdrawer(cashdrawer, ref allFine);
+                        var lPrinted = false;
+                        openCashdrawer(cashdrawer, ref lPrinted);
+                        allFine = allFine && lPrinted;
                     }
                 }
                 catch (Exception ex)
@@ -244,8 +249,8 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         /// <returns></returns>
         public static bool ProcessStandalonePayouts(PayoutPrintModel pData)
         {
-            var allFine = true;
-            if (SlipPayoutController.Process(pData, true))
+            var allFine = SlipPayoutController.Process(pData, true);
+            if (allFine)
             {
                 var installedPrinters = PrinterSettings.InstalledPrinters.Cast<string>().ToList();
                 var slipsToPrint = new List<SlipData>();
@@ -262,7 +267,9 @@ namespace StandalonePOS.Controllers.Slip_Controllers
 
                     foreach (var slip in slipsToPrint)
                     {
-                        printSlip(slip, ref allFine);
+                        var lPrinted = false;
+                        printSlip(slip, ref lPrinted);
+                        allFine = allFine && lPrinted;
                     }
                 }
                 catch (Exception ex)
@@ -286,8 +293,8 @@ namespace StandalonePOS.Controllers.Slip_Controllers
         /// <returns></returns>
         public static bool ProcessStandaloneCashups(CashupPrintingModel pData)
         {
-            var allFine = true;
-            if (SlipCashupController.Process(pData, true))
+            var allFine = SlipCashupController.Process(pData, true);
+            if (allFine)
             {
                 var installedPrinters = PrinterSettings.InstalledPrinters.Cast<string>().ToList();
                 var slipsToPrint = new List<SlipData>();
@@ -304,7 +311,9 @@ namespace StandalonePOS.Controllers.Slip_Controllers
 
                     foreach (var slip in slipsToPrint)
                     {
-                        printSlip(slip, ref allFine);
+                        var lPrinted = false;
+                        printSlip(slip, ref lPrinted);
+                        allFine = allFine && lPrinted;
                     }
                 }
                 catch (Exception ex)
@@ -358,11 +367,8 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                     break;
 
                 case SlipTypes.Docket:
-                    // Takes the first pending standalone docket, not one looked up by pQueueID.
-                    // The reprint result is then recorded against pQueueID.
-                    var docketsToPrintFormatted = SlipQueueController.GetFormattedDocketSlipsToPrint(true);
-
-                    var docketToReprint = docketsToPrintFormatted != null ? docketsToPrintFormatted.FirstOrDefault() : null;
+                    // Builds the requested docket from its own queue item; null for an invalid docket.
+                    var docketToReprint = SlipDocketController.GetFormattedSlipData(currentQueueItem);
 
                     if (docketToReprint != null)
                     {
@@ -395,9 +401,8 @@ namespace StandalonePOS.Controllers.Slip_Controllers
                     break;
 
                 case SlipTypes.Cashdrawer:
-                    // Opens the first pending drawer item rather than the requested one.
-                    var cashdrawerItems = SlipQueueController.GetCashDrawerItemsToOpen(true);
-                    var cdItemToReprint = cashdrawerItems != null ? cashdrawerItems.FirstOrDefault() : null;
+                    // Opens the drawer of the requested item's terminal.
+                    var cdItemToReprint = new CashDrawerConstructionData { PrinterName = SdlUtils.SdhTerminal.Load(currentQueueItem.POSTerminalID).Printer };
 
                     if (cdItemToReprint != null)
                     {
