@@ -145,8 +145,11 @@ namespace StandalonePOS.Controllers
                                     {
                                         //hour and min later than From
                                         //hour and min early  than To
-                                        if ((dt.Hour > dtFrom.Hour || ((dt.Hour == dtFrom.Hour) && dt.Minute >= dtFrom.Minute))
-                                            && (dt.Hour < dtTo.Hour || ((dt.Hour == dtTo.Hour) && dt.Minute <= dtTo.Minute)))
+                                        var lAfterFrom = dt.Hour > dtFrom.Hour || ((dt.Hour == dtFrom.Hour) && dt.Minute >= dtFrom.Minute);
+                                        var lBeforeTo = dt.Hour < dtTo.Hour || ((dt.Hour == dtTo.Hour) && dt.Minute <= dtTo.Minute);
+                                        // A window that ends before it starts runs past midnight, e.g. 22:00 to 02:00,
+                                        // so either side of midnight is enough.
+                                        if (dtFrom.TimeOfDay <= dtTo.TimeOfDay ? lAfterFrom && lBeforeTo : lAfterFrom || lBeforeTo)
                                         {
                                             retval = true;
                                         }

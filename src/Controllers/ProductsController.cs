@@ -41,9 +41,10 @@ namespace StandalonePOS.Controllers
                     // product type. This affects ReturnedType.
                     foreach (SdhProductModel result in results)
                     {
-                        if (mayShow(result))
+                        var lProduct = mayShow(result) ? mapToSyncModel(result, true) : null;
+                        if (lProduct != null)
                         {
-                            productstoSync.SalesProducts.Add(mapToSyncModel(result, true));
+                            productstoSync.SalesProducts.Add(lProduct);
                         }
                     }
                 }
@@ -54,9 +55,10 @@ namespace StandalonePOS.Controllers
                 {
                     foreach (SdhProductModel omniProduct in omniProducts)
                     {
-                        if (mayShow(omniProduct))
+                        var lProduct = mayShow(omniProduct) ? mapToSyncModel(omniProduct, false) : null;
+                        if (lProduct != null)
                         {
-                            productstoSync.Products.Add(mapToSyncModel(omniProduct, false));
+                            productstoSync.Products.Add(lProduct);
                         }
                     }
                 }
@@ -76,7 +78,7 @@ namespace StandalonePOS.Controllers
         /// </summary>
         /// <param name="pProduct">Product</param>
         /// <param name="pIsSales">Is sales product.</param>
-        /// <returns>Sync model</returns>
+        /// <returns>Sync model, or null when it could not be mapped</returns>
         private ProductSyncModel mapToSyncModel(SdhProductModel pProduct, bool pIsSales)
         {
             var productToSync = new ProductSyncModel();
@@ -125,9 +127,9 @@ namespace StandalonePOS.Controllers
             }
             catch (Exception ex)
             {
-                // On failure, the empty model created above is returned, and the caller still adds
-                // it to the sync list.
+                // On failure, null is returned and the caller leaves the product out of the sync list.
                 CustomLogger.CreateLog(SdlCache.ActiveVenue.VenueID, LordaliaLogType.EXCEPTION, "Could not map products to model with product: " + pProduct, ex);
+                productToSync = null;
             }
 
             return productToSync;
@@ -540,8 +542,9 @@ namespace StandalonePOS.Controllers
                     // Set Amount and UnitPrice
                     if (pDoAutoAdjust)
                     {
-                        posTran.Amount = resTran.Amount;
-                        posTran.UnitPrice = resTran.Amount / (posTran.Quantity > 0 ? posTran.Quantity : 1);
+                        // The swopped items share the reservation charge, so together they bill it once.
+                        posTran.Amount = resTran.Amount / pPosProducts.Count;
+                        posTran.UnitPrice = posTran.Amount / (posTran.Quantity > 0 ? posTran.Quantity : 1);
                     }
                     else
                     {

@@ -36,7 +36,7 @@ namespace StandalonePOS.Controllers
         /// <summary>
         /// Returns product rates for the POS app taken from the cached rate names, never rate name
         /// ID 1. If none match, it falls back to the venue's default rate. It returns an empty list
-        /// when the cache holds no rate names.
+        /// when the cache holds no rate names, or neither a product rate nor the default rate.
         /// </summary>
         public static List<Models.POSRateModel> LoadAll()
         {
@@ -53,10 +53,12 @@ namespace StandalonePOS.Controllers
 
                 if (Filtered_RateNames.Count <= 0)
                 {
-                    // If the default rate is not in the cache, Find returns null and that null is
-                    // added. mapToModel then throws on it.
+                    // A default rate that is not in the cache adds nothing.
                     SdhRateNameModel default_rate = SdlCache.RateNames.Find(R => SdlCache.ActiveVenue.DefaultRateNameID == R.RateNameID);
-                    Filtered_RateNames.Add(default_rate);
+                    if (default_rate != null)
+                    {
+                        Filtered_RateNames.Add(default_rate);
+                    }
                 }
 
 

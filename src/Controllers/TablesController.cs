@@ -807,10 +807,9 @@ namespace StandalonePOS.Controllers
                 {
                     lDatabase.CreateCommand(lSql);
                     lDatabase.SetCommandTimeout(0);
-                    // The adapter is created but never fills lDsRes, so lDT keeps no rows here and
-                    // the "invoiced" branch below cannot be reached as written.
                     using (var lAdapter = lDatabase.CreateAdapter())
                     {
+                        lAdapter.Fill(lDsRes);
                         if (lDsRes.Tables.Count > 0)
                         {
                             lDT = lDsRes.Tables[0];
@@ -855,6 +854,12 @@ namespace StandalonePOS.Controllers
                             }
                         }
                     }
+                }
+
+                // Refused: the tab stays closed and its lines unchanged.
+                if (!lResponse.Result)
+                {
+                    return lResponse;
                 }
 
                 //Not really invoiced, so continue and update the posTab

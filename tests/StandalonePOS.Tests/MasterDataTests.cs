@@ -159,6 +159,11 @@ namespace StandalonePOS.Tests
             Assert.Single(PaymentTypesController.GetPOSPaymentTypes());
             SdlCache.ResetAll();
             Assert.Equal(2, PaymentTypesController.GetPOSPaymentTypes().Count);
+
+            // No product rate and a default rate the cache lacks give no rates.
+            TestDatabase.Exec("UPDATE SdMonthRates SET IsActive=0", "UPDATE SdVenues SET RateNameID=9");
+            SdlCache.ResetAll();
+            Assert.Empty(RatesController.LoadAll());
         }
 
         [Fact]
@@ -206,7 +211,10 @@ namespace StandalonePOS.Tests
                 $"INSERT INTO SxPOSRateRules (POSRateRuleID, WeekDays, TerminalNo, IsActive) VALUES (1, '{lAll}', '', 1), (2, '{lAll}', 'T1, T2', 1), (3, '{lAll}', 'T3', 1), (4, '{lNotToday}', '', 1), (5, '{lAll}', '', 0)",
                 "INSERT INTO PaymentDevices (PaymentDeviceID, Name, IsActive) VALUES (1, 'Card', 1), (2, 'Old', 0)");
 
-            Assert.Equal("1", ids(ModifiersRulesController.GetValidModifierRules(1001), r => r.ModifierRuleID));
+            // Rule 4 runs past midnight from an hour ago to two hours ago, so it holds now; rule 5 does not.
+            string time(double pHours) => DateTime.Now.AddHours(pHours).ToString("HH:mm");
+            TestDatabase.Exec($"INSERT INTO SxModifierRules (ModifierRuleID, ProductID, WeekDays, ValueFrom, ValueTo, IsActive) VALUES (4, 1001, '{lAll}', '{time(-1)}', '{time(-2)}', 1), (5, 1001, '{lAll}', '{time(1)}', '{time(-1)}', 1)");
+            Assert.Equal("1,4", ids(ModifiersRulesController.GetValidModifierRules(1001), r => r.ModifierRuleID));
             Assert.Equal("1,2,4", ids(RateRulesController.LoadAllPOSRateRules(false, "T2"), r => r.POSRateRuleID));
             var lRules = new PosRateRulesStruct { PosRateRules = SdlPOSRateRules.LoadAll(-1, true, true, ""), POSTerminalID = "T2", DateEffective = DateTime.Now };
             Assert.Equal("2", ids(RateRulesController.GetValidPOSRateRules(lRules), r => r.POSRateRuleID));

@@ -124,6 +124,11 @@ namespace StandalonePOS.Tests
             Assert.Empty(ProductsController.LoadPosSwopProducts(SdhTransaction.GetTransactions(new List<int> { 1, 2 })));
             Assert.Empty(ProductsController.LoadPosSwopProducts(null));
             Assert.False(ReservationsController.CheckIfReservationProductsExist(1234));
+
+            // With auto adjust, two lines swopped for one charge of 18 bill 18 together.
+            TestDatabase.Exec("INSERT INTO SdTransactions (TransactionID, ReservationID, ContactID, ProductID, Quantity, UnitPrice, Amount, ConsumedIndicator) VALUES (6000, 1234, 55, 2001, 1, 18, 18, 0)");
+            Assert.True(ProductsController.SwopPosProducts(new List<PosSwopDetails> { new PosSwopDetails { TransactionID = 3 }, new PosSwopDetails { TransactionID = 4 } }, 6000, true, 1));
+            Assert.Equal("18", rows("SELECT SUM(Amount) FROM SdTransactions WHERE TransactionID IN (3, 4)"));
         }
 
         [Fact]

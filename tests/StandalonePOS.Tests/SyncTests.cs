@@ -86,10 +86,10 @@ namespace StandalonePOS.Tests
             Assert.False(await SyncUp.SyncUpLocal.SyncTableData(""));
             Assert.False(await SyncUp.SyncUpLocal.SyncTimerData(null));
 
-            // The hosted venue's default rate (1) is missing, so its fetch fails and it answers
+            // The hosted database has no rate names table, so its fetch fails and it answers
             // null; the terminal keeps what it has.
             string lHosted = TestDatabase.Create();
-            TestDatabase.Exec("INSERT INTO SdlRateNames (RateNameID, Name, IsActive) VALUES (2, 'Bar', 1)");
+            TestDatabase.Exec("DROP TABLE SdlRateNames");
             TestDatabase.Create();
             TestDatabase.Exec("INSERT INTO SdlPaymentTypes (PaymentTypeID, Name, IsActive) VALUES (1, 'Cash', 1)");
             using (var lServer = new HostedServerProcess(lHosted))

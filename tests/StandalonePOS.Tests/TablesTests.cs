@@ -325,6 +325,15 @@ namespace StandalonePOS.Tests
             Assert.Equal((-1, true), (lLine.AccountID, lLine.IsCashSale));
             Assert.EndsWith("Table : T5 - re-instated", activities(lTab));
 
+            // Invoiced again with a line charged to a reservation, it is refused and stays closed.
+            TestDatabase.Exec("UPDATE SdTransactions SET ReservationID=1234 WHERE TransactionID=" + lCoke);
+            int lInvoice = TablesController.CloseTable(TablesController.Load(lTab), 1, " - Closed", "", true).Result.InvoiceID;
+            lResponse = TablesController.ReinstateClosedTable(lTab, 1);
+            Assert.Equal((false, "This table has been invoiced on invoice #" + lInvoice + ".Please cancel the invoice first !"), (lResponse.Result, lResponse.ResponseMessage));
+            Assert.True(TablesController.IsTableClosed(lTab));
+            Assert.Equal("0", TestDatabase.Scalar("SELECT CONVERT(nvarchar, IsCancelled) FROM SdInvoices WHERE InvoiceID=" + lInvoice));
+            Assert.EndsWith("Table : T5  - Closed", activities(lTab));
+
             // A name an open tab of the user has, ESD, and month-ended lines refuse it.
             TablesController.CloseTable(TablesController.Load(lTab), 1, " - Closed", "").Wait();
             int lOther = open("T5");
