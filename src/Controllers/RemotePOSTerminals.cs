@@ -12,11 +12,10 @@ namespace StandalonePOS.Controllers
         /// </summary>
         private static SdlPosTerminal[] mPosTerminals;
 
-        private int mCount;
+        private static int mCount;
 
         /// <summary>
-        /// Count is per instance and set only by LoadAll, so an instance created after the cache
-        /// was filled reports zero even though PosTerminals holds rows.
+        /// The number of terminals in the shared cache, set by LoadAll alongside it.
         /// </summary>
         public int Count => mCount;
 

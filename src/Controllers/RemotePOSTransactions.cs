@@ -82,7 +82,7 @@ namespace StandalonePOS.Controllers
                     {
                         if (lData.ToUpper().Trim().StartsWith("<GSTTIP>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<GSTTIP>"), lData.IndexOf("<GSTTIPEOF>")) + "<GSTTIPEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<GSTTIP>"), lData.IndexOf("<GSTTIPEOF>") - lData.IndexOf("<GSTTIP>")) + "<GSTTIPEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<GSTTIP>", "");
@@ -107,7 +107,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<ACCTIP>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<ACCTIP>"), lData.IndexOf("<ACCTIPEOF>")) + "<ACCTIPEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<ACCTIP>"), lData.IndexOf("<ACCTIPEOF>") - lData.IndexOf("<ACCTIP>")) + "<ACCTIPEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<ACCTIP>", "");
@@ -136,7 +136,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<CASPAY>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<CASPAY>"), lData.IndexOf("<CASPAYEOF>")) + "<CASPAYEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<CASPAY>"), lData.IndexOf("<CASPAYEOF>") - lData.IndexOf("<CASPAY>")) + "<CASPAYEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<CASPAY>", "");
@@ -165,7 +165,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<GSTPAY>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<GSTPAY>"), lData.IndexOf("<GSTPAYEOF>")) + "<GSTPAYEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<GSTPAY>"), lData.IndexOf("<GSTPAYEOF>") - lData.IndexOf("<GSTPAY>")) + "<GSTPAYEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<GSTPAY>", "");
@@ -190,7 +190,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<ACCPAY>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<ACCPAY>"), lData.IndexOf("<ACCPAYEOF>")) + "<ACCPAYEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<ACCPAY>"), lData.IndexOf("<ACCPAYEOF>") - lData.IndexOf("<ACCPAY>")) + "<ACCPAYEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<ACCPAY>", "");
@@ -219,7 +219,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<CASTIP>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<CASTIP>"), lData.IndexOf("<CASTIPEOF>")) + "<CASTIPEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<CASTIP>"), lData.IndexOf("<CASTIPEOF>") - lData.IndexOf("<CASTIP>")) + "<CASTIPEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<CASTIP>", "");
@@ -244,7 +244,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<CASSALE>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<CASSALE>"), lData.IndexOf("<CASSALEEOF>")) + "<CASSALEEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<CASSALE>"), lData.IndexOf("<CASSALEEOF>") - lData.IndexOf("<CASSALE>")) + "<CASSALEEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<CASSALE>", "");
@@ -269,7 +269,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<GSTSALE>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<GSTSALE>"), lData.IndexOf("<GSTSALEEOF>")) + "<GSTSALEEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<GSTSALE>"), lData.IndexOf("<GSTSALEEOF>") - lData.IndexOf("<GSTSALE>")) + "<GSTSALEEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<GSTSALE>", "");
@@ -294,7 +294,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<ACCSALE>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<ACCSALE>"), lData.IndexOf("<ACCSALEEOF>")) + "<ACCSALEEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<ACCSALE>"), lData.IndexOf("<ACCSALEEOF>") - lData.IndexOf("<ACCSALE>")) + "<ACCSALEEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<ACCSALE>", "");
@@ -323,7 +323,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<CASEXP>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<CASEXP>"), lData.IndexOf("<CASEXPEOF>")) + "<CASEXPEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<CASEXP>"), lData.IndexOf("<CASEXPEOF>") - lData.IndexOf("<CASEXP>")) + "<CASEXPEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<CASEXP>", "");
@@ -348,7 +348,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<GSTEXP>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<GSTEXP>"), lData.IndexOf("<GSTEXPEOF>")) + "<GSTEXPEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<GSTEXP>"), lData.IndexOf("<GSTEXPEOF>") - lData.IndexOf("<GSTEXP>")) + "<GSTEXPEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<GSTEXP>", "");
@@ -373,7 +373,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<ACCEXP>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<ACCEXP>"), lData.IndexOf("<ACCEXPEOF>")) + "<ACCEXPEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<ACCEXP>"), lData.IndexOf("<ACCEXPEOF>") - lData.IndexOf("<ACCEXP>")) + "<ACCEXPEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<ACCEXP>", "");
@@ -402,7 +402,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<GSTLVY>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<GSTLVY>"), lData.IndexOf("<GSTLVYEOF>")) + "<GSTLVYEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<GSTLVY>"), lData.IndexOf("<GSTLVYEOF>") - lData.IndexOf("<GSTLVY>")) + "<GSTLVYEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<GSTLVY>", "");
@@ -427,7 +427,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<ACCLVY>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<ACCLVY>"), lData.IndexOf("<ACCLVYEOF>")) + "<ACCLVYEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<ACCLVY>"), lData.IndexOf("<ACCLVYEOF>") - lData.IndexOf("<ACCLVY>")) + "<ACCLVYEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<ACCLVY>", "");
@@ -456,7 +456,7 @@ namespace StandalonePOS.Controllers
                         }
                         else if (lData.ToUpper().Trim().StartsWith("<CASLVY>"))
                         {
-                            lChunkText = lData.Substring(lData.IndexOf("<CASLVY>"), lData.IndexOf("<CASLVYEOF>")) + "<CASLVYEOF>";
+                            lChunkText = lData.Substring(lData.IndexOf("<CASLVY>"), lData.IndexOf("<CASLVYEOF>") - lData.IndexOf("<CASLVY>")) + "<CASLVYEOF>";
                             lCount = Regex.Matches(lData, Regex.Escape(lChunkText)).Count;
                             lData = lData.Replace(lChunkText, "");
                             lChunkText = lChunkText.Replace("<CASLVY>", "");
@@ -478,6 +478,13 @@ namespace StandalonePOS.Controllers
                                 lResult = false;
                                 lErrorText = "Could not save Transaction";
                             }
+                        }
+                        else
+                        {
+                            //section tag not handled - do not save the rest
+                            lData = "";
+                            lResult = false;
+                            lErrorText = "Command not found";
                         }
 
                     }

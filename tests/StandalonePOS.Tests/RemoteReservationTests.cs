@@ -188,6 +188,11 @@ namespace StandalonePOS.Tests
             TestDatabase.Exec("UPDATE SdVenues SET POSRemoteResPostCasualSales=0");
             SdlCache.ResetAll();
             Assert.Equal("Casual Sale postings not activated", post(posting(tab("T6"))));
+
+            // A receipt left with a balance is not invoiced.
+            TestDatabase.Exec("INSERT INTO SdTransactions (ProductID, PaymentTypeID, Quantity, Amount, IsCashSale, POSReceipt) VALUES (1001, NULL, 2, 40, 1, '9-T9-1'), (NULL, 1, 1, -20, 1, '9-T9-1')");
+            Assert.False(LordaliaRemoteReservationsController.GenerateCasualSaleInvoice("9-T9-1"));
+            Assert.Equal("0", rows("SELECT COUNT(*) FROM SdInvoices WHERE Comments LIKE '%9-T9-1%'"));
         }
 
         [Fact]
@@ -272,6 +277,10 @@ namespace StandalonePOS.Tests
             // A zero cash payment saves nothing and succeeds.
             Assert.Equal((true, null), answer(send("<BATCH><CASPAY>1;d;t;42-T5-1;T1;0.00;Ann<CASPAYEOF><BATCHEOF>")));
             Assert.Equal("0", rows("SELECT COUNT(*) FROM SdTransactions", mHosted));
+            Assert.Equal((false, "Command not found"), answer(send("<BATCH><CASXYZ>1;d;t;42-T5-1;T1;5;Ann<CASXYZEOF><BATCHEOF>")));
+            // Sections set apart by line breaks are read too.
+            Assert.True(send("<BATCH>\r\n<CASPAY>1;d;t;43-T5-1;T1;-5;Ann<CASPAYEOF>\r\n<CASPAY>1;d;t;43-T5-1;T1;-7;Ann<CASPAYEOF>\r\n<BATCHEOF>").Saved);
+            Assert.Equal("-5;-7", rows("SELECT Amount FROM SdTransactions ORDER BY TransactionID", mHosted));
         }
 
         private static (bool, string) answer(PostedTableResponse pResponse) => (pResponse.Saved, pResponse.ErrorMessage);

@@ -478,26 +478,32 @@ namespace StandalonePOS.Controllers.Remote_Reservation_Controllers {
                 DatabaseHandlers.DatabaseHandler.SQLBoolean(true) + " AND Cancel_TransactionID IS NULL");
 
             if (assTransaction != null && assTransaction.Count > 0) {
-                if (!assTransaction.Any(T => T.PaymentTypeID > 0))
+                if (!assTransaction.Any(T => T.PaymentTypeID > 0)) {
                     Logging.CustomLogger.CreateLog(
                         SdlUtils.SdlCache.ActiveVenue.VenueID,
                         Infrastructure.Common.Enums.LordaliaLogType.POSCasualSalesException,
                         $"Could not save Casual Sale Invoice: \nNo Payment exists for Receipt " + pReceipt
                     );
+                    return false;
+                }
 
-                if (!assTransaction.Any(T => T.ProductID > 0))
+                if (!assTransaction.Any(T => T.ProductID > 0)) {
                     Logging.CustomLogger.CreateLog(
                         SdlUtils.SdlCache.ActiveVenue.VenueID,
                         Infrastructure.Common.Enums.LordaliaLogType.POSCasualSalesException,
                         $"Could not save Casual Sale Invoice: \nNo Products exist for Receipt " + pReceipt
                     );
+                    return false;
+                }
 
-                if (!SdlUtils.SdlCache.IsZero(assTransaction.Sum(T => T.Amount)))
+                if (!SdlUtils.SdlCache.IsZero(assTransaction.Sum(T => T.Amount))) {
                     Logging.CustomLogger.CreateLog(
                         SdlUtils.SdlCache.ActiveVenue.VenueID,
                         Infrastructure.Common.Enums.LordaliaLogType.POSCasualSalesException,
                         $"Could not save Casual Sale Invoice: \nBalance is not Zero for Receipt " + pReceipt
                     );
+                    return false;
+                }
 
                 var invoice = new Infrastructure.Common.Models.SdhInvoiceModel(SdlUtils.SdlCache.ActiveVenue.VenueID){
                     Comments = "Cash Sale (Interface Receipt - " +  pReceipt + ")",
