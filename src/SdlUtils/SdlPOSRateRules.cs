@@ -56,7 +56,7 @@ namespace SdlUtils
         /// True when an active rule applies to the terminal and time of pRules (DateEffective, or
         /// now when it is not set): its TerminalNo list is empty or names the terminal, its
         /// WeekDays flags (seven, Sunday first) allow the day, and the time lies from ValueFrom to
-        /// ValueTo when both are given.
+        /// ValueTo when both are given (past midnight when ValueTo is the earlier).
         /// </summary>
         public static bool PosRateRuleValid(SdlPOSRateRulesModel pRule, PosRateRulesStruct pRules)
         {
@@ -68,8 +68,12 @@ namespace SdlUtils
                 return false;
             if (string.IsNullOrEmpty(pRule.ValueFrom) || string.IsNullOrEmpty(pRule.ValueTo))
                 return true;
-            return DateTime.TryParse(pRule.ValueFrom, out DateTime lFrom) && DateTime.TryParse(pRule.ValueTo, out DateTime lTo)
-                && lDate.TimeOfDay >= new TimeSpan(lFrom.Hour, lFrom.Minute, 0) && lDate.TimeOfDay < new TimeSpan(lTo.Hour, lTo.Minute + 1, 0);
+            if (!DateTime.TryParse(pRule.ValueFrom, out DateTime lFrom) || !DateTime.TryParse(pRule.ValueTo, out DateTime lTo))
+                return false;
+            bool lAfterFrom = lDate.TimeOfDay >= new TimeSpan(lFrom.Hour, lFrom.Minute, 0);
+            bool lBeforeTo = lDate.TimeOfDay < new TimeSpan(lTo.Hour, lTo.Minute + 1, 0);
+            // A window that ends before it starts runs past midnight, e.g. 22:00 to 02:00, so either side of midnight is enough.
+            return lFrom.TimeOfDay <= lTo.TimeOfDay ? lAfterFrom && lBeforeTo : lAfterFrom || lBeforeTo;
         }
 
         private static bool forTerminal(SdlPOSRateRulesModel pRule, string pTerminalNo)

@@ -221,6 +221,8 @@ namespace StandalonePOS.Tests
             var lLunch = new Infrastructure.Common.Models.SdlPOSRateRulesModel { IsActive = true, WeekDays = lAll, ValueFrom = "12:00", ValueTo = "14:00" };
             Assert.True(RateRulesController.PosRateRuleValid(lLunch, "T1", DateTime.Today.AddHours(14), 1, 1));
             Assert.False(RateRulesController.PosRateRuleValid(lLunch, "T1", DateTime.Today.AddHours(14.1), 1, 1));
+            var lLate = new Infrastructure.Common.Models.SdlPOSRateRulesModel { IsActive = true, WeekDays = lAll, ValueFrom = "22:00", ValueTo = "02:00" };
+            Assert.Equal((true, false), (RateRulesController.PosRateRuleValid(lLate, "T1", DateTime.Today.AddHours(1), 1, 1), RateRulesController.PosRateRuleValid(lLate, "T1", DateTime.Today.AddHours(12), 1, 1)));
             Assert.Equal("1", ids(PaymentDevicesController.GetActivePaymentDevices(), d => d.PaymentDeviceID));
         }
 
