@@ -140,8 +140,7 @@ namespace StandalonePOS.Controllers
 
                 //Reading Transactions
                 lDatabase.CreateCommand(lSqlStatement);
-                // The tab ID is sent as Int16, so it must be between -32768 and 32767.
-                lDatabase.AddParameter("@PosTabID", DbType.Int16, pPosTabID, ParameterDirection.Input);
+                lDatabase.AddParameter("@PosTabID", DbType.Int32, pPosTabID, ParameterDirection.Input);
                 using (System.Data.Common.DbDataReader lDbDataReader = lDatabase.ExecuteReader())
                 {
 
