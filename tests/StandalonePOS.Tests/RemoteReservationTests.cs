@@ -16,8 +16,8 @@ using Xunit;
 namespace StandalonePOS.Tests
 {
     /// <summary>
-    /// Posting a table from a terminal through a remote reservation system (J26) to the hosted
-    /// server stand-in, which receives it (J27); NightsBridge through the stand-in's /nightsbridge.
+    /// Posting a table from a terminal through a remote reservation system to the hosted
+    /// server stand-in, which receives it; NightsBridge through the stand-in's /nightsbridge.
     /// </summary>
     public class RemoteReservationTests : IDisposable
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace StandalonePOS.Tests
 {
-    /// <summary>Charging a table to rooms and reservations (J24) and swopping pre-charged products (J25).</summary>
+    /// <summary>Charging a table to rooms and reservations and swopping pre-charged products.</summary>
     public class ReservationTests
     {
         public ReservationTests()
