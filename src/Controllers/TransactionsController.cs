@@ -1705,7 +1705,7 @@ namespace StandalonePOS.Controllers
                     SdhTransactionModel lDiscount;
                     lDiscount = new SdhTransactionModel(SdlCache.ActiveVenue.VenueID,
                         TransactionTypes.Expense);
-                    lDiscount.ExpenseTypeID = 5;
+                    lDiscount.ExpenseTypeID = (int)ExpenseTypeConsts.Discount;
                     lDiscount.DateEffective = Methods.GetCurrentDate();
                     lDiscount.Comments = "Discount on modifiers";
                     lDiscount.ModifierRuleID = pRules[i].ModifierRuleID;
@@ -2163,7 +2163,7 @@ namespace StandalonePOS.Controllers
         {
             // Non-accommodation products default to the enum's zero value unless their product row
             // matches.
-            const RateTypeConsts cAcc = default(RateTypeConsts);
+            const RateTypeConsts cAcc = RateTypeConsts.None;
             RateTypeConsts lRateType = RateTypeConsts.Unit;
 
             if (pMonthRate.mRateVals != null)
