@@ -2220,7 +2220,7 @@ namespace StandalonePOS.Controllers
                 Trans = new List<SdhTransactionModel>()
             };
 
-            var List = new List<SdhTransactionModel>();
+            var lModifierList = new List<SdhTransactionModel>();
 
             if (pTrans == null || pTrans.Count <= 0)
             {
@@ -2256,14 +2256,14 @@ namespace StandalonePOS.Controllers
                             {
                                 if (L.Count > 0)
                                 {
-                                    List.AddRange(L.ToArray());
+                                    lModifierList.AddRange(L.ToArray());
                                 }
 
                             }
                         }
                         else
                         {
-                            VoidModifierTransactions(lTran.TransactionID, "Cancelled (Unprocessed)", ref List,
+                            VoidModifierTransactions(lTran.TransactionID, "Cancelled (Unprocessed)", ref lModifierList,
                                 pActiveUserID, pSupervisorUserID);
                         }
 
@@ -2282,11 +2282,11 @@ namespace StandalonePOS.Controllers
             // The activity log is written only when every line was unprocessed.
             if (lRetStruct.Trans.Count <= 0)
             {
-                if (List != null)
+                if (lModifierList != null)
                 {
-                    if (List.Count > 0)
+                    if (lModifierList.Count > 0)
                     {
-                        foreach (SdhTransactionModel lTranx in List)
+                        foreach (SdhTransactionModel lTranx in lModifierList)
                         {
                             lRetStruct.VoidLog = lRetStruct.VoidLog + lTranx.Comments + ", ";
                         }
