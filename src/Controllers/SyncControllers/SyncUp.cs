@@ -991,7 +991,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                         List<ActivitySyncUpModel> activities = new List<ActivitySyncUpModel>();
                                         // Activities are matched on the terminal's bill id,
                                         // because their Tag was set on the terminal.
-                                        activities = response.SyncData.Activities.Where(A => A.Tag == (int)localPosTabID).ToList();
+                                        activities = response.SyncData.Activities.Where(A => A.Tag == localPosTabID).ToList();
 
                                         if (activities.Count > 0)
                                         {
@@ -1032,7 +1032,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             T.PosTab.PosSyncedDate = syncedDate;
                                             // Restores the terminal's id in the reply so the
                                             // terminal can find its own row.
-                                            T.PosTab.PosTabID = (int)localPosTabID; //Needed when returned; it needs to find the correct tableID
+                                            T.PosTab.PosTabID = localPosTabID; //Needed when returned; it needs to find the correct tableID
                                         }
                                         else
                                         {
