@@ -189,70 +189,70 @@ namespace StandalonePOS.Controllers
         /// </summary>
         public bool LoadAll()
         {
-            List<POSTerminalsData> pOSTerminalsData = SdhPosTerminals.GetPOSTerminalsData();
-            int num = 0;
-            int num2 = 0;
+            List<POSTerminalsData> lTerminalsData = SdhPosTerminals.GetPOSTerminalsData();
+            int lIndex = 0;
+            int lCount = 0;
             // Cleared first so a reload that finds no terminals leaves no stale entries behind.
             mPosTerminals = null;
-            if (pOSTerminalsData.Count > 0)
+            if (lTerminalsData.Count > 0)
             {
-                num2 = pOSTerminalsData.Count;
+                lCount = lTerminalsData.Count;
             }
-            mCount = num2;
-            if (num2 > 0)
+            mCount = lCount;
+            if (lCount > 0)
             {
-                mPosTerminals = new SdlPosTerminal[num2];
-                foreach (POSTerminalsData item in pOSTerminalsData)
+                mPosTerminals = new SdlPosTerminal[lCount];
+                foreach (POSTerminalsData item in lTerminalsData)
                 {
                     // Guards against writing past the array if the source list grows while it is
                     // enumerated.
-                    if (num >= num2)
+                    if (lIndex >= lCount)
                     {
                         break;
                     }
                     // Array elements are structs, so fields are assigned through the indexer;
                     // copying the element into a local and setting that would leave the array
                     // unchanged.
-                    mPosTerminals[num].PosTerminalID = item.PosTerminalID;
-                    mPosTerminals[num].VenueID = item.VenueID;
-                    mPosTerminals[num].TermName = item.TerminalName;
-                    mPosTerminals[num].TermNo = item.TerminalNo;
-                    mPosTerminals[num].RevGroup = item.RevGroup;
+                    mPosTerminals[lIndex].PosTerminalID = item.PosTerminalID;
+                    mPosTerminals[lIndex].VenueID = item.VenueID;
+                    mPosTerminals[lIndex].TermName = item.TerminalName;
+                    mPosTerminals[lIndex].TermNo = item.TerminalNo;
+                    mPosTerminals[lIndex].RevGroup = item.RevGroup;
                     // Sales departments arrive as a comma separated id list such as "3,7," which
                     // yields [3, 7]; empty pieces from trailing or doubled commas are skipped, and
                     // a non-numeric piece makes Convert.ToInt32 throw out of LoadAll.
                     string[] array = item.SalesDepartments.Split(',');
-                    mPosTerminals[num].SalesDepartments = new List<int>();
+                    mPosTerminals[lIndex].SalesDepartments = new List<int>();
                     string[] array2 = array;
-                    foreach (string text in array2)
+                    foreach (string lSalesDepartmentID in array2)
                     {
-                        if (!string.IsNullOrEmpty(text))
+                        if (!string.IsNullOrEmpty(lSalesDepartmentID))
                         {
-                            mPosTerminals[num].SalesDepartments.Add(System.Convert.ToInt32(text));
+                            mPosTerminals[lIndex].SalesDepartments.Add(System.Convert.ToInt32(lSalesDepartmentID));
                         }
                     }
-                    if (mPosTerminals[num].SalesDepartments == null)
+                    if (mPosTerminals[lIndex].SalesDepartments == null)
                     {
-                        mPosTerminals[num].SalesDepartments = new List<int>();
+                        mPosTerminals[lIndex].SalesDepartments = new List<int>();
                     }
-                    mPosTerminals[num].IsActive = item.IsActive;
+                    mPosTerminals[lIndex].IsActive = item.IsActive;
                     // Product types use the same comma separated format and parsing rules as the
                     // sales departments.
                     array = item.ProductTypes.Split(',');
-                    mPosTerminals[num].ProductTypes = new List<int>();
+                    mPosTerminals[lIndex].ProductTypes = new List<int>();
                     array2 = array;
-                    foreach (string text2 in array2)
+                    foreach (string lProductTypeID in array2)
                     {
-                        if (!string.IsNullOrEmpty(text2))
+                        if (!string.IsNullOrEmpty(lProductTypeID))
                         {
-                            mPosTerminals[num].ProductTypes.Add(System.Convert.ToInt32(text2));
+                            mPosTerminals[lIndex].ProductTypes.Add(System.Convert.ToInt32(lProductTypeID));
                         }
                     }
-                    if (mPosTerminals[num].ProductTypes == null)
+                    if (mPosTerminals[lIndex].ProductTypes == null)
                     {
-                        mPosTerminals[num].ProductTypes = new List<int>();
+                        mPosTerminals[lIndex].ProductTypes = new List<int>();
                     }
-                    num++;
+                    lIndex++;
                 }
             }
             return true;
