@@ -221,10 +221,9 @@ namespace StandalonePOS.Controllers
                     // Sales departments arrive as a comma separated id list such as "3,7," which
                     // yields [3, 7]; empty pieces from trailing or doubled commas are skipped, and
                     // a non-numeric piece makes Convert.ToInt32 throw out of LoadAll.
-                    string[] array = item.SalesDepartments.Split(',');
+                    string[] lIDs = item.SalesDepartments.Split(',');
                     mPosTerminals[lIndex].SalesDepartments = new List<int>();
-                    string[] array2 = array;
-                    foreach (string lSalesDepartmentID in array2)
+                    foreach (string lSalesDepartmentID in lIDs)
                     {
                         if (!string.IsNullOrEmpty(lSalesDepartmentID))
                         {
@@ -238,10 +237,9 @@ namespace StandalonePOS.Controllers
                     mPosTerminals[lIndex].IsActive = item.IsActive;
                     // Product types use the same comma separated format and parsing rules as the
                     // sales departments.
-                    array = item.ProductTypes.Split(',');
+                    lIDs = item.ProductTypes.Split(',');
                     mPosTerminals[lIndex].ProductTypes = new List<int>();
-                    array2 = array;
-                    foreach (string lProductTypeID in array2)
+                    foreach (string lProductTypeID in lIDs)
                     {
                         if (!string.IsNullOrEmpty(lProductTypeID))
                         {
