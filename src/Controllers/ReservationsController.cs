@@ -31,37 +31,37 @@ namespace StandalonePOS.Controllers
                 // dates, 6 contact, 7 other account, 8 agent, 9 agent2, 11-12 contact names, 13-16
                 // POS block flags, 17 account contact, 18 tentative. The reads below depend on
                 // this order.
-                string text = "SELECT SdReservations.ReservationID,SdReservations.IsConference,SdlProducts.Name,SdlProducts.Description,SdReservations.DateArrival,SdReservations.DateDepart,SxReservationContacts.ContactID,SdReservations.Other_AccountID,SdReservations.Agent_AccountID,SdReservations.Agent2_AccountID,SdReservations.GroupName,(SELECT " + SdlCache.GetSharedTableName("SdContacts") + ".Firstname FROM " + SdlCache.GetSharedTableName("SdContacts") + " WITH (NOLOCK) WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=SxReservationContacts.ContactID),(SELECT " + SdlCache.GetSharedTableName("SdContacts") + ".Lastname FROM " + SdlCache.GetSharedTableName("SdContacts") + " WITH (NOLOCK) WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=SxReservationContacts.ContactID),(SELECT BlockPOS FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WITH (NOLOCK) WHERE AccountID = SdReservations.Other_AccountID) AS BlockOtherFromPOS,(SELECT BlockPOS FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WITH (NOLOCK) WHERE AccountID = SdReservations.Agent_AccountID) AS BlockAgentFromPOS,(SELECT BlockPOS FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WITH (NOLOCK) WHERE AccountID = SdReservations.Agent2_AccountID) AS BlockAgent2FromPOS,(SELECT BlockFromPOS FROM " + SdlCache.GetSharedTableName("SdContacts") + " WITH (NOLOCK) WHERE ContactID = SdReservations.ContactID) AS BlockContactFromPOS,SdReservations.Account_ContactID ,SdReservations.IsTentative FROM SdReservations WITH (NOLOCK) INNER JOIN SxReservationContacts ON SxReservationContacts.ReservationID=SdReservations.ReservationID FULL OUTER JOIN SdlProducts ON SdlProducts.ProductID=SdReservations.ProductID WHERE SdReservations.IsActive=" + DatabaseHandler.SQLBoolean(value: true) + " AND SdReservations.IsConfRoom=" + DatabaseHandler.SQLBoolean(value: false) + " AND SdReservations.POSBlock=" + DatabaseHandler.SQLBoolean(value: false) + " AND SdReservations.IsTentative=" + DatabaseHandler.SQLBoolean(value: false) + " AND (SdReservations.IsConference=" + DatabaseHandler.SQLBoolean(value: true) + " OR (SdReservations.IsConference=" + DatabaseHandler.SQLBoolean(value: false) + " AND SxReservationContacts.HaveAccount=" + DatabaseHandler.SQLBoolean(value: true) + "))";
+                string lSql = "SELECT SdReservations.ReservationID,SdReservations.IsConference,SdlProducts.Name,SdlProducts.Description,SdReservations.DateArrival,SdReservations.DateDepart,SxReservationContacts.ContactID,SdReservations.Other_AccountID,SdReservations.Agent_AccountID,SdReservations.Agent2_AccountID,SdReservations.GroupName,(SELECT " + SdlCache.GetSharedTableName("SdContacts") + ".Firstname FROM " + SdlCache.GetSharedTableName("SdContacts") + " WITH (NOLOCK) WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=SxReservationContacts.ContactID),(SELECT " + SdlCache.GetSharedTableName("SdContacts") + ".Lastname FROM " + SdlCache.GetSharedTableName("SdContacts") + " WITH (NOLOCK) WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=SxReservationContacts.ContactID),(SELECT BlockPOS FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WITH (NOLOCK) WHERE AccountID = SdReservations.Other_AccountID) AS BlockOtherFromPOS,(SELECT BlockPOS FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WITH (NOLOCK) WHERE AccountID = SdReservations.Agent_AccountID) AS BlockAgentFromPOS,(SELECT BlockPOS FROM " + SdlCache.GetSharedTableName("SdAccounts") + " WITH (NOLOCK) WHERE AccountID = SdReservations.Agent2_AccountID) AS BlockAgent2FromPOS,(SELECT BlockFromPOS FROM " + SdlCache.GetSharedTableName("SdContacts") + " WITH (NOLOCK) WHERE ContactID = SdReservations.ContactID) AS BlockContactFromPOS,SdReservations.Account_ContactID ,SdReservations.IsTentative FROM SdReservations WITH (NOLOCK) INNER JOIN SxReservationContacts ON SxReservationContacts.ReservationID=SdReservations.ReservationID FULL OUTER JOIN SdlProducts ON SdlProducts.ProductID=SdReservations.ProductID WHERE SdReservations.IsActive=" + DatabaseHandler.SQLBoolean(value: true) + " AND SdReservations.IsConfRoom=" + DatabaseHandler.SQLBoolean(value: false) + " AND SdReservations.POSBlock=" + DatabaseHandler.SQLBoolean(value: false) + " AND SdReservations.IsTentative=" + DatabaseHandler.SQLBoolean(value: false) + " AND (SdReservations.IsConference=" + DatabaseHandler.SQLBoolean(value: true) + " OR (SdReservations.IsConference=" + DatabaseHandler.SQLBoolean(value: false) + " AND SxReservationContacts.HaveAccount=" + DatabaseHandler.SQLBoolean(value: true) + "))";
                 // Status 2 is always allowed; status 4 is added only when the venue enables
                 // ActiveOutsInPOS.
-                text = ((!SdlCache.ActiveVenue.ActiveOutsInPOS) ? (text + " AND SdReservations.ReservationStatusID=" + 2.ToString()) : (text + " AND (SdReservations.ReservationStatusID=" + 2.ToString() + " OR SdReservations.ReservationStatusID=" + 4.ToString() + ")"));
+                lSql = ((!SdlCache.ActiveVenue.ActiveOutsInPOS) ? (lSql + " AND SdReservations.ReservationStatusID=" + 2.ToString()) : (lSql + " AND (SdReservations.ReservationStatusID=" + 2.ToString() + " OR SdReservations.ReservationStatusID=" + 4.ToString() + ")"));
                 if (pFilterResID > 0)
                 {
-                    text = text + " AND SdReservations.ReservationID=" + pFilterResID;
+                    lSql = lSql + " AND SdReservations.ReservationID=" + pFilterResID;
                 }
                 // Numeric room names are left padded with zeros to 21 characters so they sort by
                 // value, e.g. "9" before "10", instead of as text.
-                text += "  ORDER BY Case When IsNumeric(SdlProducts.Name) = 1 then Right(Replicate('0',21) + SdlProducts.Name, 21) When IsNumeric(SdlProducts.Name) = 0 then Left(SdlProducts.Name + Replicate('',21), 21) Else SdlProducts.Name End";
+                lSql += "  ORDER BY Case When IsNumeric(SdlProducts.Name) = 1 then Right(Replicate('0',21) + SdlProducts.Name, 21) When IsNumeric(SdlProducts.Name) = 0 then Left(SdlProducts.Name + Replicate('',21), 21) Else SdlProducts.Name End";
                 ReserTagInfo reserTagInfo = default(ReserTagInfo);
                 // The contact join can return one reservation on several rows; the first row adds
                 // the account based entries and later rows add only that row's contact.
                 List<int> checkResIds = new List<int>();
                 using (IDatabase database = DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand(text);
+                    database.CreateCommand(lSql);
                     using (DbDataReader dbDataReader = database.ExecuteReader())
                     {
                         while (dbDataReader.Read())
                         {
                             reserTagInfo = default(ReserTagInfo);
-                            int num = database.SQLGetId(dbDataReader, 0);
+                            int lResID = database.SQLGetId(dbDataReader, 0);
                             bool isConf = database.SQLGetBoolean(dbDataReader, 1);
                             string room = database.SQLGetString(dbDataReader, 2).Trim() + " - " + database.SQLGetString(dbDataReader, 3).Trim();
                             DateTime arrival = database.SQLGetDateTime(dbDataReader, 4);
                             DateTime departure = database.SQLGetDateTime(dbDataReader, 5);
-                            if (!checkResIds.Contains(num))
+                            if (!checkResIds.Contains(lResID))
                             {
-                                checkResIds.Add(num);
+                                checkResIds.Add(lResID);
                                 if (isConf)
                                 {
                                     // Column 14 is the agent account's POS block; when set, no
@@ -72,36 +72,36 @@ namespace StandalonePOS.Controllers
                                         // Result discarded; the contact id is read again where
                                         // each entry is filled.
                                         database.SQLGetId(dbDataReader, 6);
-                                        int num2 = database.SQLGetId(dbDataReader, 7);
-                                        int num3 = database.SQLGetId(dbDataReader, 8);
-                                        if (num3 > 0)
+                                        int lOtherAccountID = database.SQLGetId(dbDataReader, 7);
+                                        int lAgentAccountID = database.SQLGetId(dbDataReader, 8);
+                                        if (lAgentAccountID > 0)
                                         {
                                             reserTagInfo = default(ReserTagInfo);
-                                            reserTagInfo.ResID = num;
+                                            reserTagInfo.ResID = lResID;
                                             reserTagInfo.IsConference = isConf;
                                             reserTagInfo.Room = "Conference";
                                             reserTagInfo.Arrival = arrival;
                                             reserTagInfo.Departure = departure;
                                             reserTagInfo.ContactID = database.SQLGetId(dbDataReader, 6);
-                                            reserTagInfo.AccountID = num3;
+                                            reserTagInfo.AccountID = lAgentAccountID;
                                             reserTagInfo.Name = SdlAccount.GetName(reserTagInfo.AccountID).Trim();
                                             reserTagInfo.IsTentative = database.SQLGetBoolean(dbDataReader, 18);
                                             list.Add(reserTagInfo);
                                         }
-                                        if (num2 > 0)
+                                        if (lOtherAccountID > 0)
                                         {
                                             // Skipped when the other account equals the agent
                                             // account, so one account is not listed twice.
-                                            if (num2 != num3)
+                                            if (lOtherAccountID != lAgentAccountID)
                                             {
                                                 reserTagInfo = default(ReserTagInfo);
-                                                reserTagInfo.ResID = num;
+                                                reserTagInfo.ResID = lResID;
                                                 reserTagInfo.IsConference = isConf;
                                                 reserTagInfo.Room = "Conference";
                                                 reserTagInfo.Arrival = arrival;
                                                 reserTagInfo.Departure = departure;
                                                 reserTagInfo.ContactID = database.SQLGetId(dbDataReader, 6);
-                                                reserTagInfo.AccountID = num2;
+                                                reserTagInfo.AccountID = lOtherAccountID;
                                                 reserTagInfo.Name = SdlAccount.GetName(reserTagInfo.AccountID).Trim();
                                                 reserTagInfo.IsTentative = database.SQLGetBoolean(dbDataReader, 18);
                                                 list.Add(reserTagInfo);
@@ -111,7 +111,7 @@ namespace StandalonePOS.Controllers
                                             if (database.SQLGetId(dbDataReader, 17) != database.SQLGetId(dbDataReader, 6))
                                             {
                                                 reserTagInfo = default(ReserTagInfo);
-                                                reserTagInfo.ResID = num;
+                                                reserTagInfo.ResID = lResID;
                                                 reserTagInfo.IsConference = isConf;
                                                 reserTagInfo.Room = "Conference";
                                                 reserTagInfo.Arrival = arrival;
@@ -126,7 +126,7 @@ namespace StandalonePOS.Controllers
                                         else if (!database.SQLGetBoolean(dbDataReader, 16))
                                         {
                                             reserTagInfo = default(ReserTagInfo);
-                                            reserTagInfo.ResID = num;
+                                            reserTagInfo.ResID = lResID;
                                             reserTagInfo.IsConference = isConf;
                                             reserTagInfo.Room = "Conference";
                                             reserTagInfo.Arrival = arrival;
@@ -141,19 +141,19 @@ namespace StandalonePOS.Controllers
                                     // Adds each bill account row whose contact or account is not
                                     // blocked from POS; both ids come from that row, not from the
                                     // reservation.
-                                    string text2 = "SELECT S.ContactID,S.AccountID FROM SxReservationBillAccounts S WHERE S.ReservationID=" + SBase.Utils.SQLSetIdParm(num) + " AND (S.ContactID IN (SELECT ContactID FROM " + SdlCache.GetSharedTableName("SdContacts") + " C WHERE C.ContactID=S.ContactID AND BlockFromPOS=" + DatabaseHandler.SQLBoolean(value: false) + ") OR S.AccountID IN (SELECT AccountID FROM " + SdlCache.GetSharedTableName("SdAccounts") + " A WHERE A.AccountID=S.AccountID AND BlockPOS=" + DatabaseHandler.SQLBoolean(value: false) + "))";
+                                    string lBillAccountsSql = "SELECT S.ContactID,S.AccountID FROM SxReservationBillAccounts S WHERE S.ReservationID=" + SBase.Utils.SQLSetIdParm(lResID) + " AND (S.ContactID IN (SELECT ContactID FROM " + SdlCache.GetSharedTableName("SdContacts") + " C WHERE C.ContactID=S.ContactID AND BlockFromPOS=" + DatabaseHandler.SQLBoolean(value: false) + ") OR S.AccountID IN (SELECT AccountID FROM " + SdlCache.GetSharedTableName("SdAccounts") + " A WHERE A.AccountID=S.AccountID AND BlockPOS=" + DatabaseHandler.SQLBoolean(value: false) + "))";
                                     // A second connection is opened because the outer reader is
                                     // still open on the first.
                                     using (IDatabase database2 = DatabaseHandler.GetDatabaseHandler())
                                     {
-                                        database2.CreateCommand(text2);
+                                        database2.CreateCommand(lBillAccountsSql);
                                         using (DbDataReader dbDataReader2 = database2.ExecuteReader())
                                         {
                                             while (dbDataReader2.Read())
                                             {
                                                 reserTagInfo = new ReserTagInfo
                                                 {
-                                                    ResID = num,
+                                                    ResID = lResID,
                                                     IsConference = isConf,
                                                     Room = "Conference",
                                                     Arrival = arrival,
@@ -188,7 +188,7 @@ namespace StandalonePOS.Controllers
                                 if (database.SQLGetId(dbDataReader, 7) > 0 && !database.SQLGetBoolean(dbDataReader, 13))
                                 {
                                     reserTagInfo = default(ReserTagInfo);
-                                    reserTagInfo.ResID = num;
+                                    reserTagInfo.ResID = lResID;
                                     reserTagInfo.IsConference = isConf;
                                     reserTagInfo.Room = room;
                                     reserTagInfo.Arrival = arrival;
@@ -202,7 +202,7 @@ namespace StandalonePOS.Controllers
                                 if (database.SQLGetId(dbDataReader, 8) > 0 && database.SQLGetId(dbDataReader, 7) != database.SQLGetId(dbDataReader, 8) && !database.SQLGetBoolean(dbDataReader, 14))
                                 {
                                     reserTagInfo = default(ReserTagInfo);
-                                    reserTagInfo.ResID = num;
+                                    reserTagInfo.ResID = lResID;
                                     reserTagInfo.IsConference = isConf;
                                     reserTagInfo.Room = room;
                                     reserTagInfo.Arrival = arrival;
@@ -216,7 +216,7 @@ namespace StandalonePOS.Controllers
                                 if (database.SQLGetId(dbDataReader, 9) > 0 && database.SQLGetId(dbDataReader, 9) != database.SQLGetId(dbDataReader, 7) && database.SQLGetId(dbDataReader, 9) != database.SQLGetId(dbDataReader, 8) && !database.SQLGetBoolean(dbDataReader, 15))
                                 {
                                     reserTagInfo = default(ReserTagInfo);
-                                    reserTagInfo.ResID = num;
+                                    reserTagInfo.ResID = lResID;
                                     reserTagInfo.IsConference = isConf;
                                     reserTagInfo.Room = room;
                                     reserTagInfo.Arrival = arrival;
@@ -231,7 +231,7 @@ namespace StandalonePOS.Controllers
                                 if (!database.SQLGetBoolean(dbDataReader, 16))
                                 {
                                     reserTagInfo = default(ReserTagInfo);
-                                    reserTagInfo.ResID = num;
+                                    reserTagInfo.ResID = lResID;
                                     reserTagInfo.IsConference = isConf;
                                     reserTagInfo.Room = room;
                                     reserTagInfo.Arrival = arrival;
@@ -246,7 +246,7 @@ namespace StandalonePOS.Controllers
                             else
                             {
                                 reserTagInfo = default(ReserTagInfo);
-                                reserTagInfo.ResID = num;
+                                reserTagInfo.ResID = lResID;
                                 reserTagInfo.IsConference = isConf;
                                 reserTagInfo.Room = room;
                                 reserTagInfo.Arrival = arrival;
