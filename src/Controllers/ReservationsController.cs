@@ -407,30 +407,30 @@ namespace StandalonePOS.Controllers
             List<ReservationProductDetails> list = new List<ReservationProductDetails>();
             // Loaded before the argument checks, so the in-house query runs even for an empty id
             // list.
-            List<ReserTagInfo> list2 = SdhPosTab.LoadInHouseReservations();
+            List<ReserTagInfo> lInHouseReservations = SdhPosTab.LoadInHouseReservations();
             if (pResIDs == null || pResIDs.Count <= 0)
             {
                 return list;
             }
-            if (list2 == null || list2.Count <= 0)
+            if (lInHouseReservations == null || lInHouseReservations.Count <= 0)
             {
                 return list;
             }
             try
             {
-                foreach (int pResID in pResIDs)
+                foreach (int lResID in pResIDs)
                 {
-                    foreach (ReserTagInfo item in list2)
+                    foreach (ReserTagInfo item in lInHouseReservations)
                     {
-                        if (pResID != item.ResID)
+                        if (lResID != item.ResID)
                         {
                             continue;
                         }
                         // A reservation with several in-house entries is queried once per entry
                         // with that entry's account and contact.
-                        foreach (ReservationProductDetails item2 in SdhPosTab.GetResUnProcessedProducts(item.ResID, item.AccountID, item.ContactID))
+                        foreach (ReservationProductDetails lProduct in SdhPosTab.GetResUnProcessedProducts(item.ResID, item.AccountID, item.ContactID))
                         {
-                            list.Add(item2);
+                            list.Add(lProduct);
                         }
                     }
                 }
