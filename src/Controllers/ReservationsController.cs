@@ -312,19 +312,19 @@ namespace StandalonePOS.Controllers
                 return false;
             }
             bool result = false;
-            string text = "SELECT IsTentative FROM SdReservations WHERE ReservationID IN ( ";
+            string lSql = "SELECT IsTentative FROM SdReservations WHERE ReservationID IN ( ";
             for (int i = 0; i < pResIDs.Count; i++)
             {
                 if (i > 0)
                 {
-                    text += " , ";
+                    lSql += " , ";
                 }
-                text += pResIDs[i];
+                lSql += pResIDs[i];
             }
-            text += " )";
+            lSql += " )";
             using (IDatabase database = DatabaseHandler.GetDatabaseHandler())
             {
-                database.CreateCommand(text);
+                database.CreateCommand(lSql);
                 using (DbDataReader dbDataReader = database.ExecuteReader())
                 {
                     while (dbDataReader.Read())
@@ -361,21 +361,21 @@ namespace StandalonePOS.Controllers
             {
                 // Guest name is first and last name joined by a space with nulls as empty, so a
                 // missing contact gives a single space that Trim turns into an empty string.
-                string text = "SELECT SdReservations.ReservationID,isnull((SELECT " + SdlCache.GetSharedTableName("SdContacts") + ".Firstname FROM " + SdlCache.GetSharedTableName("SdContacts") + " WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=SdReservations.ContactID), '') + ' ' + isnull((SELECT " + SdlCache.GetSharedTableName("SdContacts") + ".Lastname FROM " + SdlCache.GetSharedTableName("SdContacts") + " WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=SdReservations.ContactID), ''),SdReservations.GroupName,SdlProducts.Name FROM SdReservations FULL OUTER JOIN SdlProducts ON SdlProducts.ProductID=SdReservations.ProductID WHERE SdReservations.IsActive=" + DatabaseHandler.SQLBoolean(value: true) + " AND SdReservations.IsConference=" + DatabaseHandler.SQLBoolean(value: false) + " AND SdReservations.IsConfRoom=" + DatabaseHandler.SQLBoolean(value: false) + " AND SdReservations.POSBlock=" + DatabaseHandler.SQLBoolean(value: false);
-                text = ((!SdlCache.ActiveVenue.ActiveOutsInPOS) ? (text + " AND SdReservations.ReservationStatusID=" + 2.ToString()) : (text + " AND (SdReservations.ReservationStatusID=" + 2.ToString() + " OR SdReservations.ReservationStatusID=" + 4.ToString() + ")"));
-                text += " AND SdReservations.ReservationID IN(";
+                string lSql = "SELECT SdReservations.ReservationID,isnull((SELECT " + SdlCache.GetSharedTableName("SdContacts") + ".Firstname FROM " + SdlCache.GetSharedTableName("SdContacts") + " WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=SdReservations.ContactID), '') + ' ' + isnull((SELECT " + SdlCache.GetSharedTableName("SdContacts") + ".Lastname FROM " + SdlCache.GetSharedTableName("SdContacts") + " WHERE " + SdlCache.GetSharedTableName("SdContacts") + ".ContactID=SdReservations.ContactID), ''),SdReservations.GroupName,SdlProducts.Name FROM SdReservations FULL OUTER JOIN SdlProducts ON SdlProducts.ProductID=SdReservations.ProductID WHERE SdReservations.IsActive=" + DatabaseHandler.SQLBoolean(value: true) + " AND SdReservations.IsConference=" + DatabaseHandler.SQLBoolean(value: false) + " AND SdReservations.IsConfRoom=" + DatabaseHandler.SQLBoolean(value: false) + " AND SdReservations.POSBlock=" + DatabaseHandler.SQLBoolean(value: false);
+                lSql = ((!SdlCache.ActiveVenue.ActiveOutsInPOS) ? (lSql + " AND SdReservations.ReservationStatusID=" + 2.ToString()) : (lSql + " AND (SdReservations.ReservationStatusID=" + 2.ToString() + " OR SdReservations.ReservationStatusID=" + 4.ToString() + ")"));
+                lSql += " AND SdReservations.ReservationID IN(";
                 for (int i = 0; i < pResIDs.Count; i++)
                 {
                     if (i > 0)
                     {
-                        text += " , ";
+                        lSql += " , ";
                     }
-                    text += pResIDs[i];
+                    lSql += pResIDs[i];
                 }
-                text += " )";
+                lSql += " )";
                 using (IDatabase database = DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand(text);
+                    database.CreateCommand(lSql);
                     using (DbDataReader dbDataReader = database.ExecuteReader())
                     {
                         while (dbDataReader.Read())
@@ -452,10 +452,10 @@ namespace StandalonePOS.Controllers
             string result = string.Empty;
             try
             {
-                string text = "SELECT (ISNULL(P.Name,'') + ' - ' + ISNULL(P.Description,'')) FROM SdlProducts P WITH (NOLOCK) WHERE P.ProductId = (SELECT R.ProductId FROM SdReservations R WITH (NOLOCK) WHERE R.ReservationId=" + pReservationID + ")";
+                string lSql = "SELECT (ISNULL(P.Name,'') + ' - ' + ISNULL(P.Description,'')) FROM SdlProducts P WITH (NOLOCK) WHERE P.ProductId = (SELECT R.ProductId FROM SdReservations R WITH (NOLOCK) WHERE R.ReservationId=" + pReservationID + ")";
                 using (IDatabase database = DatabaseHandler.GetDatabaseHandler())
                 {
-                    database.CreateCommand(text);
+                    database.CreateCommand(lSql);
                     using (DbDataReader dbDataReader = database.ExecuteReader())
                     {
                         if (dbDataReader.Read())
