@@ -909,7 +909,7 @@ namespace StandalonePOS.Controllers
             if (pIsTip)
             {
                 //split bill tips expense type
-                lExpenseTypeID = 26;
+                lExpenseTypeID = (int)ExpenseTypeConsts.Gratuity;
             }
             else if (pIsExpense)
             {
