@@ -333,7 +333,7 @@ namespace StandalonePOS.Controllers.Remote_Reservation_Controllers {
                                 payDetails));
                     }
                     else if (T.ExpenseTypeID > 0) {
-                        var isTip = (T.ExpenseTypeID == 26);
+                        var isTip = (T.ExpenseTypeID == (int)Infrastructure.Common.Enums.ExpenseTypeConsts.Gratuity);
                         var expTypeName = SdlUtils.SdlCache.ExpenseTypes.First(e => e.ExpenseTypeID == T.ExpenseTypeID)
                             .Name;
                         var expDetails = new Infrastructure.Common.Models.PosSocketAPIModel.SocketTranDetails(){
