@@ -44,7 +44,7 @@ namespace StandalonePOS.Controllers
                 Users = SdlCache.Users;
             }
 
-            Users = Users.Where(U => String.Compare(U.LoginPassword, "CRS", false) != 0 && ((Convert.ToInt32(U.AuthApps) & 2048) != 0)).ToList();
+            Users = Users.Where(U => String.Compare(U.LoginPassword, "CRS", false) != 0 && ((Convert.ToInt32(U.AuthApps) & (int)ShAppTypes.SHPOS) != 0)).ToList();
 
             foreach (SdlUserModel U in Users)
             {
