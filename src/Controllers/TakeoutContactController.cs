@@ -52,12 +52,12 @@ namespace StandalonePOS.Controllers
                             // above rather than null.
                             takeOutContact = new POSTakeoutContactModel();
                             takeOutContact.ContactID = database.SQLGetId(reader, curPos = 0);
-                            takeOutContact.TitleID = database.SQLGetId(reader, curPos = (curPos + 1));
-                            takeOutContact.FirstName = database.SQLGetString(reader, curPos = (curPos + 1));
-                            takeOutContact.LastName = database.SQLGetString(reader, curPos = (curPos + 1));
-                            takeOutContact.CellNo = database.SQLGetString(reader, curPos = (curPos + 1));
-                            takeOutContact.Email = database.SQLGetString(reader, curPos = (curPos + 1));
-                            takeOutContact.PersonalAuth = database.SQLGetBoolean(reader, curPos = (curPos + 1));                            
+                            takeOutContact.TitleID = database.SQLGetId(reader, ++curPos);
+                            takeOutContact.FirstName = database.SQLGetString(reader, ++curPos);
+                            takeOutContact.LastName = database.SQLGetString(reader, ++curPos);
+                            takeOutContact.CellNo = database.SQLGetString(reader, ++curPos);
+                            takeOutContact.Email = database.SQLGetString(reader, ++curPos);
+                            takeOutContact.PersonalAuth = database.SQLGetBoolean(reader, ++curPos);                            
                         }
                     }
                 }
