@@ -90,7 +90,7 @@ namespace StandalonePOS.Controllers
                 // with " - ".
                 string vPosTerminalName = getPosTerminalName(vPosTab.OpenTerminalID);
                 SdhInvoiceModel vInvoice = new SdhInvoiceModel(SdlCache.ActiveVenue.VenueID);
-                vInvoice.Comments = vInvoice.Comments = "Sale : " + vPosTab.Name + " - " + vPosTerminalName;
+                vInvoice.Comments = "Sale : " + vPosTab.Name + " - " + vPosTerminalName;
                 vInvoice.AccountID = pAccountID;
                 vInvoice.BuyerAddress = vPosTab.BuyerAddress;
                 vInvoice.BuyerLPONumber = vPosTab.BuyerLPONumber;
