@@ -2165,7 +2165,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                     {
                                         foreach (var rateObj in mData.Rates)
                                         {
-                                            string sqlAccount =
+                                            string sqlRate =
                                                 "INSERT INTO SdlRateNames(RateNameID, VenueID, IsActive, IsPackage, IsInternet, HasChanged, IsMonthRate, Name, Description, " +
                                                 "WebGUIDno, ConfOnlyRate, PackageDetails, LinkedRateID, LinkedWithRuleID, IsChargeMonthlyRate, ProductIDs, ProductTypeIDs) VALUES " +
                                                 "(@RateNameID, @VenueID, @IsActive, @IsPackage, @IsInternet, @HasChanged, @IsMonthRate, @Name, @Description, @WebGUIDno, @ConfOnlyRate, @PackageDetails, @LinkedRateID, @LinkedWithRuleID, @IsChargeMonthlyRate, @ProductIDs, @ProductTypeIDs);";
@@ -2190,7 +2190,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             }
 
                                             //create insert command
-                                            database.CreateCommand(sqlAccount, ratesTransaction);
+                                            database.CreateCommand(sqlRate, ratesTransaction);
 
                                             //Setup parameters
                                             database.AddParameter("@RateNameID", DbType.Int32, rateObj.RateNameID, ParameterDirection.Input);
@@ -2601,7 +2601,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                     {
                                         foreach (var posCenter in mData.POSRevenueCenters)
                                         {
-                                            string sqlProdTypeTaxRe =
+                                            string sqlRevenueCenter =
                                                 "INSERT INTO SdlPOSRevenueCentres(POSRevenueID, Name, IsActive, Accomodation, Conference, POS) VALUES (@POSRevenueID, " +
                                                 "@Name, @IsActive, @Accomodation, @Conference, @POS);";
 
@@ -2610,7 +2610,7 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             if (!result) break;
 
                                             //create insert command
-                                            database.CreateCommand(sqlProdTypeTaxRe, posRevenueCentersTransaction);
+                                            database.CreateCommand(sqlRevenueCenter, posRevenueCentersTransaction);
 
                                             //Setup parameters
                                             database.AddParameter("@POSRevenueID", DbType.Int32, posCenter.PosRevenueID, ParameterDirection.Input);
@@ -2969,11 +2969,11 @@ namespace StandalonePOS.Controllers.SyncControllers
 
                                     if (result)
                                     {
-                                        foreach (var rateRuleObj in mData.ProductRates)
+                                        foreach (var monthRateObj in mData.ProductRates)
                                         {
                                             // ProductTypeID is always written as NULL; no value
                                             // from the download is bound to it.
-                                            string sqlRateRule =
+                                            string sqlMonthRate =
                                                 "INSERT INTO SdMonthRates (MonthRateID, ProductID, ProductTypeID, VenueID, MonthVal, YearVal, RateType, RateNameID, IsActive, IsPackage, " +
                                                 "Adult1, Adult2, Adult3, Adult4, Adult5, Adult6, Adult7, Adult8, Adult9p, Child1, Child2, Child3, Unit, Adultpp, Child1pp, Child2pp, Child3pp, Quantity, " +
                                                 "InvoiceDescription, ChargeExtrasOn) VALUES (@MonthRateID, @ProductID, NULL, @VenueID, @MonthVal, @YearVal, @RateType, @RateNameID, @IsActive, " +
@@ -2985,40 +2985,40 @@ namespace StandalonePOS.Controllers.SyncControllers
                                             if (!result) break;
 
                                             //create insert command
-                                            database.CreateCommand(sqlRateRule, monthRatesTransaction);
+                                            database.CreateCommand(sqlMonthRate, monthRatesTransaction);
 
                                             //Setup parameters
-                                            database.AddParameter("@MonthRateID", DbType.Int32, rateRuleObj.MonthRateID, ParameterDirection.Input);
-                                            database.AddParameter("@ProductID", DbType.Int32, rateRuleObj.ProductID, ParameterDirection.Input);
-                                            database.AddParameter("@VenueID", DbType.Int32, rateRuleObj.VenueID, ParameterDirection.Input);
-                                            database.AddParameter("@MonthVal", DbType.Int32, rateRuleObj.MonthVal, ParameterDirection.Input);
-                                            database.AddParameter("@YearVal", DbType.Int32, rateRuleObj.YearVal, ParameterDirection.Input);
-                                            database.AddParameter("@RateType", DbType.Int32, rateRuleObj.RateType, ParameterDirection.Input);
-                                            database.AddParameter("@RateNameID", DbType.Int32, rateRuleObj.RateNameID, ParameterDirection.Input);
-                                            database.AddParameter("@IsActive", DbType.Boolean, rateRuleObj.IsActive, ParameterDirection.Input);
-                                            database.AddParameter("@IsPackage", DbType.Int32, rateRuleObj.IsPackage, ParameterDirection.Input);
-                                            database.AddParameter("@Adult1", DbType.String, rateRuleObj.Adult1, ParameterDirection.Input);
-                                            database.AddParameter("@Adult2", DbType.String, rateRuleObj.Adult2, ParameterDirection.Input);
-                                            database.AddParameter("@Adult3", DbType.String, rateRuleObj.Adult3, ParameterDirection.Input);
-                                            database.AddParameter("@Adult4", DbType.String, rateRuleObj.Adult4, ParameterDirection.Input);
-                                            database.AddParameter("@Adult5", DbType.String, rateRuleObj.Adult5, ParameterDirection.Input);
-                                            database.AddParameter("@Adult6", DbType.String, rateRuleObj.Adult6, ParameterDirection.Input);
-                                            database.AddParameter("@Adult7", DbType.String, rateRuleObj.Adult7, ParameterDirection.Input);
-                                            database.AddParameter("@Adult8", DbType.String, rateRuleObj.Adult8, ParameterDirection.Input);
-                                            database.AddParameter("@Adult9p", DbType.String, rateRuleObj.Adult9p, ParameterDirection.Input);
-                                            database.AddParameter("@Child1", DbType.String, rateRuleObj.Child1, ParameterDirection.Input);
-                                            database.AddParameter("@Child2", DbType.String, rateRuleObj.Child2, ParameterDirection.Input);
-                                            database.AddParameter("@Child3", DbType.String, rateRuleObj.Child3, ParameterDirection.Input);
-                                            database.AddParameter("@Unit", DbType.String, rateRuleObj.Unit, ParameterDirection.Input);
-                                            database.AddParameter("@Adultpp", DbType.String, rateRuleObj.Adultpp, ParameterDirection.Input);
-                                            database.AddParameter("@Child1pp", DbType.String, rateRuleObj.Child1pp, ParameterDirection.Input);
-                                            database.AddParameter("@Child2pp", DbType.String, rateRuleObj.Child2pp, ParameterDirection.Input);
-                                            database.AddParameter("@Child3pp", DbType.String, rateRuleObj.Child3pp, ParameterDirection.Input);
-                                            database.AddParameter("@Quantity", DbType.String, rateRuleObj.Quantity, ParameterDirection.Input);
-                                            database.AddParameter("@InvoiceDescription", DbType.String, rateRuleObj.InvoiceDescription, ParameterDirection.Input);
+                                            database.AddParameter("@MonthRateID", DbType.Int32, monthRateObj.MonthRateID, ParameterDirection.Input);
+                                            database.AddParameter("@ProductID", DbType.Int32, monthRateObj.ProductID, ParameterDirection.Input);
+                                            database.AddParameter("@VenueID", DbType.Int32, monthRateObj.VenueID, ParameterDirection.Input);
+                                            database.AddParameter("@MonthVal", DbType.Int32, monthRateObj.MonthVal, ParameterDirection.Input);
+                                            database.AddParameter("@YearVal", DbType.Int32, monthRateObj.YearVal, ParameterDirection.Input);
+                                            database.AddParameter("@RateType", DbType.Int32, monthRateObj.RateType, ParameterDirection.Input);
+                                            database.AddParameter("@RateNameID", DbType.Int32, monthRateObj.RateNameID, ParameterDirection.Input);
+                                            database.AddParameter("@IsActive", DbType.Boolean, monthRateObj.IsActive, ParameterDirection.Input);
+                                            database.AddParameter("@IsPackage", DbType.Int32, monthRateObj.IsPackage, ParameterDirection.Input);
+                                            database.AddParameter("@Adult1", DbType.String, monthRateObj.Adult1, ParameterDirection.Input);
+                                            database.AddParameter("@Adult2", DbType.String, monthRateObj.Adult2, ParameterDirection.Input);
+                                            database.AddParameter("@Adult3", DbType.String, monthRateObj.Adult3, ParameterDirection.Input);
+                                            database.AddParameter("@Adult4", DbType.String, monthRateObj.Adult4, ParameterDirection.Input);
+                                            database.AddParameter("@Adult5", DbType.String, monthRateObj.Adult5, ParameterDirection.Input);
+                                            database.AddParameter("@Adult6", DbType.String, monthRateObj.Adult6, ParameterDirection.Input);
+                                            database.AddParameter("@Adult7", DbType.String, monthRateObj.Adult7, ParameterDirection.Input);
+                                            database.AddParameter("@Adult8", DbType.String, monthRateObj.Adult8, ParameterDirection.Input);
+                                            database.AddParameter("@Adult9p", DbType.String, monthRateObj.Adult9p, ParameterDirection.Input);
+                                            database.AddParameter("@Child1", DbType.String, monthRateObj.Child1, ParameterDirection.Input);
+                                            database.AddParameter("@Child2", DbType.String, monthRateObj.Child2, ParameterDirection.Input);
+                                            database.AddParameter("@Child3", DbType.String, monthRateObj.Child3, ParameterDirection.Input);
+                                            database.AddParameter("@Unit", DbType.String, monthRateObj.Unit, ParameterDirection.Input);
+                                            database.AddParameter("@Adultpp", DbType.String, monthRateObj.Adultpp, ParameterDirection.Input);
+                                            database.AddParameter("@Child1pp", DbType.String, monthRateObj.Child1pp, ParameterDirection.Input);
+                                            database.AddParameter("@Child2pp", DbType.String, monthRateObj.Child2pp, ParameterDirection.Input);
+                                            database.AddParameter("@Child3pp", DbType.String, monthRateObj.Child3pp, ParameterDirection.Input);
+                                            database.AddParameter("@Quantity", DbType.String, monthRateObj.Quantity, ParameterDirection.Input);
+                                            database.AddParameter("@InvoiceDescription", DbType.String, monthRateObj.InvoiceDescription, ParameterDirection.Input);
                                             // The model's ChargeOnExtra is stored in the
                                             // ChargeExtrasOn column.
-                                            database.AddParameter("@ChargeExtrasOn", DbType.Int32, rateRuleObj.ChargeOnExtra, ParameterDirection.Input);
+                                            database.AddParameter("@ChargeExtrasOn", DbType.Int32, monthRateObj.ChargeOnExtra, ParameterDirection.Input);
 
 
                                             //execute insert command
