@@ -1281,17 +1281,17 @@ namespace StandalonePOS.Controllers
 
 
 
-        private static List<TranTag> getTranIDs(int pTag, bool ExludePrePaid)
+        private static List<TranTag> getTranIDs(int pPosTabID, bool ExludePrePaid)
         {
             var lTags = new List<TranTag>();
 
             try
             {
-                if (pTag > 0)
+                if (pPosTabID > 0)
                 {
                     // Room_ProductID is read as the target reservation, and ReservationID as the
                     // reservation already linked.
-                    string lSqlStatement = "SELECT TransactionID,Room_ProductID,ReservationID FROM SdTransactions WHERE PosTabID=" + pTag.ToString() +
+                    string lSqlStatement = "SELECT TransactionID,Room_ProductID,ReservationID FROM SdTransactions WHERE PosTabID=" + pPosTabID.ToString() +
                                            " AND Cancel_TransactionID IS NULL";
 
                     if (ExludePrePaid)
@@ -1389,11 +1389,11 @@ namespace StandalonePOS.Controllers
                 SdhPosTabModel lTab = SdlUtils.SdhPosTab.Load(pPosTabID);
 
 
-                var lTransGUIDs = getTranIDs(pPosTabID, true);
+                var lTags = getTranIDs(pPosTabID, true);
 
 
 
-                foreach (var lTran in lTransGUIDs)
+                foreach (var lTran in lTags)
                 {
                     // Only lines allocated to a room and not yet linked to a reservation are
                     // moved.
@@ -2163,7 +2163,7 @@ namespace StandalonePOS.Controllers
         {
             // Non-accommodation products default to the enum's zero value unless their product row
             // matches.
-            const RateTypeConsts cAcc = RateTypeConsts.None;
+            const RateTypeConsts cNonAcc = RateTypeConsts.None;
             RateTypeConsts lRateType = RateTypeConsts.Unit;
 
             if (pMonthRate.mRateVals != null)
@@ -2190,7 +2190,7 @@ namespace StandalonePOS.Controllers
                         }
                         else
                         {
-                            lRateType = cAcc;
+                            lRateType = cNonAcc;
 
                             if (pMonthRate.mRateVals[i].mProductID > 0 && pMonthRate.mRateVals[i].mProductID == pProductID)
                             {
